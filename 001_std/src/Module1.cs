@@ -1,0 +1,2289 @@
+/*
+ * Finds where an elevation surface crosses a chosen height, and provides the native-memory helpers
+ * and module lifetime code around that search. Contour reads the grid size and the target height
+ * into static fields and clears a one-bit-per-cell table. It then walks the four borders and the
+ * interior rows for neighbouring cells that straddle the height, handing each pair to sr through
+ * those shared fields, and frees the table at the end. Small helpers copy and zero fixed-layout
+ * points, rectangles and envelopes by byte offset, grow point-list buffers and size a grid lookup
+ * index. The startup side keeps a failure message in a GC handle inside the native support block,
+ * counts successful initializations in gg, and guards the unload handler so its work runs once.
+ */
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+
+internal partial class Module1
+{
+    /// <summary>
+    /// InterLocked.Exchange in OnAppDomainUnload flips this from 0 to 1, so that handler's body
+    /// runs only once until ClearExitFlag sets it back to 0. FixedAddressValueType keeps each of
+    /// these statics at one address for the life of the domain, so native code can hold a pointer
+    /// to them.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static int exitOnce;
+
+    /// <summary>
+    /// ResetProgressStateFo sets this to Never. The other progress-state fields below follow the
+    /// same pattern, each with its own reset method.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static d.Progress.State progressStateFo;
+
+    /// <summary>
+    /// Within this class only ClearExitGuard writes this flag, and it sets it to false.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static bool exitGuard;
+
+    [FixedAddressValueType]
+    internal static d.Progress.State progressStateFt;
+
+    /// <summary>
+    /// OnAppDomainUnload does nothing while this is 0. ClearExitEnabled returns it to 0.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static int exitEnabled;
+
+    [FixedAddressValueType]
+    internal static d.Progress.State progressStateFy;
+
+    [FixedAddressValueType]
+    internal static d.Progress.State progressStateGb;
+
+    /// <summary>
+    /// Capacity of the app-domain exit list in entries. _initatexit_app_domain sets it to 32 for a
+    /// 128-byte block.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static unsafe uint __exit_list_size_app_domain;
+
+    /// <summary>
+    /// Start of the app-domain exit list, kept in the form returned by _encode_pointer rather than
+    /// as a plain address.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+    /// <summary>
+    /// End marker of the same list. It equals the start while the list is empty, which is how
+    /// _initatexit_app_domain leaves it.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static unsafe delegate*<void>* __onexitend_app_domain;
+
+    /// <summary>
+    /// Raw form of a GCHandle. GetManagedHandleValue turns it back into a handle when it is not
+    /// null.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static unsafe void* managedHandle;
+
+    /// <summary>
+    /// Nesting count kept by EnsureManagedHandle. Each release call lowers it, and rz runs when it
+    /// gets back to 0.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static int initDepth;
+
+    /// <summary>
+    /// The extern declarations from here down to memcpy bind native routines. The managed methods
+    /// below call them directly, so each signature and calling convention has to match its native
+    /// side exactly.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _getFiberPtrId();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _amsg_exit(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void __security_init_cookie();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void Sleep(uint p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void wu(string p0, Exception p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void wu(string p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ResetErrorState();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ww(Exception p0, Exception p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void wx(EventHandler p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _cexit();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void terminate();
+
+    /// <summary>
+    /// With ThisCall the first pointer argument is the object the native member runs on, which is
+    /// why these entries take the target instance first.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe std.locale.facet* wz(std.locale.facet* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe std.Allocator* xa(std.Allocator* p0, std.Allocator* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xb(std.Allocator* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* xc(std.Allocator* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* @new(uint p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void delete(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xd(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void xe(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void xf(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe std.exception* xg(std.exception* p0, std.exception* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xh(std.exception* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void abort();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _encode_pointer(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _decode_pointer(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _encoded_null();
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe std.NativeSlotB* xi(std.NativeSlotB* p0, std.NativeSlotB* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* memset(void* p0, int p1, uint p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* xj(uint p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* xk(std.exception* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe OGR_SRSNode* xl(OGR_SRSNode* p0, sbyte* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern double fabs(double p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int fclose(_iobuf* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe vtProjection* ut(vtProjection* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xm(vtProjection* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool xn(vtProjection* p0, vtProjection* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int xo(vtProjection* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int xp(vtProjection* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int xq(vtProjection* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool xr(vtProjection* p0, sbyte* p1, sbyte* p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe vtElevationGrid* xs(vtElevationGrid* p0, DRECT* p1, int p2, int p3, [MarshalAs(UnmanagedType.U1)] bool p4, vtProjection* p5);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe vtElevationGrid* xs(vtElevationGrid* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xt(vtElevationGrid* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool xv(vtElevationGrid* p0, vtProjection* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void xw(vtElevationGrid* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe vtElevationGrid* xx(vtElevationGrid* p0, vtElevationGrid* p1, double p2, double p3, double p4, double p5, int* p6, int* p7, [MarshalAs(UnmanagedType.U1)] bool p8);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe DPoint2* xy(vtElevationGrid* p0, DPoint2* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool xz(vtElevationGrid* p0, vtProjection* p1, vtProjection* p2, DPoint2* p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool ya(vtElevationGrid* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe DPoint2* yb(vtElevationGrid* p0, DPoint2* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool yc(vtElevationGrid* p0, sbyte* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void yd(vtElevationGrid* p0, int p1, int p2, float p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void ye(vtElevationGrid* p0, int p1, int p2, short p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe float yf(vtElevationGrid* p0, DPoint2* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe float yg(vtElevationGrid* p0, DPoint2* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool yh(vtElevationGrid* p0, DLine2* p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void yi(vtElevationGrid* p0, float p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern double acos(double p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int _purecall();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe _iobuf* vtFileOpen(sbyte* p0, sbyte* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe OGRSpatialReference* yj(OGRSpatialReference* p0, sbyte* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe OGRSpatialReference* yj(OGRSpatialReference* p0, OGRSpatialReference* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void yk(OGRSpatialReference* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int yl(OGRSpatialReference* p0, sbyte** p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* fgets(sbyte* p0, int p1, _iobuf* p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool ym(vtHeightFieldGrid3d* p0, FPoint3* p1, FPoint3* p2, DPoint2 p3, float p4);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void yn(vtHeightFieldGrid3d* p0, int* p1, int* p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* malloc(uint p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void free(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern double cos(double p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern double sqrt(double p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
+
+    /// <summary>
+    /// The reason counts as set for any value other than uint.MaxValue, which marks it unset.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsDllMainReasonSet()
+    {
+        int flag;
+        if (__native_dllmain_reason == uint.MaxValue)
+        {
+            flag = 0;
+        }
+        else
+        {
+            flag = 1;
+        }
+        return (byte) flag != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsDllProcessAttach()
+    {
+        // Reason 1 is the value treated as process attach here.
+        return (byte) (__native_dllmain_reason == 1u?1:0) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsDllProcessDetach()
+    {
+        // Reason 0 is the value treated as process detach here.
+        return (byte) (__native_dllmain_reason == 0u?1:0) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsVcclrItReasonSet()
+    {
+        int flag;
+        if (__native_vcclrit_reason == uint.MaxValue)
+        {
+            flag = 0;
+        }
+        else
+        {
+            flag = 1;
+        }
+        return (byte) flag != 0;
+    }
+
+    /// <summary>
+    /// Returns false in only one case: the DllMain reason is 1 or 0 and the vcclrit reason is
+    /// unset. Every other combination gives true, for example an unset DllMain reason, any vcclrit
+    /// reason, or a DllMain reason of 2.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool ShouldSkipNativeCleanup()
+    {
+        int flag;
+        if (__native_dllmain_reason == uint.MaxValue)
+        {
+            flag = 0;
+        }
+        else
+        {
+            flag = 1;
+        }
+        // No DllMain reason is recorded, so the answer is true before either later test runs.
+        if ((byte) flag == 0)
+        {
+            return true;
+        }
+        int flag2;
+        if (__native_vcclrit_reason == uint.MaxValue)
+        {
+            flag2 = 0;
+        }
+        else
+        {
+            flag2 = 1;
+        }
+        if ((byte) flag2 != 0)
+        {
+            return true;
+        }
+        int flag3;
+        // Reaching here means the DllMain reason is set and the vcclrit reason is not. The result
+        // is true unless that reason is attach (1) or detach (0).
+        if ((byte) (__native_dllmain_reason == 1u?1:0) == 0 && (byte) (__native_dllmain_reason == 0u?1:0) == 0)
+        {
+            flag3 = 1;
+        }
+        else
+        {
+            flag3 = 0;
+        }
+        return (byte) flag3 != 0;
+    }
+
+    /// <summary>
+    /// Returns 0 for any cookie, and the argument is never read.
+    /// </summary>
+    internal static unsafe int KeepAliveCookie(void* cookie)
+    {
+        GC.KeepAlive(int.MaxValue);
+        return 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsStartupPending()
+    {
+        int flag;
+        // && binds tighter than ||. The test is therefore true when ps() holds and gd is false, or
+        // when pt() holds, gf is false and the native startup state is still uninitialized.
+        if (ps() && !gd || pt() && !gf && __native_startup_state == __enative_startup_state.__uninitialized)
+        {
+            flag = 1;
+        }
+        else
+        {
+            flag = 0;
+        }
+        return (byte) flag != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsInitialized()
+    {
+        return ge;
+    }
+
+    internal static void ClearExitEnabled()
+    {
+        exitEnabled = 0;
+    }
+
+    internal static void ClearExitFlag()
+    {
+        exitOnce = 0;
+    }
+
+    internal static void ClearExitGuard()
+    {
+        exitGuard = false;
+    }
+
+    /// <summary>
+    /// Never is the reset value used for all four progress-state fields.
+    /// </summary>
+    internal static void ResetProgressStateFy()
+    {
+        progressStateFy = d.Progress.State.Never;
+    }
+
+    internal static void ResetProgressStateFt()
+    {
+        progressStateFt = d.Progress.State.Never;
+    }
+
+    internal static void ResetProgressStateGb()
+    {
+        progressStateGb = d.Progress.State.Never;
+    }
+
+    internal static void ResetProgressStateFo()
+    {
+        progressStateFo = d.Progress.State.Never;
+    }
+
+    /// <summary>
+    /// The message goes into the support block's handle before pw runs, so a later
+    /// GetGCHandleTarget on the same block returns this text.
+    /// </summary>
+    internal static unsafe void ReportAppDomainLoadFailure(d.LanguageSupport* support)
+    {
+        SetGCHandleTarget((NativeHandleRef*) support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        pw();
+    }
+
+    /// <summary>
+    /// Follows the same pattern as ReportAppDomainLoadFailure: it records the message for this
+    /// stage, then passes OnAppDomainUnload to wx.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe void ReportUnloadRegistrationFailure(d.LanguageSupport* support)
+    {
+        SetGCHandleTarget((NativeHandleRef*) support, "The C++ module failed to load during registration for the unload events.\n");
+        wx(OnAppDomainUnload);
+    }
+
+    /// <summary>
+    /// CleanupAfterFailure calls this wrapper between its gg decrement and its qn check.
+    /// </summary>
+    internal static void RunAppExitCallback()
+    {
+        _app_exit_callback();
+    }
+
+    /// <summary>
+    /// Runs the exit callback, then clears gd. _cexit and the reset of the native startup state to
+    /// uninitialized happen only while go is set, and go is cleared with them, so a second call
+    /// skips that step. gf is cleared on every call, and the cookie is not read.
+    /// </summary>
+    internal static unsafe int RunDomainShutdown(void* cookie)
+    {
+        _exit_callback();
+        gd = false;
+        if (go)
+        {
+            _cexit();
+            __native_startup_state = __enative_startup_state.__uninitialized;
+            go = false;
+        }
+        gf = false;
+        return 0;
+    }
+
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [PrePrepareMethod]
+    internal static void OnAppDomainUnload(object source, EventArgs arguments)
+    {
+        // There are two guards. Nothing happens unless exitEnabled is nonzero, and the exchange
+        // returns 0 only to the first caller since the last ClearExitFlag. As a result, repeated
+        // or concurrent unload events run the body once.
+        if (exitEnabled != 0 && Interlocked.Exchange(ref exitOnce, 1) == 0)
+        {
+            // The decrement result is captured before the callback runs, so qn is reached only by
+            // the call that drops gg from 1 to 0. With gg at 2, for example, the count falls to 1
+            // and qn is skipped.
+            bool flag = Interlocked.Decrement(ref gg) == 0;
+            _app_exit_callback();
+            if (flag)
+            {
+                qn();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Undoes the gg increment made by InitializeNativeModule and runs the app exit callback. qn
+    /// follows only if gg reached 0.
+    /// </summary>
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static unsafe void CleanupAfterFailure(d.LanguageSupport* support, Exception innerException)
+    {
+        try
+        {
+            bool flag = Interlocked.Decrement(ref gg) == 0;
+            RunAppExitCallback();
+            if (flag)
+            {
+                qn();
+            }
+        }
+        catch (Exception exception)
+        {
+            // Passes both the exception that led to this cleanup and the one raised during it to
+            // ww. The bare catch below covers exceptions that are not System.Exception and passes
+            // null as the second one.
+            ww(innerException, exception);
+        }
+        catch
+        {
+            ww(innerException, null);
+        }
+    }
+
+    /// <summary>
+    /// Stores a load-failure message, counts this module in gg, then calls qk. The increment sits
+    /// in the finally of an empty try inside a constrained region, so an asynchronous abort cannot
+    /// separate it from setting flag. The catch blocks use flag to undo the count through
+    /// CleanupAfterFailure only when the increment really happened, then hand the stored message
+    /// and the exception to wu.
+    /// </summary>
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static unsafe void InitializeNativeModule(d.LanguageSupport* support)
+    {
+        bool flag = false;
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            // The catch blocks below read this text back through GetGCHandleTarget, so it must be
+            // stored before anything that can throw.
+            SetGCHandleTarget((NativeHandleRef*) support, "The C++ module failed to load.\n");
+            RuntimeHelpers.PrepareConstrainedRegions();
+            try
+            {
+            }
+            finally
+            {
+                Interlocked.Increment(ref gg);
+                flag = true;
+            }
+            // qk runs only after gg has been incremented, so any throw from it always goes through
+            // CleanupAfterFailure.
+            qk(support);
+        }
+        catch (Exception exception)
+        {
+            // flag is still false only if the throw came before the increment, for example from
+            // SetGCHandleTarget. In that case gg must not be decremented.
+            bool flag2 = !flag;
+            if (!flag2)
+            {
+                CleanupAfterFailure(support, exception);
+            }
+            wu(GetGCHandleTarget((NativeHandleRef*) support), exception);
+        }
+        catch
+        {
+            bool flag3 = !flag;
+            if (!flag3)
+            {
+                CleanupAfterFailure(support, null);
+            }
+            wu(GetGCHandleTarget((NativeHandleRef*) support), null);
+        }
+    }
+
+    /// <summary>
+    /// Allocates the GC handle inside the support block and returns the block. This must come
+    /// before any SetGCHandleTarget or GetGCHandleTarget on that block, and FreeNativeHandle ends
+    /// its use.
+    /// </summary>
+    internal static unsafe d.LanguageSupport* CreateNativeHandle(d.LanguageSupport* support)
+    {
+        AllocGCHandle((NativeHandleRef*) support);
+        return support;
+    }
+
+    internal static unsafe void FreeNativeHandle(d.LanguageSupport* support)
+    {
+        FreeGCHandle((NativeHandleRef*) support);
+    }
+
+    /// <summary>
+    /// Creates a normal handle with a null target and stores its value as a 4-byte int in the first
+    /// word of the block. The free, set and get helpers all read it back from that same word.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe NativeHandleRef* AllocGCHandle(NativeHandleRef* handle)
+    {
+        IntPtr intPtr = (IntPtr) GCHandle.Alloc(null);
+        *(int*) handle = (int) intPtr.ToPointer();
+        return handle;
+    }
+
+    /// <summary>
+    /// Frees the handle and zeroes the word. A second call would read that zero, and converting a
+    /// zero IntPtr to GCHandle throws InvalidOperationException.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe void FreeGCHandle(NativeHandleRef* handle)
+    {
+        IntPtr intPtr = new IntPtr(*(int*) handle);
+        GCHandle gCHandle = (GCHandle) intPtr;
+        gCHandle.Free();
+        *(int*) handle = 0;
+    }
+
+    /// <summary>
+    /// Replaces the handle's target with text. The previous message can no longer be reached
+    /// through this block.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe NativeHandleRef* SetGCHandleTarget(NativeHandleRef* handle, string text)
+    {
+        IntPtr intPtr = new IntPtr(*(int*) handle);
+        GCHandle gCHandle = (GCHandle) intPtr;
+        gCHandle.Target = text;
+        return handle;
+    }
+
+    /// <summary>
+    /// The cast expects a string target, and every writer in this class stores one. Before the
+    /// first SetGCHandleTarget the target is null, so null is returned.
+    /// </summary>
+    internal static unsafe string GetGCHandleTarget(NativeHandleRef* handle)
+    {
+        IntPtr intPtr = new IntPtr(*(int*) handle);
+        GCHandle gCHandle = (GCHandle) intPtr;
+        return (string) gCHandle.Target;
+    }
+
+    [SpecialName]
+    internal static unsafe std._Container_base_aux* AssignContainerBase(std._Container_base_aux* container, std._Container_base_aux* other)
+    {
+        return container;
+    }
+
+    /// <summary>
+    /// Both what-accessors pass the object embedded at byte offset 12 of the error to xc and return
+    /// its sbyte* result unchanged.
+    /// </summary>
+    internal static unsafe sbyte* GetLogicErrorWhat(std.logic_error* error)
+    {
+        return xc((std.Allocator*) ((byte*) error + 12));
+    }
+
+    internal static unsafe sbyte* GetRuntimeErrorWhat(std.runtime_error* error)
+    {
+        return xc((std.Allocator*) ((byte*) error + 12));
+    }
+
+    /// <summary>
+    /// Registers pf to run at module exit through _atexit_m_appdomain. A nonzero result ends the
+    /// process through abort instead of going on without the registration.
+    /// </summary>
+    internal static unsafe void _AtModuleExit_m(delegate*<void> pf)
+    {
+        if (_atexit_m_appdomain(pf) != 0)
+        {
+            abort();
+        }
+    }
+
+    /// <summary>
+    /// This node layout is shared with RegisterFacet and _Fac_tidy_m: the next-node pointer fills
+    /// the first 4 bytes and the facet pointer the next 4.
+    /// </summary>
+    internal static unsafe std._Fac_node* InitFacetNode(std._Fac_node* node, std._Fac_node* _Nextarg, std.locale.facet* _Facptrarg)
+    {
+        *(int*) node = (int) _Nextarg;
+        *(int*) ((byte*) node + 4) = (int) _Facptrarg;
+        return node;
+    }
+
+    /// <summary>
+    /// Walks the facet list from im, unlinking each node before destroying it, so im always points
+    /// at what remains. xe(0) runs inside a constrained finally and sets flag. The outer finally
+    /// calls xf only when that happened, so the pair stays balanced even if the walk throws.
+    /// </summary>
+    internal static unsafe void _Fac_tidy_m()
+    {
+        int num = 0;
+        bool flag = false;
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            RuntimeHelpers.PrepareConstrainedRegions();
+            try
+            {
+            }
+            finally
+            {
+                xe(0);
+                flag = true;
+            }
+            while (im != null)
+            {
+                std._Fac_node* ptr = im;
+                // The next pointer is read out of the node before DestroyFacetNode deletes it,
+                // which is why the advance comes first.
+                im = (std._Fac_node*) *(int*) im;
+                DestroyFacetNode(ptr, 1u);
+            }
+        }
+        finally
+        {
+            if (flag)
+            {
+                xf(num);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Always calls rq on the node. Bit 1 of flags also releases the node's memory with delete, and
+    /// _Fac_tidy_m passes 1 to get that. The pointer is returned either way and is dangling once
+    /// freed.
+    /// </summary>
+    internal static unsafe void* DestroyFacetNode(std._Fac_node* node, uint flags)
+    {
+        rq(node);
+        if ((flags & 1) != 0)
+        {
+            delete(node);
+        }
+        return node;
+    }
+
+    /// <summary>
+    /// Pushes facet onto the front of the list at im in a new 8-byte node. An empty list first
+    /// schedules _Fac_tidy_m for module exit. That means tidy is registered once per filling of the
+    /// list: after tidy empties it, the next registration schedules it again.
+    /// </summary>
+    internal static unsafe void RegisterFacet(std.locale.facet* facet)
+    {
+        if (im == null)
+        {
+            _AtModuleExit_m(&_Fac_tidy_m);
+        }
+        // 8 bytes hold the two 4-byte slots, the next pointer and the facet pointer.
+        std._Fac_node* ptr = (std._Fac_node*) @new(8u);
+        std._Fac_node* ptr2;
+        bool constructed = false;
+        try
+        {
+            if (ptr != null)
+            {
+                *(int*) ((byte*) ptr + 0) = (int) im;
+                *(int*) ((byte*) ptr + 4) = (int) facet;
+                ptr2 = ptr;
+            }
+            else
+            {
+                ptr2 = null;
+            }
+            // constructed is set only after the node is filled. If anything before it throws, the
+            // finally releases the node instead of leaking it.
+            constructed = true;
+        }
+        finally
+        {
+            if (!constructed)
+            {
+                delete(ptr);
+            }
+        }
+        im = ptr2;
+    }
+
+    [SpecialName]
+    internal static unsafe std.NativeSlotA* AssignBidirectionalGuard(std.NativeSlotA* slot, std.NativeSlotA* other)
+    {
+        return slot;
+    }
+
+    /// <summary>
+    /// Turns the raw managedHandle back into a GCHandle and boxes it, or returns null when no
+    /// handle is stored.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe ValueType GetManagedHandleValue()
+    {
+        if (managedHandle != null)
+        {
+            IntPtr intPtr = new IntPtr(managedHandle);
+            return (ValueType) GCHandle.FromIntPtr(intPtr);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Clears the raw pointer before passing value to rx.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe void SetManagedHandle(object value)
+    {
+        managedHandle = (void*) 0;
+        rx(value);
+    }
+
+    /// <summary>
+    /// The answer depends only on whether ry returns null, not on managedHandle directly.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    [DebuggerStepThrough]
+    internal static bool HasManagedHandle()
+    {
+        int flag;
+        if (ry() == null)
+        {
+            flag = 0;
+        }
+        else
+        {
+            flag = 1;
+        }
+        return (byte) flag != 0;
+    }
+
+    /// <summary>
+    /// The first call, made while HasManagedHandle is false, creates a fresh lock object, stores it
+    /// and restarts initDepth at 0. Every call then adds one. For example, Ensure, Ensure, Release,
+    /// Release takes initDepth to 2, then 1, then 0, and rz runs only at the last Release.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe void EnsureManagedHandle()
+    {
+        if (!HasManagedHandle())
+        {
+            object value = new object();
+            SetManagedHandle(value);
+            initDepth = 0;
+        }
+        initDepth++;
+    }
+
+    /// <summary>
+    /// Must be paired with an earlier EnsureManagedHandle, and rz runs when the count returns to 0.
+    /// ReleaseInitCount below does exactly the same.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static void ReleaseInitLock()
+    {
+        initDepth--;
+        if (initDepth == 0)
+        {
+            rz();
+        }
+    }
+
+    /// <summary>
+    /// Locks on the object returned by ry. Callers must pair this with ExitHandleLock on the same
+    /// thread, as Monitor requires.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static void EnterHandleLock()
+    {
+        Monitor.Enter(ry());
+    }
+
+    [DebuggerStepThrough]
+    internal static void ExitHandleLock()
+    {
+        Monitor.Exit(ry());
+    }
+
+    /// <summary>
+    /// Enters the lock only when a handle object exists and reports whether it did. A caller should
+    /// release the lock only after a true result.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    [DebuggerStepThrough]
+    internal static bool TryEnterHandleLock()
+    {
+        bool result = false;
+        if (HasManagedHandle())
+        {
+            Monitor.Enter(ry());
+            result = true;
+        }
+        return result;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    [DebuggerStepThrough]
+    internal static bool TryExitHandleLock()
+    {
+        bool result = false;
+        if (HasManagedHandle())
+        {
+            Monitor.Exit(ry());
+            result = true;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// initDepth goes up even when the check then fails, so a release call is still owed afterward.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    [DebuggerStepThrough]
+    internal static bool EnsureAndCheckHandle()
+    {
+        EnsureManagedHandle();
+        return HasManagedHandle();
+    }
+
+    [DebuggerStepThrough]
+    internal static void ReleaseInitCount()
+    {
+        initDepth--;
+        if (initDepth == 0)
+        {
+            rz();
+        }
+    }
+
+    /// <summary>
+    /// Needs the handle object first. It then reserves 128 bytes, stores the encoded start in both
+    /// kb and kc (begin equal to end means an empty list), and records 32 entries, which is 4 bytes
+    /// per function pointer. Returns 1 on success. Returns 0 when no handle object exists, leaving
+    /// kb, kc and ka untouched.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe int _initatexit_m()
+    {
+        bool flag = true;
+        int result = 0;
+        if (EnsureAndCheckHandle() == flag)
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            kb = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
+            kc = kb;
+            ka = 32u;
+            result = 1;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Does the same setup for the app-domain list, but always returns 1, even when the handle
+    /// check fails and the three fields stay as they were.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe int _initatexit_app_domain()
+    {
+        bool flag = true;
+        if (EnsureAndCheckHandle() == flag)
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            __onexitbegin_app_domain = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
+            __onexitend_app_domain = __onexitbegin_app_domain;
+            __exit_list_size_app_domain = 32u;
+        }
+        return 1;
+    }
+
+    [DebuggerStepThrough]
+    internal static ModuleHandle GetThisModuleHandle()
+    {
+        return typeof(d.ThisModule).Module.ModuleHandle;
+    }
+
+    /// <summary>
+    /// The pointer value passed in is treated as a metadata token of this module, not an address.
+    /// It is resolved to a method and replaced by that method's entry point, and a token this
+    /// module cannot resolve makes ResolveMethodHandle throw.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static unsafe delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+    {
+        RuntimeMethodHandle runtimeMethodHandle = GetThisModuleHandle().ResolveMethodHandle((int) methodToken);
+        IntPtr functionPointer = runtimeMethodHandle.GetFunctionPointer();
+        return (delegate*<void*>) functionPointer.ToPointer();
+    }
+
+    /// <summary>
+    /// Width is the int at byte 12 of the grid and height the int at byte 16. Contour uses them as
+    /// the x and y cell counts.
+    /// </summary>
+    internal static unsafe int GetSurfaceWidth(SurfaceGrid* grid)
+    {
+        return *(int*) ((byte*) grid + 12);
+    }
+
+    internal static unsafe int GetSurfaceHeight(SurfaceGrid* grid)
+    {
+        return *(int*) ((byte*) grid + 16);
+    }
+
+    /// <summary>
+    /// Finds each place where the surface crosses TourValue and passes each starting pair of cells
+    /// to sr along with contourList. A crossing is a pair of neighbours whose second cell is above
+    /// the level and whose first is at or below it. The border is walked first: row 0 in increasing
+    /// x, the last column in increasing y, the last row in decreasing x, column 0 in decreasing y.
+    /// Each interior row follows. All state, including the current pair in kh, lf, ky and kp, lives
+    /// in static fields, so calls must not overlap.
+    /// </summary>
+    internal static unsafe void Contour(SurfaceGrid* Zgrid, float TourValue, ArrayList contourList)
+    {
+        lg = GetSurfaceWidth(Zgrid);
+        kq = GetSurfaceHeight(Zgrid);
+        // Sizes and zeroes the one-bit-per-cell table before any tracing. The matching
+        // SwitchClear(0, 0) at the end releases it.
+        SwitchClear(lg, kq);
+        lr = TourValue;
+        // contourNumber restarts at 0 on every call. ky, kp and kh are set for the first border
+        // pass along row 0.
+        contourNumber = 0;
+        ky = 0;
+        kp = 0;
+        kh = 1;
+        // In row 0, kh is the cell above the level and lf = kh - 1 is its neighbour at or below
+        // it. Example with lr 10 and row values 5, 8, 12, 9: kh 1 (value 8) is skipped, kh 2
+        // (value 12) pairs with lf 1 (value 8) and calls sr, and kh 3 (value 9) is skipped.
+        while (kh < lg)
+        {
+            if ((double) so(Zgrid, kh, 0) <= (double) lr)
+            {
+                kh++;
+                continue;
+            }
+            lf = kh - 1;
+            if ((double) so(Zgrid, lf, 0) > (double) lr)
+            {
+                kh++;
+                continue;
+            }
+            sr(Zgrid, contourList);
+            kh++;
+        }
+        // In the last column, kh and lf both stay at lg - 1. ky is the cell above the level and kp
+        // = ky - 1 is the one before it in y.
+        kh = lg - 1;
+        lf = kh;
+        ky = 1;
+        while (ky < kq)
+        {
+            if ((double) so(Zgrid, lg - 1, ky) <= (double) lr)
+            {
+                ky++;
+                continue;
+            }
+            kp = ky - 1;
+            if ((double) so(Zgrid, lg - 1, kp) > (double) lr)
+            {
+                ky++;
+                continue;
+            }
+            sr(Zgrid, contourList);
+            ky++;
+        }
+        // The last row is walked in decreasing x. It starts at lg - 2 so the pair kh, kh + 1 stays
+        // inside the grid, with lf = kh + 1 as the neighbour at or below the level.
+        ky = kq - 1;
+        kp = ky;
+        kh = lg - 2;
+        while (kh >= 0)
+        {
+            if ((double) so(Zgrid, kh, kq - 1) <= (double) lr)
+            {
+                kh--;
+                continue;
+            }
+            lf = kh + 1;
+            if ((double) so(Zgrid, lf, kq - 1) > (double) lr)
+            {
+                kh--;
+                continue;
+            }
+            sr(Zgrid, contourList);
+            kh--;
+        }
+        // Column 0 runs from kq - 2 down to 0, pairing ky with kp = ky + 1. Together the four
+        // passes test every adjacent pair of border cells once, going round the grid in one
+        // direction.
+        kh = 0;
+        lf = 0;
+        ky = kq - 2;
+        while (ky >= 0)
+        {
+            if ((double) so(Zgrid, 0, ky) <= (double) lr)
+            {
+                ky--;
+                continue;
+            }
+            kp = ky + 1;
+            if ((double) so(Zgrid, 0, kp) > (double) lr)
+            {
+                ky--;
+                continue;
+            }
+            sr(Zgrid, contourList);
+            ky--;
+        }
+        // Only interior rows 1 to kq - 2 are scanned, since rows 0 and kq - 1 were covered above.
+        // Each pair is (kh - 1, ky) and (kh, ky) in the same row, so kp is set equal to ky.
+        ky = 1;
+        while (ky < kq - 1)
+        {
+            kh = 1;
+            while (kh < lg)
+            {
+                lf = kh - 1;
+                if ((double) so(Zgrid, kh, ky) <= (double) lr)
+                {
+                    kh++;
+                    continue;
+                }
+                if ((double) so(Zgrid, lf, ky) > (double) lr)
+                {
+                    kh++;
+                    continue;
+                }
+                // A cell whose bit has been set through SwitchSet since the SwitchClear at the top
+                // is skipped here rather than traced again. The border passes above do not make
+                // this check.
+                if (SwitchGet(kh, ky) != 0)
+                {
+                    kh++;
+                    continue;
+                }
+                kp = ky;
+                sr(Zgrid, contourList);
+                kh++;
+            }
+            ky++;
+        }
+        // A size of 0 by 0 makes le equal 1, which releases the table and resets kw.
+        SwitchClear(0, 0);
+    }
+
+    /// <summary>
+    /// The table needs i * j bits, allocated as i * j / 8 + 1 bytes; for example 10 by 5 gives 50 /
+    /// 8 + 1 = 7 bytes, or 56 bits. The buffer is kept when this byte count matches kw from the
+    /// previous call and replaced otherwise, and it is zeroed in both cases. ku keeps the row width
+    /// for ComputeSwitchIndex.
+    /// </summary>
+    internal static unsafe void SwitchClear(int i, int j)
+    {
+        le = i * j / 8 + 1;
+        // An le of 1, which happens when i * j is below 8 and includes the 0, 0 call at the end of
+        // Contour, frees the buffer and leaves lc null and kw 0.
+        if (le <= 1)
+        {
+            if (lc != null)
+            {
+                xd(lc);
+            }
+            lc = (byte*) 0;
+            kw = 0u;
+        }
+        else
+        {
+            ku = i;
+            if (le != (int) kw)
+            {
+                if (lc != null)
+                {
+                    xd(lc);
+                }
+                // xj receives the new byte count, and kw records it so the next call with the same
+                // size can reuse the buffer.
+                lc = (byte*) xj((uint) le);
+                kw = (uint) le;
+            }
+            // Zeroing covers all kw bytes, so every cell starts unmarked.
+            memset(lc, 0, kw);
+        }
+    }
+
+    /// <summary>
+    /// Maps cell (i, j) to bit ln = j * ku + i, byte la = ln / 8 and bit kl = ln mod 8. With ku 10,
+    /// cell (3, 2) gives ln 23, byte 2, bit 7. The results go into static fields that SwitchSet and
+    /// SwitchGet read right after.
+    /// </summary>
+    internal static void ComputeSwitchIndex(int i, int j)
+    {
+        ln = j * ku + i;
+        la = ln / 8;
+        kl = ln - la * 8;
+    }
+
+    /// <summary>
+    /// Works as test-and-set: returns 1 if the bit was already set, otherwise sets it and returns
+    /// 0. One call thus tells a first visit from a repeat.
+    /// </summary>
+    internal static unsafe int SwitchSet(int i, int j)
+    {
+        ComputeSwitchIndex(i, j);
+        int result;
+        if ((lc[la] & lo << kl) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            lc[la] = (byte) (lc[la] | lo << kl);
+            result = 0;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Does the same lookup as SwitchSet without changing the table.
+    /// </summary>
+    internal static unsafe int SwitchGet(int i, int j)
+    {
+        ComputeSwitchIndex(i, j);
+        int result;
+        if ((lc[la] & lo << kl) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// FPoint3 is three floats at bytes 0, 4 and 8. All copy and zero helpers here return the
+    /// destination pointer.
+    /// </summary>
+    internal static unsafe FPoint3* ZeroPoint3F(FPoint3* point)
+    {
+        *(float*) ((byte*) point + 8) = 0f;
+        *(float*) ((byte*) point + 4) = 0f;
+        *(float*) point = 0f;
+        return point;
+    }
+
+    internal static unsafe FPoint3* CopyPoint3F(FPoint3* point, FPoint3* v)
+    {
+        *(float*) point = *(float*) v;
+        *(float*) ((byte*) point + 4) = *(float*) ((byte*) v + 4);
+        *(float*) ((byte*) point + 8) = *(float*) ((byte*) v + 8);
+        FPoint3* result = point;
+        return result;
+    }
+
+    /// <summary>
+    /// DPoint3 is three doubles at bytes 0, 8 and 16.
+    /// </summary>
+    internal static unsafe DPoint3* CopyPoint3D(DPoint3* point, DPoint3* v)
+    {
+        *(double*) point = *(double*) v;
+        *(double*) ((byte*) point + 8) = *(double*) ((byte*) v + 8);
+        *(double*) ((byte*) point + 16) = *(double*) ((byte*) v + 16);
+        DPoint3* result = point;
+        return result;
+    }
+
+    internal static unsafe FPoint2* CopyPoint2F(FPoint2* point, FPoint2* v)
+    {
+        *(float*) point = *(float*) v;
+        *(float*) ((byte*) point + 4) = *(float*) ((byte*) v + 4);
+        FPoint2* result = point;
+        return result;
+    }
+
+    internal static unsafe DPoint2* ZeroPoint2D(DPoint2* point)
+    {
+        *(double*) ((byte*) point + 8) = 0.0;
+        *(double*) point = 0.0;
+        return point;
+    }
+
+    internal static unsafe DPoint2* CopyPoint2D(DPoint2* point, DPoint2* v)
+    {
+        *(double*) point = *(double*) v;
+        *(double*) ((byte*) point + 8) = *(double*) ((byte*) v + 8);
+        DPoint2* result = point;
+        return result;
+    }
+
+    /// <summary>
+    /// Each line destructor hands the line, viewed as its point list, to a single routine: uy here,
+    /// and vg, vo and vw for the other three kinds.
+    /// </summary>
+    internal static unsafe void DestroyLine2D(DLine2* line)
+    {
+        uy((Point2DList*) line);
+    }
+
+    internal static unsafe void DestroyLine2F(FLine2* line)
+    {
+        vg((Point2FList*) line);
+    }
+
+    /// <summary>
+    /// Reads v's point count, passes that count to va for line, then copies each point by index
+    /// through vc. v is only read. The other three line copies follow the same steps with their own
+    /// element types and routines.
+    /// </summary>
+    internal static unsafe DLine2* CopyLine2D(DLine2* line, DLine2* v)
+    {
+        int count = (int) GetLineCount2D((Point2DList*) v);
+        va((Point2DList*) line, (uint) count);
+        for (int index = 0; index < count; ++index)
+        {
+            vc((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
+        }
+        DLine2* result = line;
+        return result;
+    }
+
+    internal static unsafe FLine2* CopyLine2F(FLine2* line, FLine2* v)
+    {
+        int count = (int) GetLineCount2F((Point2FList*) v);
+        vi((Point2FList*) line, (uint) count);
+        for (int index = 0; index < count; ++index)
+        {
+            vk((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
+        }
+        FLine2* result = line;
+        return result;
+    }
+
+    internal static unsafe void DestroyLine3D(DLine3* line)
+    {
+        vo((Point3DList*) line);
+    }
+
+    internal static unsafe void DestroyLine3F(FLine3* line)
+    {
+        vw((Point3FList*) line);
+    }
+
+    internal static unsafe DLine3* CopyLine3D(DLine3* line, DLine3* v)
+    {
+        int count = (int) GetLineCount3D((Point3DList*) v);
+        vq((Point3DList*) line, (uint) count);
+        for (int index = 0; index < count; ++index)
+        {
+            vs((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
+        }
+        DLine3* result = line;
+        return result;
+    }
+
+    internal static unsafe FLine3* CopyLine3F(FLine3* line, FLine3* v)
+    {
+        int count = (int) GetLineCount3F((Point3FList*) v);
+        vy((Point3FList*) line, (uint) count);
+        for (int index = 0; index < count; ++index)
+        {
+            wa((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
+        }
+        FLine3* result = line;
+        return result;
+    }
+
+    /// <summary>
+    /// DRECT holds left, top, right and bottom as doubles at bytes 0, 8, 16 and 24. This overload
+    /// zeroes all four.
+    /// </summary>
+    internal static unsafe DRECT* InitRect(DRECT* rect)
+    {
+        *(double*) ((byte*) rect + 24) = 0.0;
+        *(double*) ((byte*) rect + 16) = 0.0;
+        *(double*) ((byte*) rect + 8) = 0.0;
+        *(double*) rect = 0.0;
+        return rect;
+    }
+
+    /// <summary>
+    /// Arguments are stored in the order l, t, r, b at bytes 0, 8, 16 and 24.
+    /// </summary>
+    internal static unsafe DRECT* InitRect(DRECT* rect, double l, double t, double r, double b)
+    {
+        *(double*) rect = l;
+        *(double*) ((byte*) rect + 8) = t;
+        *(double*) ((byte*) rect + 16) = r;
+        *(double*) ((byte*) rect + 24) = b;
+        return rect;
+    }
+
+    /// <summary>
+    /// Copies four floats at bytes 0, 4, 8 and 12.
+    /// </summary>
+    [SpecialName]
+    internal static unsafe FQuat* CopyQuaternion(FQuat* quat, FQuat* q)
+    {
+        *(float*) quat = *(float*) q;
+        *(float*) ((byte*) quat + 4) = *(float*) ((byte*) q + 4);
+        *(float*) ((byte*) quat + 8) = *(float*) ((byte*) q + 8);
+        *(float*) ((byte*) quat + 12) = *(float*) ((byte*) q + 12);
+        return quat;
+    }
+
+    /// <summary>
+    /// OGREnvelope layout used here: MinX at byte 0, MaxX at 8, MinY at 16 and MaxY at 24.
+    /// </summary>
+    internal static unsafe OGREnvelope* ZeroEnvelope(OGREnvelope* envelope)
+    {
+        *(double*) ((byte*) envelope + 24) = 0.0;
+        *(double*) ((byte*) envelope + 16) = 0.0;
+        *(double*) ((byte*) envelope + 8) = 0.0;
+        *(double*) envelope = 0.0;
+        return envelope;
+    }
+
+    /// <summary>
+    /// Returns 0 only when all four bounds are zero and 1 otherwise, so a nonzero result means the
+    /// envelope holds an extent. An envelope that is exactly the origin point therefore counts as
+    /// unset.
+    /// </summary>
+    internal static unsafe int IsEnvelopeEmpty(OGREnvelope* envelope)
+    {
+        int num;
+        if (*(double*) envelope == 0.0 && *(double*) ((byte*) envelope + 16) == 0.0 && *(double*) ((byte*) envelope + 8) == 0.0 && *(double*) ((byte*) envelope + 24) == 0.0)
+        {
+            num = 0;
+        }
+        else
+        {
+            num = 1;
+        }
+        int result = num;
+        return result;
+    }
+
+    /// <summary>
+    /// When envelope already has an extent, it is widened to cover sOther; an all-zero envelope is
+    /// simply overwritten by sOther. Example: (0, 2, 0, 3) merged with (1, 5, -1, 2) gives (0, 5,
+    /// -1, 3).
+    /// </summary>
+    internal static unsafe void MergeEnvelope(OGREnvelope* envelope, OGREnvelope* sOther)
+    {
+        if (IsEnvelopeEmpty(envelope) != 0)
+        {
+            double minX;
+            if (*(double*) envelope < *(double*) sOther)
+            {
+                minX = *(double*) envelope;
+            }
+            else
+            {
+                minX = *(double*) sOther;
+            }
+            *(double*) envelope = minX;
+            double maxX;
+            if (*(double*) ((byte*) envelope + 8) > *(double*) ((byte*) sOther + 8))
+            {
+                maxX = *(double*) ((byte*) envelope + 8);
+            }
+            else
+            {
+                maxX = *(double*) ((byte*) sOther + 8);
+            }
+            *(double*) ((byte*) envelope + 8) = maxX;
+            double minY;
+            if (*(double*) ((byte*) envelope + 16) < *(double*) ((byte*) sOther + 16))
+            {
+                minY = *(double*) ((byte*) envelope + 16);
+            }
+            else
+            {
+                minY = *(double*) ((byte*) sOther + 16);
+            }
+            *(double*) ((byte*) envelope + 16) = minY;
+            double maxY;
+            if (*(double*) ((byte*) envelope + 24) > *(double*) ((byte*) sOther + 24))
+            {
+                maxY = *(double*) ((byte*) envelope + 24);
+            }
+            else
+            {
+                maxY = *(double*) ((byte*) sOther + 24);
+            }
+            *(double*) ((byte*) envelope + 24) = maxY;
+        }
+        else
+        {
+            *(double*) envelope = *(double*) sOther;
+            *(double*) ((byte*) envelope + 8) = *(double*) ((byte*) sOther + 8);
+            *(double*) ((byte*) envelope + 16) = *(double*) ((byte*) sOther + 16);
+            *(double*) ((byte*) envelope + 24) = *(double*) ((byte*) sOther + 24);
+        }
+    }
+
+    /// <summary>
+    /// An all-zero envelope becomes the degenerate box (dfX, dfX, dfY, dfY). Otherwise each bound
+    /// moves out only as far as needed: (0, 2, 0, 3) plus point (5, -1) gives (0, 5, -1, 3). Adding
+    /// the point (0, 0) to an all-zero envelope leaves it all zero, so it still counts as unset.
+    /// </summary>
+    internal static unsafe void MergeEnvelope(OGREnvelope* envelope, double dfX, double dfY)
+    {
+        if (IsEnvelopeEmpty(envelope) != 0)
+        {
+            double minX;
+            if (*(double*) envelope < dfX)
+            {
+                minX = *(double*) envelope;
+            }
+            else
+            {
+                minX = dfX;
+            }
+            *(double*) envelope = minX;
+            double maxX;
+            if (*(double*) ((byte*) envelope + 8) > dfX)
+            {
+                maxX = *(double*) ((byte*) envelope + 8);
+            }
+            else
+            {
+                maxX = dfX;
+            }
+            *(double*) ((byte*) envelope + 8) = maxX;
+            double minY;
+            if (*(double*) ((byte*) envelope + 16) < dfY)
+            {
+                minY = *(double*) ((byte*) envelope + 16);
+            }
+            else
+            {
+                minY = dfY;
+            }
+            *(double*) ((byte*) envelope + 16) = minY;
+            double maxY;
+            if (*(double*) ((byte*) envelope + 24) > dfY)
+            {
+                maxY = *(double*) ((byte*) envelope + 24);
+            }
+            else
+            {
+                maxY = dfY;
+            }
+            *(double*) ((byte*) envelope + 24) = maxY;
+        }
+        else
+        {
+            *(double*) ((byte*) envelope + 8) = dfX;
+            *(double*) envelope = dfX;
+            *(double*) ((byte*) envelope + 24) = dfY;
+            *(double*) ((byte*) envelope + 16) = dfY;
+        }
+    }
+
+    /// <summary>
+    /// Edges count, so boxes that only touch still intersect. Example: (0, 1, 0, 1) and (1, 2, 0,
+    /// 1) share x = 1 and return 1.
+    /// </summary>
+    internal static unsafe int EnvelopeIntersects(OGREnvelope* envelope, OGREnvelope* other)
+    {
+        int num;
+        if (*(double*) envelope <= *(double*) ((byte*) other + 8) && *(double*) ((byte*) envelope + 8) >= *(double*) other && *(double*) ((byte*) envelope + 16) <= *(double*) ((byte*) other + 24) && *(double*) ((byte*) envelope + 24) >= *(double*) ((byte*) other + 16))
+        {
+            num = 1;
+        }
+        else
+        {
+            num = 0;
+        }
+        int result = num;
+        return result;
+    }
+
+    /// <summary>
+    /// Containment is inclusive on all four sides, so an envelope contains itself.
+    /// </summary>
+    internal static unsafe int EnvelopeContains(OGREnvelope* envelope, OGREnvelope* other)
+    {
+        int num;
+        if (*(double*) envelope <= *(double*) other && *(double*) ((byte*) envelope + 16) <= *(double*) ((byte*) other + 16) && *(double*) ((byte*) envelope + 8) >= *(double*) ((byte*) other + 8) && *(double*) ((byte*) envelope + 24) >= *(double*) ((byte*) other + 24))
+        {
+            num = 1;
+        }
+        else
+        {
+            num = 0;
+        }
+        int result = num;
+        return result;
+    }
+
+    /// <summary>
+    /// Returns 1 when the int at byte 12, the same value GetNodeChildCount returns, is 0.
+    /// </summary>
+    internal static unsafe int IsNodeRoot(OGR_SRSNode* node)
+    {
+        int num;
+        if (*(int*) ((byte*) node + 12) == 0)
+        {
+            num = 1;
+        }
+        else
+        {
+            num = 0;
+        }
+        int result = num;
+        return result;
+    }
+
+    internal static unsafe int GetNodeChildCount(OGR_SRSNode* node)
+    {
+        return *(int*) ((byte*) node + 12);
+    }
+
+    /// <summary>
+    /// The node's first word holds a pointer to its value text.
+    /// </summary>
+    internal static unsafe sbyte* GetNodeValue(OGR_SRSNode* node)
+    {
+        return (sbyte*) *(int*) node;
+    }
+
+    /// <summary>
+    /// Passes null as the new value text to xl.
+    /// </summary>
+    internal static unsafe void ClearNodeValue(OGR_SRSNode* node)
+    {
+        xl(node, null);
+    }
+
+    /// <summary>
+    /// Returns the int stored at byte 36 of the reference.
+    /// </summary>
+    internal static unsafe int GetSpatialRefNodeCount(OGRSpatialReference* reference)
+    {
+        return *(int*) ((byte*) reference + 36);
+    }
+
+    /// <summary>
+    /// GetSpatialRefRoot and GetSpatialRefRootNode read the same pointer at byte 32 and can be used
+    /// interchangeably.
+    /// </summary>
+    internal static unsafe OGR_SRSNode* GetSpatialRefRoot(OGRSpatialReference* reference)
+    {
+        return (OGR_SRSNode*) *(int*) ((byte*) reference + 32);
+    }
+
+    internal static unsafe OGR_SRSNode* GetSpatialRefRootNode(OGRSpatialReference* reference)
+    {
+        return (OGR_SRSNode*) *(int*) ((byte*) reference + 32);
+    }
+
+    /// <summary>
+    /// The sbyte* cast selects the yj overload that takes text rather than the one that takes
+    /// another reference.
+    /// </summary>
+    internal static unsafe void ClearSpatialRef(OGRSpatialReference* reference)
+    {
+        yj(reference, (sbyte*) null);
+    }
+
+    internal static unsafe OGRCoordinateTransformation* AssignCoordTransform(OGRCoordinateTransformation* transform, OGRCoordinateTransformation* other)
+    {
+        OGRCoordinateTransformation* result = transform;
+        return result;
+    }
+
+    /// <summary>
+    /// Always calls uj. Bit 1 of flags also deletes the object, which leaves the returned pointer
+    /// dangling.
+    /// </summary>
+    internal static unsafe void* DestroyCoordTransform(OGRCoordinateTransformation* transform, uint flags)
+    {
+        uj(transform);
+        if ((flags & 1) != 0)
+        {
+            delete(transform);
+        }
+        void* result = transform;
+        return result;
+    }
+
+    /// <summary>
+    /// Any nonzero byte at offset 144 is read as true.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsElevationGridProjected(vtElevationGrid* grid)
+    {
+        bool result = *((byte*) grid + 144) != 0;
+        return result;
+    }
+
+    /// <summary>
+    /// Returns the address of a projection embedded at byte 232 inside the grid rather than a
+    /// pointer read from it. The result stays valid only as long as the grid itself.
+    /// </summary>
+    internal static unsafe vtProjection* GetElevationGridProjection(vtElevationGrid* grid)
+    {
+        vtProjection* result = (vtProjection*) ((byte*) grid + 232);
+        return result;
+    }
+
+    /// <summary>
+    /// Returns false only when both ints, at bytes 148 and 152, are zero; either one being nonzero
+    /// counts.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasElevationGridData(vtElevationGrid* grid)
+    {
+        int num;
+        if (*(int*) ((byte*) grid + 148) == 0 && *(int*) ((byte*) grid + 152) == 0)
+        {
+            num = 0;
+        }
+        else
+        {
+            num = 1;
+        }
+        bool result = num != 0;
+        return result;
+    }
+
+    /// <summary>
+    /// Each of the three pointer slots at bytes 0, 4 and 8 is passed to xd.
+    /// </summary>
+    internal static unsafe void ReleaseSurfaceGridArrays(SurfaceGrid* grid)
+    {
+        xd((void*) *(int*) grid);
+        xd((void*) *(int*) ((byte*) grid + 4));
+        xd((void*) *(int*) ((byte*) grid + 8));
+    }
+
+    /// <summary>
+    /// Releases the arrays first, then deletes the grid itself only when bit 1 of flags is set.
+    /// </summary>
+    internal static unsafe void* DestroySurfaceGrid(SurfaceGrid* grid, uint flags)
+    {
+        ReleaseSurfaceGridArrays(grid);
+        if ((flags & 1) != 0)
+        {
+            delete(grid);
+        }
+        void* result = grid;
+        return result;
+    }
+
+    [SpecialName]
+    internal static unsafe std.NativeSlotC* AssignEhHandle(std.NativeSlotC* slot, std.NativeSlotC* other)
+    {
+        return slot;
+    }
+
+    /// <summary>
+    /// All four point lists share one header: count at byte 4, capacity at byte 8 and data pointer
+    /// at byte 12. Only the element size differs, and here it is 16 bytes for DPoint2.
+    /// </summary>
+    internal static unsafe uint GetLineCount2D(Point2DList* list)
+    {
+        uint result = (uint) (*(int*) ((byte*) list + 4));
+        return result;
+    }
+
+    /// <summary>
+    /// Computes an address only, with no check against the count, so i must be below GetLineCount2D
+    /// to name a stored point. Example: i 3 lies 48 bytes past the start.
+    /// </summary>
+    internal static unsafe DPoint2* GetPointRef2D(Point2DList* list, uint i)
+    {
+        DPoint2* result = (DPoint2*) (*(int*) ((byte*) list + 12) + (int) (i * 16));
+        return result;
+    }
+
+    /// <summary>
+    /// Grows the buffer when size is at least the current capacity and leaves it alone when size is
+    /// smaller, returning true in that case. An empty list gets exactly size elements. An existing
+    /// buffer is replaced by one of at least 4 elements, the first count points are copied across
+    /// and the old buffer is freed. Example: count 10, capacity 10, size 12 gives a 192-byte buffer
+    /// with 160 bytes copied. A false result means malloc returned null.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ReserveLine2D(Point2DList* list, uint size)
+    {
+        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        if (num2 >= 0)
+        {
+            // A zero data pointer means nothing is stored yet, so there is nothing to copy.
+            if (*(int*) ((byte*) list + 12) == 0)
+            {
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 16);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                // The minimum of 4 applies only when a buffer already exists; a first allocation
+                // uses size as given.
+                if (size < 4)
+                {
+                    size = 4u;
+                }
+                DPoint2* ptr = (DPoint2*) *(int*) ((byte*) list + 12);
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 16);
+                // Only count elements are copied, so slots beyond count hold whatever malloc
+                // returned.
+                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 16));
+                free(ptr);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            *(int*) ((byte*) list + 8) = (int) size;
+        }
+        return true;
+    }
+
+    internal static unsafe void EraseLine2D(Point2DList* list, uint first, uint last)
+    {
+    }
+
+    /// <summary>
+    /// Same header layout as the double list, here with 8-byte FPoint2 elements.
+    /// </summary>
+    internal static unsafe uint GetLineCount2F(Point2FList* list)
+    {
+        uint result = (uint) (*(int*) ((byte*) list + 4));
+        return result;
+    }
+
+    internal static unsafe FPoint2* GetPointRef2F(Point2FList* list, uint i)
+    {
+        FPoint2* result = (FPoint2*) (*(int*) ((byte*) list + 12) + (int) (i * 8));
+        return result;
+    }
+
+    /// <summary>
+    /// Same growth rules as ReserveLine2D with 8-byte elements. For example, capacity 5, count 5
+    /// and size 6 give a 48-byte buffer with 40 bytes copied.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ReserveLine2F(Point2FList* list, uint size)
+    {
+        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        if (num2 >= 0)
+        {
+            if (*(int*) ((byte*) list + 12) == 0)
+            {
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 8);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                if (size < 4)
+                {
+                    size = 4u;
+                }
+                FPoint2* ptr = (FPoint2*) *(int*) ((byte*) list + 12);
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 8);
+                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 8));
+                free(ptr);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            *(int*) ((byte*) list + 8) = (int) size;
+        }
+        return true;
+    }
+
+    internal static unsafe void EraseLine2F(Point2FList* list, uint first, uint last)
+    {
+    }
+
+    /// <summary>
+    /// Same header layout with 24-byte DPoint3 elements.
+    /// </summary>
+    internal static unsafe uint GetLineCount3D(Point3DList* list)
+    {
+        uint result = (uint) (*(int*) ((byte*) list + 4));
+        return result;
+    }
+
+    internal static unsafe DPoint3* GetPointRef3D(Point3DList* list, uint i)
+    {
+        DPoint3* result = (DPoint3*) (*(int*) ((byte*) list + 12) + (int) (i * 24));
+        return result;
+    }
+
+    /// <summary>
+    /// Same growth rules with 24-byte elements. With an existing buffer of capacity 2 and count 2,
+    /// a size of 3 is raised to the minimum of 4, giving 96 bytes with 48 copied.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ReserveLine3D(Point3DList* list, uint size)
+    {
+        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        if (num2 >= 0)
+        {
+            if (*(int*) ((byte*) list + 12) == 0)
+            {
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 24);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                if (size < 4)
+                {
+                    size = 4u;
+                }
+                DPoint3* ptr = (DPoint3*) *(int*) ((byte*) list + 12);
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 24);
+                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 24));
+                free(ptr);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            *(int*) ((byte*) list + 8) = (int) size;
+        }
+        return true;
+    }
+
+    internal static unsafe void EraseLine3D(Point3DList* list, uint first, uint last)
+    {
+    }
+
+    /// <summary>
+    /// Same header layout with 12-byte FPoint3 elements.
+    /// </summary>
+    internal static unsafe uint GetLineCount3F(Point3FList* list)
+    {
+        uint result = (uint) (*(int*) ((byte*) list + 4));
+        return result;
+    }
+
+    internal static unsafe FPoint3* GetPointRef3F(Point3FList* list, uint i)
+    {
+        FPoint3* result = (FPoint3*) (*(int*) ((byte*) list + 12) + (int) (i * 12));
+        return result;
+    }
+
+    /// <summary>
+    /// Same growth rules with 12-byte elements.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ReserveLine3F(Point3FList* list, uint size)
+    {
+        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        if (num2 >= 0)
+        {
+            if (*(int*) ((byte*) list + 12) == 0)
+            {
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 12);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                if (size < 4)
+                {
+                    size = 4u;
+                }
+                FPoint3* ptr = (FPoint3*) *(int*) ((byte*) list + 12);
+                *(int*) ((byte*) list + 12) = (int) malloc(size * 12);
+                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 12));
+                free(ptr);
+                if (*(int*) ((byte*) list + 12) == 0)
+                {
+                    return false;
+                }
+            }
+            *(int*) ((byte*) list + 8) = (int) size;
+        }
+        return true;
+    }
+
+    internal static unsafe void EraseLine3F(Point3FList* list, uint first, uint last)
+    {
+    }
+
+    /// <summary>
+    /// Layout: entry array pointer at byte 0, iSize at 4, nx at 8, ny at 12, cell array pointer at
+    /// 16, cell count at 20, and two ints at 24 and 28 set to -1 and 0. With iSize 0 no arrays are
+    /// made, both pointers stay 0 and the cell count at 20 is not written. Example: iSize 100, nx
+    /// 4, ny 5 requests 800 bytes of 8-byte entries and 20 cells of 4 bytes.
+    /// </summary>
+    internal static unsafe GridXType* InitGridIndex(GridXType* index, int iSize, int nx, int ny)
+    {
+        *(int*) ((byte*) index + 8) = nx;
+        *(int*) ((byte*) index + 12) = ny;
+        *(int*) ((byte*) index + 4) = iSize;
+        *(int*) ((byte*) index + 28) = 0;
+        *(int*) index = 0;
+        *(int*) ((byte*) index + 16) = 0;
+        *(int*) ((byte*) index + 24) = -1;
+        if (*(int*) ((byte*) index + 4) != 0)
+        {
+            uint b = (uint) (*(int*) ((byte*) index + 4));
+            GridXType.LocateStructure* ptr;
+            // 536870911 is the largest count whose size in bytes, times 8, still fits in a uint.
+            // Larger counts request uint.MaxValue bytes rather than a wrapped, too-small size.
+            if (b <= 536870911)
+            {
+                ptr = (GridXType.LocateStructure*) @new(b * 8);
+            }
+            else
+            {
+                ptr = (GridXType.LocateStructure*) @new(uint.MaxValue);
+            }
+            *(int*) index = (int) ptr;
+            *(int*) ((byte*) index + 20) = *(int*) ((byte*) index + 8) * *(int*) ((byte*) index + 12);
+            b = (uint) (*(int*) ((byte*) index + 20));
+            int* ptr2;
+            // Same guard for 4-byte ints, where 1073741823 times 4 still fits in a uint.
+            if (b <= 1073741823)
+            {
+                ptr2 = (int*) @new(b * 4);
+            }
+            else
+            {
+                ptr2 = (int*) @new(uint.MaxValue);
+            }
+            *(int*) ((byte*) index + 16) = (int) ptr2;
+        }
+        return index;
+    }
+
+    /// <summary>
+    /// The ints at 24 and 28 are reset on every call. The arrays are freed and rebuilt only if
+    /// iSize, nx or ny differs from the stored values, so a call with the same sizes keeps the old
+    /// arrays and their contents. Unlike InitGridIndex, iSize is stored only when something
+    /// changed.
+    /// </summary>
+    internal static unsafe void ResetGridIndex(GridXType* index, int iSize, int nx, int ny)
+    {
+        *(int*) ((byte*) index + 24) = -1;
+        *(int*) ((byte*) index + 28) = 0;
+        if (iSize != *(int*) ((byte*) index + 4) || nx != *(int*) ((byte*) index + 8) || ny != *(int*) ((byte*) index + 12))
+        {
+            *(int*) ((byte*) index + 8) = nx;
+            *(int*) ((byte*) index + 12) = ny;
+            if (*(int*) index != 0)
+            {
+                delete((void*) *(int*) index);
+            }
+            *(int*) index = 0;
+            if (*(int*) ((byte*) index + 16) != 0)
+            {
+                delete((void*) *(int*) ((byte*) index + 16));
+            }
+            *(int*) ((byte*) index + 16) = 0;
+            *(int*) ((byte*) index + 4) = iSize;
+            if (*(int*) ((byte*) index + 4) != 0)
+            {
+                uint b = (uint) (*(int*) ((byte*) index + 4));
+                GridXType.LocateStructure* ptr;
+                if (b <= 536870911)
+                {
+                    ptr = (GridXType.LocateStructure*) @new(b * 8);
+                }
+                else
+                {
+                    ptr = (GridXType.LocateStructure*) @new(uint.MaxValue);
+                }
+                *(int*) index = (int) ptr;
+                *(int*) ((byte*) index + 20) = *(int*) ((byte*) index + 8) * *(int*) ((byte*) index + 12);
+                b = (uint) (*(int*) ((byte*) index + 20));
+                int* ptr2;
+                if (b <= 1073741823)
+                {
+                    ptr2 = (int*) @new(b * 4);
+                }
+                else
+                {
+                    ptr2 = (int*) @new(uint.MaxValue);
+                }
+                *(int*) ((byte*) index + 16) = (int) ptr2;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Comparer in the C qsort style: the result is negative, zero or positive as left is below,
+    /// equal to or above right. The ordering holds only while left - right fits in an int.
+    /// </summary>
+    internal static unsafe int CompareInts(void* left, void* right)
+    {
+        int result = *(int*) left - *(int*) right;
+        return result;
+    }
+}

@@ -1,0 +1,20 @@
+/*
+ * Serializable data origins, where Web is pinned to 0 and the rest count up from it.
+ */
+using System;
+
+namespace Depiction.API.Enums
+{
+    [Serializable]
+    public enum SourceType
+    {
+        Web = 0,
+        Email,
+        Mouse,
+        File,
+        Portal,
+        Address,
+        Quickstart,
+        HighResTile
+    }
+}

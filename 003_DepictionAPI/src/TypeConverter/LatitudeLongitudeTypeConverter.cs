@@ -1,0 +1,59 @@
+using System.ComponentModel;
+using System.Globalization;
+using Depiction.API.ValueObject;
+using System;
+
+namespace Depiction.API.TypeConverter
+{
+    public class LatitudeLongitudeTypeConverter : System.ComponentModel.TypeConverter
+    {
+          public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType)
+          {
+              return sourceType == typeof (string);
+          }
+
+          public override bool CanConvertTo(ITypeDescriptorContext context, Type destType)
+          {
+              return destType == typeof (string);
+          }
+
+          public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+          {
+              if (destinationType == typeof (string))
+              {
+                
+                  LatitudeLongitude latLong = ((LatitudeLongitude) value);
+				 
+                  return string.Format(culture, "{0},{1}", latLong.Latitude, latLong.Longitude);
+              }
+              return base.ConvertTo(context, culture, value, destinationType);
+          }
+
+          public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo info, object value)
+          {
+              if (value is string)
+              {
+                  string latLongValueString = value as string;
+
+                  // no try catch, because how does one report the error?
+                  
+                  string[] latLongStrings = latLongValueString.Split(',');
+                  if (latLongStrings.Length == 2)
+                  {
+                      double lat, lon;
+
+                      if (double.TryParse(latLongStrings[0], out lat) && double.TryParse(latLongStrings[1], out lon))
+                      {
+                          return new LatitudeLongitude(lat, lon);
+                      }
+                  }
+        
+                  throw new Exception(string.Format("Cannot convert string: {0} to LatitudeLongitude", value));
+
+              }
+              return base.ConvertFrom(context, info, value);
+          }
+
+
+    }
+}

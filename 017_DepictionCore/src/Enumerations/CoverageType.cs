@@ -1,0 +1,14 @@
+namespace Depiction.Core.Enumerations
+{
+    public enum CoverageType
+    {
+        All,
+        Map,
+        VirtualEarth,
+        MapPoint,
+        TerraServer,
+        Elevation,
+        RoadNetwork,
+        WaterBody
+    };
+}

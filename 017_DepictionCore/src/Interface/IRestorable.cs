@@ -1,0 +1,7 @@
+namespace Depiction.Core.Interface
+{
+    public interface IRestorable
+    {
+        void Restore();
+    }
+}

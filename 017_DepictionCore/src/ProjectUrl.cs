@@ -1,0 +1,4 @@
+namespace Depiction.Core
+{
+    public delegate void ErrorHandledEventArgs(System.Exception ex);
+}

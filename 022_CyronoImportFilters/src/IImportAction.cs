@@ -1,0 +1,7 @@
+namespace Cyrono.ImportFilters
+{
+    public interface IImportAction
+    {
+        void DoImportAction(string directory, string toDirectory);
+    }
+}

@@ -1,0 +1,19 @@
+using System.IO;
+using Cyrono.DomainModel.Factory;
+
+namespace Cyrono.ImportFilters
+{
+    public class PopulatePrototypesWithAllAvailableDmlFiles : IImportAction
+    {
+        public void DoImportAction(string directory, string toDirectory)
+        {
+            string newDirectory = Path.Combine(toDirectory, "ElementTypes");
+
+            var prototypes = new PrototypeRepository();
+
+            prototypes.LoadAllPrototypesFromLibrary();
+
+            prototypes.SavePrototypesToDirectory(newDirectory);
+        } //DoImportAction
+    } //PopulatePrototypesWithAllAvailableDmlFiles
+} // namespace Cyrono.ImportFilters

@@ -1,0 +1,32 @@
+using System.Reflection;
+using System.Windows;
+using Depiction.API.ValueObject;
+using Depiction.Core.Entity;
+using Depiction.DomainModel.Entity;
+using Depiction.UIElements;
+
+namespace Depiction.VisualModel.Command.AnnotationCommand
+{
+    [Obfuscation(StripAfterObfuscation = true, Exclude = true, ApplyToMembers = false)]
+    
+    class AddAnnotationCommand : BaseModalCommand
+    {
+        private readonly Point location;
+
+        public AddAnnotationCommand(Point Location)
+        {
+            location = Location;
+        }
+
+        protected override CommandResult Execute()
+        {
+            var newAnnotation = new AnnotationElement(((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Scale.ScaleX)
+                                {
+                                    AnnotationText = "Enter annotation text here",
+                                    PixelLocation = location
+                                };
+            new EditAnnotationCommand(newAnnotation, false).ExecuteCommand();
+            return new CommandResult(true);
+        }
+    }
+}

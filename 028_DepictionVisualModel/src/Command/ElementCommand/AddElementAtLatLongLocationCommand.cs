@@ -1,0 +1,33 @@
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.DomainModel.Entity;
+
+namespace Depiction.VisualModel.Command.ElementCommand
+{
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = false, StripAfterObfuscation = true)]
+    public class AddElementAtLatLongLocationCommand : AbstractBaseCommand
+    {
+        private readonly AddElementAtLatLongLocationCommandDoUndoBlock commandBlock;
+
+        public System.Action<CommandResult> AddComplete;
+
+        public AddElementAtLatLongLocationCommand(IElement elementDesired, SourceType sourceType, LatitudeLongitude latLon)
+        {
+            commandBlock = new AddElementAtLatLongLocationCommandDoUndoBlock(elementDesired, sourceType, latLon);
+            commandBlock.DoComplete += DoBlockDone;
+        }
+
+        private void DoBlockDone(CommandResult obj)
+        {
+            if (AddComplete!=null)
+                AddComplete(obj);
+        }
+
+        protected override CommandResult Execute()
+        {
+            return new CommandResult(commandBlock.DoBlock());
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.IO;
+using System.Reflection;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Interaction;
+using Depiction.DomainModel.Interface;
+using Depiction.DomainModel.ValueObject;
+
+namespace Depiction.VisualModel.Loaders
+{
+    [Obfuscation(StripAfterObfuscation = true, ApplyToMembers = true, Exclude = true)]
+    public class InteractionRulesSubtreeLoader : BaseSubtreeLoader
+    {
+        public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
+        {
+            if (memento.Story.InteractionRuleRepository == null) return;
+            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
+            SerializationService.SerializeToFolder<InteractionRuleRepository>("InteractionRules",
+                memento.Story.InteractionRuleRepository as InteractionRuleRepository, fullPath, subtreeInfo.DataPath);
+        }
+
+        protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)
+        {
+            memento.Story.InteractionRuleRepository = SerializationService.DeserializeFromFolder<InteractionRuleRepository>("InteractionRules", 
+                stream, subtreeInfo.DataPath);
+        }
+    }
+}

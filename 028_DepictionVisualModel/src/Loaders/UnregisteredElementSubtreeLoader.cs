@@ -1,0 +1,24 @@
+using System.IO;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Interface;
+using Depiction.DomainModel.Repository;
+using Depiction.DomainModel.ValueObject;
+
+namespace Depiction.VisualModel.Loaders
+{
+    public class UnregisteredElementSubtreeLoader : BaseSubtreeLoader
+    {
+        public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
+        {
+            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
+            SerializationService.SerializeToFolder<UnregisteredElementRepository>("ElementRepository", (UnregisteredElementRepository)memento.Story.UnregisteredElementRepository,
+                fullPath, subtreeInfo.DataPath);
+        }
+
+        protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)
+        {
+            memento.Story.UnregisteredElementRepository = SerializationService.DeserializeFromFolder<UnregisteredElementRepository>("ElementRepository",
+                stream, subtreeInfo.DataPath);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.AddIn.Contract;
+using System.AddIn.Pipeline;
+using Cyrono.API.Interface;
+using Cyrono.API.ValueObject;
+using Cyrono.Condition.AddinView;
+
+namespace Cyrono.Condition.AddinSideAdapter {
+    [AddInAdapter]
+    public partial class ConditionAddinSideAdapter : ContractBase, IContract {
+        public ConditionAddinSideAdapter(ConditionAddinView addinView) {
+            this.addinView = addinView;
+        }
+
+        public ParameterInfo[] Parameters {
+            get { return this.addinView.Parameters; }
+        }
+
+        public bool Evaluate(IElement triggerElement, IElement affectedElement, object[] inputParameters) {
+            return this.addinView.Evaluate(triggerElement, affectedElement, inputParameters);
+        }
+    }
+}

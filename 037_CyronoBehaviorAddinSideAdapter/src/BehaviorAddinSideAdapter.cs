@@ -1,0 +1,47 @@
+using System.AddIn.Pipeline;
+using System.AddIn.Contract;
+using Cyrono.API.Interface;
+using ValueObject = Cyrono.API.ValueObject;
+using Entity = Cyrono.API.Entity;
+
+
+namespace Cyrono.Behavior.AddinSideAdapter
+{
+	[AddInAdapter]
+	public partial class BehaviorAddinSideAdapter : ContractBase, IContract
+	{
+		public BehaviorAddinSideAdapter(AddinView.BehaviorAddinView addinView)
+		{
+			this.addinView = addinView;
+		}
+
+
+		#region IContract members
+		public ValueObject.ParameterInfo[] Parameters
+		{
+			get
+			{
+				return addinView.Parameters;
+			}
+		}
+		public string FriendlyName
+		{
+			get
+			{
+				return addinView.FriendlyName;
+			}
+		}
+		public string Description
+		{
+			get
+			{
+				return addinView.Description;
+			}
+		}
+		public ValueObject.BehaviorResult DoBehavior(Cyrono.API.Interface.IElement element, object[] inputParameters)
+		{
+			return addinView.DoBehavior(element, inputParameters);
+		}
+		#endregion
+	}
+}
