@@ -5,14 +5,14 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
     using Depiction.API.Interface;
     using Depiction.API.ValueObject;
     using Depiction.Behavior.AddinView;
-    using GeoAPI.Geometries;
-    using GisSharpBlog.NetTopologySuite.Geometries;
+    using NetTopologySuite.Geometries;
+    using NetTopologySuite.Geometries;
     using System;
     using System.AddIn;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Input;
-    using Geometry = GeoAPI.Geometries.IGeometry;
+    using Geometry = NetTopologySuite.Geometries.Geometry;
 
     /// <summary>
     /// A behavior that adds a waypoint to a route at the clicked location.
@@ -85,7 +85,7 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
                     DepictionGeometry geometry;
 
                     if (isFreeform) {
-                        var line = new ICoordinate[] {
+                        var line = new Coordinate[] {
                             new Coordinate(children[i].Query<LatitudeLongitude>(".Position").Longitude, children[i].Query<LatitudeLongitude>(".Position").Latitude),
                             new Coordinate(children[i + 1].Query<LatitudeLongitude>(".Position").Longitude, children[i + 1].Query<LatitudeLongitude>(".Position").Latitude)
                         };
@@ -106,7 +106,7 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
                             routeCoordinates.Add(new Coordinate(point.Longitude, point.Latitude));
                         }
 
-                        geometry = new DepictionGeometry((Geometry)new GeometryFactory().CreateLineString((ICoordinate[])routeCoordinates.ToArray()));
+                        geometry = new DepictionGeometry((Geometry)new GeometryFactory().CreateLineString((Coordinate[])routeCoordinates.ToArray()));
                     }
 
                     var clickPoint = new DepictionGeometry((Geometry)new GeometryFactory()

@@ -8,8 +8,8 @@ using Depiction.API.HelperObjects.Geometry;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 using QuickGraph;
 #endregion
 
@@ -107,7 +107,7 @@ namespace Depiction.Behavior.Addin.DestroyRoadNetworkZoneBehavior
             IVertexAndEdgeListGraph<LatitudeLongitude, IEdge<LatitudeLongitude>> graph = this.roadGraph.Graph;
             foreach (IEdge<LatitudeLongitude> edge in graph.Edges)
             {
-                ICoordinate[] coordinates = new Coordinate[2];
+                Coordinate[] coordinates = new Coordinate[2];
                 coordinates[0] = new Coordinate(edge.Source.Longitude, edge.Source.Latitude);
                 coordinates[1] = new Coordinate(edge.Target.Longitude, edge.Target.Latitude);
                 DepictionGeometry edgeGeometry = new DepictionGeometry(geometryFactory.CreateLineString(coordinates));

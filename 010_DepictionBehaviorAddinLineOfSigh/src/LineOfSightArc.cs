@@ -16,12 +16,12 @@ using Depiction.API.ServiceImplementations;
 using GarteTro;
 using Depiction.API.DepictionAccess;
 
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
-using GisSharpBlog.NetTopologySuite.Algorithm;
-using GisSharpBlog.NetTopologySuite.Operation.Union;
-using GisSharpBlog.NetTopologySuite.Operation.Buffer;
-using GisSharpBlog.NetTopologySuite.Operation.Polygonize;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Algorithm;
+using NetTopologySuite.Operation.Union;
+using NetTopologySuite.Operation.Buffer;
+using NetTopologySuite.Operation.Polygonize;
 using Depiction.Behavior.AddinView;
 using Depiction.API.Service.Interface;
 
@@ -153,8 +153,8 @@ namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
                     LOSObject.ClearZoneOfInfluence();
 
                     //create the exact LOS shape
-                    ILinearRing shell = null;
-                    List<ILinearRing> holes = new List<ILinearRing>();
+                    LinearRing shell = null;
+                    List<LinearRing> holes = new List<LinearRing>();
                     for (int i = 0; i < detailedLOSPolygon.Length; i++)
                     {
                         if (i == 0)
@@ -174,7 +174,7 @@ namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
                         }
                     }
 
-                    IGeometry exactLOS = fact.CreatePolygon(shell, holes.ToArray());
+                    Geometry exactLOS = fact.CreatePolygon(shell, holes.ToArray());
 
                     //set zone of influence to symbol
                     LOSObject.ZoneOfInfluence.FillColor = LOSObject.FillColor();

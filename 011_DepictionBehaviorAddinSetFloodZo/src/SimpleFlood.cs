@@ -9,11 +9,11 @@ using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Coverage=GarteTro.Coverage;
-using GeometryFactory=GisSharpBlog.NetTopologySuite.Geometries.GeometryFactory;
-using CoordinateList=GisSharpBlog.NetTopologySuite.Geometries.CoordinateList;
-using Coordinate=GisSharpBlog.NetTopologySuite.Geometries.Coordinate;
+using GeometryFactory=NetTopologySuite.Geometries.GeometryFactory;
+using CoordinateList=NetTopologySuite.Geometries.CoordinateList;
+using Coordinate=NetTopologySuite.Geometries.Coordinate;
 
 namespace Depiction.Behavior.Addin.SetFloodZoneOfInfluenceBehavior
 {
@@ -86,8 +86,8 @@ namespace Depiction.Behavior.Addin.SetFloodZoneOfInfluenceBehavior
             List<LatitudeLongitude>[] points = GeoProcessor.ConvertToPolygon(arr, lon, lat, 0);
             if (points != null)
             {
-                ILinearRing linearRing = null;
-                List<ILinearRing> linearRings = new List<ILinearRing>();
+                LinearRing linearRing = null;
+                List<LinearRing> linearRings = new List<LinearRing>();
                 for (int contour = 0; contour < points.Length; contour++)
                 {
                     if (contour == 0)
@@ -107,7 +107,7 @@ namespace Depiction.Behavior.Addin.SetFloodZoneOfInfluenceBehavior
                     }
                 }
 
-                IGeometry polygon = factory.CreatePolygon(linearRing, linearRings.ToArray());
+                Geometry polygon = factory.CreatePolygon(linearRing, linearRings.ToArray());
 
                 if(!polygon.IsEmpty)
                 {

@@ -10,8 +10,8 @@ using Cyrono.API.Interface;
 using Cyrono.API.Service;
 using Cyrono.API.ValueObject;
 using GarteTro;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 using ParameterInfo = Cyrono.API.ValueObject.ParameterInfo;
 
 namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
@@ -166,8 +166,8 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
 
 			FlowElement.ClearZoneOfInfluence();
 			
-			ILinearRing shell = null;
-			List<ILinearRing> holes = new List<ILinearRing>();
+			LinearRing shell = null;
+			List<LinearRing> holes = new List<LinearRing>();
             
 			for (int index = 0; index < polygons.Length; index++)
 			{

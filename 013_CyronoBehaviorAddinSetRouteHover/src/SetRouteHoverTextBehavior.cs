@@ -7,7 +7,7 @@ using Cyrono.API.Interface;
 using Cyrono.API.ValueObject;
 using Cyrono.Behavior.AddinView;
 using Cyrono.API.ExtensionMethods;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
 {
@@ -119,8 +119,8 @@ namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
             {
                 CyronoGeometry geometry = (CyronoGeometry)zoi.Geometry;
                 LatitudeLongitude previousPoint = new LatitudeLongitude(geometry.Coordinate.Y, geometry.Coordinate.X);
-                ICoordinate firstPoint = geometry.Coordinate;
-                foreach (ICoordinate point in geometry.Coordinates)
+                Coordinate firstPoint = geometry.Coordinate;
+                foreach (Coordinate point in geometry.Coordinates)
                 {
                     if (point == firstPoint)
                         continue;

@@ -9,7 +9,7 @@ using Depiction.API.ExtensionMethods;
 using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.Enums;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 using Brushes=Depiction.API.Brushes;
 
 namespace Depiction.Behavior.Addin.SetRouteZoneOfInfluenceBehavior

@@ -1,6 +1,6 @@
 using System.Windows.Media;
 using Depiction.API.ValueObject;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Depiction.ViewModel
 {
@@ -48,7 +48,7 @@ namespace Depiction.ViewModel
 
             var converter = model.EarthToPixelConverter;
 
-            foreach (IPolygon poly in model.IPolygonsForWorld)
+            foreach (Polygon poly in model.IPolygonsForWorld)
             {
                 var dpg = new DepictionGeometry(poly);
                 AllGeometries.Add(new DepictionGeometryViewModel(dpg, converter));

@@ -3,7 +3,7 @@
  * interface, a bounding geometry, emptiness, validity and a geometry-type name.
  */
 using Depiction.API.ValueObject;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Depiction.API.Interface
 {

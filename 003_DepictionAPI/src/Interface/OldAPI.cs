@@ -427,7 +427,7 @@ namespace Depiction.API.Interface
         IList<Visual> ZOIDrawingVisual { get; set; }
 
         void SetGeometry(IDepictionSpatialData geom);
-        void SetGeometry(GeoAPI.Geometries.IGeometry geom);
+        void SetGeometry(NetTopologySuite.Geometries.Geometry geom);
         void FinalizeZOIGeometryChanges();
         void Translate(LatitudeLongitude moveDelta);
 

@@ -1,7 +1,7 @@
 using System.Net;
 using System;
 using System.Diagnostics;
-using DepictionAccess;
+using static Depiction.API.DepictionAccess;
 using System.Net.NetworkInformation;
 
 namespace Depiction.API.Service

@@ -6,9 +6,9 @@ using System.Linq;
 using Depiction.API.ExtensionMethods;
 using Depiction.API.ValueObject;
 using Enums = Depiction.API.Enums;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
-using ICoordinate = GeoAPI.Geometries.ICoordinate;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using Coordinate = NetTopologySuite.Geometries.Coordinate;
 using Depiction.API.Enums;
 
 
@@ -29,7 +29,7 @@ namespace Depiction.API.Service
 
         public static bool IsPolygonSimple(ArrayList vertices)
         {
-            var precBase = new GisSharpBlog.NetTopologySuite.Geometries.PrecisionModel();
+            var precBase = new NetTopologySuite.Geometries.PrecisionModel();
 
             var factory = new GeometryFactory(precBase, 32767);
 
@@ -41,7 +41,7 @@ namespace Depiction.API.Service
                     coordsArray[i] = new Coordinate(coord.X, coord.Y);
                 }
 
-                var coordSeq = new DefaultCoordinateSequence(coordsArray);
+                var coordSeq = new NetTopologySuite.Geometries.Implementation.CoordinateArraySequence(coordsArray);
                 
                 var ring = new LinearRing(coordSeq, factory);
                 
@@ -65,14 +65,14 @@ namespace Depiction.API.Service
             
             // a floating precision model is used, a fixed one did not work right
 
-            var precBase = new GisSharpBlog.NetTopologySuite.Geometries.PrecisionModel();
+            var precBase = new NetTopologySuite.Geometries.PrecisionModel();
 
             var factory = new GeometryFactory(precBase, 32767);
 
             DepictionGeometry tol = null;
             if (tolerance > 0) tol = CreateGridCellPolygon(factory, seedLon, seedLat, tolerance);
 
-            var seedPoint = new DepictionGeometry(new Point(seedLon, seedLat));
+            var seedPoint = new DepictionGeometry(new NetTopologySuite.Geometries.Point(seedLon, seedLat));
             var polygonList = new List<DepictionGeometry>();
             
             int maxPolySize = 1000000;
@@ -110,7 +110,7 @@ namespace Depiction.API.Service
                     coordsArray[j] = new Coordinate(coord.X, coord.Y);
                 }
 
-                var coordSeq = new DefaultCoordinateSequence(coordsArray);
+                var coordSeq = new NetTopologySuite.Geometries.Implementation.CoordinateArraySequence(coordsArray);
                 
                 var ring = new LinearRing(coordSeq, factory);
 
@@ -233,10 +233,10 @@ namespace Depiction.API.Service
         /// <param name="lat">center of the square, latitude</param>
         /// <param name="spacing">dimension of the square, in meters</param>
         /// <returns> the newly created square polygon</returns>
-        public static DepictionGeometry CreateGridCellPolygon(IGeometryFactory factory, 
+        public static DepictionGeometry CreateGridCellPolygon(GeometryFactory factory, 
             double lon, double lat, double spacing)
         {            
-            List<GeoAPI.Geometries.ICoordinate> coords = new List<GeoAPI.Geometries.ICoordinate>();
+            List<NetTopologySuite.Geometries.Coordinate> coords = new List<NetTopologySuite.Geometries.Coordinate>();
               
             //sw 
             LatitudeLongitude center = new LatitudeLongitude(lat, lon);
@@ -258,21 +258,21 @@ namespace Depiction.API.Service
             
             coords.Add(coords[0]); //closing the polygon
 
-            ILinearRing ring = new LinearRing(coords.ToArray());
+            LinearRing ring = new LinearRing(coords.ToArray());
             return new DepictionGeometry(factory.CreatePolygon(ring, null));
         }
 
         /// <summary>
-        /// Used by grid to make a special tolerance relative to a resolution polygon <see cref="CreateGridCellPolygon(GeoAPI.Geometries.IGeometryFactory,double,double,double)"/>
+        /// Used by grid to make a special tolerance relative to a resolution polygon <see cref="CreateGridCellPolygon(NetTopologySuite.Geometries.GeometryFactory,double,double,double)"/>
         /// </summary>
         /// <param name="factory">factory that will create the polygon</param>
         /// <param name="lon">longitude that will hold the bottom left corner</param>
         /// <param name="lat">latitude that will hold the bottom left corner</param>
         /// <param name="spacing">dimension of the square, in meters</param>
-        public static Polygon CreateGridCellPolygonSW(IGeometryFactory factory,
+        public static Polygon CreateGridCellPolygonSW(GeometryFactory factory,
             double lon, double lat, double spacing)
         {            
-            List<GeoAPI.Geometries.ICoordinate> coords = new List<GeoAPI.Geometries.ICoordinate>();
+            List<NetTopologySuite.Geometries.Coordinate> coords = new List<NetTopologySuite.Geometries.Coordinate>();
               
             LatitudeLongitude center = new LatitudeLongitude(lat, lon);
             LatitudeLongitude current = center.TranslateTo(0, spacing, Enums.MeasurementSystemAndScale.Metric);
@@ -292,7 +292,7 @@ namespace Depiction.API.Service
             
             coords.Add(coords[0]); //closing the polygon
 
-            ILinearRing ring = new LinearRing(coords.ToArray());
+            LinearRing ring = new LinearRing(coords.ToArray());
             return (Polygon)factory.CreatePolygon(ring, null);
         }
     }

@@ -7,7 +7,7 @@ using System.Windows;
 
 using Depiction.API.ValueObject;
 using Depiction.API.Enums;
-using DepictionAccess;
+using static Depiction.API.DepictionAccess;
 
 
 namespace Depiction.API.Service
@@ -34,9 +34,9 @@ namespace Depiction.API.Service
             {
                 element.ClearZoneOfInfluence();
 
-                var factory = new GisSharpBlog.NetTopologySuite.Geometries.GeometryFactory();
+                var factory = new NetTopologySuite.Geometries.GeometryFactory();
                 
-                var coordList = new GisSharpBlog.NetTopologySuite.Geometries.CoordinateList();
+                var coordList = new NetTopologySuite.Geometries.CoordinateList();
 
                 foreach (Point p in pointList)
                 {
@@ -44,12 +44,12 @@ namespace Depiction.API.Service
                         element.Position().Latitude, element.Position().Longitude);
 
                     LatitudeLongitude pointInLatLon = origin.TranslatePosition(
-                        p.X, -p.Y, UserConfigurableProperties.MeasurementSystemAndScale);
-                    coordList.Add(new GisSharpBlog.NetTopologySuite.Geometries.Coordinate(pointInLatLon.Longitude, pointInLatLon.Latitude));
+                        p.X, -p.Y, DepictionAccess.UserConfigurableProperties.MeasurementSystemAndScale);
+                    coordList.Add(new NetTopologySuite.Geometries.Coordinate(pointInLatLon.Longitude, pointInLatLon.Latitude));
                 }
 
-                GeoAPI.Geometries.ILinearRing LinearRing = factory.CreateLinearRing(coordList.ToArray());
-                GeoAPI.Geometries.IPolygon poly = factory.CreatePolygon(LinearRing, null);
+                NetTopologySuite.Geometries.LinearRing LinearRing = factory.CreateLinearRing(coordList.ToArray());
+                NetTopologySuite.Geometries.Polygon poly = factory.CreatePolygon(LinearRing, null);
 
                 element.ZoneOfInfluence.SetGeometry(poly);
             }
@@ -144,6 +144,7 @@ namespace Depiction.API.Service
                 double y = rad * point_sine;
 
                 pointList.Add(new Point(x, y));
+                if (stopAngle == startAngle) break;
             }
 
             if (moveCenter)

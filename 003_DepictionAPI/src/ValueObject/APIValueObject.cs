@@ -4,7 +4,7 @@ using System.Windows;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using Depiction.API.ValueObject;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using NetTopologySuite.Geometries;
 using System.Windows.Media.Effects;
 using Depiction.API.Interface;

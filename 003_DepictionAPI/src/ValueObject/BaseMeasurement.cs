@@ -59,8 +59,26 @@ namespace Depiction.API.ValueObject
         public double GetValue(MeasurementSystemAndScale toSystemAndScale)
         {
             MeasurementSystemAndScale fromSystemAndScale = internalSystemAndScale;
-            double toValue = value * ConversionFactors[(int)fromSystemAndScale, (int)toSystemAndScale] + OffsetFactors[(int)fromSystemAndScale, (int)toSystemAndScale];
+            int from = TableIndex(fromSystemAndScale), to = TableIndex(toSystemAndScale);
+            double toValue = value * ConversionFactors[from, to] + OffsetFactors[from, to];
             return toValue;
+        }
+
+        /// <summary>The conversion table between units given by their size in one common unit.</summary>
+        protected static double[,] RatioTable(double[] sizeOfUnit)
+        {
+            var table = new double[sizeOfUnit.Length, sizeOfUnit.Length];
+            for (int from = 0; from < sizeOfUnit.Length; from++)
+                for (int to = 0; to < sizeOfUnit.Length; to++)
+                    table[from, to] = sizeOfUnit[from] / sizeOfUnit[to];
+            return table;
+        }
+
+        /// <remarks>A table without rows for the large scales reads them as the plain scale of the same system.</remarks>
+        protected int TableIndex(MeasurementSystemAndScale systemAndScale)
+        {
+            if ((int)systemAndScale < ConversionFactors.GetLength(0)) return (int)systemAndScale;
+            return (int)(systemAndScale == MeasurementSystemAndScale.ImperialLarge ? MeasurementSystemAndScale.Imperial : MeasurementSystemAndScale.Metric);
         }
 
         /// <remarks>Equivalent to GetValue(InternalSystemAndScale). Preferable to GetValue(GetSystem(InternalSystemAndScale))</remarks>
@@ -111,7 +129,7 @@ namespace Depiction.API.ValueObject
 
         void IXmlSerializable.ReadXml(System.Xml.XmlReader reader)
         {
-            string ns = Constants.DepictionNamespace;
+            string ns = Constants.DepictionXmlNameSpace;
             reader.ReadStartElement();
             internalSystemAndScale = (MeasurementSystemAndScale)Enum.Parse(typeof(MeasurementSystemAndScale), reader.ReadElementContentAsString("internalSystem", ns));
             value = reader.ReadElementContentAsDouble("value", ns);
@@ -120,7 +138,7 @@ namespace Depiction.API.ValueObject
 
         void IXmlSerializable.WriteXml(System.Xml.XmlWriter writer)
         {
-            string ns = Constants.DepictionNamespace;
+            string ns = Constants.DepictionXmlNameSpace;
             writer.WriteElementString("internalSystem", ns, internalSystemAndScale.ToString());
             writer.WriteElementString("value", ns, XmlConvert.ToString(value));
         }

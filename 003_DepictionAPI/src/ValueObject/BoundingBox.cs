@@ -71,8 +71,8 @@ namespace Depiction.API.ValueObject
                 double Width = this.TopLeft.DistanceTo(this.TopRight, MeasurementSystemAndScale.Metric);
                 double Height = this.TopLeft.DistanceTo(this.BottomLeft, MeasurementSystemAndScale.Metric);
 
-                mapImageSize.Width = Width;
-                mapImageSize.Height = Height;
+                mapImageSize.Width = Width / value;
+                mapImageSize.Height = Height / value;
             } 
         }
         #endregion
@@ -119,7 +119,7 @@ namespace Depiction.API.ValueObject
 
         public void ReadXml(XmlReader reader)
         {
-            string ns = Constants.DepictionNamespace;
+            string ns = Constants.DepictionXmlNameSpace;
             reader.ReadStartElement();
             Top = reader.ReadElementContentAsDouble("Top", ns);
             Left = reader.ReadElementContentAsDouble("Left", ns);
@@ -139,7 +139,7 @@ namespace Depiction.API.ValueObject
 
         public void WriteXml(XmlWriter writer)
         {
-            string ns = Constants.DepictionNamespace;
+            string ns = Constants.DepictionXmlNameSpace;
             writer.WriteElementString("Top", ns, XmlConvert.ToString(Top));
             writer.WriteElementString("Left", ns, XmlConvert.ToString(Left));
             writer.WriteElementString("Bottom", ns, XmlConvert.ToString(Bottom));

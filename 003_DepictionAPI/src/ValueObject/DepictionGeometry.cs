@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using Depiction.API.Interface;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
-using GisSharpBlog.NetTopologySuite.Algorithm;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Algorithm;
 
 namespace Depiction.API.ValueObject
 {
     public class DepictionGeometry : IDepictionSpatialData
     {
-        private static readonly IGeometryFactory geometryFactory = new GeometryFactory();
-        private IGeometry geometry;
+        private static readonly GeometryFactory geometryFactory = new GeometryFactory();
+        private Geometry geometry;
 
         public DepictionGeometry(LatitudeLongitude topLeft, LatitudeLongitude bottomRight)
         {
@@ -22,19 +22,19 @@ namespace Depiction.API.ValueObject
                                                new Coordinate(topLeft.Longitude, bottomRight.Latitude),
                                                new Coordinate(topLeft.Longitude, topLeft.Latitude)
                                            };
-            ILinearRing ring = geometryFactory.CreateLinearRing(coordinates);
+            LinearRing ring = geometryFactory.CreateLinearRing(coordinates);
             InitializeFromGeometry(geometryFactory.CreatePolygon(ring, null));
         }
 
-        public DepictionGeometry(IGeometry geometry) { InitializeFromGeometry(geometry); }
+        public DepictionGeometry(Geometry geometry) { InitializeFromGeometry(geometry); }
 
-        private void InitializeFromGeometry(IGeometry aGeometry)
+        private void InitializeFromGeometry(Geometry aGeometry)
         {
             if (aGeometry != null) geometry = aGeometry;
             else
             {
                 GeometryFactory geometryFactory = new GeometryFactory();
-                geometry = geometryFactory.CreatePoint((ICoordinate)null);
+                geometry = geometryFactory.CreatePoint((Coordinate)null);
             }
         }
 
@@ -42,27 +42,27 @@ namespace Depiction.API.ValueObject
 
         public DepictionGeometry BoundingBox { get { return new DepictionGeometry(geometry.Envelope); } }
 
-        public IGeometry Intersection(DepictionGeometry other) { return geometry.Intersection(other.Geometry); }
+        public Geometry Intersection(DepictionGeometry other) { return geometry.Intersection(other.Geometry); }
 
-        public Boolean EqualsExact(IGeometry other) { return geometry.EqualsExact(other); }
+        public Boolean EqualsExact(Geometry other) { return geometry.EqualsExact(other); }
 
-        public IGeometry Geometry { get { return geometry; } }
+        public Geometry Geometry { get { return geometry; } }
 
         public Boolean Within(DepictionGeometry g) { return geometry.Within(g.Geometry); }
 
         public Boolean Contains(DepictionGeometry g) { return geometry.Contains(g.Geometry); }
 
-        public Boolean Covers(IGeometry g) { return geometry.Covers(g); }
+        public Boolean Covers(Geometry g) { return geometry.Covers(g); }
 
-        public Boolean Crosses(IGeometry g) { return geometry.Crosses(g); }
+        public Boolean Crosses(Geometry g) { return geometry.Crosses(g); }
 
-        public Boolean Overlaps(IGeometry g) { return geometry.Overlaps(g); }
+        public Boolean Overlaps(Geometry g) { return geometry.Overlaps(g); }
 
-        public Boolean Touches(IGeometry g) { return geometry.Touches(g); }
+        public Boolean Touches(Geometry g) { return geometry.Touches(g); }
 
-        public Boolean Disjoint(IGeometry g) { return geometry.Disjoint(g); }
+        public Boolean Disjoint(Geometry g) { return geometry.Disjoint(g); }
 
-        public Double Distance(IGeometry g) { return geometry.Distance(g); }
+        public Double Distance(Geometry g) { return geometry.Distance(g); }
 
         public Double Distance(DepictionGeometry g) { return geometry.Distance(g.Geometry); }
 
@@ -78,9 +78,9 @@ namespace Depiction.API.ValueObject
 
         public Int32 NumPoints { get { return geometry.NumPoints; } }
 
-        public IGeometry Boundary { get { return geometry.Boundary; } }
+        public Geometry Boundary { get { return geometry.Boundary; } }
 
-        public ICoordinate Coordinate { get { return geometry.Coordinate; } }
+        public Coordinate Coordinate { get { return geometry.Coordinate; } }
 
         public override Boolean Equals(Object obj)
         {
@@ -90,15 +90,15 @@ namespace Depiction.API.ValueObject
             if (ReferenceEquals(null, G)) return false;
             if (ReferenceEquals(null, Geometry)) return false;
             if (ReferenceEquals(null, G.Geometry)) return false;
-            if (Geometry != null && G.Geometry != null) return ((IEquatable<IGeometry>)Geometry).Equals(G.Geometry);
+            if (Geometry != null && G.Geometry != null) return Geometry.EqualsTopologically(G.Geometry);
             return true;
         }
 
-        public ICoordinate[] Coordinates { get { return geometry.Coordinates; } }
+        public Coordinate[] Coordinates { get { return geometry.Coordinates; } }
 
-        public IGeometry Envelope { get { return geometry.Envelope; } }
+        public Geometry Envelope { get { return geometry.Envelope; } }
 
-        public IEnvelope EnvelopeInternal { get { return geometry.EnvelopeInternal; } }
+        public Envelope EnvelopeInternal { get { return geometry.EnvelopeInternal; } }
 
         public Boolean IsEmpty { get { return geometry.IsEmpty; } }
 
@@ -117,17 +117,17 @@ namespace Depiction.API.ValueObject
 
         #region Static Helpers
 
-        static ILinearRing TranslateLinearRing(ICoordinate[] oldCoordinates, LatitudeLongitude MoveDelta)
+        static LinearRing TranslateLinearRing(Coordinate[] oldCoordinates, LatitudeLongitude MoveDelta)
         {
-            ICoordinate[] ResultCoords = MoveCoordinates(oldCoordinates, MoveDelta);
+            Coordinate[] ResultCoords = MoveCoordinates(oldCoordinates, MoveDelta);
             return geometryFactory.CreateLinearRing(ResultCoords);           
         }
 
-        static ICoordinate[] MoveCoordinates(ICoordinate[] coordinates, LatitudeLongitude MoveDelta)
+        static Coordinate[] MoveCoordinates(Coordinate[] coordinates, LatitudeLongitude MoveDelta)
         {
-            List<ICoordinate> ResultCoords = new List<ICoordinate>();
+            List<Coordinate> ResultCoords = new List<Coordinate>();
 
-            foreach(ICoordinate coord in coordinates)
+            foreach(Coordinate coord in coordinates)
             {
                 LatitudeLongitude LatLong = new LatitudeLongitude(coord.Y, coord.X);
                 LatLong += MoveDelta;
@@ -141,31 +141,31 @@ namespace Depiction.API.ValueObject
             if (geom.IsEmpty)
                 return null;
 
-            if (geom.Geometry is IPolygon)
+            if (geom.Geometry is Polygon)
             {
                 // We need to move the cordinates.
-                IPolygon polygon = geom.Geometry as IPolygon;
+                Polygon polygon = geom.Geometry as Polygon;
                 if (polygon != null)
                 {
-                    ILinearRing NewRing = TranslateLinearRing(polygon.ExteriorRing.Coordinates, moveDelta);
-                    List<ILinearRing> InteriorRings = new List<ILinearRing>();
-                    foreach (ILineString interiorRing in polygon.InteriorRings)
+                    LinearRing NewRing = TranslateLinearRing(polygon.ExteriorRing.Coordinates, moveDelta);
+                    List<LinearRing> InteriorRings = new List<LinearRing>();
+                    foreach (LineString interiorRing in polygon.InteriorRings)
                         InteriorRings.Add(TranslateLinearRing(interiorRing.Coordinates, moveDelta));
                     return new DepictionGeometry(geom.Geometry.Factory.CreatePolygon(NewRing, InteriorRings.ToArray()));
                 }
             }
-            else if (geom.Geometry is IPoint)
+            else if (geom.Geometry is Point)
             {
                 LatitudeLongitude LatLon = new LatitudeLongitude(geom.Geometry.Coordinate.Y, geom.Geometry.Coordinate.X);
                 LatLon += moveDelta;
                 return new DepictionGeometry(new Point(LatLon.Longitude, LatLon.Latitude));
             }
-            else if (geom.Geometry is ILineString)
+            else if (geom.Geometry is LineString)
             {
-                ILineString LineString = geom.Geometry as ILineString;
+                LineString LineString = geom.Geometry as LineString;
                 if (LineString != null)
                 {
-                    ICoordinate[] NewCoordinates = MoveCoordinates(LineString.Coordinates, moveDelta);
+                    Coordinate[] NewCoordinates = MoveCoordinates(LineString.Coordinates, moveDelta);
                     return new DepictionGeometry(geom.Geometry.Factory.CreateLineString(NewCoordinates));
                 }
             }

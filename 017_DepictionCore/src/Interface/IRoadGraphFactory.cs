@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Depiction.API.Interface;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Depiction.Core.Interface
 {
     public interface IRoadGraphFactory
     {
-        IWeightedGraph BuildRoadGraph(IList<ILineString> segments);
+        IWeightedGraph BuildRoadGraph(IList<LineString> segments);
     }
 }

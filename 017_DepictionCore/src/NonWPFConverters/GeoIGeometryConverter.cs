@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Media;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 using Point = System.Windows.Point;
 using Geometry = System.Windows.Media.Geometry;
 using LineSegment = System.Windows.Media.LineSegment;
@@ -46,7 +46,7 @@ namespace Depiction.Core.NonWPFConverters
             }
             List<Point> pointList = TurnRectGeometryIntoPointList(rectGeom);
 
-            List<ICoordinate> coordinateList = new List<ICoordinate>();
+            List<Coordinate> coordinateList = new List<Coordinate>();
 
             foreach (Point p in pointList)
             {
@@ -64,7 +64,7 @@ namespace Depiction.Core.NonWPFConverters
                 }
             }
 
-            GeoAPI.Geometries.ILinearRing linRing = gometryFactory.CreateLinearRing(coordinateList.ToArray());
+            NetTopologySuite.Geometries.LinearRing linRing = gometryFactory.CreateLinearRing(coordinateList.ToArray());
             return new DepictionGeometry(gometryFactory.CreatePolygon(linRing, null));
         }
 
@@ -79,9 +79,9 @@ namespace Depiction.Core.NonWPFConverters
             return pathGeometry;
         }
 
-        private static PathFigure[] PolygonGeometryToFigure(IGeometry geometry, IGeoConverter pixelConverter)
+        private static PathFigure[] PolygonGeometryToFigure(Geometry geometry, IGeoConverter pixelConverter)
         {
-            IPolygon polygon = geometry as IPolygon;
+            Polygon polygon = geometry as Polygon;
             if (polygon == null) return null;
 
             List<PathFigure> pathFigures = new List<PathFigure>();
@@ -93,11 +93,11 @@ namespace Depiction.Core.NonWPFConverters
             return pathFigures.ToArray();
         }
 
-        private static PathFigure LineStringToPathFigure(ILineString lineString, IGeoConverter pixelConverter)
+        private static PathFigure LineStringToPathFigure(LineString lineString, IGeoConverter pixelConverter)
         {
             PathFigure pathFigure = new PathFigure();
             bool first = true;
-            foreach (ICoordinate coordinate in lineString.Coordinates)
+            foreach (Coordinate coordinate in lineString.Coordinates)
             {
                 Point p = pixelConverter.WorldToGeoCanvas(new LatitudeLongitude(coordinate.Y, coordinate.X));
                 if (first)
@@ -143,14 +143,14 @@ namespace Depiction.Core.NonWPFConverters
         {
             StreamGeometry streamGeometry = new StreamGeometry();
             StreamGeometryContext sc = streamGeometry.Open();
-            IMultiPolygon multiPoly = (IMultiPolygon)geometry.Geometry;
-            IGeometry[] polys = multiPoly.Geometries;
+            MultiPolygon multiPoly = (MultiPolygon)geometry.Geometry;
+            Geometry[] polys = multiPoly.Geometries;
             List<Point> pointList = new List<Point>();
             bool first;
-            foreach (IPolygon p in polys)
+            foreach (Polygon p in polys)
             {
                 first = false;
-                foreach (ICoordinate coordinate in p.Shell.Coordinates)
+                foreach (Coordinate coordinate in p.Shell.Coordinates)
                 {
                     if (!first)
                     {
@@ -170,10 +170,10 @@ namespace Depiction.Core.NonWPFConverters
                 pointList.Clear();
 
                 if (p.Holes != null)
-                    foreach (ILinearRing l in p.Holes)
+                    foreach (LinearRing l in p.Holes)
                     {
                         first = false;
-                        foreach (ICoordinate coordinate in l.Coordinates)
+                        foreach (Coordinate coordinate in l.Coordinates)
                         {
                             if (!first)
                             {
@@ -207,13 +207,13 @@ namespace Depiction.Core.NonWPFConverters
             streamGeometry.FillRule = FillRule.EvenOdd;
             StreamGeometryContext sc = streamGeometry.Open();
 
-            IPolygon polygonShape = (IPolygon)geometry.Geometry;
+            Polygon polygonShape = (Polygon)geometry.Geometry;
 
             List<Point> pointList = new List<Point>();
 
             // External Ring
             bool first = false;
-            foreach (ICoordinate coordinate in polygonShape.Shell.Coordinates)
+            foreach (Coordinate coordinate in polygonShape.Shell.Coordinates)
             {
                 if (!first)
                 {
@@ -234,12 +234,12 @@ namespace Depiction.Core.NonWPFConverters
 
             // Holes
             if (polygonShape.Holes != null)
-                foreach (ILinearRing l in polygonShape.Holes)
+                foreach (LinearRing l in polygonShape.Holes)
                 {
                     first = false;
 
                     foreach (
-                        ICoordinate coordinate in l.Coordinates)
+                        Coordinate coordinate in l.Coordinates)
                     {
                         if (!first)
                         {
@@ -273,13 +273,13 @@ namespace Depiction.Core.NonWPFConverters
             var lines = multiLineString.Geometries;
             List<Point> pointList = new List<Point>();
             bool first;
-            foreach (ILineString line in lines)
+            foreach (LineString line in lines)
             {
                 first = false;
 
-                ICoordinate[] coordinateList = line.Coordinates;
+                Coordinate[] coordinateList = line.Coordinates;
 
-                foreach (ICoordinate coordinate in coordinateList)
+                foreach (Coordinate coordinate in coordinateList)
                 {
                     Point tempPoint =
                         converter.WorldToGeoCanvas(new LatitudeLongitude(coordinate.Y,
@@ -309,13 +309,13 @@ namespace Depiction.Core.NonWPFConverters
             streamGeometry.FillRule = FillRule.EvenOdd;
             StreamGeometryContext sc = streamGeometry.Open();
 
-            ICoordinate[] coordinates = geometry.Coordinates;
+            Coordinate[] coordinates = geometry.Coordinates;
 
             List<Point> pointList = new List<Point>();
 
             bool first = false;
 
-            foreach (ICoordinate coordinate in coordinates)
+            foreach (Coordinate coordinate in coordinates)
             {
                 if (!first)
                 {

@@ -16,9 +16,9 @@ using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Utility;
-using GeoAPI.Geometries;
-using GIS = GisSharpBlog.NetTopologySuite.Geometries;
-using NetTopSuite = GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using GIS = NetTopologySuite.Geometries;
+using NetTopSuite = NetTopologySuite.Geometries;
 
 namespace Depiction.Core.Service
 {
@@ -153,7 +153,7 @@ namespace Depiction.Core.Service
                 return null;
 
             el.GetProperty("displayname").Set(displayName, SetWeight.Unmodifiable);
-            List<ILineString> lineStrings = new List<ILineString>();
+            List<LineString> lineStrings = new List<LineString>();
 
             if (roadSegments != null)
             {
@@ -234,7 +234,7 @@ namespace Depiction.Core.Service
         }
         #endregion
         
-        private static void generateZoneOfInfluence(IElement roadNetwork, ILineString[] lineStrings)
+        private static void generateZoneOfInfluence(IElement roadNetwork, LineString[] lineStrings)
         {
             GIS.GeometryFactory gf = new GIS.GeometryFactory();
 

@@ -12,7 +12,7 @@ using Depiction.Core.Interface;
 using Depiction.DomainModel.Entity;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using DomainAccess = Depiction.DomainModel.DomainAccess;
 
 namespace Depiction.ViewModel.Commands
@@ -149,7 +149,7 @@ namespace Depiction.ViewModel.Commands
             }
         }
 
-        private static void writeLineStringZOIGroup(XmlWriter writer, ILineString geometry)
+        private static void writeLineStringZOIGroup(XmlWriter writer, LineString geometry)
         {
             writer.WriteStartElement("ZOILine");
 
@@ -162,7 +162,7 @@ namespace Depiction.ViewModel.Commands
             writer.WriteEndElement();
         }
 
-        private static void writePolygonZOIGroup(XmlWriter writer, IPolygon polygon)
+        private static void writePolygonZOIGroup(XmlWriter writer, Polygon polygon)
         {
             writer.WriteStartElement("ZOIGroup");
 
@@ -180,7 +180,7 @@ namespace Depiction.ViewModel.Commands
 
             if (polygon.Holes != null)
             {
-                foreach (ILinearRing hole in polygon.Holes)
+                foreach (LinearRing hole in polygon.Holes)
                 {
                     writer.WriteStartElement("Hole");
 

@@ -4,15 +4,15 @@ using System.Windows;
 using System.Windows.Media;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Depiction.ViewModel.ViewModelHelperClasses
 {
     public partial class DepictionGeometryToEnhancedPointListWithChildrenConverter
     {
         /// <summary>
-        /// Converts the given IGeometry to an EnhancedPointListWithChildren.
+        /// Converts the given Geometry to an EnhancedPointListWithChildren.
         /// </summary>
         /// <param name="geometry">The geometry to convert.</param>
         /// <param name="pixelConverter">The converter from world to canvas coordinates.</param>
@@ -89,7 +89,7 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
 
         private static List<EnhancedPointListWithChildren> PolygonGeometryToPointCollectionlist(DepictionGeometry geometry, IGeoConverter converter)
         {
-            IPolygon poly = (IPolygon)geometry.Geometry;
+            Polygon poly = (Polygon)geometry.Geometry;
             List<EnhancedPointListWithChildren> pointColls = new List<EnhancedPointListWithChildren>();
             pointColls.Add(ConvertIPolygonToEnhancedPointListWithChildren(poly, converter));
             return pointColls;
@@ -99,11 +99,11 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
         {
             List<EnhancedPointListWithChildren> pointCollCollections = new List<EnhancedPointListWithChildren>();
             // IMultiPoly -> IPolygons
-            IGeometry[] polys = ((IGeometryCollection)(IMultiPolygon)geometry.Geometry).Geometries;
+            Geometry[] polys = ((GeometryCollection)(MultiPolygon)geometry.Geometry).Geometries;
 
-            foreach (IGeometry poly in polys)
+            foreach (Geometry poly in polys)
             {
-                IPolygon iPoly = (IPolygon)poly;
+                Polygon iPoly = (Polygon)poly;
                 EnhancedPointListWithChildren pointColls = ConvertIPolygonToEnhancedPointListWithChildren(iPoly, converter);
                 pointCollCollections.Add(pointColls);
             }
@@ -112,18 +112,18 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
 
         private static List<EnhancedPointListWithChildren> LineStringGeometryPointCollectionList(DepictionGeometry geometry, IGeoConverter converter)
         {
-            ICoordinate[] coords = geometry.Coordinates;
+            Coordinate[] coords = geometry.Coordinates;
 
             List<EnhancedPointListWithChildren> pointCollList = new List<EnhancedPointListWithChildren>();
             pointCollList.Add(ICoordinatesToEnhancedPointListWithChildren(coords, converter));
             return pointCollList;
         }
 
-        private static EnhancedPointListWithChildren ICoordinatesToEnhancedPointListWithChildren(IEnumerable<ICoordinate> coordinates, IGeoConverter converter)
+        private static EnhancedPointListWithChildren ICoordinatesToEnhancedPointListWithChildren(IEnumerable<Coordinate> coordinates, IGeoConverter converter)
         {
             EnhancedPointListWithChildren pointCollection = new EnhancedPointListWithChildren();
 
-            foreach (ICoordinate coord in coordinates)
+            foreach (Coordinate coord in coordinates)
             {
                 Point location = converter.WorldToGeoCanvas(new LatitudeLongitude(coord.Y, coord.X));
                 pointCollection.Outline.Add(location);
@@ -134,15 +134,15 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             return pointCollection;
         }
 
-        #region EnhancedPointListWithChildren To IGeometry methods
+        #region EnhancedPointListWithChildren To Geometry methods
 
-        private static EnhancedPointListWithChildren ConvertIPolygonToEnhancedPointListWithChildren(IPolygon inpoly, IGeoConverter converter)
+        private static EnhancedPointListWithChildren ConvertIPolygonToEnhancedPointListWithChildren(Polygon inpoly, IGeoConverter converter)
         {
             // Convert the Shell of the polygon into canvas points
-            ICoordinate[] coords = inpoly.Shell.Coordinates;
+            Coordinate[] coords = inpoly.Shell.Coordinates;
             EnhancedPointListWithChildren pc = new EnhancedPointListWithChildren();
 
-            foreach (ICoordinate coord in coords)
+            foreach (Coordinate coord in coords)
             {
                 Point p = converter.WorldToGeoCanvas(new LatitudeLongitude(coord.Y, coord.X));
                 pc.Outline.Add(p);
@@ -155,10 +155,10 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             // Add the holes if any
             if (inpoly.Holes != null)
             {
-                foreach (ILinearRing ring in inpoly.Holes)
+                foreach (LinearRing ring in inpoly.Holes)
                 {
                     EnhancedPointList pointInnerPolys = new EnhancedPointList();
-                    foreach (ICoordinate coord in ring.Coordinates)
+                    foreach (Coordinate coord in ring.Coordinates)
                     {
                         pointInnerPolys.Outline.Add(converter.WorldToGeoCanvas(new LatitudeLongitude(coord.Y, coord.X)));
                     }
@@ -180,11 +180,11 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             GeometryFactory geomFactory = new GeometryFactory();
 
             // Build a List of ILineStrings
-            List<ILineString> listLines = new List<ILineString>();
+            List<LineString> listLines = new List<LineString>();
             foreach (EnhancedPointListWithChildren pc in points)
             {
-                List<ICoordinate> coords = PointCollectionToICoordinatesList(pc, converter);
-                ILineString line = geomFactory.CreateLineString(coords.ToArray());
+                List<Coordinate> coords = PointCollectionToICoordinatesList(pc, converter);
+                LineString line = geomFactory.CreateLineString(coords.ToArray());
                 listLines.Add(line);
             }
             return new DepictionGeometry(geomFactory.CreateMultiLineString(listLines.ToArray()));
@@ -200,7 +200,7 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             for (int i = 0; i < points.Count && i < 1; i++)
             {
 
-                List<ICoordinate> coords = PointCollectionToICoordinatesList(points[i], converter);
+                List<Coordinate> coords = PointCollectionToICoordinatesList(points[i], converter);
                 line = new DepictionGeometry(geomFactory.CreateLineString(coords.ToArray()));
             }
             return line;
@@ -212,7 +212,7 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             GeometryFactory geomFactory = new GeometryFactory();
 
             // Build a List of IPolygons
-            List<IPolygon> polyList = new List<IPolygon>();
+            List<Polygon> polyList = new List<Polygon>();
             foreach (EnhancedPointListWithChildren pc in points)
             {
                 polyList.Add(PointCollectionListToConvertIPolygon(pc, converter));
@@ -234,10 +234,10 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
         }
 
 
-        private static List<ICoordinate> PointCollectionToICoordinatesList(EnhancedPointListWithChildren pixelPoints, IGeoConverter converter)
+        private static List<Coordinate> PointCollectionToICoordinatesList(EnhancedPointListWithChildren pixelPoints, IGeoConverter converter)
         {
             // Build up the Coordinates of the line
-            List<ICoordinate> coords = new List<ICoordinate>();
+            List<Coordinate> coords = new List<Coordinate>();
 
             // get each point, convert it from particle to map to world lat long to an NTS coordinate
             foreach (Point pt in pixelPoints.Outline)
@@ -249,12 +249,12 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             return coords;
         }
 
-        private static IPolygon PointCollectionListToConvertIPolygon(EnhancedPointListWithChildren pixelPoints, IGeoConverter converter)
+        private static Polygon PointCollectionListToConvertIPolygon(EnhancedPointListWithChildren pixelPoints, IGeoConverter converter)
         {
             GeometryFactory geomFactory = new GeometryFactory();
 
-            // Build up the Coordinates for the Shell of the IPolygon
-            List<ICoordinate> coords = new List<ICoordinate>();
+            // Build up the Coordinates for the Shell of the Polygon
+            List<Coordinate> coords = new List<Coordinate>();
 
             // get each point, convert it from particle to map to world lat long to an NTS coordinate
             foreach (Point pt in pixelPoints.Outline)
@@ -264,11 +264,11 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
                 coords.Add(coord);
             }
 
-            // This is the Shell of the IPolygon
-            ILinearRing linearRing = geomFactory.CreateLinearRing(coords.ToArray());
+            // This is the Shell of the Polygon
+            LinearRing linearRing = geomFactory.CreateLinearRing(coords.ToArray());
 
             // Now build up the LinearRings of the Holes
-            List<ILinearRing> innerPolysRings = new List<ILinearRing>();
+            List<LinearRing> innerPolysRings = new List<LinearRing>();
             foreach (EnhancedPointList p in pixelPoints.Children)
             {
                 List<Coordinate> innerCoords = new List<Coordinate>();
@@ -285,7 +285,7 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
         }
 
 
-        #endregion EnhancedPointListWithChildren To IGeometry ends
+        #endregion EnhancedPointListWithChildren To Geometry ends
 
         #region Points to Outline methods
 

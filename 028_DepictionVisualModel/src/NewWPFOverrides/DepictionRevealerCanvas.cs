@@ -30,7 +30,7 @@ using Depiction.UIElements.DepictionItemsControls;
 using Depiction.UIElements.RevealerControls;
 using Depiction.VisualModel.Command.RevealerCommand;
 using Point=System.Windows.Point;
-using GisSharpBlog.NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
 namespace Depiction.VisualModel.NewWPFOverrides
 {
     public class DepictionRevealerCanvas :  DepictionCanvas, IRevealer
@@ -548,7 +548,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 else if(ie.GetProperty("Position")!=null)
                 {
                     // NetTopologySuite points take X then Y, so longitude comes first here.
-                    dgg = new DepictionGeometry(new GisSharpBlog.NetTopologySuite.Geometries.Point(ie.Position().Longitude, ie.Position().Latitude, 0));
+                    dgg = new DepictionGeometry(new NetTopologySuite.Geometries.Point(ie.Position().Longitude, ie.Position().Latitude, 0));
                 }
 
                 if (dgg != null && dgg.Intersects(dg) && ie.Parent == null)

@@ -16,9 +16,9 @@ using Depiction.Core.NonWPFConverters;
 using Depiction.DataProvider;
 using Depiction.DomainModel.Data;
 using Depiction.UI.Core.UICoreHelpers;
-using GisSharpBlog.NetTopologySuite.Geometries;
-using GeoAPI.Geometries;
-using Polygon = GisSharpBlog.NetTopologySuite.Geometries.Polygon;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries;
+using Polygon = NetTopologySuite.Geometries.Polygon;
 using Path = System.Windows.Shapes.Path;
 
 namespace Depiction.VisualModel.WpfOverrides
@@ -46,7 +46,7 @@ namespace Depiction.VisualModel.WpfOverrides
             {
                 paths = new List<Path>();
 
-                List<IPolygon> polys = new List<IPolygon>();
+                List<Polygon> polys = new List<Polygon>();
                 try
                 {
                     BoundingBox box = CommonData.WorldLatLongBoundingBox;
@@ -64,18 +64,18 @@ namespace Depiction.VisualModel.WpfOverrides
 
                         foreach (var feature in features)
                         {
-                            if (feature.OgrGeometry is IMultiPolygon)
+                            if (feature.OgrGeometry is MultiPolygon)
                             {
-                                IMultiPolygon multi = (IMultiPolygon)feature.OgrGeometry;
-                                foreach (IGeometry geom in multi.Geometries)
+                                MultiPolygon multi = (MultiPolygon)feature.OgrGeometry;
+                                foreach (Geometry geom in multi.Geometries)
                                 {
-                                    IPolygon poly = (IPolygon)geom;
+                                    Polygon poly = (Polygon)geom;
                                     polys.Add(poly);
                                 }
                             }
-                            else if (feature.OgrGeometry is IPolygon)
+                            else if (feature.OgrGeometry is Polygon)
                             {
-                                polys.Add((IPolygon)feature.OgrGeometry);
+                                polys.Add((Polygon)feature.OgrGeometry);
                             }
                         }
                     }

@@ -1,0 +1,116 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Serialization;
+using Depiction.API.Enums;
+using Depiction.API.Service;
+using Depiction.API.TypeConverter;
+using Depiction.API.ValueObject;
+using Xunit;
+
+namespace Depiction.Tests
+{
+    public class ApiValueTests
+    {
+        [Fact]
+        public void YesNoWordsParseAndOthersAreRejected()
+        {
+            Assert.Equal(true, EnhancedBooleanConverter.Parse(" Yes "));
+            Assert.Equal(false, EnhancedBooleanConverter.Parse("n"));
+            Assert.Equal(true, EnhancedBooleanConverter.Parse("True"));
+            Assert.Throws<Exception>(() => EnhancedBooleanConverter.Parse("maybe"));
+        }
+
+        [Fact]
+        public void LatitudeLongitudeTextRoundTripsAndMalformedTextThrows()
+        {
+            var converter = TypeDescriptor.GetConverter(typeof(LatitudeLongitude));
+            var position = (LatitudeLongitude)converter.ConvertFromInvariantString("47.6,-122.3");
+            Assert.Equal(new LatitudeLongitude(47.6, -122.3), position);
+            Assert.Equal("47.6,-122.3", converter.ConvertToInvariantString(position));
+            Assert.Throws<Exception>(() => converter.ConvertFromInvariantString("47.6;-122.3"));
+            Assert.Throws<Exception>(() => converter.ConvertFromInvariantString("north,west"));
+        }
+
+        [Fact]
+        public void PositionsMoveAndMeasureOnTheGlobe()
+        {
+            var start = new LatitudeLongitude(0, 0);
+            var north = start.TranslateTo(0, 1, MeasurementSystemAndScale.MetricLarge);
+            Assert.Equal(1, start.DistanceTo(north, MeasurementSystemAndScale.MetricLarge), 6);
+            Assert.Equal(0, north.Longitude, 9);
+            var moved = start.TranslatePosition(1000, -1000, MeasurementSystemAndScale.Metric);
+            Assert.True(moved.Longitude > 0 && moved.Latitude < 0);
+            Assert.Equal(Math.Sqrt(2) * 1000, start.DistanceTo(moved, MeasurementSystemAndScale.Metric), 0);
+        }
+
+        [Fact]
+        public void BoundingBoxMathsAndXmlRoundTrip()
+        {
+            var box = new BoundingBox(new LatitudeLongitude(10, 20), new LatitudeLongitude(6, 26));
+            Assert.Equal(new LatitudeLongitude(8, 23), box.Center);
+            Assert.Equal(6, box.Width);
+            Assert.Equal(4, box.Height);
+            box.MetersPerPixel = 500;
+            Assert.InRange(box.MetersPerPixel, 495, 505);
+            Assert.True(box.SetBoundingBoxExtents(10, 6, 26, 20, new System.Windows.Size(800, 600)));
+
+            var serializer = new XmlSerializer(typeof(BoundingBox));
+            var text = new StringWriter();
+            serializer.Serialize(text, box);
+            var read = (BoundingBox)serializer.Deserialize(new StringReader(text.ToString()));
+            Assert.Equal(box, read);
+        }
+
+        [Fact]
+        public void ContoursBecomeTheRingAroundTheSeedWithItsHoles()
+        {
+            var contours = new ArrayList
+            {
+                Square(20, 20, 30, 30),
+                Square(-10, -10, 10, 10),
+                Square(4, 4, 6, 6),
+            };
+            var rings = GeoProcessor.ConvertToPolygon(contours, 0, 0, 0);
+            Assert.Equal(2, rings.Length);
+            Assert.Contains(rings[0], p => p.Latitude == -10 && p.Longitude == -10);
+            Assert.Contains(rings[1], p => p.Latitude == 4 && p.Longitude == 6);
+            Assert.All(rings, r => Assert.True(GeoProcessor.IsCoordinateListClosed(r)));
+            Assert.DoesNotContain(rings.SelectMany(r => r), p => p.Latitude == 30);
+        }
+
+        [Fact]
+        public void ShapePointListsFollowTheirOutlines()
+        {
+            var circle = VisualizationService.CreateCircle(10);
+            Assert.Equal(20, circle.Count);
+            Assert.All(circle, p => Assert.Equal(10, Math.Sqrt(p.X * p.X + p.Y * p.Y), 6));
+            Assert.Equal(-10, circle[0].Y, 6);
+
+            var arc = VisualizationService.CreateArc(5, 0, 90);
+            Assert.Equal(new System.Windows.Point(0, 0), arc.First());
+            Assert.Equal(new System.Windows.Point(0, 0), arc.Last());
+            Assert.Equal(22, arc.Count);
+
+            var sliver = VisualizationService.CreateArc(5, 45, 45);
+            Assert.Equal(3, sliver.Count);
+        }
+
+        [Fact]
+        public void VersionTextMarksTrials()
+        {
+            Assert.Equal("1.01.o Trial", VersionInfo.FullVersion(true));
+            Assert.Equal("1.01.o", VersionInfo.FullVersion(false));
+            Assert.EndsWith(".9670", VersionInfo.MajorMinorBuild);
+        }
+
+        private static ArrayList Square(float left, float bottom, float right, float top)
+        {
+            return new ArrayList { new PointF(left, bottom), new PointF(left, top), new PointF(right, top), new PointF(right, bottom) };
+        }
+    }
+}
