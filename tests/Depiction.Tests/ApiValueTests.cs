@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Depiction.API.Enums;
+using Depiction.API.Rule;
 using Depiction.API.Service;
 using Depiction.API.TypeConverter;
 using Depiction.API.ValueObject;
@@ -98,6 +99,19 @@ namespace Depiction.Tests
 
             var sliver = VisualizationService.CreateArc(5, 45, 45);
             Assert.Equal(3, sliver.Count);
+        }
+
+        [Fact]
+        public void DataTypeRuleAcceptsConvertibleValuesOnly()
+        {
+            var numberRule = new DataTypeValidationRule(typeof(double), "must be a number");
+            Assert.True(numberRule.Validate("12.5").IsValid);
+            var failed = numberRule.Validate("twelve");
+            Assert.False(failed.IsValid);
+            Assert.Equal("must be a number", failed.Message);
+            var distanceRule = new DataTypeValidationRule(typeof(Distance), "must be a distance");
+            Assert.True(distanceRule.Validate("3 ft").IsValid);
+            Assert.False(distanceRule.Validate("3 parsecs").IsValid);
         }
 
         [Fact]

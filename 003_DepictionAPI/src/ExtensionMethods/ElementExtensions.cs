@@ -2,6 +2,7 @@
  * Shortcuts to an element's well-known properties by name.
  */
 using Depiction.API.Interface;
+using Depiction.API.Service;
 using Depiction.API.ValueObject;
 
 namespace Depiction.API.ExtensionMethods
@@ -21,6 +22,27 @@ namespace Depiction.API.ExtensionMethods
         public static string StrokeColor(this IElement element)
         {
             return PropertyValue(element, "StrokeColor") as string;
+        }
+
+        public static string DisplayName(this IElement element)
+        {
+            return PropertyValue(element, "DisplayName") as string;
+        }
+
+        /// <summary>
+        /// Reads a value by path: ".Name" is the element's own property Name. A missing property
+        /// gives defaultValue; a value of another type is converted to T.
+        /// </summary>
+        public static T Query<T>(this IElement element, string path, T defaultValue)
+        {
+            object value = PropertyValue(element, path.TrimStart('.'));
+            if (value == null) return defaultValue;
+            return value is T ? (T)value : (T)DepictionTypeConverter.ChangeType(value, typeof(T));
+        }
+
+        public static T Query<T>(this IElement element, string path)
+        {
+            return Query(element, path, default(T));
         }
 
         private static object PropertyValue(IElement element, string propertyName)
