@@ -16,6 +16,14 @@ using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
+using Point2DList = PointList<DPoint2>;
+using Point2FList = PointList<FPoint2>;
+using Point3DList = PointList<DPoint3>;
+using Point3FList = PointList<FPoint3>;
+using DLine2 = PointList<DPoint2>;
+using FLine2 = PointList<FPoint2>;
+using DLine3 = PointList<DPoint3>;
+using FLine3 = PointList<FPoint3>;
 
 internal partial class Module1
 {
@@ -92,357 +100,110 @@ internal partial class Module1
     internal static int initDepth;
 
     /// <summary>
-    /// The extern declarations from here down to memcpy bind native routines. The managed methods
-    /// below call them directly, so each signature and calling convention has to match its native
-    /// side exactly.
+    /// The routines from here down to memcpy stand in for the native ones the image imported: the
+    /// C runtime's memory and maths calls, the C++ runtime's start-up and std calls, and the VTP
+    /// elevation grid calls, which run on the vtElevationGrid of vtdata.cs.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _getFiberPtrId();
+    public static void wu(string p0, Exception p1) => throw new TypeLoadException(p0, p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void _amsg_exit(int p0);
+    public static void wu(string p0) => throw new TypeLoadException(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void __security_init_cookie();
+    public static void ww(Exception p0, Exception p1) => throw new TypeLoadException("The C++ module failed to load and cleanup failed.", p1 ?? p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void Sleep(uint p0);
+    public static void wx(EventHandler p0) => AppDomain.CurrentDomain.DomainUnload += p0;
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void wu(string p0, Exception p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void wu(string p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void ResetErrorState();
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void ww(Exception p0, Exception p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void wx(EventHandler p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void _cexit();
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void terminate();
+    public static void _cexit() => _exit_callback();
 
     /// <summary>
-    /// With ThisCall the first pointer argument is the object the native member runs on, which is
-    /// why these entries take the target instance first.
+    /// These entries stood for native members, so each takes the target instance first.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe std.locale.facet* wz(std.locale.facet* p0);
+    public static unsafe sbyte* xc(std.Allocator* p0) => p0->_Ptr;
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe std.Allocator* xa(std.Allocator* p0, std.Allocator* p1);
+    public static unsafe void* @new(uint p0) => malloc(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xb(std.Allocator* p0);
+    public static unsafe void delete(void* p0) => free(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe sbyte* xc(std.Allocator* p0);
+    public static unsafe void xd(void* p0) => free(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(uint p0);
+    public static void xe(int p0) => Monitor.Enter(lockit);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* p0);
+    public static void xf(int p0) => Monitor.Exit(lockit);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xd(void* p0);
+    public static void abort() => Environment.FailFast("abort");
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void xe(int p0);
+    public static unsafe void* _encode_pointer(void* p0) => p0;
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void xf(int p0);
+    public static unsafe std.NativeSlotB* xi(std.NativeSlotB* p0, std.NativeSlotB* p1) => p0;
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe std.exception* xg(std.exception* p0, std.exception* p1);
+    public static unsafe void* memset(void* p0, int p1, uint p2) { for (uint i = 0; i < p2; i++) ((byte*) p0)[i] = (byte) p1; return p0; }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xh(std.exception* p0);
+    public static unsafe void* xj(uint p0) => malloc(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void abort();
+    public static unsafe OGR_SRSNode* xl(OGR_SRSNode* p0, sbyte* p1) { *p0 = default(OGR_SRSNode); p0->pszValue = p1; return p0; }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _encode_pointer(void* p0);
+    public static double fabs(double p0) => Math.Abs(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _decode_pointer(void* p0);
+    public static unsafe vtElevationGrid* xs(vtElevationGrid* p0, DRECT* p1, int p2, int p3, [MarshalAs(UnmanagedType.U1)] bool p4, vtProjection* p5) { *p0 = default(vtElevationGrid); p0->Create(p1, p2, p3, p4); return p0; }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _encoded_null();
+    public static unsafe vtElevationGrid* xs(vtElevationGrid* p0) { *p0 = default(vtElevationGrid); return p0; }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+    public static unsafe void xt(vtElevationGrid* p0) => p0->FreeData();
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe std.NativeSlotB* xi(std.NativeSlotB* p0, std.NativeSlotB* p1);
+    public static unsafe void xw(vtElevationGrid* p0) => p0->ComputeHeightExtents();
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* memset(void* p0, int p1, uint p2);
+    /// <summary>
+    /// Builds target over left, top, right, bottom with cols by rows samples, each taking the
+    /// nearest sample of source, and returns target.
+    /// </summary>
+    public static unsafe vtElevationGrid* xx(vtElevationGrid* source, vtElevationGrid* target, double left, double top, double right, double bottom, int* cols, int* rows, [MarshalAs(UnmanagedType.U1)] bool bFloat)
+    {
+        DRECT area;
+        InitRect(&area, left, top, right, bottom);
+        xs(target, &area, *cols, *rows, bFloat, null);
+        for (int row = 0; row < *rows; row++)
+            for (int col = 0; col < *cols; col++)
+                target->SetFValue(col, row, source->GetClosestValue(target->GetEarthLocation(col, row)));
+        return target;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* xj(uint p0);
+    public static unsafe void yd(vtElevationGrid* p0, int p1, int p2, float p3) => p0->SetFValue(p1, p2, p3);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe sbyte* xk(std.exception* p0);
+    public static unsafe float yf(vtElevationGrid* p0, DPoint2* p1) => p0->GetClosestValue(*p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe OGR_SRSNode* xl(OGR_SRSNode* p0, sbyte* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern double fabs(double p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int fclose(_iobuf* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe vtProjection* ut(vtProjection* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xm(vtProjection* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// Puts the four corners in line: lower left, upper left, upper right, lower right. The grids
+    /// here are geographic, so bGeo gives the same corners.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool xn(vtProjection* p0, vtProjection* p1);
+    public static unsafe bool yh(vtElevationGrid* grid, DLine2* line, [MarshalAs(UnmanagedType.U1)] bool bGeo)
+    {
+        DRECT* e = &grid->m_EarthExtents;
+        va((Point2DList*) line, 4);
+        vc((Point2DList*) line, 0, new DPoint2(e->left, e->bottom));
+        vc((Point2DList*) line, 1, new DPoint2(e->left, e->top));
+        vc((Point2DList*) line, 2, new DPoint2(e->right, e->top));
+        vc((Point2DList*) line, 3, new DPoint2(e->right, e->bottom));
+        return true;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int xo(vtProjection* p0, int p1);
+    public static unsafe void yi(vtElevationGrid* p0, float p1) => p0->FillWithSingleValue(p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int xp(vtProjection* p0);
+    public static double acos(double p0) => Math.Acos(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int xq(vtProjection* p0, int p1);
+    /// <summary>
+    /// Builds an empty reference; the one caller passes no text to import.
+    /// </summary>
+    public static unsafe OGRSpatialReference* yj(OGRSpatialReference* p0, sbyte* p1) { *p0 = default(OGRSpatialReference); p0->nRefCount = 1; p0->dfToMeter = 1.0; p0->dfToDegrees = 1.0; return p0; }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool xr(vtProjection* p0, sbyte* p1, sbyte* p2);
+    public static unsafe void* malloc(uint p0) => (void*) Marshal.AllocHGlobal((IntPtr) p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe vtElevationGrid* xs(vtElevationGrid* p0, DRECT* p1, int p2, int p3, [MarshalAs(UnmanagedType.U1)] bool p4, vtProjection* p5);
+    public static unsafe void free(void* p0) => Marshal.FreeHGlobal((IntPtr) p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe vtElevationGrid* xs(vtElevationGrid* p0);
+    public static double cos(double p0) => Math.Cos(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xt(vtElevationGrid* p0);
+    public static double sqrt(double p0) => Math.Sqrt(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool xv(vtElevationGrid* p0, vtProjection* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void xw(vtElevationGrid* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe vtElevationGrid* xx(vtElevationGrid* p0, vtElevationGrid* p1, double p2, double p3, double p4, double p5, int* p6, int* p7, [MarshalAs(UnmanagedType.U1)] bool p8);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe DPoint2* xy(vtElevationGrid* p0, DPoint2* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool xz(vtElevationGrid* p0, vtProjection* p1, vtProjection* p2, DPoint2* p3);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool ya(vtElevationGrid* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe DPoint2* yb(vtElevationGrid* p0, DPoint2* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool yc(vtElevationGrid* p0, sbyte* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void yd(vtElevationGrid* p0, int p1, int p2, float p3);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void ye(vtElevationGrid* p0, int p1, int p2, short p3);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe float yf(vtElevationGrid* p0, DPoint2* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe float yg(vtElevationGrid* p0, DPoint2* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool yh(vtElevationGrid* p0, DLine2* p1, [MarshalAs(UnmanagedType.U1)] bool p2);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void yi(vtElevationGrid* p0, float p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern double acos(double p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern int _purecall();
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe _iobuf* vtFileOpen(sbyte* p0, sbyte* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe OGRSpatialReference* yj(OGRSpatialReference* p0, sbyte* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe OGRSpatialReference* yj(OGRSpatialReference* p0, OGRSpatialReference* p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void yk(OGRSpatialReference* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int yl(OGRSpatialReference* p0, sbyte** p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe sbyte* fgets(sbyte* p0, int p1, _iobuf* p2);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    [return: MarshalAs(UnmanagedType.U1)]
-    public static extern unsafe bool ym(vtHeightFieldGrid3d* p0, FPoint3* p1, FPoint3* p2, DPoint2 p3, float p4);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void yn(vtHeightFieldGrid3d* p0, int* p1, int* p2);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* malloc(uint p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void free(void* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern double cos(double p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern double sqrt(double p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", EntryPoint="", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
+    public static unsafe void* memcpy(void* p0, void* p1, uint p2) { Buffer.MemoryCopy(p1, p0, p2, p2); return p0; }
 
     /// <summary>
     /// The reason counts as set for any value other than uint.MaxValue, which marks it unset.
@@ -779,14 +540,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Creates a normal handle with a null target and stores its value as a 4-byte int in the first
-    /// word of the block. The free, set and get helpers all read it back from that same word.
+    /// Creates a normal handle with a null target and stores its value in the first word of the
+    /// block. The free, set and get helpers all read it back from that same word.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe NativeHandleRef* AllocGCHandle(NativeHandleRef* handle)
     {
         IntPtr intPtr = (IntPtr) GCHandle.Alloc(null);
-        *(int*) handle = (int) intPtr.ToPointer();
+        handle->handle = intPtr;
         return handle;
     }
 
@@ -797,10 +558,10 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void FreeGCHandle(NativeHandleRef* handle)
     {
-        IntPtr intPtr = new IntPtr(*(int*) handle);
+        IntPtr intPtr = handle->handle;
         GCHandle gCHandle = (GCHandle) intPtr;
         gCHandle.Free();
-        *(int*) handle = 0;
+        handle->handle = IntPtr.Zero;
     }
 
     /// <summary>
@@ -810,7 +571,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe NativeHandleRef* SetGCHandleTarget(NativeHandleRef* handle, string text)
     {
-        IntPtr intPtr = new IntPtr(*(int*) handle);
+        IntPtr intPtr = handle->handle;
         GCHandle gCHandle = (GCHandle) intPtr;
         gCHandle.Target = text;
         return handle;
@@ -822,7 +583,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe string GetGCHandleTarget(NativeHandleRef* handle)
     {
-        IntPtr intPtr = new IntPtr(*(int*) handle);
+        IntPtr intPtr = handle->handle;
         GCHandle gCHandle = (GCHandle) intPtr;
         return (string) gCHandle.Target;
     }
@@ -834,17 +595,17 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both what-accessors pass the object embedded at byte offset 12 of the error to xc and return
+    /// Both what-accessors pass the string embedded in the error to xc and return
     /// its sbyte* result unchanged.
     /// </summary>
     internal static unsafe sbyte* GetLogicErrorWhat(std.logic_error* error)
     {
-        return xc((std.Allocator*) ((byte*) error + 12));
+        return xc(&error->_Str);
     }
 
     internal static unsafe sbyte* GetRuntimeErrorWhat(std.runtime_error* error)
     {
-        return xc((std.Allocator*) ((byte*) error + 12));
+        return xc(&error->_Str);
     }
 
     /// <summary>
@@ -860,13 +621,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This node layout is shared with RegisterFacet and _Fac_tidy_m: the next-node pointer fills
-    /// the first 4 bytes and the facet pointer the next 4.
+    /// This node layout is shared with RegisterFacet and _Fac_tidy_m: the next-node pointer, then
+    /// the facet pointer.
     /// </summary>
     internal static unsafe std._Fac_node* InitFacetNode(std._Fac_node* node, std._Fac_node* _Nextarg, std.locale.facet* _Facptrarg)
     {
-        *(int*) node = (int) _Nextarg;
-        *(int*) ((byte*) node + 4) = (int) _Facptrarg;
+        node->_Next = _Nextarg;
+        node->_Facptr = _Facptrarg;
         return node;
     }
 
@@ -896,7 +657,7 @@ internal partial class Module1
                 std._Fac_node* ptr = im;
                 // The next pointer is read out of the node before DestroyFacetNode deletes it,
                 // which is why the advance comes first.
-                im = (std._Fac_node*) *(int*) im;
+                im = im->_Next;
                 DestroyFacetNode(ptr, 1u);
             }
         }
@@ -935,16 +696,16 @@ internal partial class Module1
         {
             _AtModuleExit_m(&_Fac_tidy_m);
         }
-        // 8 bytes hold the two 4-byte slots, the next pointer and the facet pointer.
-        std._Fac_node* ptr = (std._Fac_node*) @new(8u);
+        // The node holds two pointers, the next pointer and the facet pointer.
+        std._Fac_node* ptr = (std._Fac_node*) @new((uint) sizeof(std._Fac_node));
         std._Fac_node* ptr2;
         bool constructed = false;
         try
         {
             if (ptr != null)
             {
-                *(int*) ((byte*) ptr + 0) = (int) im;
-                *(int*) ((byte*) ptr + 4) = (int) facet;
+                ptr->_Next = im;
+                ptr->_Facptr = facet;
                 ptr2 = ptr;
             }
             else
@@ -1173,17 +934,16 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Width is the int at byte 12 of the grid and height the int at byte 16. Contour uses them as
-    /// the x and y cell counts.
+    /// Width is the grid's nx and height its ny. Contour uses them as the x and y cell counts.
     /// </summary>
     internal static unsafe int GetSurfaceWidth(SurfaceGrid* grid)
     {
-        return *(int*) ((byte*) grid + 12);
+        return grid->nx;
     }
 
     internal static unsafe int GetSurfaceHeight(SurfaceGrid* grid)
     {
-        return *(int*) ((byte*) grid + 16);
+        return grid->ny;
     }
 
     /// <summary>
@@ -1776,12 +1536,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Returns 1 when the int at byte 12, the same value GetNodeChildCount returns, is 0.
+    /// Returns 1 when the child count, the same value GetNodeChildCount returns, is 0.
     /// </summary>
     internal static unsafe int IsNodeRoot(OGR_SRSNode* node)
     {
         int num;
-        if (*(int*) ((byte*) node + 12) == 0)
+        if (node->nChildren == 0)
         {
             num = 1;
         }
@@ -1795,7 +1555,7 @@ internal partial class Module1
 
     internal static unsafe int GetNodeChildCount(OGR_SRSNode* node)
     {
-        return *(int*) ((byte*) node + 12);
+        return node->nChildren;
     }
 
     /// <summary>
@@ -1803,7 +1563,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* GetNodeValue(OGR_SRSNode* node)
     {
-        return (sbyte*) *(int*) node;
+        return node->pszValue;
     }
 
     /// <summary>
@@ -1815,25 +1575,25 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Returns the int stored at byte 36 of the reference.
+    /// Returns the reference count of the reference.
     /// </summary>
     internal static unsafe int GetSpatialRefNodeCount(OGRSpatialReference* reference)
     {
-        return *(int*) ((byte*) reference + 36);
+        return reference->nRefCount;
     }
 
     /// <summary>
-    /// GetSpatialRefRoot and GetSpatialRefRootNode read the same pointer at byte 32 and can be used
+    /// GetSpatialRefRoot and GetSpatialRefRootNode read the same root pointer and can be used
     /// interchangeably.
     /// </summary>
     internal static unsafe OGR_SRSNode* GetSpatialRefRoot(OGRSpatialReference* reference)
     {
-        return (OGR_SRSNode*) *(int*) ((byte*) reference + 32);
+        return reference->poRoot;
     }
 
     internal static unsafe OGR_SRSNode* GetSpatialRefRootNode(OGRSpatialReference* reference)
     {
-        return (OGR_SRSNode*) *(int*) ((byte*) reference + 32);
+        return reference->poRoot;
     }
 
     /// <summary>
@@ -1867,34 +1627,34 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Any nonzero byte at offset 144 is read as true.
+    /// Reads the grid's float-mode flag.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsElevationGridProjected(vtElevationGrid* grid)
     {
-        bool result = *((byte*) grid + 144) != 0;
+        bool result = grid->m_bFloatMode;
         return result;
     }
 
     /// <summary>
-    /// Returns the address of a projection embedded at byte 232 inside the grid rather than a
+    /// Returns the address of the projection embedded inside the grid rather than a
     /// pointer read from it. The result stays valid only as long as the grid itself.
     /// </summary>
     internal static unsafe vtProjection* GetElevationGridProjection(vtElevationGrid* grid)
     {
-        vtProjection* result = (vtProjection*) ((byte*) grid + 232);
+        vtProjection* result = &grid->m_proj;
         return result;
     }
 
     /// <summary>
-    /// Returns false only when both ints, at bytes 148 and 152, are zero; either one being nonzero
+    /// Returns false only when both data pointers, short and float, are null; either one being set
     /// counts.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool HasElevationGridData(vtElevationGrid* grid)
     {
         int num;
-        if (*(int*) ((byte*) grid + 148) == 0 && *(int*) ((byte*) grid + 152) == 0)
+        if (grid->m_pData == null && grid->m_pFData == null)
         {
             num = 0;
         }
@@ -1907,13 +1667,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Each of the three pointer slots at bytes 0, 4 and 8 is passed to xd.
+    /// Each of the three arrays, heights and x and y positions, is passed to xd.
     /// </summary>
     internal static unsafe void ReleaseSurfaceGridArrays(SurfaceGrid* grid)
     {
-        xd((void*) *(int*) grid);
-        xd((void*) *(int*) ((byte*) grid + 4));
-        xd((void*) *(int*) ((byte*) grid + 8));
+        xd(grid->zgrid);
+        xd(grid->xvect);
+        xd(grid->yvect);
     }
 
     /// <summary>
@@ -1937,12 +1697,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// All four point lists share one header: count at byte 4, capacity at byte 8 and data pointer
-    /// at byte 12. Only the element size differs, and here it is 16 bytes for DPoint2.
+    /// All four point lists share one header: count, capacity and data pointer. Only the element
+    /// size differs, and here it is 16 bytes for DPoint2.
     /// </summary>
     internal static unsafe uint GetLineCount2D(Point2DList* list)
     {
-        uint result = (uint) (*(int*) ((byte*) list + 4));
+        uint result = (uint) list->m_Size;
         return result;
     }
 
@@ -1952,7 +1712,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe DPoint2* GetPointRef2D(Point2DList* list, uint i)
     {
-        DPoint2* result = (DPoint2*) (*(int*) ((byte*) list + 12) + (int) (i * 16));
+        DPoint2* result = list->m_Data + i;
         return result;
     }
 
@@ -1966,14 +1726,14 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2D(Point2DList* list, uint size)
     {
-        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        int num2 = (int) size - list->m_MaxSize;
         if (num2 >= 0)
         {
             // A zero data pointer means nothing is stored yet, so there is nothing to copy.
-            if (*(int*) ((byte*) list + 12) == 0)
+            if (list->m_Data == null)
             {
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 16);
-                if (*(int*) ((byte*) list + 12) == 0)
+                list->m_Data = (DPoint2*) malloc(size * 16);
+                if (list->m_Data == null)
                 {
                     return false;
                 }
@@ -1986,18 +1746,18 @@ internal partial class Module1
                 {
                     size = 4u;
                 }
-                DPoint2* ptr = (DPoint2*) *(int*) ((byte*) list + 12);
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 16);
+                DPoint2* ptr = list->m_Data;
+                list->m_Data = (DPoint2*) malloc(size * 16);
                 // Only count elements are copied, so slots beyond count hold whatever malloc
                 // returned.
-                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 16));
+                memcpy(list->m_Data, ptr, (uint) (list->m_Size * 16));
                 free(ptr);
-                if (*(int*) ((byte*) list + 12) == 0)
+                if (list->m_Data == null)
                 {
                     return false;
                 }
             }
-            *(int*) ((byte*) list + 8) = (int) size;
+            list->m_MaxSize = (int) size;
         }
         return true;
     }
@@ -2011,13 +1771,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount2F(Point2FList* list)
     {
-        uint result = (uint) (*(int*) ((byte*) list + 4));
+        uint result = (uint) list->m_Size;
         return result;
     }
 
     internal static unsafe FPoint2* GetPointRef2F(Point2FList* list, uint i)
     {
-        FPoint2* result = (FPoint2*) (*(int*) ((byte*) list + 12) + (int) (i * 8));
+        FPoint2* result = list->m_Data + i;
         return result;
     }
 
@@ -2028,13 +1788,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2F(Point2FList* list, uint size)
     {
-        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        int num2 = (int) size - list->m_MaxSize;
         if (num2 >= 0)
         {
-            if (*(int*) ((byte*) list + 12) == 0)
+            if (list->m_Data == null)
             {
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 8);
-                if (*(int*) ((byte*) list + 12) == 0)
+                list->m_Data = (FPoint2*) malloc(size * 8);
+                if (list->m_Data == null)
                 {
                     return false;
                 }
@@ -2045,16 +1805,16 @@ internal partial class Module1
                 {
                     size = 4u;
                 }
-                FPoint2* ptr = (FPoint2*) *(int*) ((byte*) list + 12);
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 8);
-                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 8));
+                FPoint2* ptr = list->m_Data;
+                list->m_Data = (FPoint2*) malloc(size * 8);
+                memcpy(list->m_Data, ptr, (uint) (list->m_Size * 8));
                 free(ptr);
-                if (*(int*) ((byte*) list + 12) == 0)
+                if (list->m_Data == null)
                 {
                     return false;
                 }
             }
-            *(int*) ((byte*) list + 8) = (int) size;
+            list->m_MaxSize = (int) size;
         }
         return true;
     }
@@ -2068,13 +1828,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount3D(Point3DList* list)
     {
-        uint result = (uint) (*(int*) ((byte*) list + 4));
+        uint result = (uint) list->m_Size;
         return result;
     }
 
     internal static unsafe DPoint3* GetPointRef3D(Point3DList* list, uint i)
     {
-        DPoint3* result = (DPoint3*) (*(int*) ((byte*) list + 12) + (int) (i * 24));
+        DPoint3* result = list->m_Data + i;
         return result;
     }
 
@@ -2085,13 +1845,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3D(Point3DList* list, uint size)
     {
-        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        int num2 = (int) size - list->m_MaxSize;
         if (num2 >= 0)
         {
-            if (*(int*) ((byte*) list + 12) == 0)
+            if (list->m_Data == null)
             {
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 24);
-                if (*(int*) ((byte*) list + 12) == 0)
+                list->m_Data = (DPoint3*) malloc(size * 24);
+                if (list->m_Data == null)
                 {
                     return false;
                 }
@@ -2102,16 +1862,16 @@ internal partial class Module1
                 {
                     size = 4u;
                 }
-                DPoint3* ptr = (DPoint3*) *(int*) ((byte*) list + 12);
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 24);
-                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 24));
+                DPoint3* ptr = list->m_Data;
+                list->m_Data = (DPoint3*) malloc(size * 24);
+                memcpy(list->m_Data, ptr, (uint) (list->m_Size * 24));
                 free(ptr);
-                if (*(int*) ((byte*) list + 12) == 0)
+                if (list->m_Data == null)
                 {
                     return false;
                 }
             }
-            *(int*) ((byte*) list + 8) = (int) size;
+            list->m_MaxSize = (int) size;
         }
         return true;
     }
@@ -2125,13 +1885,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount3F(Point3FList* list)
     {
-        uint result = (uint) (*(int*) ((byte*) list + 4));
+        uint result = (uint) list->m_Size;
         return result;
     }
 
     internal static unsafe FPoint3* GetPointRef3F(Point3FList* list, uint i)
     {
-        FPoint3* result = (FPoint3*) (*(int*) ((byte*) list + 12) + (int) (i * 12));
+        FPoint3* result = list->m_Data + i;
         return result;
     }
 
@@ -2141,13 +1901,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3F(Point3FList* list, uint size)
     {
-        int num2 = (int) size - *(int*) ((byte*) list + 8);
+        int num2 = (int) size - list->m_MaxSize;
         if (num2 >= 0)
         {
-            if (*(int*) ((byte*) list + 12) == 0)
+            if (list->m_Data == null)
             {
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 12);
-                if (*(int*) ((byte*) list + 12) == 0)
+                list->m_Data = (FPoint3*) malloc(size * 12);
+                if (list->m_Data == null)
                 {
                     return false;
                 }
@@ -2158,16 +1918,16 @@ internal partial class Module1
                 {
                     size = 4u;
                 }
-                FPoint3* ptr = (FPoint3*) *(int*) ((byte*) list + 12);
-                *(int*) ((byte*) list + 12) = (int) malloc(size * 12);
-                memcpy((void*) *(int*) ((byte*) list + 12), ptr, (uint) (*(int*) ((byte*) list + 4) * 12));
+                FPoint3* ptr = list->m_Data;
+                list->m_Data = (FPoint3*) malloc(size * 12);
+                memcpy(list->m_Data, ptr, (uint) (list->m_Size * 12));
                 free(ptr);
-                if (*(int*) ((byte*) list + 12) == 0)
+                if (list->m_Data == null)
                 {
                     return false;
                 }
             }
-            *(int*) ((byte*) list + 8) = (int) size;
+            list->m_MaxSize = (int) size;
         }
         return true;
     }
@@ -2177,23 +1937,23 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Layout: entry array pointer at byte 0, iSize at 4, nx at 8, ny at 12, cell array pointer at
-    /// 16, cell count at 20, and two ints at 24 and 28 set to -1 and 0. With iSize 0 no arrays are
-    /// made, both pointers stay 0 and the cell count at 20 is not written. Example: iSize 100, nx
+    /// Layout: entry array pointer, iSize, nx, ny, cell array pointer, cell count, and two ints set
+    /// to -1 and 0. With iSize 0 no arrays are
+    /// made, both pointers stay null and the cell count is not written. Example: iSize 100, nx
     /// 4, ny 5 requests 800 bytes of 8-byte entries and 20 cells of 4 bytes.
     /// </summary>
     internal static unsafe GridXType* InitGridIndex(GridXType* index, int iSize, int nx, int ny)
     {
-        *(int*) ((byte*) index + 8) = nx;
-        *(int*) ((byte*) index + 12) = ny;
-        *(int*) ((byte*) index + 4) = iSize;
-        *(int*) ((byte*) index + 28) = 0;
-        *(int*) index = 0;
-        *(int*) ((byte*) index + 16) = 0;
-        *(int*) ((byte*) index + 24) = -1;
-        if (*(int*) ((byte*) index + 4) != 0)
+        index->nx = nx;
+        index->ny = ny;
+        index->iSize = iSize;
+        index->found = 0;
+        index->entries = null;
+        index->cells = null;
+        index->lastCell = -1;
+        if (index->iSize != 0)
         {
-            uint b = (uint) (*(int*) ((byte*) index + 4));
+            uint b = (uint) (index->iSize);
             GridXType.LocateStructure* ptr;
             // 536870911 is the largest count whose size in bytes, times 8, still fits in a uint.
             // Larger counts request uint.MaxValue bytes rather than a wrapped, too-small size.
@@ -2205,9 +1965,9 @@ internal partial class Module1
             {
                 ptr = (GridXType.LocateStructure*) @new(uint.MaxValue);
             }
-            *(int*) index = (int) ptr;
-            *(int*) ((byte*) index + 20) = *(int*) ((byte*) index + 8) * *(int*) ((byte*) index + 12);
-            b = (uint) (*(int*) ((byte*) index + 20));
+            index->entries = ptr;
+            index->cellCount = index->nx * index->ny;
+            b = (uint) (index->cellCount);
             int* ptr2;
             // Same guard for 4-byte ints, where 1073741823 times 4 still fits in a uint.
             if (b <= 1073741823)
@@ -2218,7 +1978,7 @@ internal partial class Module1
             {
                 ptr2 = (int*) @new(uint.MaxValue);
             }
-            *(int*) ((byte*) index + 16) = (int) ptr2;
+            index->cells = ptr2;
         }
         return index;
     }
@@ -2231,26 +1991,26 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ResetGridIndex(GridXType* index, int iSize, int nx, int ny)
     {
-        *(int*) ((byte*) index + 24) = -1;
-        *(int*) ((byte*) index + 28) = 0;
-        if (iSize != *(int*) ((byte*) index + 4) || nx != *(int*) ((byte*) index + 8) || ny != *(int*) ((byte*) index + 12))
+        index->lastCell = -1;
+        index->found = 0;
+        if (iSize != index->iSize || nx != index->nx || ny != index->ny)
         {
-            *(int*) ((byte*) index + 8) = nx;
-            *(int*) ((byte*) index + 12) = ny;
-            if (*(int*) index != 0)
+            index->nx = nx;
+            index->ny = ny;
+            if (index->entries != null)
             {
-                delete((void*) *(int*) index);
+                delete(index->entries);
             }
-            *(int*) index = 0;
-            if (*(int*) ((byte*) index + 16) != 0)
+            index->entries = null;
+            if (index->cells != null)
             {
-                delete((void*) *(int*) ((byte*) index + 16));
+                delete(index->cells);
             }
-            *(int*) ((byte*) index + 16) = 0;
-            *(int*) ((byte*) index + 4) = iSize;
-            if (*(int*) ((byte*) index + 4) != 0)
+            index->cells = null;
+            index->iSize = iSize;
+            if (index->iSize != 0)
             {
-                uint b = (uint) (*(int*) ((byte*) index + 4));
+                uint b = (uint) (index->iSize);
                 GridXType.LocateStructure* ptr;
                 if (b <= 536870911)
                 {
@@ -2260,9 +2020,9 @@ internal partial class Module1
                 {
                     ptr = (GridXType.LocateStructure*) @new(uint.MaxValue);
                 }
-                *(int*) index = (int) ptr;
-                *(int*) ((byte*) index + 20) = *(int*) ((byte*) index + 8) * *(int*) ((byte*) index + 12);
-                b = (uint) (*(int*) ((byte*) index + 20));
+                index->entries = ptr;
+                index->cellCount = index->nx * index->ny;
+                b = (uint) (index->cellCount);
                 int* ptr2;
                 if (b <= 1073741823)
                 {
@@ -2272,7 +2032,7 @@ internal partial class Module1
                 {
                     ptr2 = (int*) @new(uint.MaxValue);
                 }
-                *(int*) ((byte*) index + 16) = (int) ptr2;
+                index->cells = ptr2;
             }
         }
     }

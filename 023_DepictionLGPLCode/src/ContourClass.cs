@@ -41,11 +41,12 @@ namespace Depiction.LGPLCode
                 This code has been optimised for use in a uniform
                 grid and may be incorrect for other configurations.
         */
-        public static IList<List<Point>> Contour(IGridSpatialData Zgrid, float TourValue)
+        public static IList<List<Point>> Contour(IGridSpatialData spatialData, float TourValue)
         {
+            SpatialDataGrid Zgrid = new SpatialDataGrid(spatialData);
             // Size for use in this method with the SwitchClear method.
-            NumberOfX = Zgrid.PixelWidth;
-            NumberOfY = Zgrid.PixelHeight;
+            NumberOfX = spatialData.PixelWidth;
+            NumberOfY = spatialData.PixelHeight;
 
             // Clear the switch memory. Needed in case of multiple calls.
             SwitchClear(NumberOfX, NumberOfY);
@@ -178,6 +179,24 @@ namespace Depiction.LGPLCode
 
         }
 
+        /// <summary>
+        /// Traces the contour that starts between the reference and sub points of a numberOfX by
+        /// numberOfY grid at contourValue, adding its sections to contourList.
+        /// </summary>
+        public static void TraceContour(IContourGrid Zgrid, int numberOfX, int numberOfY, float contourValue,
+            int xReferencePoint, int yReferencePoint, int xSubPoint, int ySubPoint, List<List<Point>> contourList)
+        {
+            NumberOfX = numberOfX;
+            NumberOfY = numberOfY;
+            ContourValue = contourValue;
+            XReferencePoint = xReferencePoint;
+            YReferencePoint = yReferencePoint;
+            XSubPoint = xSubPoint;
+            YSubPoint = ySubPoint;
+            contourNumber = contourList.Count;
+            TraceContour(Zgrid, contourList);
+        }
+
         /*
         T R A C E   C O N T O U R   */
         /** The second contouring method, following and tracing around
@@ -186,7 +205,7 @@ namespace Depiction.LGPLCode
             of the contour material from a border, or the reintrance of
             a trace to somewhere it has already been.
         */
-        private static void TraceContour(IGridSpatialData Zgrid, List<List<Point>> contourList)
+        private static void TraceContour(IContourGrid Zgrid, List<List<Point>> contourList)
         {
             // If contour material is found this routine will attempt to
             // trace it round. It does this by walking the isolines until
@@ -243,7 +262,7 @@ namespace Depiction.LGPLCode
                 // Check we have not been here before - only required in corners.
                 if (adjacentCellOffset == 5)
                 {
-                    if (SwitchSet(XTracePoint, YTracePoint))
+                    if (Zgrid.SwitchSet(XTracePoint, YTracePoint))
                     {
                         return;
                     }
@@ -430,13 +449,46 @@ namespace Depiction.LGPLCode
 
                 contourNumber++;
 
-                prevX = prevY = -1.0f;
+                contourList[contourNumber - 1].Add(new Point(PointX, PointY));
+                prevX = PointX;
+                prevY = PointY;
             }
 
             Drawing = true;
 
         }
 
+
+        /// <summary>Reads an IGridSpatialData for the trace, marking cells in this class's switches.</summary>
+        private class SpatialDataGrid : IContourGrid
+        {
+            private readonly IGridSpatialData data;
+
+            public SpatialDataGrid(IGridSpatialData data)
+            {
+                this.data = data;
+            }
+
+            public float GetValueAtColumnRow(int column, int row)
+            {
+                return data.GetValueAtColumnRow(column, row);
+            }
+
+            public float x(int xVal)
+            {
+                return data.x(xVal);
+            }
+
+            public float y(int yVal)
+            {
+                return data.y(yVal);
+            }
+
+            public bool SwitchSet(int column, int row)
+            {
+                return ContourClass.SwitchSet(column, row);
+            }
+        }
 
         /** Bit used to mark a switch */
         private static byte

@@ -73,8 +73,9 @@ public partial class Coverage : IDisposable {
 	unsafe DRECT* m_boundingRectGeo;
 	/// <summary>
 	/// Scans every column, and every row within it, keeping the highest and lowest heights. Cells
-	/// holding 10000 or -32768 are skipped. The starting values 32767 and -32768 are replaced by
-	/// the first cell that is kept; if no cell is kept they stay as they are.
+	/// holding 10000, -32768 or the terrain's no-data -32767 are skipped. The starting values 32767
+	/// and -32768 are replaced by the first cell that is kept; if no cell is kept they stay as they
+	/// are.
 	/// </summary>
 	unsafe void GetCurrentCornersAndHeightExtents() {
 		Module1.xw(m_pGrid);
@@ -88,7 +89,7 @@ public partial class Coverage : IDisposable {
 		for (col = 0; col < *this.m_imageWidth; col++) {
 			for (row = 0; row < *this.m_imageHeight; row++) {
 				elev = GetElevationFromGridCoordinates(col, row);
-				if (elev != 10000.0 && elev != -32768.0) {
+				if (elev != 10000.0 && elev != -32768.0 && elev != -32767.0) {
 					if (elev > *this.m_maxHeight) {
 						*this.m_maxHeight = elev;
 					}
@@ -232,6 +233,7 @@ public partial class Coverage : IDisposable {
 	unsafe public bool SetElevationValue(int col, int row, float value) {
 		bool flag;
 		Module1.yd(m_pGrid, col, row, value);
+		needRefreshing = true;
 		flag = true;
 		return flag;
 	}
@@ -240,8 +242,9 @@ public partial class Coverage : IDisposable {
 		float elev;
 		bool flag;
 		elev = GetElevationFromGridCoordinates(col, row);
-		if (elev != 10000.0 && elev != -32768.0) {
+		if (elev != 10000.0 && elev != -32768.0 && elev != -32767.0) {
 			Module1.yd(m_pGrid, col, row, (float)(value + elev));
+			needRefreshing = true;
 		}
 		flag = true;
 		return flag;

@@ -1,0 +1,21 @@
+/*
+ * DradaVex's own Module1: the VTP elevation grid calls TerrainLayer makes, run on the
+ * vtElevationGrid of vtdata.cs, and the C runtime's malloc and free on the process heap.
+ */
+using System;
+using System.Runtime.InteropServices;
+
+internal class Module1
+{
+    internal static unsafe void agz(vtElevationGrid* grid) => grid->ComputeHeightExtents();
+
+    internal static unsafe void agy(vtElevationGrid* grid, float fScale, bool bDirect, bool bRecomputeExtents) => grid->Scale(fScale, bDirect, bRecomputeExtents);
+
+    internal static unsafe void ahc(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
+
+    internal static unsafe bool xx(vtElevationGrid* grid) => grid->m_bFloatMode;
+
+    internal static unsafe void* malloc(uint size) => (void*) Marshal.AllocHGlobal((IntPtr) size);
+
+    internal static unsafe void free(void* block) => Marshal.FreeHGlobal((IntPtr) block);
+}
