@@ -65,8 +65,8 @@ internal partial class Module1
     internal static d.Progress.State progressStateGb;
 
     /// <summary>
-    /// Capacity of the app-domain exit list in entries. _initatexit_app_domain sets it to 32 for a
-    /// 128-byte block.
+    /// Capacity of the app-domain exit list in entries. _initatexit_app_domain sets it to 32, one
+    /// function pointer each.
     /// </summary>
     [FixedAddressValueType]
     internal static unsafe uint __exit_list_size_app_domain;
@@ -875,9 +875,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Needs the handle object first. It then reserves 128 bytes, stores the encoded start in both
-    /// kb and kc (begin equal to end means an empty list), and records 32 entries, which is 4 bytes
-    /// per function pointer. Returns 1 on success. Returns 0 when no handle object exists, leaving
+    /// Needs the handle object first. It then reserves room for 32 function pointers, stores the
+    /// encoded start in both kb and kc (begin equal to end means an empty list), and records 32
+    /// entries. Returns 1 on success. Returns 0 when no handle object exists, leaving
     /// kb, kc and ka untouched.
     /// </summary>
     [DebuggerStepThrough]
@@ -887,7 +887,7 @@ internal partial class Module1
         int result = 0;
         if (EnsureAndCheckHandle() == flag)
         {
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(delegate*<void>));
             kb = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
             kc = kb;
             ka = 32u;
@@ -906,7 +906,7 @@ internal partial class Module1
         bool flag = true;
         if (EnsureAndCheckHandle() == flag)
         {
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(delegate*<void>));
             __onexitbegin_app_domain = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;
