@@ -8,6 +8,7 @@ namespace Depiction.API
         DML = 0,
         OGR = 1,
         CSV = 2,
-        EMAIL = 3
+        EMAIL = 3,
+        None = 4
     }
 }

@@ -5,7 +5,6 @@ using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using System.IO;
 using System.Windows.Threading;
-using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Depiction.Core.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.UI.Core;
@@ -157,7 +156,7 @@ namespace Depiction.Core
 		/// </summary>
 		public void CacheWarp(string tileKey, LatitudeLongitude topLeft, LatitudeLongitude bottomRight)
 		{
-			using (var fileStream = File.Create(TileCacheDirectory + "\\" + tileKey + ".wrp"))
+			using (var fileStream = File.Create(PathToTileFile(tileKey + ".wrp")))
 			using (var writer = new BinaryWriter(fileStream))
 			{
 				writer.Write(WarpFileHeader);

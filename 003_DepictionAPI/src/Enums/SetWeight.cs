@@ -1,5 +1,6 @@
 /*
- * Weight levels from Add to User, each pinned to an explicit value.
+ * Weight levels from Add to User, each pinned to an explicit value, then the weights of prototypes,
+ * interactions, behaviours and the program's own fixed values.
  */
 namespace Depiction.API.Enums
 {
@@ -9,6 +10,16 @@ namespace Depiction.API.Enums
         Low = 1,
         Medium = 2,
         High = 3,
-        User = 4
+        User = 4,
+        /// <summary>Values a prototype (element definition) gives.</summary>
+        Prototype,
+        /// <summary>Values an interaction writes back.</summary>
+        Interaction,
+        /// <summary>Values a behaviour writes back.</summary>
+        Behavior,
+        NextStrongest,
+        StronglyPreferred,
+        /// <summary>Values the program fixes, such as the name of a generated element.</summary>
+        Unmodifiable
     }
 }

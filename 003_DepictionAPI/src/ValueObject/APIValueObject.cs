@@ -52,6 +52,7 @@ namespace Depiction.API.ValueObject
     {
         File,
         EmbeddedResource,
+        Story,
     }
     public delegate void MeasurementSystemChangedEvent(object obj);
 }

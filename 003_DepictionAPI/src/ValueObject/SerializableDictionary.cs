@@ -12,6 +12,11 @@ namespace Depiction.API.ValueObject
 
         public SerializableDictionary(IDictionary<TKey, TValue> contents) : base(contents) {}
 
+        public SerializableDictionary(IEnumerable<KeyValuePair<TKey, TValue>> contents)
+        {
+            foreach (var pair in contents) Add(pair.Key, pair.Value);
+        }
+
         protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 }

@@ -11,7 +11,6 @@ using System.Xml.Schema;
 using System.Xml;
 using Depiction.Core.Utility;
 using Depiction.API;
-using Depiction.API.MappingObjects;
 
 namespace Depiction.Core.Entity
 {

@@ -53,14 +53,14 @@ namespace Depiction.Core.NonWPFConverters
                 // This will happen figuring out where the nodes in the AOI are
                 if (pixelConverter == null)
                 {
-                    coordinateList.Add(new Coordinate(p.X, p.Y, 0));
+                    coordinateList.Add(new CoordinateZ(p.X, p.Y, 0));
                 }
                 else
                 {
                     // This will happen when we go to figure out the georss line coordiantes 
                     LatitudeLongitude latLong = pixelConverter.GeoCanvasToWorld(p);
                     pixelConverter.GeoCanvasToWorld(p);
-                    coordinateList.Add(new Coordinate(latLong.Longitude, latLong.Latitude, 0));
+                    coordinateList.Add(new CoordinateZ(latLong.Longitude, latLong.Latitude, 0));
                 }
             }
 
@@ -79,7 +79,7 @@ namespace Depiction.Core.NonWPFConverters
             return pathGeometry;
         }
 
-        private static PathFigure[] PolygonGeometryToFigure(Geometry geometry, IGeoConverter pixelConverter)
+        private static PathFigure[] PolygonGeometryToFigure(NetTopologySuite.Geometries.Geometry geometry, IGeoConverter pixelConverter)
         {
             Polygon polygon = geometry as Polygon;
             if (polygon == null) return null;
@@ -144,7 +144,7 @@ namespace Depiction.Core.NonWPFConverters
             StreamGeometry streamGeometry = new StreamGeometry();
             StreamGeometryContext sc = streamGeometry.Open();
             MultiPolygon multiPoly = (MultiPolygon)geometry.Geometry;
-            Geometry[] polys = multiPoly.Geometries;
+            NetTopologySuite.Geometries.Geometry[] polys = multiPoly.Geometries;
             List<Point> pointList = new List<Point>();
             bool first;
             foreach (Polygon p in polys)

@@ -58,7 +58,7 @@ namespace Depiction.Core.Service
         /// </summary>
         public string UserInstalledAddinPipelinePath
         {
-            get { return EnsurePath(Path.Combine(AddinPipelinePath, @"Addins\UserInstalledAddins")); }
+            get { return EnsurePath(Path.Combine(AddinPipelinePath, Path.Combine("Addins", "UserInstalledAddins"))); }
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using Depiction.API.AbstractObjects;
 using Depiction.API.Interface;
 
 namespace Depiction.Core.Service

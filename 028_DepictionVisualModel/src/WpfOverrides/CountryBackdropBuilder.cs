@@ -54,7 +54,7 @@ namespace Depiction.VisualModel.WpfOverrides
 
                     Response resp = new Response();
 
-                    string data = provider.RequestGMLFileData(fileInfo.FullName, ref resp);
+                    string data = provider.RequestGMLFileData(fileInfo.FullName, out resp);
 
                     if (!string.IsNullOrEmpty(data))
                     {
