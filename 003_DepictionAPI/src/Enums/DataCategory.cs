@@ -1,5 +1,6 @@
 /*
- * Geometry kinds of data, and None is first, so it is the default value.
+ * Geometry kinds of data, then what an element stands for (label, object, annotation, elevation,
+ * image); None is first, so it is the default value.
  */
 namespace Depiction.API.Enums
 {
@@ -10,5 +11,10 @@ namespace Depiction.API.Enums
         Line,
         Polygon,
         Point,
+        Label,
+        Object,
+        Annotation,
+        Elevation,
+        Image,
     }
 }

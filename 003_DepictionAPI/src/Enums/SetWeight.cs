@@ -13,6 +13,8 @@ namespace Depiction.API.Enums
         User = 4,
         /// <summary>Values a prototype (element definition) gives.</summary>
         Prototype,
+        /// <summary>The first values a gatherer gives a new element.</summary>
+        FirstTime,
         /// <summary>Values an interaction writes back.</summary>
         Interaction,
         /// <summary>Values a behaviour writes back.</summary>

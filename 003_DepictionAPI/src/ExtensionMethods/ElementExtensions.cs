@@ -1,6 +1,8 @@
 /*
  * Shortcuts to an element's well-known properties by name.
  */
+using System.Linq;
+using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
@@ -12,6 +14,19 @@ namespace Depiction.API.ExtensionMethods
         public static LatitudeLongitude Position(this IElement element)
         {
             return PropertyValue(element, "Position") as LatitudeLongitude;
+        }
+
+        /// <summary>
+        /// Moves the element through its Position property; runPostSetActions false moves it
+        /// without running that property's post-set actions (a behaviour snapping an element).
+        /// </summary>
+        public static void SetPosition(this IElement element, LatitudeLongitude position, bool runPostSetActions)
+        {
+            var property = element.GetProperty("Position");
+            if (property == null)
+                element.SetPosition(position);
+            else
+                property.Set(position, runPostSetActions, SetWeight.Behavior);
         }
 
         public static string FillColor(this IElement element)
@@ -43,6 +58,44 @@ namespace Depiction.API.ExtensionMethods
         public static T Query<T>(this IElement element, string path)
         {
             return Query(element, path, default(T));
+        }
+
+        /// <summary>
+        /// The tags (such as "Elevation" or "RoadNetwork") of elements the story must hold before
+        /// this element can be placed, from its "Dependencies" property; null when it has none.
+        /// </summary>
+        public static string[] Dependencies(this IElement element)
+        {
+            var dependencies = PropertyValue(element, "Dependencies") as string;
+            if (string.IsNullOrEmpty(dependencies)) return null;
+            return dependencies.Split(',').Select(d => d.Trim()).Where(d => d.Length > 0).ToArray();
+        }
+
+        public static bool ShowElementPropertiesOnCreate(this IElement element)
+        {
+            return Query(element, ".ShowElementPropertiesOnCreate", false);
+        }
+
+        /// <summary>
+        /// Whether the user may reshape the element's zone of influence on the map.
+        /// </summary>
+        public static bool CanEditZoi(this IElement element)
+        {
+            return Query(element, ".CanEditZoi", false);
+        }
+
+        public static DataCategory GetDataCategory(this IElement element)
+        {
+            return Query(element, ".DataCategory", DataCategory.None);
+        }
+
+        /// <summary>
+        /// Casts an object to the type of the example, so that an anonymous type handed through an
+        /// object (a worker's argument) can be read back.
+        /// </summary>
+        public static T Cast<T>(this object obj, T example)
+        {
+            return (T)obj;
         }
 
         private static object PropertyValue(IElement element, string propertyName)

@@ -285,6 +285,11 @@ namespace Depiction.API.Interface
         /// <param name="visible">True if displayed to user by default</param>
         /// <returns></returns>
         IProperty CreateProperty(string name, string displayName, object value, IValidationRule[] validationRules, Dictionary<string, string[]> postSetActions, bool deletable, bool visible);        
+
+        /// <summary>
+        /// Creates a visible, deletable property with no validation rules or post-set actions.
+        /// </summary>
+        IProperty CreateProperty(string name, string displayName, object value);
     }
 
     /// <summary>

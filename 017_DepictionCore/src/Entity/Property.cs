@@ -43,7 +43,7 @@ namespace Depiction.Core.Entity
         public bool DeleteIfEditZoi { get; set; }
         public bool Deletable { get; private set; }
         public SetWeight SetWeight { get; private set; }
-        public Type PropertyType { get; private set; }
+        public Type PropertyType { get; set; }
         public string Name { get; private set; }
         public string DisplayName { get; set; }
         public int PropertyIndex { get; set; }

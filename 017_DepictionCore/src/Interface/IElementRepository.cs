@@ -17,6 +17,7 @@ namespace Depiction.Core.Interface
         void AddElementList(List<IElement> elements, string sourceName, SourceType sourceType, bool autoAdd);
         void Add(IElement element, string sourceName, SourceType sourceType);
         void Add(IElement element, string sourceName, SourceType sourceType, bool autoAdd);
+        void DeleteElement(IElement element);
         List<IElement> GetAllElementsAndChildren();
         void Clear();
         void FireCollectionChangedEvent(NotifyCollectionChangedEventArgs args);

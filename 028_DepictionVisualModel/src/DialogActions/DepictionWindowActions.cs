@@ -295,7 +295,7 @@ namespace Depiction.VisualModel.DialogActions
             }
             else
             {
-                CommonData.Story.ResetStory();
+                CommonData.Story.ClearStory();
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.WelcomeUi);
             }
         }
@@ -672,7 +672,7 @@ namespace Depiction.VisualModel.DialogActions
             try
             {
                 canCreate = false;
-                CommonData.Story.ResetStory();
+                CommonData.Story.ClearStory();
                 var addressString = window.depictionLocationEditBox.Text.Trim();
 
                 if (addressString.Equals(string.Empty))

@@ -115,7 +115,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             oldData = DomainAccess.VisualData;
 
             //reset the story before loading the new one
-            CommonData.Story.ResetStory();
+            CommonData.Story.ClearStory();
             StoryPersistence.PercentOfOperationCompleted += 3;
             waitingWindow.BusyProgressBar.Value = StoryPersistence.PercentOfOperationCompleted;
         }
@@ -153,7 +153,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
         private void GoBackToOriginalStateIfLoadFailsIsCancelled()
         {
             VisualAccess.DepictionWindow.SetIntroScreenTo(DepictionMainWindow.IntroScreens.QuickStartScreen);
-            CommonData.Story.ResetStory();
+            CommonData.Story.ClearStory();
             if (VisualAccess.DepictionWindow != null)
             {
                 VisualAccess.DepictionWindow.EnableMainWindowRoot();

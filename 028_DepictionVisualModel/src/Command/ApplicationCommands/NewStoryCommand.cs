@@ -85,7 +85,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                 VisualAccess.VisualElementHolder.NavigationControlActions.ShowControl(false);
             }
 
-            CommonData.Story.ResetStory();
+            CommonData.Story.ClearStory();
             
             DomainAccess.Router = new Router(CommonData.Story.ElementRepository, CommonData.Story.InteractionRuleRepository);
             DomainAccess.Router.BeginAsync();

@@ -1,0 +1,35 @@
+/*
+ * Static access to the domain side of the running program: the main window, the trial state of
+ * the product, the geocoder in use and the usage-log settings from licensing.
+ */
+using System.Windows;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.UI.Core;
+
+namespace Depiction.DomainModel
+{
+    public static class DomainAccess
+    {
+        public static Window DepictionWindow { get; set; }
+
+        public static IGeocoder DepictionGeocoder { get; set; }
+
+        public static bool LogUse { get; set; }
+
+        public static string LogKey { get; set; }
+
+        public static bool IsTrialMode
+        {
+            get { return UIAccess.Product.IsTrialProduct; }
+        }
+
+        /// <summary>
+        /// The product name and its version, as the main window's title shows them.
+        /// </summary>
+        public static string DepictionWithVersion
+        {
+            get { return string.Format("{0} {1}", UIAccess.Product.ProductName, VersionInfo.FullVersion(IsTrialMode)); }
+        }
+    }
+}

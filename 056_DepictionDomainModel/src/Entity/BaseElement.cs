@@ -1,0 +1,505 @@
+/*
+ * An element of a story: a typed node of the element tree with named properties, a position, an
+ * icon, an optional image, a zone of influence, alarms, a label and context-menu commands. Its
+ * action lists (create, click, delete, generate zone of influence) are run by
+ * CommonData.ActionRunner; changes that other elements may react to raise DoInteraction.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Depiction.API;
+using Depiction.API.Entity;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Core;
+using Depiction.Core.Entity;
+using Depiction.Core.Interface;
+using Depiction.UI.Core.Interface;
+
+namespace Depiction.DomainModel.Entity
+{
+    public class BaseElement : IElementInternal
+    {
+        public const string PositionPropertyName = "Position";
+        public const string IconPathPropertyName = "IconPath";
+
+        private readonly List<IProperty> properties = new List<IProperty>();
+        private readonly List<IElement> children = new List<IElement>();
+        private readonly List<string> alarms = new List<string>();
+        private readonly List<IDelegateActionCommand> contextMenuCommands = new List<IDelegateActionCommand>();
+        private IZoneOfInfluence zoneOfInfluence;
+        private ImageObjectMetadata imageMetaData;
+        private Image elementImage;
+        private Visibility visibility = Visibility.Visible;
+        private string labelData;
+        private string elementKey = Guid.NewGuid().ToString();
+        private LatitudeLongitude zonePosition;
+
+        public BaseElement(string elementType)
+        {
+            ElementType = elementType;
+            TypeDisplayName = elementType;
+            ClickActions = new SerializableDictionary<string, string[]>();
+            CreateActions = new SerializableDictionary<string, string[]>();
+            DeleteActions = new SerializableDictionary<string, string[]>();
+            GenerateZoiActions = new SerializableDictionary<string, string[]>();
+            SetZoneOfInfluence(new ZoneOfInfluence(), false);
+        }
+
+        #region Tree
+
+        public IElement[] Children { get { return children.ToArray(); } }
+        public IElement Parent { get; set; }
+        public event Action<IElement> ChildAdded;
+        public event Action<IElement> ChildRemoved;
+
+        public void AddChild(IElement child)
+        {
+            InsertChild(children.Count, child);
+        }
+
+        public void InsertChild(int index, IElement child)
+        {
+            child.Parent = this;
+            children.Insert(Math.Min(Math.Max(index, 0), children.Count), child);
+            if (ChildAdded != null) ChildAdded(child);
+            NotifyPropertyChanged("Children");
+        }
+
+        public void RemoveChild(IElement child)
+        {
+            if (!children.Remove(child)) return;
+            child.Parent = null;
+            if (ChildRemoved != null) ChildRemoved(child);
+            NotifyPropertyChanged("Children");
+        }
+
+        #endregion
+
+        #region Properties
+
+        public IProperty[] Properties { get { return properties.ToArray(); } }
+
+        /// <summary>
+        /// Finds a property by its internal name, whatever its case.
+        /// </summary>
+        public IProperty GetProperty(string propertyName)
+        {
+            return properties.FirstOrDefault(p => string.Equals(p.Name, propertyName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public IProperty GetPropertyByDisplayName(string displayName)
+        {
+            return properties.FirstOrDefault(p => string.Equals(p.DisplayName, displayName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool HasProperty(string propertyName)
+        {
+            return GetProperty(propertyName) != null;
+        }
+
+        public bool AddProperty(IProperty propertyToAdd)
+        {
+            if (propertyToAdd == null || HasProperty(propertyToAdd.Name)) return false;
+            propertyToAdd.Element = this;
+            properties.Add(propertyToAdd);
+            NotifyPropertyChanged(propertyToAdd.Name);
+            return true;
+        }
+
+        public bool RemoveProperty(IProperty propertyToRemove)
+        {
+            if (!properties.Remove(propertyToRemove)) return false;
+            propertyToRemove.Element = null;
+            NotifyPropertyChanged(propertyToRemove.Name);
+            return true;
+        }
+
+        public void SetRequiredProperty(string propertyName, object value, bool visible)
+        {
+            var property = GetProperty(propertyName);
+            if (property != null && property.Set(value, false, property.SetWeight).IsValid)
+            {
+                var settable = property as Property;
+                if (settable != null) settable.Visible = visible;
+                return;
+            }
+            if (property != null) RemoveProperty(property);
+            AddProperty(new Property(propertyName, propertyName, value, null, null, false) { Visible = visible });
+        }
+
+        /// <summary>
+        /// Drops the properties that only describe a generated zone of influence, together with the
+        /// actions that generate it, so that a zone the user draws stays as drawn.
+        /// </summary>
+        public void DeletePropertiesForCustomZoi()
+        {
+            foreach (var property in properties.Where(p => p.DeleteIfEditZoi).ToArray())
+                RemoveProperty(property);
+            GenerateZoiActions.Clear();
+        }
+
+        public bool AddPropertiesOnImport { get; set; }
+
+        #endregion
+
+        #region Identity and text
+
+        public string ElementType { get; set; }
+        public string TypeDisplayName { get; set; }
+        public string ElementKey { get { return elementKey; } }
+
+        public string GetUniqueKey()
+        {
+            return elementKey;
+        }
+
+        private IEnumerable<string> HoverTextLines()
+        {
+            var lines = properties.Where(p => p.IsHoverText && p.Value != null).Select(p => string.Format("{0}: {1}", p.DisplayName, p.Value)).ToList();
+            if (lines.Count == 0)
+            {
+                var displayName = GetProperty("DisplayName");
+                lines.Add(displayName != null && displayName.Value != null ? displayName.Value.ToString() : TypeDisplayName);
+            }
+            return lines.Concat(alarms);
+        }
+
+        public string HoverText { get { return string.Join(Environment.NewLine, HoverTextLines()); } }
+        public string HoverTextOneLine { get { return string.Join(", ", HoverTextLines()); } }
+
+        public void AddAlarm(string alarm)
+        {
+            if (alarms.Contains(alarm)) return;
+            alarms.Add(alarm);
+            NotifyPropertyChanged("HoverText");
+        }
+
+        public void RemoveAlarm(string alarm)
+        {
+            if (alarms.Remove(alarm)) NotifyPropertyChanged("HoverText");
+        }
+
+        public string LabelData
+        {
+            set { labelData = value; NotifyPropertyChanged("LabelData"); }
+        }
+
+        public double LabelWidth { get; private set; }
+        public double LabelHeight { get; private set; }
+
+        public void CreateLabel(string labelData, double labelWidth, double labelHeight)
+        {
+            LabelWidth = labelWidth;
+            LabelHeight = labelHeight;
+            LabelData = labelData;
+        }
+
+        public ILabelElement LabelElement { get; set; }
+
+        #endregion
+
+        #region Position, zone of influence and interactions
+
+        public LatitudeLongitude Position
+        {
+            get
+            {
+                var position = GetProperty(PositionPropertyName);
+                return position == null ? null : position.Value as LatitudeLongitude;
+            }
+        }
+
+        public bool IsGeoLocated
+        {
+            get { return (Position != null && Position.IsValid()) || !zoneOfInfluence.IsEmpty; }
+        }
+
+        /// <summary>
+        /// Moves the element (its zone of influence follows, see ZoneFollowsPosition), runs the
+        /// Position property's post-set actions, then the interactions.
+        /// </summary>
+        public void SetPosition(LatitudeLongitude newPosition)
+        {
+            var position = GetProperty(PositionPropertyName);
+            if (position == null)
+                AddProperty(new Property(PositionPropertyName, PositionPropertyName, newPosition, null, null, false) { Visible = false });
+            else
+                position.Set(newPosition, true, SetWeight.User);
+            UpdateInteractions();
+        }
+
+        /// <summary>
+        /// After the Position property changes, a point zone of influence goes to the new position
+        /// and any other zone moves with the element.
+        /// </summary>
+        private void ZoneFollowsPosition()
+        {
+            var newPosition = Position;
+            if (newPosition == null) return;
+            if (zoneOfInfluence.IsEmpty || zoneOfInfluence.GeometryType == GeometryType.Point)
+                zoneOfInfluence.SetGeometry(DepictionAccess.ZoneOfInfluenceFactory.CreatePointZoneOfInfluence(newPosition).Geometry);
+            else if (zonePosition != null)
+                zoneOfInfluence.Translate(new LatitudeLongitude(newPosition.Latitude - zonePosition.Latitude, newPosition.Longitude - zonePosition.Longitude));
+            zonePosition = newPosition;
+        }
+
+        /// <summary>
+        /// Place on the world canvas, through the pixel converter.
+        /// </summary>
+        public Point PixelLocation
+        {
+            get { return Position == null ? new Point() : CommonData.PixelConverter.WorldToGeoCanvas(Position); }
+            set { SetPosition(CommonData.PixelConverter.GeoCanvasToWorld(value)); }
+        }
+
+        public IZoneOfInfluence ZoneOfInfluence { get { return zoneOfInfluence; } }
+
+        public void SetZoneOfInfluence(ZoneOfInfluence zoi, bool triggerChangedEvent)
+        {
+            if (zoneOfInfluence != null) zoneOfInfluence.ZoneOfInfluenceChanged -= ZoneOfInfluenceChanged;
+            zoneOfInfluence = zoi;
+            zoneOfInfluence.ZoneOfInfluenceChanged += ZoneOfInfluenceChanged;
+            NotifyPropertyChanged("ZoneOfInfluence");
+            if (triggerChangedEvent) UpdateInteractions();
+        }
+
+        private void ZoneOfInfluenceChanged(IZoneOfInfluence zoi)
+        {
+            NotifyPropertyChanged("ZoneOfInfluence");
+        }
+
+        public void ClearZoneOfInfluence()
+        {
+            zoneOfInfluence.SetGeometry((IDepictionSpatialData)null);
+        }
+
+        public bool Intersects(IElement otherElement)
+        {
+            return otherElement != null && zoneOfInfluence.Intersects(otherElement.ZoneOfInfluence);
+        }
+
+        public int NumberIncomingEdgesFired { get; set; }
+
+        /// <summary>
+        /// Raised when the element has changed in a way other elements may react to.
+        /// </summary>
+        public event Action<IElementInternal> DoInteraction;
+
+        public void UpdateInteractions()
+        {
+            if (DoInteraction != null) DoInteraction(this);
+        }
+
+        #endregion
+
+        #region Actions
+
+        public SerializableDictionary<string, string[]> ClickActions { get; set; }
+        public SerializableDictionary<string, string[]> CreateActions { get; set; }
+        public SerializableDictionary<string, string[]> DeleteActions { get; set; }
+        public SerializableDictionary<string, string[]> GenerateZoiActions { get; set; }
+
+        private void RunActions(IEnumerable<KeyValuePair<string, string[]>> actions, bool runInteractionsIfHasChanged)
+        {
+            if (CommonData.ActionRunner != null)
+                CommonData.ActionRunner.RunActions(this, actions, runInteractionsIfHasChanged);
+        }
+
+        public void RunCreateActions(bool b)
+        {
+            RunActions(CreateActions, b);
+        }
+
+        public void GenerateZoiIfApplicable()
+        {
+            if (GenerateZoiActions.Count > 0) RunActions(GenerateZoiActions, false);
+        }
+
+        public void RunClickActions()
+        {
+            RunActions(ClickActions, true);
+        }
+
+        public IEnumerable<IDelegateActionCommand> ContextMenuCommands { get { return contextMenuCommands; } }
+
+        public void AddCommand(string displayName, Func<object, CommandResult> executeAction, object commandData)
+        {
+            contextMenuCommands.Add(new DelegateActionCommand(displayName, executeAction, commandData));
+        }
+
+        public event DeletedEvent OnDeleted;
+
+        public void Delete()
+        {
+            RunActions(DeleteActions, false);
+            if (OnDeleted != null) OnDeleted(this);
+        }
+
+        #endregion
+
+        #region Icon, image and visibility
+
+        public void SetElementIconPath(IconPath iconPath)
+        {
+            SetRequiredProperty(IconPathPropertyName, iconPath.ToString(), false);
+            InvalidateIcon();
+        }
+
+        public void InvalidateIcon()
+        {
+            NotifyPropertyChanged("IconSource");
+            NotifyPropertyChanged("GroupIconSource");
+        }
+
+        /// <summary>
+        /// The icon named by the IconPath property: an application resource ("xaml:"), a bitmap of
+        /// the story ("story:") or a file of the user's icon folder ("file:").
+        /// </summary>
+        public ImageSource IconSource
+        {
+            get
+            {
+                var iconProperty = GetProperty(IconPathPropertyName);
+                var iconPath = IconPath.Parse(iconProperty == null ? null : iconProperty.Value as string);
+                if (!iconPath.IsValid) return null;
+                switch (iconPath.Source)
+                {
+                    case IconPathSource.Story:
+                        return CommonData.Story == null ? null : CommonData.Story.BitmapResources[iconPath.Path] as ImageSource;
+                    case IconPathSource.File:
+                        var file = Path.Combine(DepictionAccess.ApplicationPathService.ImagesDirectoryPath, iconPath.Path);
+                        return File.Exists(file) ? new BitmapImage(new Uri(file)) : null;
+                    default:
+                        return Application.Current == null ? null : Application.Current.TryFindResource(iconPath.Path) as ImageSource;
+                }
+            }
+        }
+
+        public ImageSource GroupIconSource { get { return IconSource; } }
+
+        public Visibility Visibility
+        {
+            get { return visibility; }
+            set { visibility = value; NotifyPropertyChanged("Visibility"); }
+        }
+
+        public ImageObjectMetadata ImageMetaData
+        {
+            get { return imageMetaData; }
+            set { SetImage(value); }
+        }
+
+        public string ImagePath { get { return imageMetaData == null ? null : imageMetaData.ImageFilename; } }
+
+        public Image ElementImage
+        {
+            get
+            {
+                if (elementImage == null && ImagePath != null && File.Exists(ImagePath))
+                    elementImage = new Image { Source = new BitmapImage(new Uri(Path.GetFullPath(ImagePath))), Stretch = Stretch.Fill };
+                return elementImage;
+            }
+        }
+
+        /// <summary>
+        /// Gives the element an image that covers the box between the metadata's corners; the
+        /// element's zone of influence becomes that box.
+        /// </summary>
+        public bool SetImage(ImageObjectMetadata visual)
+        {
+            imageMetaData = visual;
+            elementImage = null;
+            if (visual != null && visual.TopLeft != null && visual.BottomRight != null)
+                zoneOfInfluence.SetGeometry(new DepictionGeometry(visual.TopLeft, visual.BottomRight));
+            NotifyPropertyChanged("ImageMetaData");
+            NotifyPropertyChanged("ElementImage");
+            return visual != null;
+        }
+
+        /// <summary>
+        /// Tells the views that the image file changed in place (after a geo-alignment).
+        /// </summary>
+        public void ImageUpdated()
+        {
+            elementImage = null;
+            NotifyPropertyChanged("ElementImage");
+        }
+
+        #endregion
+
+        #region Copies and change notification
+
+        public event Action<IElementView, string> OnHideElement;
+
+        public void HideElement(IElementView view, string displayerId)
+        {
+            if (OnHideElement != null) OnHideElement(view, displayerId);
+        }
+
+        public IElementInternal Clone()
+        {
+            var copy = new BaseElement(ElementType)
+                           {
+                               TypeDisplayName = TypeDisplayName,
+                               AddPropertiesOnImport = AddPropertiesOnImport,
+                               ClickActions = new SerializableDictionary<string, string[]>(ClickActions),
+                               CreateActions = new SerializableDictionary<string, string[]>(CreateActions),
+                               DeleteActions = new SerializableDictionary<string, string[]>(DeleteActions),
+                               GenerateZoiActions = new SerializableDictionary<string, string[]>(GenerateZoiActions),
+                               imageMetaData = imageMetaData
+                           };
+            foreach (var property in properties)
+                copy.AddProperty(property.Clone());
+            foreach (var child in children.OfType<IElementInternal>())
+                copy.AddChild(child.Clone());
+            copy.SetZoneOfInfluence(new ZoneOfInfluence(zoneOfInfluence.Geometry)
+                                        {
+                                            FillColor = zoneOfInfluence.FillColor,
+                                            StrokeColor = zoneOfInfluence.StrokeColor
+                                        }, false);
+            return copy;
+        }
+
+        /// <summary>
+        /// Joins a loaded element back together: its properties and children point at it again.
+        /// </summary>
+        public void Restore()
+        {
+            foreach (var property in properties)
+                property.Element = this;
+            zonePosition = Position;
+            foreach (var child in children)
+            {
+                child.Parent = this;
+                var internalChild = child as IElementInternal;
+                if (internalChild != null) internalChild.Restore();
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void NotifyPropertyChanged(string propertyName)
+        {
+            var positionChanged = string.Equals(propertyName, PositionPropertyName, StringComparison.OrdinalIgnoreCase);
+            if (positionChanged) ZoneFollowsPosition();
+            if (PropertyChanged == null) return;
+            PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            if (positionChanged) PropertyChanged(this, new PropertyChangedEventArgs("PixelLocation"));
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0} ({1})", HoverTextOneLine, ElementType);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,179 @@
+/*
+ * A story (a depiction): its region, its elements (placed and not yet placed), annotations, the
+ * element types and interaction rules it uses, and the bitmaps and vector icons it draws with. It
+ * is also what add-ins see as the IDepiction.
+ */
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Markup;
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Core.Entity;
+using Depiction.Core.Interface;
+using Depiction.DomainModel.Repository;
+
+namespace Depiction.DomainModel.Entity
+{
+    public class Story : IStory, IDepiction
+    {
+        private readonly ThreadSafeObservableCollection<AnnotationElement> annotations = new ThreadSafeObservableCollection<AnnotationElement>();
+        private readonly ResourceDictionary bitmapResources = new ResourceDictionary();
+        private readonly ResourceDictionary vectorResources = new ResourceDictionary();
+        private IElementRepository elementRepository;
+        private IElementRepository unregisteredElementRepository;
+        private BoundingBox regionExtent;
+        private string currentStoryName;
+        private bool needSaving;
+
+        public Story()
+        {
+            ElementRepository = new ElementRepository();
+            UnregisteredElementRepository = new UnregisteredElementRepository();
+            LoadVectorResources();
+        }
+
+        public string[] RegionCodes { get; private set; }
+
+        public void AddRegionCodes(string[] regionCodes)
+        {
+            RegionCodes = regionCodes;
+        }
+
+        public string CurrentStoryName
+        {
+            get { return currentStoryName; }
+            set { currentStoryName = value; NotifyPropertyChanged("CurrentStoryName"); }
+        }
+
+        public IElementRepository ElementRepository
+        {
+            get { return elementRepository; }
+            set { elementRepository = value; NotifyPropertyChanged("ElementRepository"); }
+        }
+
+        public IElementRepository UnregisteredElementRepository
+        {
+            get { return unregisteredElementRepository; }
+            set { unregisteredElementRepository = value; NotifyPropertyChanged("UnregisteredElementRepository"); }
+        }
+
+        public ThreadSafeObservableCollection<AnnotationElement> Annotations { get { return annotations; } }
+
+        public BoundingBox RegionExtent
+        {
+            get { return regionExtent; }
+            set
+            {
+                regionExtent = value;
+                NotifyPropertyChanged("RegionExtent");
+                NotifyPropertyChanged("HasRegion");
+            }
+        }
+
+        public bool HasRegion { get { return regionExtent != null; } }
+
+        public ResourceDictionary BitmapResources { get { return bitmapResources; } }
+
+        public ResourceDictionary VectorResources { get { return vectorResources; } }
+
+        public bool NeedSaving
+        {
+            get { return needSaving; }
+            set { needSaving = value; NotifyPropertyChanged("NeedSaving"); }
+        }
+
+        /// <summary>
+        /// Loads the vector icons: every resource dictionary (.xaml) in the user's icon folder.
+        /// </summary>
+        public void LoadVectorResources()
+        {
+            var iconFolder = DepictionAccess.ApplicationPathService.ImagesDirectoryPath;
+            foreach (var file in Directory.GetFiles(iconFolder, "*.xaml"))
+                using (var stream = File.OpenRead(file))
+                    vectorResources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(stream));
+        }
+
+        /// <summary>
+        /// Empties the story for a new one: elements, annotations, tags, bitmaps, region and name.
+        /// Element types and vector icons stay.
+        /// </summary>
+        public void ClearStory()
+        {
+            ElementRepository.Clear();
+            UnregisteredElementRepository.Clear();
+            annotations.Clear();
+            bitmapResources.Clear();
+            if (InteractionRuleRepository != null) InteractionRuleRepository.Clear();
+            RegionCodes = null;
+            RegionExtent = null;
+            CurrentStoryName = null;
+            NeedSaving = false;
+        }
+
+        public Tags Tags { get { return ElementRepository.Tags; } }
+
+        public IInteractionRuleRepository InteractionRuleRepository { get; set; }
+
+        public IPrototypeRepository PrototypeRepository { get; set; }
+
+        public void AddElementsToRepositories(ImportedElements importedElements, string sourceName, SourceType sourceType, bool autoAdd)
+        {
+            ElementRepository.AddElementList(importedElements.GeocodedElements, sourceName, sourceType, autoAdd);
+            UnregisteredElementRepository.AddElementList(importedElements.UngeocodedElements, sourceName, sourceType, autoAdd);
+            NeedSaving = true;
+        }
+
+        /// <summary>
+        /// As AddElementsToRepositories, but an element the story already holds (same key) takes
+        /// over the new element's property values and zone of influence instead of being added
+        /// twice.
+        /// </summary>
+        public void AddAndMergeElementsToRepositories(ImportedElements importedElements, string sourceName, SourceType sourceType, bool autoAdd)
+        {
+            var merged = new ImportedElements();
+            merged.GeocodedElements.AddRange(importedElements.GeocodedElements.Where(e => !MergeIntoExisting(ElementRepository, e)));
+            merged.UngeocodedElements.AddRange(importedElements.UngeocodedElements.Where(e => !MergeIntoExisting(UnregisteredElementRepository, e)));
+            AddElementsToRepositories(merged, sourceName, sourceType, autoAdd);
+        }
+
+        private static bool MergeIntoExisting(IElementRepository repository, IElement newElement)
+        {
+            var existing = repository.AllElements.FirstOrDefault(e => e.ElementKey == newElement.ElementKey);
+            if (existing == null) return false;
+            foreach (var property in newElement.Properties)
+            {
+                var existingProperty = existing.GetProperty(property.Name);
+                if (existingProperty == null)
+                    existing.AddProperty(property.Clone());
+                else
+                    existingProperty.Set(property.Value, false, property.SetWeight);
+            }
+            if (newElement.ZoneOfInfluence != null && !newElement.ZoneOfInfluence.IsEmpty)
+                existing.ZoneOfInfluence.SetGeometry(newElement.ZoneOfInfluence.Geometry);
+            existing.UpdateInteractions();
+            return true;
+        }
+
+        public IElement GetFirstElementByTag(string tag)
+        {
+            return Tags.GetFirstElementByTag(tag);
+        }
+
+        public IElement[] GetElementsByType(string elementType)
+        {
+            return ElementRepository.AllElements.Where(e => e.ElementType == elementType).Cast<IElement>().ToArray();
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The story's elements that have a place on the map.
+ */
+namespace Depiction.DomainModel.Repository
+{
+    public class ElementRepository : ElementRepositoryBase
+    {
+    }
+}

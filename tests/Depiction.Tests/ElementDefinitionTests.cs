@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Depiction.API.Enums;
+using Depiction.API.Rule;
+using Depiction.API.ValueObject;
+using Depiction.DomainModel.Factory;
+using Depiction.Resources;
+using Xunit;
+
+namespace Depiction.Tests
+{
+    // The shipped definitions reach a folder the way start-up copies them, then are read as
+    // PrototypeRepository reads them (the prototype elements themselves are WPF-typed).
+    public class ElementDefinitionTests
+    {
+        private static string[] ShippedDefinitions(TestFolder folder)
+        {
+            DefaultResourceCopier.CopyResourcesToDirectory(folder.DepictionElementPath, "dml", true);
+            return Directory.GetFiles(folder.DepictionElementPath, "*" + ElementDefinition.FileExtension);
+        }
+
+        [Fact]
+        public void EveryShippedDefinitionReadsAndTheTypesTheCodeNamesAreThere()
+        {
+            using (var folder = new TestFolder())
+            {
+                var definitions = ShippedDefinitions(folder).Select(ElementDefinition.Load).ToDictionary(d => d.ElementType);
+
+                foreach (var type in new[] { "Image", "RouteWaypoint", "FreeformRouteWaypoint", "RoadNetwork", "Elevation", "AutoDetect", "WaterBody",
+                                             "USNationalWeatherService24HourForecast", "Antenna", "Tower", "RouteRoadNetwork", "RouteUserDrawn" })
+                    Assert.Contains("Depiction.Plugin." + type, definitions.Keys);
+                Assert.All(definitions.Values, d => Assert.Contains(d.Properties, p => p.Name == "DisplayName"));
+
+                var antenna = definitions["Depiction.Plugin.Antenna"];
+                var range = antenna.Properties.Single(p => p.Name == "Range");
+                Assert.Equal(2000, ((Distance)range.Value).GetValue(MeasurementSystemAndScale.Metric), 6);
+                Assert.IsType<DataTypeValidationRule>(range.ValidationRules.Single());
+                Assert.False(range.ValidationRules[0].Validate("3 parsecs").IsValid);
+                Assert.Equal(new[] { "#Elevation.Terrain", ".Range", ".Height", ".Orientation", ".Width", ".Resolution", ".HeightTolerance" },
+                             range.PostSetActions["LineOfSightArc"]);
+                Assert.True(range.DeleteIfEditZoi);
+                Assert.Equal("Elevation", antenna.Properties.Single(p => p.Name == "Dependencies").Value);
+
+                var waypoint = definitions["Depiction.Plugin.RouteWaypoint"];
+                var nodePosition = waypoint.Properties.Single(p => p.Name == "nodePosition");
+                Assert.Null(nodePosition.Value);
+                Assert.Equal(typeof(LatitudeLongitude), nodePosition.PropertyType);
+                Assert.False(nodePosition.Visible);
+
+                var route = definitions["Depiction.Plugin.RouteRoadNetwork"];
+                Assert.Equal(new[] { "#RoadNetwork" }, route.GenerateZoiActions["FindRoute"]);
+                Assert.Empty(route.CreateActions["CreateRouteChildren"]);
+                Assert.Equal(DataCategory.Elevation, definitions["Depiction.Plugin.Elevation"].Properties.Single(p => p.Name == "DataCategory").Value);
+            }
+        }
+
+        [Fact]
+        public void ASavedDefinitionReadsBackTheSame()
+        {
+            using (var folder = new TestFolder())
+            {
+                var original = ElementDefinition.Load(ShippedDefinitions(folder).Single(f => f.EndsWith("Depiction.Plugin.Shape.dml")));
+                var copyPath = Path.Combine(folder.UserElementsDirectoryPath, "copy.dml");
+
+                original.Save(copyPath);
+                var copy = ElementDefinition.Load(copyPath);
+
+                Assert.Equal(original.ElementType, copy.ElementType);
+                Assert.Equal(original.TypeDisplayName, copy.TypeDisplayName);
+                Assert.Equal(original.Properties.Select(p => p.ToString()), copy.Properties.Select(p => p.ToString()));
+                Assert.Equal(original.Properties.Select(p => p.PropertyType), copy.Properties.Select(p => p.PropertyType));
+                Assert.Equal(original.Properties.Select(p => p.Visible), copy.Properties.Select(p => p.Visible));
+                Assert.Equal(original.GenerateZoiActions["CreateShape"], copy.GenerateZoiActions["CreateShape"]);
+                var radius = copy.Properties.Single(p => p.Name == "Radius");
+                Assert.Equal(new[] { ".Radius", ".Shape" }, radius.PostSetActions["CreateShape"]);
+                Assert.False(radius.ValidationRules.Single().Validate("3 parsecs").IsValid);
+            }
+        }
+
+        [Fact]
+        public void ADefinitionWithoutItsRootOrWithAnUnknownTypeIsRefused()
+        {
+            XNamespace ns = "http://geodata.example";
+            Assert.Throws<FormatException>(() => ElementDefinition.Read(new XElement("elementDefinition", new XAttribute("elementType", "X"))));
+            Assert.Throws<FormatException>(() => ElementDefinition.Read(new XElement(ns + "elementDefinition")));
+            var unknownType = new XElement(ns + "elementDefinition", new XAttribute("elementType", "X"),
+                                           new XElement(ns + "property", new XAttribute("name", "P"), new XAttribute("type", "No.Such.Type")));
+            Assert.Throws<TypeLoadException>(() => ElementDefinition.Read(unknownType));
+        }
+    }
+}
