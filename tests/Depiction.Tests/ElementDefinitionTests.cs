@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using Depiction.API.Enums;
 using Depiction.API.Rule;
 using Depiction.API.ValueObject;
+using Depiction.Core;
 using Depiction.DomainModel.Factory;
 using Depiction.Resources;
 using Xunit;
@@ -13,10 +14,12 @@ namespace Depiction.Tests
 {
     // The shipped definitions reach a folder the way start-up copies them, then are read as
     // PrototypeRepository reads them (the prototype elements themselves are WPF-typed).
+    [Collection("CommonData")]
     public class ElementDefinitionTests
     {
         private static string[] ShippedDefinitions(TestFolder folder)
         {
+            CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
             DefaultResourceCopier.CopyResourcesToDirectory(folder.DepictionElementPath, "dml", true);
             return Directory.GetFiles(folder.DepictionElementPath, "*" + ElementDefinition.FileExtension);
         }
