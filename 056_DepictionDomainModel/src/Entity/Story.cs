@@ -8,10 +8,10 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
-using Depiction.API;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
+using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Repository;
@@ -91,7 +91,7 @@ namespace Depiction.DomainModel.Entity
         /// </summary>
         public void LoadVectorResources()
         {
-            var iconFolder = DepictionAccess.ApplicationPathService.ImagesDirectoryPath;
+            var iconFolder = CommonData.depictionAccessInternalHandle.ApplicationPathService.ImagesDirectoryPath;
             foreach (var file in Directory.GetFiles(iconFolder, "*.xaml"))
                 using (var stream = File.OpenRead(file))
                     vectorResources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(stream));

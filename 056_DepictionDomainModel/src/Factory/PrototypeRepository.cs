@@ -11,6 +11,7 @@ using System.Linq;
 using Depiction.API;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
+using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Entity;
@@ -21,6 +22,11 @@ namespace Depiction.DomainModel.Factory
     {
         private readonly List<IElementInternal> prototypes = new List<IElementInternal>();
         private readonly object sync = new object();
+
+        private static IApplicationPathService Paths
+        {
+            get { return CommonData.depictionAccessInternalHandle.ApplicationPathService; }
+        }
 
         public ICollection<IElementInternal> AvailableElementPrototypes
         {
@@ -53,8 +59,8 @@ namespace Depiction.DomainModel.Factory
         /// </summary>
         public void LoadAllPrototypesFromLibrary()
         {
-            LoadPrototypesFromDirectory(DepictionAccess.ApplicationPathService.DepictionElementPath);
-            LoadPrototypesFromDirectory(DepictionAccess.ApplicationPathService.UserElementsDirectoryPath);
+            LoadPrototypesFromDirectory(Paths.DepictionElementPath);
+            LoadPrototypesFromDirectory(Paths.UserElementsDirectoryPath);
         }
 
         public void LoadPrototypesFromDirectory(string directoryName)
@@ -111,7 +117,7 @@ namespace Depiction.DomainModel.Factory
         {
             try
             {
-                CreateDefinition(elementToSave).Save(DefinitionPath(DepictionAccess.ApplicationPathService.UserElementsDirectoryPath, elementToSave.ElementType));
+                CreateDefinition(elementToSave).Save(DefinitionPath(Paths.UserElementsDirectoryPath, elementToSave.ElementType));
             }
             catch (Exception exception)
             {
