@@ -439,11 +439,6 @@ namespace Depiction.DomainModel.Entity
 
         public event Action<IElementView, string> OnHideElement;
 
-        public void HideElement(IElementView view, string displayerId)
-        {
-            if (OnHideElement != null) OnHideElement(view, displayerId);
-        }
-
         public IElementInternal Clone()
         {
             var copy = new BaseElement(ElementType)
