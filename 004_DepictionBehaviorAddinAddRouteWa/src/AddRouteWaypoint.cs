@@ -121,7 +121,7 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
                     }
                 }
 
-                if (closestDistance == -10000.0) {
+                if (closestDistance == 10000.0) {
                     return new BehaviorResult();
                 }
 

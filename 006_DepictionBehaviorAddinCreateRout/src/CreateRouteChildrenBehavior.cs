@@ -1,9 +1,7 @@
 using System.AddIn;
 using System.Collections.Generic;
 using Depiction.API;
-using Depiction.API.AddInEnum;
 using Depiction.API.ExtensionMethods;
-using Depiction.API.HelperObjects;
 using Depiction.API.Interface;
 using Depiction.Behavior.AddinView;
 using Depiction.API.ValueObject;
@@ -42,16 +40,16 @@ namespace Depiction.Behavior.Addin.CreateRouteChildrenBehavior
                 subscriber.AddChild(routeStart);
                 routeStart.GetProperty("DisplayName").Set("Route start", SetWeight.NextStrongest);
                 routeStart.GetProperty("IconPath").Set("xaml:Depiction.RouteStart",SetWeight.NextStrongest);
-                routeStart.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("IconSize", "IconSize", 24.0));
-                routeStart.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false));
+                routeStart.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("IconSize", "IconSize", 24.0, null, null, false, false));
+                routeStart.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
 				
                 IElement routeEnd =
                     DepictionAccess.Librarian.CreateElement("Depiction.Plugin.RouteWaypoint");
                 subscriber.AddChild(routeEnd);
                 routeEnd.GetProperty("DisplayName").Set("Route end", SetWeight.NextStrongest);
                 routeEnd.GetProperty("IconPath").Set("xaml:Depiction.RouteEnd", SetWeight.NextStrongest);
-                routeEnd.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("IconSize", "IconSize", 24.0));
-                routeEnd.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false));
+                routeEnd.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("IconSize", "IconSize", 24.0, null, null, false, false));
+                routeEnd.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
 
 				routeEnd.ElementType = routeStart.ElementType = routeEnd.Parent.ElementType;
 				newElements.AddRange(new[] { routeStart, routeEnd });

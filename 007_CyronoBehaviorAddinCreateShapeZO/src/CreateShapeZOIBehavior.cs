@@ -1,14 +1,14 @@
 using System.AddIn;
 using System.Collections.Generic;
 using System.Windows;
-using Cyrono.API;
-using Cyrono.API.ExtensionMethods;
-using Cyrono.API.Interface;
-using Cyrono.API.Rule;
-using Cyrono.API.ValueObject;
-using Cyrono.Behavior.AddinView;
-using Cyrono.API.Service;
-using Cyrono.API.Enums;
+using Depiction.API;
+using Depiction.API.ExtensionMethods;
+using Depiction.API.Interface;
+using Depiction.API.Rule;
+using Depiction.API.ValueObject;
+using Depiction.Behavior.AddinView;
+using Depiction.API.Service;
+using Depiction.API.Enums;
 
 namespace Cyrono.Behavior.Addin.CreateShapeZOIBehavior
 {
@@ -75,8 +75,8 @@ namespace Cyrono.Behavior.Addin.CreateShapeZOIBehavior
                         "This could be an error in the element's .dml file. " +
                         "Will use a default zone of influence for this element.",
                         subscriber.DisplayName(), shapeType);
-                    shape = VisualizationService.CreateCircle(new Distance(MeasurementSystemAndScale.UnitedStatesCustomary, 50).Value);
-                    CyronoAccess.NotificationService.SendNotification(error);
+                    shape = VisualizationService.CreateCircle(new Distance(MeasurementSystemAndScale.Imperial, 50).Value);
+                    DepictionAccess.NotificationService.SendNotification(error);
                     break;
             }
 

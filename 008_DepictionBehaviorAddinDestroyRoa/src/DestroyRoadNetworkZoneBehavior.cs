@@ -2,9 +2,7 @@
 using System;
 using System.AddIn;
 using System.Collections.Generic;
-using Depiction.API.AddInInterface;
 using Depiction.API.Entity;
-using Depiction.API.HelperObjects.Geometry;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;

@@ -41,7 +41,7 @@ namespace Depiction.Behavior.Addin.FindNearestNodeInRoadNetworkBehavior
             {
                 if(subscriber.Query<bool>(".IsSetToNode"))
                 {
-                    subscriber.SetPosition(subscriber.Query<LatitudeLongitude>(".nodePosition"), false);
+                    subscriber.SetPosition(subscriber.Query<LatitudeLongitude>(".nodePosition"));
                     DepictionAccess.NotificationService.SendNotification("The road network used to find your route has been removed from the Depiction. Please add a road network prior to finding a new route.");
 
                     return new BehaviorResult();
@@ -78,7 +78,7 @@ namespace Depiction.Behavior.Addin.FindNearestNodeInRoadNetworkBehavior
             LatitudeLongitude nearestNode = roadGraph.FindNearestNode(element.Position());
             
             element.GetProperty("IsSetToNode").Set(true, API.Enums.SetWeight.Behavior);
-            element.SetPosition(nearestNode, false);
+            element.SetPosition(nearestNode);
             element.GetProperty("nodePosition").Set(nearestNode, false, API.Enums.SetWeight.Interaction);
         }
     }

@@ -5,16 +5,12 @@ using System.AddIn;
 
 using Depiction.API.Enums;
 using Depiction.API.Rule;
-using Depiction.API.Value;
 using Depiction.API.ValueObject;
 using Depiction.API.Interface;
 using Depiction.API.ExtensionMethods;
 using Depiction.API;
 using Depiction.API.Service;
-using Depiction.API.Geometries;
-using Depiction.API.ServiceImplementations;
 using GarteTro;
-using Depiction.API.DepictionAccess;
 
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Geometries;
@@ -23,7 +19,6 @@ using NetTopologySuite.Operation.Union;
 using NetTopologySuite.Operation.Buffer;
 using NetTopologySuite.Operation.Polygonize;
 using Depiction.Behavior.AddinView;
-using Depiction.API.Service.Interface;
 
 namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
 {
@@ -104,10 +99,10 @@ namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
                 end -= 360;
             Distance samplingInterval = (Distance)parameterBag["Resolution"];
             Distance heightTolerance = (Distance)parameterBag["HeightTolerance"];
-            double radius = range.GetValue(MeasurementSystemAndScale.MetricRealWorld);
-            double heightInMeters = height.GetValue(MeasurementSystemAndScale.MetricRealWorld);
-            double resolutionInMeters = samplingInterval.GetValue(MeasurementSystemAndScale.MetricRealWorld);
-            double heightToleranceInMeters = heightTolerance.GetValue(MeasurementSystemAndScale.MetricRealWorld);
+            double radius = range.GetValue(MeasurementSystemAndScale.Metric);
+            double heightInMeters = height.GetValue(MeasurementSystemAndScale.Metric);
+            double resolutionInMeters = samplingInterval.GetValue(MeasurementSystemAndScale.Metric);
+            double heightToleranceInMeters = heightTolerance.GetValue(MeasurementSystemAndScale.Metric);
             DepictionAccess.NotificationService.SendNotification(string.Format("{0} calculations for large ranges may take many minutes...", subscriber.TypeDisplayName), 30);
 
             GarteTro.Coverage elevationData = CreateCoverage(subscriber, terrain, resolutionInMeters);
@@ -196,7 +191,7 @@ namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
             LatitudeLongitude A = new LatitudeLongitude((double)bbox[1], (double)bbox[0]);
             LatitudeLongitude B = new LatitudeLongitude((double)bbox[3], (double)bbox[2]);
 
-            double dLat = A.DistanceTo(B, MeasurementSystemAndScale.MetricRealWorld);
+            double dLat = A.DistanceTo(B, MeasurementSystemAndScale.Metric);
 
             // this gives the radius in pixels
             double inPixels = (radius * maxDistInPixels) / dLat;

@@ -3,21 +3,22 @@ using System.AddIn;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using Cyrono.API;
-using Cyrono.API.Enums;
-using Cyrono.API.ExtensionMethods;
-using Cyrono.API.Interface;
-using Cyrono.API.Service;
-using Cyrono.API.ValueObject;
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.ExtensionMethods;
+using Depiction.API.Interface;
+using Depiction.API.Service;
+using Depiction.API.ValueObject;
 using GarteTro;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Geometries;
-using ParameterInfo = Cyrono.API.ValueObject.ParameterInfo;
+using Point = System.Drawing.Point;
+using ParameterInfo = Depiction.API.ValueObject.ParameterInfo;
 
 namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
 {
     [AddIn("FluidFlow", Version = "1.0.0")]
-    public class FluidFlow : Behavior.AddinView.BehaviorAddinView
+    public class FluidFlow : Depiction.Behavior.AddinView.BehaviorAddinView
     {
         private static readonly ParameterInfo[] parameters =
         {
@@ -87,7 +88,7 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
         protected override BehaviorResult InternalDoBehavior(IElement subscriber, Dictionary<string, object> parameterBag)
         {
             totalSupply = (Volume)parameterBag["TotalSupply"];
-            totalSupplyGallons = totalSupply.GetValue(MeasurementSystemAndScale.ImperialWeatherReports);
+            totalSupplyGallons = totalSupply.GetValue(MeasurementSystemAndScale.Imperial);
             if (totalSupplyGallons != 0)
             {
                 totalSupplySpecified = true;
@@ -98,10 +99,10 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
             }
 
             flowRate = (Volume)parameterBag["FlowRate"];
-            flowRateGallons = flowRate.GetValue(MeasurementSystemAndScale.ImperialWeatherReports);
+            flowRateGallons = flowRate.GetValue(MeasurementSystemAndScale.Imperial);
             if (flowRateGallons <= 0)
             {
-                CyronoAccess.NotificationService.SendNotification(
+                DepictionAccess.NotificationService.SendNotification(
                     "Fluid flow calculations require a positive value for flow rate. Please fix that and try again.");
                 return new BehaviorResult();
             }
@@ -124,7 +125,7 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
             
             InitializeVariables();
             
-            CyronoAccess.NotificationService.SendNotification(
+            DepictionAccess.NotificationService.SendNotification(
                 string.Format("Fluid flow calculations may take many minutes...", subscriber),
                 15);
             
@@ -310,7 +311,7 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
                     fluidAvailable -= flowPerIncrement;
                 }
 
-                if (fluidAvailable < 0 || elapsedTime >= totalTime)
+                if ((totalSupplySpecified && fluidAvailable < 0) || ((!totalSupplySpecified || totalTime > 0) && elapsedTime >= totalTime))
                 {
                     return;
                 }

@@ -1,12 +1,12 @@
 using System;
 using System.AddIn;
 using System.Collections.Generic;
-using Cyrono.API;
-using Cyrono.API.Enums;
-using Cyrono.API.Interface;
-using Cyrono.API.ValueObject;
-using Cyrono.Behavior.AddinView;
-using Cyrono.API.ExtensionMethods;
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Behavior.AddinView;
+using Depiction.API.ExtensionMethods;
 using NetTopologySuite.Geometries;
 
 namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
@@ -32,7 +32,7 @@ namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
 
         public SetRouteHoverTextBehavior()
         {
-            CyronoAccess.UserConfigurableProperties.MeasurementSystemChanged += UserConfigurableProperties_MeasurementSystemChanged;
+            DepictionAccess.UserConfigurableProperties.MeasurementSystemChanged += UserConfigurableProperties_MeasurementSystemChanged;
         }
 
         public override ParameterInfo[] Parameters
@@ -89,8 +89,8 @@ namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
         private string GetHoverText(IElement Route)
         {
             Distance length = GetRouteLength(Route.ZoneOfInfluence);
-            string hoverText = String.Format(String.Format("{{0}}: {{1:F{0}}} {{2}}", CyronoAccess.UserConfigurableProperties.Precision), Route.DisplayName(), length.Value, length.Units);
-            IElement roadNetwork = CyronoAccess.Cyrono.GetFirstElementByTag("RoadNetwork");
+            string hoverText = String.Format(String.Format("{{0}}: {{1:F{0}}} {{2}}", DepictionAccess.UserConfigurableProperties.Precision), Route.DisplayName(), length.Value, length.Units);
+            IElement roadNetwork = DepictionAccess.Depiction.GetFirstElementByTag("RoadNetwork");
             if (roadNetwork == null && Route.Query<bool>(".Blocked"))
             {
                 hoverText += " (no road network available)";
@@ -115,9 +115,9 @@ namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
         {
             double dist = 0;
 
-            if (!zoi.IsEmpty && zoi.GeometryType == GeometryType.Polygon)
+            if (!zoi.IsEmpty && zoi.GeometryType == GeometryType.LineString)
             {
-                CyronoGeometry geometry = (CyronoGeometry)zoi.Geometry;
+                DepictionGeometry geometry = (DepictionGeometry)zoi.Geometry;
                 LatitudeLongitude previousPoint = new LatitudeLongitude(geometry.Coordinate.Y, geometry.Coordinate.X);
                 Coordinate firstPoint = geometry.Coordinate;
                 foreach (Coordinate point in geometry.Coordinates)

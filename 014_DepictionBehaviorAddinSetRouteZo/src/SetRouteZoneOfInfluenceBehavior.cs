@@ -1,7 +1,6 @@
 using System.AddIn;
 using System.Collections.Generic;
 using System.Linq;
-using Depiction.API.AbstractClasses;
 using System.Windows.Media;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;
@@ -10,7 +9,6 @@ using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.Enums;
 using NetTopologySuite.Geometries;
-using Brushes=Depiction.API.Brushes;
 
 namespace Depiction.Behavior.Addin.SetRouteZoneOfInfluenceBehavior
 {
@@ -93,7 +91,7 @@ namespace Depiction.Behavior.Addin.SetRouteZoneOfInfluenceBehavior
 			DepictionGeometry routeGeometry;
 			lock (roadNetwork)
 			{
-				route.GetProperty( "Blocked" ).Set( false, SetWeight.LOW );
+				route.GetProperty( "Blocked" ).Set( false, SetWeight.Low );
 				bool unroutable;
 				var routeEnumerable = roadNetwork.RouteFinder.FindRoute( roadPositions, out unroutable );
 				if ( routeEnumerable != null && routeEnumerable.Count >= 2 )
@@ -114,13 +112,13 @@ namespace Depiction.Behavior.Addin.SetRouteZoneOfInfluenceBehavior
 					}
 					if ( unroutable )
 					{
-						route.GetProperty( "Blocked" ).Set( true, SetWeight.LOW );
+						route.GetProperty( "Blocked" ).Set( true, SetWeight.Low );
 					}
 				}
 				else
 				{
 					freeFormRouteService.BuildFreeformRoute( new List<IElement>( waypoints ), route );
-					route.GetProperty( "Blocked" ).Set( true, SetWeight.LOW );
+					route.GetProperty( "Blocked" ).Set( true, SetWeight.Low );
 				}
 			}
 		}

@@ -1,19 +1,11 @@
 using System;
 using System.AddIn;
-using Cyrono.API.AbstractObjects;
-using Cyrono.API.AttachedProperties;
-using Cyrono.API.DataStructures;
-using Cyrono.API.GISInterface;
-using Cyrono.API.GISUtil;
-using Cyrono.API.Geo;
-using Cyrono.API.Interface;
-using Cyrono.API.ValueObject;
-using Cyrono.Behavior.AddinView;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Behavior.AddinView;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Operation.Buffer;
-using Cyrono.API.AttachedProperties.HazardUI;
-using Cyrono.API.DataStructures.TerrainTree;
-using Cyrono.API;
+using Depiction.API;
 
 namespace Cyrono.Behavior.Addin.UpdateTerrainPlusStructureBehavior
 {

@@ -1,10 +1,10 @@
 using System.AddIn.Contract;
 using System.AddIn.Pipeline;
-using Cyrono.API.Interface;
-using Cyrono.API.ValueObject;
-using Cyrono.Condition.AddinView;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Condition.AddinView;
 
-namespace Cyrono.Condition.AddinSideAdapter {
+namespace Depiction.Condition.AddinSideAdapter {
     [AddInAdapter]
     public partial class ConditionAddinSideAdapter : ContractBase, IContract {
         public ConditionAddinSideAdapter(ConditionAddinView addinView) {

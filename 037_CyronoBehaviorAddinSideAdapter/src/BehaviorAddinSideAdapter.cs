@@ -1,11 +1,11 @@
 using System.AddIn.Pipeline;
 using System.AddIn.Contract;
-using Cyrono.API.Interface;
-using ValueObject = Cyrono.API.ValueObject;
-using Entity = Cyrono.API.Entity;
+using Depiction.API.Interface;
+using ValueObject = Depiction.API.ValueObject;
+using Entity = Depiction.API.Entity;
 
 
-namespace Cyrono.Behavior.AddinSideAdapter
+namespace Depiction.Behavior.AddinSideAdapter
 {
 	[AddInAdapter]
 	public partial class BehaviorAddinSideAdapter : ContractBase, IContract
@@ -38,7 +38,7 @@ namespace Cyrono.Behavior.AddinSideAdapter
 				return addinView.Description;
 			}
 		}
-		public ValueObject.BehaviorResult DoBehavior(Cyrono.API.Interface.IElement element, object[] inputParameters)
+		public ValueObject.BehaviorResult DoBehavior(Depiction.API.Interface.IElement element, object[] inputParameters)
 		{
 			return addinView.DoBehavior(element, inputParameters);
 		}

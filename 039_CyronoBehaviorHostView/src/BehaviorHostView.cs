@@ -1,6 +1,6 @@
-using Cyrono.API.Entity;
+using Depiction.API.Entity;
 
-namespace Cyrono.Behavior.HostView {
+namespace Depiction.Behavior.HostView {
 	public abstract class BehaviorHostView : BaseBehavior {
 		protected BehaviorHostView() {
 		}

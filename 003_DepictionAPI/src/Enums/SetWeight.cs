@@ -1,5 +1,6 @@
 /*
- * Weight levels from Add to User, each pinned to an explicit value.
+ * Weight levels from Add to User, then those that behaviours and interactions set with, each
+ * pinned to an explicit value.
  */
 namespace Depiction.API.Enums
 {
@@ -9,6 +10,10 @@ namespace Depiction.API.Enums
         Low = 1,
         Medium = 2,
         High = 3,
-        User = 4
+        User = 4,
+        Behavior = 5,
+        Interaction = 6,
+        StronglyPreferred = 7,
+        NextStrongest = 8
     }
 }
