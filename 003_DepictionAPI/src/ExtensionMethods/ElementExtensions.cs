@@ -16,19 +16,6 @@ namespace Depiction.API.ExtensionMethods
             return PropertyValue(element, "Position") as LatitudeLongitude;
         }
 
-        /// <summary>
-        /// Moves the element through its Position property; runPostSetActions false moves it
-        /// without running that property's post-set actions (a behaviour snapping an element).
-        /// </summary>
-        public static void SetPosition(this IElement element, LatitudeLongitude position, bool runPostSetActions)
-        {
-            var property = element.GetProperty("Position");
-            if (property == null)
-                element.SetPosition(position);
-            else
-                property.Set(position, runPostSetActions, SetWeight.Behavior);
-        }
-
         public static string FillColor(this IElement element)
         {
             return PropertyValue(element, "FillColor") as string;

@@ -13,13 +13,5 @@ namespace Depiction.DomainModel.Factory
         {
             return new Property(name, displayName, value, validationRules, postSetActions, deletable) { Visible = visible };
         }
-
-        /// <summary>
-        /// A visible property the user may delete, with no rules and no post-set actions.
-        /// </summary>
-        public IProperty CreateProperty(string name, string displayName, object value)
-        {
-            return CreateProperty(name, displayName, value, null, null, true, true);
-        }
     }
 }
