@@ -49,6 +49,8 @@ internal partial class Module1
     internal static unsafe delegate*<void>* kc;
     internal static uint ka;
     static readonly object lockit = new object();
+    /// <summary>Contour keeps its trace state in statics: one trace at a time.</summary>
+    internal static readonly object contourLock = new object();
 
     internal static unsafe float so(SurfaceGrid* grid, int i, int j)
     {

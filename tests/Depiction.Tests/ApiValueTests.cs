@@ -112,6 +112,7 @@ namespace Depiction.Tests
             var distanceRule = new DataTypeValidationRule(typeof(Distance), "must be a distance");
             Assert.True(distanceRule.Validate("3 ft").IsValid);
             Assert.False(distanceRule.Validate("3 parsecs").IsValid);
+            Assert.False(distanceRule.Validate("far").IsValid);
         }
 
         [Fact]

@@ -150,7 +150,7 @@ public partial class Coverage {
 			return;
 		}
 		KeepBlob(m_thresholdedGrid, blobStartX, blobStartY);
-		Module1.Contour(m_thresholdedGrid, 0f, cList);
+		lock (Module1.contourLock) Module1.Contour(m_thresholdedGrid, 0f, cList);
 		ConvertImageToWorldCoordinates(cList, 1);
 	}
 

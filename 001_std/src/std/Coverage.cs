@@ -300,7 +300,7 @@ public partial class Coverage : IDisposable {
 		}
 		// Contouring the 0/1 mask at level 0 produces the outlines of the cells above the
 		// threshold.
-		Module1.Contour(m_thresholdedGrid, 0f, cList);
+		lock (Module1.contourLock) Module1.Contour(m_thresholdedGrid, 0f, cList);
 		ConvertImageToWorldCoordinates(cList, 1);
 	}
 	unsafe public void FloodContours(double x, double y, double offset, double horizontalResolution, ArrayList cList) {
@@ -318,7 +318,7 @@ public partial class Coverage : IDisposable {
 			needRefreshing = false;
 		}
 		ThresholdQuikGrid(offset, horizontalResolution);
-		Module1.Contour(m_thresholdedGrid, 0f, cList);
+		lock (Module1.contourLock) Module1.Contour(m_thresholdedGrid, 0f, cList);
 		ConvertImageToWorldCoordinates(cList, 1);
 	}
 	unsafe public int GetWidthInPixels() {

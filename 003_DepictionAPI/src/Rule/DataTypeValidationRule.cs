@@ -34,8 +34,8 @@ namespace Depiction.API.Rule
         {
             try
             {
-                DepictionTypeConverter.ChangeType(valueToValidate, dataType);
-                return new ValidationResult { IsValid = true };
+                bool converted = DepictionTypeConverter.ChangeType(valueToValidate, dataType) != null || valueToValidate == null;
+                return new ValidationResult { IsValid = converted, Message = converted ? null : invalidMessage };
             }
             catch (Exception)
             {
