@@ -1,10 +1,12 @@
 /*
  * Static access to the domain side of the running program: the main window, the trial state of
- * the product, the geocoder in use and the usage-log settings from licensing.
+ * the product, the geocoder in use, the story's interaction router and the usage-log settings
+ * from licensing.
  */
 using System.Windows;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
+using Depiction.DomainModel.Interaction;
 using Depiction.UI.Core;
 
 namespace Depiction.DomainModel
@@ -14,6 +16,11 @@ namespace Depiction.DomainModel
         public static Window DepictionWindow { get; set; }
 
         public static IGeocoder DepictionGeocoder { get; set; }
+
+        /// <summary>
+        /// The interaction router of the open story.
+        /// </summary>
+        public static Router Router { get; set; }
 
         public static bool LogUse { get; set; }
 
