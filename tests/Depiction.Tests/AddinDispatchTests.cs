@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.HostView;
@@ -19,7 +21,7 @@ namespace Depiction.Tests
         {
             public readonly List<object[]> Runs = new List<object[]>();
 
-            public override ParameterInfo[] Parameters { get { return new[] { new ParameterInfo("Height", typeof(string)) }; } }
+            public override ParameterInfo[] Parameters { get { return new[] { new ParameterInfo("Height", typeof(Distance)) }; } }
             public override string FriendlyName { get { return "Recording"; } }
             public override string Description { get { return "Recording"; } }
 
@@ -60,7 +62,7 @@ namespace Depiction.Tests
         }
 
         [Fact]
-        public void ARuleRunsItsBehavioursOnlyWhenItsConditionsHold()
+        public void ARuleRunsItsBehavioursWhenItsConditionsHoldWithValuesOfTheParameterTypes()
         {
             var behavior = new RecordingBehavior();
             var condition = new FixedCondition();
@@ -76,7 +78,7 @@ namespace Depiction.Tests
 
                 condition.Result = true;
                 rule.ExecuteRule(null, null);
-                Assert.Equal(new[] { new object[] { "12 m" } }, behavior.Runs);
+                Assert.Equal(12, ((Distance)behavior.Runs.Single()[0]).GetValue(MeasurementSystemAndScale.Metric), 6);
             }
             finally
             {

@@ -20,6 +20,8 @@ using System.Linq;
 using System.Xml.Linq;
 using Depiction.API;
 using Depiction.API.Interface;
+using Depiction.API.Service;
+using Depiction.API.ValueObject;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Repository;
 
@@ -52,22 +54,30 @@ namespace Depiction.DomainModel.Interaction
         {
             foreach (var condition in Conditions)
             {
-                if (!AddinRepository.GetCondition(condition.Key).Evaluate(publisher, subscriber, Inputs(condition.Value, publisher, subscriber)))
+                var conditionAddin = AddinRepository.GetCondition(condition.Key);
+                if (!conditionAddin.Evaluate(publisher, subscriber, Inputs(condition.Value, conditionAddin.Parameters, publisher, subscriber)))
                     return;
             }
             var changed = false;
             foreach (var behavior in Behaviors)
             {
-                changed |= AddinRepository.GetBehavior(behavior.Key).DoBehavior(subscriber, Inputs(behavior.Value, publisher, subscriber)).SubscriberHasChanged;
+                var behaviorAddin = AddinRepository.GetBehavior(behavior.Key);
+                changed |= behaviorAddin.DoBehavior(subscriber, Inputs(behavior.Value, behaviorAddin.Parameters, publisher, subscriber)).SubscriberHasChanged;
             }
             if (changed) subscriber.UpdateInteractions();
         }
 
-        private static object[] Inputs(IEnumerable<IElementFileParameter> parameters, IElement publisher, IElement subscriber)
+        /// <summary>
+        /// The inputs of a behaviour or condition: each query read on the publisher or subscriber,
+        /// or a Value's text converted to the type of the add-in's parameter in its place.
+        /// </summary>
+        private static object[] Inputs(IEnumerable<IElementFileParameter> parameters, ParameterInfo[] parameterInfos, IElement publisher, IElement subscriber)
         {
-            return parameters.Select(p => p.Type == ElementFileParameterType.Value
-                                              ? p.ElementQuery
-                                              : ActionRunner.ResolveQuery(p.Type == ElementFileParameterType.Publisher ? publisher : subscriber, p.ElementQuery)).ToArray();
+            return parameters.Select((p, i) => p.Type != ElementFileParameterType.Value
+                                                   ? ActionRunner.ResolveQuery(p.Type == ElementFileParameterType.Publisher ? publisher : subscriber, p.ElementQuery)
+                                                   : parameterInfos != null && i < parameterInfos.Length
+                                                         ? DepictionTypeConverter.ChangeType(p.ElementQuery, parameterInfos[i].ParameterType)
+                                                         : p.ElementQuery).ToArray();
         }
 
         /// <summary>
