@@ -1,16 +1,20 @@
 /*
  * The interaction rules a story runs, one per name and author; the router asks it for the rules a
- * publisher's type starts.
+ * publisher's type starts. Saved with the story (and read by the import filters) as the rules' XML.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Depiction.Core;
 using Depiction.Core.Interface;
 
 namespace Depiction.DomainModel.Interaction
 {
-    public class InteractionRuleRepository : IInteractionRuleRepository
+    public class InteractionRuleRepository : IInteractionRuleRepository, IXmlSerializable
     {
         private readonly List<IInteractionRule> rules = new List<IInteractionRule>();
         private readonly object sync = new object();
@@ -92,5 +96,27 @@ namespace Depiction.DomainModel.Interaction
         {
             lock (sync) rules.Clear();
         }
+
+        #region IXmlSerializable Members
+
+        public XmlSchema GetSchema()
+        {
+            return null;
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            reader.ReadStartElement();
+            reader.MoveToContent();
+            LoadRules(InteractionRule.ReadRules((XElement)XNode.ReadFrom(reader)));
+            reader.ReadEndElement();
+        }
+
+        public void WriteXml(XmlWriter writer)
+        {
+            InteractionRule.WriteRules(InteractionRules).WriteTo(writer);
+        }
+
+        #endregion
     }
 }
