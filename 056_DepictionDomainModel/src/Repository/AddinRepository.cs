@@ -29,12 +29,7 @@ namespace Depiction.DomainModel.Repository
         /// <summary>
         /// The names of the add-ins found by the last Initialize.
         /// </summary>
-        public static List<string> AvailableAddins { get; private set; }
-
-        static AddinRepository()
-        {
-            AvailableAddins = new List<string>();
-        }
+        public static List<string> AvailableAddins { get; private set; } = new List<string>();
 
         /// <summary>
         /// Copies the shipped pipeline into the pipeline folder, updates (or with rebuild, rebuilds)
