@@ -1,5 +1,8 @@
 using System;
 using System.AddIn;
+using System.Collections.Generic;
+using Depiction.API.Enums;
+using Depiction.API.ExtensionMethods;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;
@@ -40,6 +43,24 @@ namespace Cyrono.Behavior.Addin.UpdateTerrainPlusStructureBehavior
 
         #endregion
 
+        /// <summary>
+        /// Raises the subscriber's terrain by Height (read in meters) in every grid cell whose
+        /// centre lies inside the Zone element's zone of influence.
+        /// </summary>
+        protected override BehaviorResult InternalDoBehavior(IElement subscriber, Dictionary<string, object> parameterBag)
+        {
+            var terrain = subscriber.Query<ITerrain>(".Terrain");
+            var zone = (IElement)parameterBag["Zone"];
+            double height = ((Distance)parameterBag["Height"]).GetValue(MeasurementSystemAndScale.Metric);
+            var structure = ((DepictionGeometry)zone.ZoneOfInfluence.Geometry).Geometry;
+            var factory = new GeometryFactory();
+            for (int col = 0; col < terrain.GetGridWidthInPixels(); col++)
+                for (int row = 0; row < terrain.GetGridHeightInPixels(); row++)
+                    if (structure.Contains(factory.CreatePoint(new Coordinate(terrain.GetLongitude(col), terrain.GetLatitude(row)))))
+                        terrain.SetValueAtGridCoordinate(col, row, terrain.GetValueAtGridCoordinate(col, row) + (float)height);
+            terrain.UpdateVisual();
+            return new BehaviorResult { SubscriberHasChanged = true };
+        }
     }
 
 }
