@@ -82,6 +82,9 @@ namespace Depiction.Tests
             Assert.Contains(rings[1], p => p.Latitude == 4 && p.Longitude == 6);
             Assert.All(rings, r => Assert.True(GeoProcessor.IsCoordinateListClosed(r)));
             Assert.DoesNotContain(rings.SelectMany(r => r), p => p.Latitude == 30);
+
+            var unseeded = GeoProcessor.ConvertToPolygon(new ArrayList { Square(-10, -10, 10, 10), Square(4, 4, 6, 6) }, -1000, -1000, 0);
+            Assert.Equal(2, unseeded.Length);
         }
 
         [Fact]

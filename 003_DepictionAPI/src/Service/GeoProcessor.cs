@@ -155,7 +155,7 @@ namespace Depiction.API.Service
             {
                 for (int i = 0; i < oldList.Count; i++)
                 {
-                    if (!oldList[i].Equals(polygonList[0]))
+                    if (!polygonList.Contains(oldList[i]))
                     {
                         if (oldList[i].Within(polygonList[0]))
                         {
