@@ -155,10 +155,14 @@ namespace DradaVex
             return GeographicWkt;
         }
 
-        /// <summary>Distance between neighbouring columns, in degrees of longitude.</summary>
+        /// <summary>
+        /// Distance between neighbouring columns in meters, at the grid's middle latitude: the flood
+        /// behaviours turn it into pixels and cell areas as meters.
+        /// </summary>
         unsafe public double GetGridResolution()
         {
-            return m_pGrid->GetSpacing().x;
+            double latitude = (GetTopLeftPosition().Latitude + GetBottomRightPosition().Latitude) / 2;
+            return new LatitudeLongitude(latitude, 0).DistanceTo(new LatitudeLongitude(latitude, m_pGrid->GetSpacing().x), Depiction.API.Enums.MeasurementSystemAndScale.Metric);
         }
 
         public ImageObjectMetadata Visual

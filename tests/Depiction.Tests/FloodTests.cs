@@ -34,6 +34,8 @@ namespace Depiction.Tests
             using (Coverage data = TerrainGrids.ToCoverage(terrain))
             {
                 Assert.Equal(10f, data.GetClosestElevationValue(TerrainGrids.Lon(4), TerrainGrids.Lat(4)));
+                // The flood behaviours read the resolution as meters: 0.01 degrees of longitude near 50 N.
+                Assert.InRange(terrain.GetGridResolution(), 700, 730);
                 Polygon flood = Flood(data, 5);
 
                 // The ring runs through the first high cells round the basin.
