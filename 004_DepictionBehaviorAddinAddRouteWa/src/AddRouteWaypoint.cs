@@ -6,7 +6,6 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
     using Depiction.API.ValueObject;
     using Depiction.Behavior.AddinView;
     using NetTopologySuite.Geometries;
-    using NetTopologySuite.Geometries;
     using System;
     using System.AddIn;
     using System.Collections.Generic;

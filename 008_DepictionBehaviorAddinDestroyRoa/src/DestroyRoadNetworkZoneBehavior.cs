@@ -7,7 +7,6 @@ using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Behavior.AddinView;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using QuickGraph;
 #endregion
 

@@ -13,7 +13,6 @@ using Depiction.API.Service;
 using GarteTro;
 
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using NetTopologySuite.Algorithm;
 using NetTopologySuite.Operation.Union;
 using NetTopologySuite.Operation.Buffer;

@@ -11,7 +11,6 @@ using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using GarteTro;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using Point = System.Drawing.Point;
 using ParameterInfo = Depiction.API.ValueObject.ParameterInfo;
 

@@ -7,7 +7,6 @@ using Depiction.API.ExtensionMethods;
 using Depiction.API.ValueObject;
 using Enums = Depiction.API.Enums;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using Coordinate = NetTopologySuite.Geometries.Coordinate;
 using Depiction.API.Enums;
 

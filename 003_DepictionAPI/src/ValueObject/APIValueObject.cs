@@ -5,7 +5,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using System.Windows.Media.Effects;
 using Depiction.API.Interface;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Depiction.API.Interface;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using NetTopologySuite.Algorithm;
 
 namespace Depiction.API.ValueObject

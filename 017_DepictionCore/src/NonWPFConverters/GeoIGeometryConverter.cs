@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using Point = System.Windows.Point;
 using Geometry = System.Windows.Media.Geometry;
 using LineSegment = System.Windows.Media.LineSegment;

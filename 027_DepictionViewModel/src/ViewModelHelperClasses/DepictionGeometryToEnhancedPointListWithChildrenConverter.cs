@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 
 namespace Depiction.ViewModel.ViewModelHelperClasses
 {

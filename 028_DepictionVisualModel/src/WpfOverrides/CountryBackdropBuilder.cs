@@ -17,7 +17,6 @@ using Depiction.DataProvider;
 using Depiction.DomainModel.Data;
 using Depiction.UI.Core.UICoreHelpers;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using Polygon = NetTopologySuite.Geometries.Polygon;
 using Path = System.Windows.Shapes.Path;
 

@@ -154,7 +154,11 @@ namespace Depiction.DomainModel.Entity
 
         public string ElementType { get; set; }
         public string TypeDisplayName { get; set; }
-        public string ElementKey { get { return elementKey; } }
+        /// <summary>
+        /// A new element gets a new key; an element read back (a story file, an import that carries its
+        /// ElementKey) is given the key it was saved with, as tags and revealers find elements by key.
+        /// </summary>
+        public string ElementKey { get { return elementKey; } set { elementKey = value; } }
 
         public string GetUniqueKey()
         {
