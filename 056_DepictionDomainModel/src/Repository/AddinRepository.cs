@@ -19,7 +19,8 @@ namespace Depiction.DomainModel.Repository
     public static class AddinRepository
     {
         /// <summary>
-        /// The pipeline the program ships, beside its assemblies (the build writes it to bin/AddinPipeline).
+        /// The pipeline the program ships, beside its assemblies (the build writes it to bin/Depiction/AddinPipeline,
+        /// beside the program's assemblies in bin/Depiction).
         /// </summary>
         private const string ShippedPipelineFolder = "AddinPipeline";
 
