@@ -44,6 +44,13 @@ namespace Cyrono.Behavior.Addin.UpdateTerrainPlusStructureBehavior
         #endregion
 
         /// <summary>
+        /// The cells each structure raised on a terrain, with their elevations before it, keyed by the
+        /// terrain's and the structure's element keys.
+        /// </summary>
+        private readonly Dictionary<string, KeyValuePair<ITerrain, Dictionary<Tuple<int, int>, float>>> raisedCells =
+            new Dictionary<string, KeyValuePair<ITerrain, Dictionary<Tuple<int, int>, float>>>();
+
+        /// <summary>
         /// Raises the subscriber's terrain by Height (read in meters) in every grid cell whose
         /// centre lies inside the Zone element's zone of influence.
         /// </summary>
@@ -52,14 +59,34 @@ namespace Cyrono.Behavior.Addin.UpdateTerrainPlusStructureBehavior
             var terrain = subscriber.Query<ITerrain>(".Terrain");
             var zone = (IElement)parameterBag["Zone"];
             double height = ((Distance)parameterBag["Height"]).GetValue(MeasurementSystemAndScale.Metric);
-            var structure = ((DepictionGeometry)zone.ZoneOfInfluence.Geometry).Geometry;
+            RaiseTerrainUnder(terrain, subscriber.ElementKey + "/" + zone.ElementKey, ((DepictionGeometry)zone.ZoneOfInfluence.Geometry).Geometry, height);
+            terrain.UpdateVisual();
+            return new BehaviorResult { SubscriberHasChanged = true };
+        }
+
+        /// <summary>
+        /// Puts back the elevations the structure raised when it last ran on this terrain, then raises
+        /// the cells with data under the structure by height, so that a structure stands once on the
+        /// ground however often it changes.
+        /// </summary>
+        public void RaiseTerrainUnder(ITerrain terrain, string structureKey, Geometry structure, double height)
+        {
+            KeyValuePair<ITerrain, Dictionary<Tuple<int, int>, float>> previous;
+            if (raisedCells.TryGetValue(structureKey, out previous) && previous.Key == terrain)
+                foreach (var cell in previous.Value)
+                    terrain.SetValueAtGridCoordinate(cell.Key.Item1, cell.Key.Item2, cell.Value);
+            var raised = new Dictionary<Tuple<int, int>, float>();
+            raisedCells[structureKey] = new KeyValuePair<ITerrain, Dictionary<Tuple<int, int>, float>>(terrain, raised);
             var factory = new GeometryFactory();
             for (int col = 0; col < terrain.GetGridWidthInPixels(); col++)
                 for (int row = 0; row < terrain.GetGridHeightInPixels(); row++)
-                    if (structure.Contains(factory.CreatePoint(new Coordinate(terrain.GetLongitude(col), terrain.GetLatitude(row)))))
-                        terrain.SetValueAtGridCoordinate(col, row, terrain.GetValueAtGridCoordinate(col, row) + (float)height);
-            terrain.UpdateVisual();
-            return new BehaviorResult { SubscriberHasChanged = true };
+                {
+                    float elevation = terrain.GetValueAtGridCoordinate(col, row);
+                    if (elevation == -32767f || elevation == -32768f) continue;
+                    if (!structure.Contains(factory.CreatePoint(new Coordinate(terrain.GetLongitude(col), terrain.GetLatitude(row))))) continue;
+                    raised[Tuple.Create(col, row)] = elevation;
+                    terrain.SetValueAtGridCoordinate(col, row, elevation + (float)height);
+                }
         }
     }
 

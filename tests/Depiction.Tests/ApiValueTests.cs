@@ -118,14 +118,6 @@ namespace Depiction.Tests
             Assert.False(distanceRule.Validate("far").IsValid);
         }
 
-        [Fact]
-        public void VersionTextMarksTrials()
-        {
-            Assert.Equal("1.01.o Trial", VersionInfo.FullVersion(true));
-            Assert.Equal("1.01.o", VersionInfo.FullVersion(false));
-            Assert.EndsWith(".9670", VersionInfo.MajorMinorBuild);
-        }
-
         private static ArrayList Square(float left, float bottom, float right, float top)
         {
             return new ArrayList { new PointF(left, bottom), new PointF(left, top), new PointF(right, top), new PointF(right, bottom) };

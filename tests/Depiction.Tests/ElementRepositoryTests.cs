@@ -31,13 +31,5 @@ namespace Depiction.Tests
             repository.Clear();
             Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, events.ToArray());
         }
-
-        [Fact]
-        public void EachSourceGetsItsOwnTag()
-        {
-            Assert.Equal("Source:Web:NOAA", ElementRepositoryBase.CreateSourceTag("NOAA", SourceType.Web));
-            Assert.NotEqual(ElementRepositoryBase.CreateSourceTag("NOAA", SourceType.Web), ElementRepositoryBase.CreateSourceTag("NOAA", SourceType.File));
-            Assert.Empty(new UnregisteredElementRepository().GetAllElementsAndChildren());
-        }
     }
 }

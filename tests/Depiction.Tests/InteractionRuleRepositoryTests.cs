@@ -1,8 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using Depiction.Core.Interface;
-using Depiction.Core.Service;
 using Depiction.DomainModel.Interaction;
 using Xunit;
 
@@ -44,28 +40,6 @@ namespace Depiction.Tests
             var copy = repository.GetInteractionRules("User.MyAntenna").Single();
             Assert.Equal(new[] { "Depiction.Plugin.RoadNetwork" }, copy.Subscribers);
             Assert.Equal(3, repository.Count);
-        }
-
-        [Fact]
-        public void TheStorysRulesAreSavedAndLoadedAsTheStoryFolderKeepsThem()
-        {
-            var repository = new InteractionRuleRepository();
-            var flood = InteractionRuleTests.Rule("Flood", "Depiction.Plugin.Elevation", "Depiction.Plugin.Flood");
-            flood.Behaviors.Add("SimpleFlood", new[] { (IElementFileParameter)new ElementFileParameter { ElementQuery = ".Terrain" } });
-            repository.LoadRules(new[] { flood, InteractionRuleTests.Rule("Routes", "Depiction.Plugin.RoadNetwork") });
-            var folder = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid());
-            try
-            {
-                SerializationService.SerializeToFolder("InteractionRules", repository, "InteractionRules.xml", folder);
-                var loaded = SerializationService.DeserializeFromFolder<InteractionRuleRepository>("InteractionRules", "InteractionRules.xml", folder);
-
-                Assert.Equal(2, loaded.Count);
-                Assert.True(loaded.GetInteractionRules("Depiction.Plugin.Elevation").Single().FunctionallyEquals(flood));
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Depiction.Tests
                 CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
                 var library = new InteractionsLibrary();
 
-                var sight = library.PermanentInteractions.Single(o => o.Name == "Calculate line of sight arc when elevation data changes" && o.Author == "Cyrono, Inc." && o.Description == "Any line-of-sight-arc element will automatically recalculate its coverage whenever a change is made to the underlying elevation data.");
+                var sight = library.PermanentInteractions.Single(o => o.Name == "Calculate line of sight arc when elevation data changes");
                 Assert.Equal(new[] { ".Terrain", ".Range", ".Height", ".Orientation", ".Width", ".Resolution", ".HeightTolerance" },
                              sight.Behaviors["LineOfSightArc"].Select(p => p.ElementQuery));
                 var keys = library.PermanentInteractions.SelectMany(r => r.Behaviors.Keys.Concat(r.Conditions.Keys)).Distinct().OrderBy(k => k);

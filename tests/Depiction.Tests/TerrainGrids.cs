@@ -22,11 +22,22 @@ namespace Depiction.Tests
         /// <summary>A size by size terrain of the given height everywhere.</summary>
         public static TerrainLayer Flat(int size, float height)
         {
-            var terrain = new TerrainLayer();
-            terrain.Create(Lat(size - 1), Top, Lon(size - 1), Left, size, size, true, -32767f);
+            var heights = new float[size, size];
             for (int col = 0; col < size; col++)
                 for (int row = 0; row < size; row++)
-                    terrain.SetElevationValue(col, row, height);
+                    heights[row, col] = height;
+            return Grid(heights);
+        }
+
+        /// <summary>A terrain of the given heights, rows from the top.</summary>
+        public static TerrainLayer Grid(float[,] heightsByRowThenColumn)
+        {
+            int rows = heightsByRowThenColumn.GetLength(0), columns = heightsByRowThenColumn.GetLength(1);
+            var terrain = new TerrainLayer();
+            terrain.Create(Lat(rows - 1), Top, Lon(columns - 1), Left, columns, rows, true, -32767f);
+            for (int col = 0; col < columns; col++)
+                for (int row = 0; row < rows; row++)
+                    terrain.SetElevationValue(col, row, heightsByRowThenColumn[row, col]);
             return terrain;
         }
 

@@ -4,6 +4,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
@@ -28,7 +29,7 @@ namespace Depiction.DomainModel.Factory
 
         /// <summary>
         /// The water a flood leaves when it rises to elevationOfFlood at position: the cells of the
-        /// terrain at or below that elevation that are joined to the position's cell through their
+        /// terrain at or below that elevation (cells without data, -32767 or -32768, stay dry) that are joined to the position's cell through their
         /// sides, as one polygon (holes where higher ground stays dry). Empty when the position is
         /// off the grid or above the flood.
         /// </summary>
@@ -44,7 +45,8 @@ namespace Depiction.DomainModel.Factory
                 var cell = toVisit.Pop();
                 int column = cell[0], row = cell[1];
                 if (column < 0 || row < 0 || column >= width || row >= height || flooded[column, row]) continue;
-                if (!(terrain.GetValueAtGridCoordinate(column, row) <= elevationOfFlood)) continue;
+                float elevation = terrain.GetValueAtGridCoordinate(column, row);
+                if (elevation == -32767f || elevation == -32768f || !(elevation <= elevationOfFlood)) continue;
                 flooded[column, row] = true;
                 toVisit.Push(new[] { column + 1, row });
                 toVisit.Push(new[] { column - 1, row });
@@ -57,13 +59,25 @@ namespace Depiction.DomainModel.Factory
         }
 
         /// <summary>
+        /// The grid resolution, which the terrain gives in meters between columns at its middle
+        /// latitude, in degrees of longitude there.
+        /// </summary>
+        private static double CellSizeInDegrees(ITerrain terrain)
+        {
+            const double step = 0.001;
+            double latitude = (terrain.GetTopLeftPosition().Latitude + terrain.GetBottomRightPosition().Latitude) / 2;
+            double metersPerStep = new LatitudeLongitude(latitude, 0).DistanceTo(new LatitudeLongitude(latitude, step), MeasurementSystemAndScale.Metric);
+            return terrain.GetGridResolution() / metersPerStep * step;
+        }
+
+        /// <summary>
         /// One rectangle for each run of flooded cells along a grid row, reaching half a cell past
         /// the centres of the run's end cells.
         /// </summary>
         private static IEnumerable<Geometry> FloodedRuns(ITerrain terrain, bool[,] flooded, int width, int height)
         {
-            double halfColumn = width > 1 ? (terrain.GetLongitude(width - 1) - terrain.GetLongitude(0)) / (width - 1) / 2 : terrain.GetGridResolution() / 2;
-            double halfRow = height > 1 ? (terrain.GetLatitude(height - 1) - terrain.GetLatitude(0)) / (height - 1) / 2 : terrain.GetGridResolution() / 2;
+            double halfColumn = (width > 1 ? (terrain.GetLongitude(width - 1) - terrain.GetLongitude(0)) / (width - 1) : CellSizeInDegrees(terrain)) / 2;
+            double halfRow = (height > 1 ? (terrain.GetLatitude(height - 1) - terrain.GetLatitude(0)) / (height - 1) : CellSizeInDegrees(terrain)) / 2;
             for (int row = 0; row < height; row++)
             {
                 for (int column = 0; column < width; column++)

@@ -1,6 +1,6 @@
 /*
- * Managed replacement for the native grid code that the mixed-mode images linked in: the VTP
- * elevation grid (short or float heights over a geographic rectangle), its point and rectangle
+ * Stand-in for the native grid code that the mixed-mode images linked in: the VTP (Virtual Terrain
+ * Project) elevation grid (short or float heights over a geographic rectangle), its point and rectangle
  * types, and the QuikGrid surface grid that the contour trace walks. The blocks live in unmanaged
  * memory, as they did natively, so the pointer-holding code around them is unchanged. Rows count
  * from the top edge of the rectangle, as the callers fill them from their terrain. Both GarteTro and

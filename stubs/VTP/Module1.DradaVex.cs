@@ -1,6 +1,7 @@
 /*
- * DradaVex's own Module1: the VTP elevation grid calls TerrainLayer makes, run on the
- * vtElevationGrid of vtdata.cs, and the C runtime's malloc and free on the process heap.
+ * Stand-in for DradaVex's native imports: its Module1 holds the VTP (Virtual Terrain Project)
+ * elevation grid calls TerrainLayer makes, run on the vtElevationGrid of vtdata.cs, and the C
+ * runtime's malloc and free on the process heap.
  */
 using System;
 using System.Runtime.InteropServices;

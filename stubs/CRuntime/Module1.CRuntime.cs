@@ -1,0 +1,207 @@
+/*
+ * Stand-in for the C++ runtime that GarteTro's mixed-mode image linked in: Module1's start-up and
+ * exit lists, the locale facet list's node release, the GC handle kept for the start-up failure
+ * message, and the runtime's types that Module1 names. Managed bodies written from Module1's calls;
+ * the image has no native per-process or per-domain data to set up.
+ */
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    // Start-up state of the module.
+    internal static bool gd;
+    internal static bool gf;
+    internal static bool ge;
+    internal static bool go;
+    internal static int gg;
+    internal static uint __native_dllmain_reason = uint.MaxValue;
+    internal static uint __native_vcclrit_reason = uint.MaxValue;
+    internal static __enative_startup_state __native_startup_state;
+    internal static unsafe std._Fac_node* im;
+    internal static unsafe delegate*<void>* kb;
+    internal static unsafe delegate*<void>* kc;
+    internal static uint ka;
+    static readonly object lockit = new object();
+
+    /// <summary>The image has no native per-process or native data to set up.</summary>
+    internal static bool ps()
+    {
+        return false;
+    }
+
+    internal static bool pt()
+    {
+        return false;
+    }
+
+    internal static void pw()
+    {
+        gd = true;
+    }
+
+    /// <summary>Sets up the exit list and the unload handler, then marks the module initialized.</summary>
+    internal static unsafe void qk(d.LanguageSupport* support)
+    {
+        if (IsStartupPending())
+        {
+            ReportAppDomainLoadFailure(support);
+        }
+        _initatexit_app_domain();
+        ReportUnloadRegistrationFailure(support);
+        exitEnabled = 1;
+        ge = true;
+    }
+
+    internal static unsafe void qn()
+    {
+        RunDomainShutdown(null);
+    }
+
+    internal static unsafe void _app_exit_callback()
+    {
+        RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain);
+    }
+
+    internal static unsafe void _exit_callback()
+    {
+        RunExitList(ref kb, ref kc);
+    }
+
+    /// <summary>Runs the list's entries last first, then frees it.</summary>
+    static unsafe void RunExitList(ref delegate*<void>* begin, ref delegate*<void>* end)
+    {
+        if (begin == null)
+        {
+            return;
+        }
+        for (delegate*<void>* p = end - 1; p >= begin; p--)
+        {
+            (*p)();
+        }
+        Marshal.FreeHGlobal((IntPtr) begin);
+        begin = null;
+        end = null;
+    }
+
+    /// <summary>Appends pf to the app-domain exit list; -1 when the list is full.</summary>
+    internal static unsafe int _atexit_m_appdomain(delegate*<void> pf)
+    {
+        if (__onexitbegin_app_domain == null)
+        {
+            _initatexit_app_domain();
+        }
+        if (__onexitbegin_app_domain == null || __onexitend_app_domain - __onexitbegin_app_domain >= __exit_list_size_app_domain)
+        {
+            return -1;
+        }
+        *__onexitend_app_domain++ = pf;
+        return 0;
+    }
+
+    /// <summary>Drops the node's hold on its facet, deleting the facet with the last hold.</summary>
+    internal static unsafe void rq(std._Fac_node* node)
+    {
+        std.locale.facet* facet = node->_Facptr;
+        if (facet != null && --facet->_Refs == 0)
+        {
+            delete(facet);
+        }
+    }
+
+    internal static unsafe void rx(object value)
+    {
+        managedHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+    }
+
+    internal static unsafe object ry()
+    {
+        return managedHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(managedHandle)).Target;
+    }
+
+    internal static unsafe void rz()
+    {
+        if (managedHandle != null)
+        {
+            GCHandle.FromIntPtr(new IntPtr(managedHandle)).Free();
+            managedHandle = null;
+        }
+    }
+}
+
+internal enum __enative_startup_state
+{
+    __uninitialized,
+    __initializing,
+    __initialized
+}
+
+internal struct NativeHandleRef
+{
+    public IntPtr handle;
+}
+
+namespace d
+{
+    internal struct LanguageSupport
+    {
+        public NativeHandleRef handle;
+    }
+
+    internal static class Progress
+    {
+        internal enum State
+        {
+            Never
+        }
+    }
+
+    internal class ThisModule
+    {
+    }
+}
+
+namespace std
+{
+    internal struct locale
+    {
+        internal unsafe struct facet
+        {
+            void* vptr;
+            public uint _Refs;
+        }
+    }
+
+    internal unsafe struct _Fac_node
+    {
+        public _Fac_node* _Next;
+        public locale.facet* _Facptr;
+    }
+
+    /// <summary>A std::string; _Ptr holds its text.</summary>
+    internal unsafe struct Allocator
+    {
+        public sbyte* _Ptr;
+        public uint _Mysize;
+    }
+
+    internal unsafe struct logic_error
+    {
+        void* vptr;
+        sbyte* _Mywhat;
+        bool _Mydofree;
+        public Allocator _Str;
+    }
+
+    internal unsafe struct runtime_error
+    {
+        void* vptr;
+        sbyte* _Mywhat;
+        bool _Mydofree;
+        public Allocator _Str;
+    }
+
+    internal struct _Container_base_aux
+    {
+    }
+}

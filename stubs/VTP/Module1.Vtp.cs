@@ -1,0 +1,123 @@
+/*
+ * Stand-in for the VTP (Virtual Terrain Project) imports of GarteTro's Module1: the point lists
+ * (destroy, set size, set one point) over the VTP point types, the QuikGrid cell index and the OGR
+ * spatial-reference types the VTP grid carries. Managed bodies written from Module1's calls.
+ */
+using Point2DList = PointList<DPoint2>;
+using Point2FList = PointList<FPoint2>;
+using Point3DList = PointList<DPoint3>;
+using Point3FList = PointList<FPoint3>;
+
+internal partial class Module1
+{
+    /// <summary>The transformation owns nothing that needs releasing.</summary>
+    internal static unsafe void uj(OGRCoordinateTransformation* transform)
+    {
+    }
+
+    // VTP point lists: destroy, set size and set one point, for each element type.
+    static unsafe void DestroyList<T>(PointList<T>* list) where T : unmanaged { free(list->m_Data); *list = default(PointList<T>); }
+    static unsafe void SetAt<T>(PointList<T>* list, uint i, T value) where T : unmanaged { list->m_Data[i] = value; }
+    internal static unsafe void uy(Point2DList* list) => DestroyList(list);
+    internal static unsafe void vg(Point2FList* list) => DestroyList(list);
+    internal static unsafe void vo(Point3DList* list) => DestroyList(list);
+    internal static unsafe void vw(Point3FList* list) => DestroyList(list);
+    internal static unsafe void va(Point2DList* list, uint size) { ReserveLine2D(list, size); list->m_Size = (int) size; }
+    internal static unsafe void vi(Point2FList* list, uint size) { ReserveLine2F(list, size); list->m_Size = (int) size; }
+    internal static unsafe void vq(Point3DList* list, uint size) { ReserveLine3D(list, size); list->m_Size = (int) size; }
+    internal static unsafe void vy(Point3FList* list, uint size) { ReserveLine3F(list, size); list->m_Size = (int) size; }
+    internal static unsafe void vc(Point2DList* list, uint i, DPoint2 value) { if (i >= list->m_Size) va(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void vk(Point2FList* list, uint i, FPoint2 value) { if (i >= list->m_Size) vi(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void vs(Point3DList* list, uint i, DPoint3 value) { if (i >= list->m_Size) vq(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void wa(Point3FList* list, uint i, FPoint3 value) { if (i >= list->m_Size) vy(list, i + 1); SetAt(list, i, value); }
+}
+
+internal unsafe struct OGR_SRSNode
+{
+    public sbyte* pszValue;
+    public OGR_SRSNode** papoChildren;
+    public OGR_SRSNode* poParent;
+    public int nChildren;
+}
+
+internal unsafe struct OGRSpatialReference
+{
+    void* vptr;
+    public double dfFromGreenwich;
+    public double dfToMeter;
+    public double dfToDegrees;
+    public OGR_SRSNode* poRoot;
+    public int nRefCount;
+}
+
+internal unsafe struct OGRCoordinateTransformation
+{
+    void* vptr;
+}
+
+internal struct OGREnvelope
+{
+    public double MinX;
+    public double MaxX;
+    public double MinY;
+    public double MaxY;
+}
+
+internal struct FPoint2
+{
+    public float x;
+    public float y;
+}
+
+internal struct FPoint3
+{
+    public float x;
+    public float y;
+    public float z;
+}
+
+internal struct DPoint3
+{
+    public double x;
+    public double y;
+    public double z;
+}
+
+internal struct FQuat
+{
+    public float x;
+    public float y;
+    public float z;
+    public float w;
+}
+
+/// <summary>
+/// A VTP point list, as Point2DList, Point2FList, Point3DList and Point3FList and the lines
+/// DLine2, FLine2, DLine3 and FLine3: the count, the capacity and the data pointer.
+/// </summary>
+internal unsafe struct PointList<T> where T : unmanaged
+{
+    void* vptr;
+    public int m_Size;
+    public int m_MaxSize;
+    public T* m_Data;
+}
+
+/// <summary>QuikGrid's index from grid cells to the scattered points that fall in them.</summary>
+internal unsafe struct GridXType
+{
+    public LocateStructure* entries;
+    public int iSize;
+    public int nx;
+    public int ny;
+    public int* cells;
+    public int cellCount;
+    public int lastCell;
+    public int found;
+
+    internal struct LocateStructure
+    {
+        public int point;
+        public int next;
+    }
+}
