@@ -2,9 +2,9 @@
  * Fetches map imagery as 256-pixel tiles over a spherical Mercator grid. GetTiles picks a zoom,
  * turns the box corners into a row and column range, and orders the tiles nearest the centre
  * first. It then requests each tile's bounds from the image retriever. Replies arrive through the
- * subscribed handler, which crops the image to the stored boundingBox field and raises
- * TileReceived tagged with the stored zoomLevel. Both fields are overwritten by later calls, so
- * replies are labelled with the most recent request.
+ * subscribed handler, which crops each image to the box the reply covers, at that box's image
+ * size, and raises TileReceived tagged with the stored zoomLevel. That field is overwritten by
+ * later calls, so replies are labelled with the most recent request.
  */
 using System;
 using System.Linq;
@@ -151,15 +151,10 @@ namespace DepictionSilverlight
         private static readonly List<string> hiddenLayers = new List<string> { "county_usda_admin" };
 
         private bool cancelled;
-        private BoundingBox boundingBox;
         private int zoomLevel;
 
         public void GetNAIPImage(BoundingBox boundingBox)
         {
-            // The handler crops every reply to this box, so a newer call replaces the crop used
-            // for replies still in flight.
-            this.boundingBox = boundingBox;
-
             arcImsImageRetriever.GetTile(webServiceURL, boundingBox, visibleLayers, hiddenLayers);
         }     
 
@@ -169,9 +164,9 @@ namespace DepictionSilverlight
             
             ImageElementInfo iei = new ImageElementInfo("NAIP", "Imagery (NAIP)");
             iei.SetMap(resultingBox.TopLeft, resultingBox.BottomRight, image);
-            // Crops the returned image to the requested box at its MapImageSize, which is 256×256
+            // Crops the returned image to the box it covers at its MapImageSize, which is 256×256
             // for tiles from GetTile.
-            iei.Crop(boundingBox, boundingBox.MapImageSize.Width, boundingBox.MapImageSize.Height);
+            iei.Crop(resultingBox, resultingBox.MapImageSize.Width, resultingBox.MapImageSize.Height);
 
             TileData tileData = new TileData(zoomLevel.ToString(), iei.Map, iei.TopLeft, iei.BottomRight);
 

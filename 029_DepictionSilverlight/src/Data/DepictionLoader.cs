@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.IO;
@@ -148,9 +149,9 @@ namespace DepictionSilverlight.Data
                                     {
                                         TopLeft = new LatitudeLongitude(reader.GetAttribute("TopLeft")),
                                         BottomRight = new LatitudeLongitude(reader.GetAttribute("BottomRight")),
-                                        OriginalIconWidth = double.Parse(reader.GetAttribute("IconWidth")),
-                                        OriginalPixelHeightLon = double.Parse(reader.GetAttribute("PixelHeightLon")),
-                                        OriginalFontSize = double.Parse(reader.GetAttribute("FontSize")),
+                                        OriginalIconWidth = double.Parse(reader.GetAttribute("IconWidth"), CultureInfo.InvariantCulture),
+                                        OriginalPixelHeightLon = double.Parse(reader.GetAttribute("PixelHeightLon"), CultureInfo.InvariantCulture),
+                                        OriginalFontSize = double.Parse(reader.GetAttribute("FontSize"), CultureInfo.InvariantCulture),
                                         Visibility = (Visibility)Enum.Parse(typeof(Visibility), reader.GetAttribute("Visibility"), true),
                                         Collapsed = (Visibility)Enum.Parse(typeof(Visibility), reader.GetAttribute("collapsed"), true),
                                         BackgroundColor = new SolidColorBrush(ColorConverter.ConvertFromString(reader.GetAttribute("backgroundColor"))),
@@ -176,7 +177,7 @@ namespace DepictionSilverlight.Data
                                       BottomRight = new LatitudeLongitude(reader.GetAttribute("bottomRight")),
                                       RevealerId = reader.GetAttribute("revealerId"),
                                       RevealerName = reader.GetAttribute("revealerName"),
-                                      Opacity = Convert.ToDouble(reader.GetAttribute("opacity")),
+                                      Opacity = Convert.ToDouble(reader.GetAttribute("opacity"), CultureInfo.InvariantCulture),
                                       IsRectangle = Convert.ToBoolean(reader.GetAttribute("isRectangle"))
                                   };
 
@@ -195,11 +196,11 @@ namespace DepictionSilverlight.Data
 
             //get the ones outside the child nodes
             newElement.HoverText = reader.GetAttribute("HoverText");
-            newElement.IconSize = Convert.ToDouble(reader.GetAttribute("IconSize"));
-            // A comma-separated list such as "r1,r2" becomes the array {"r1","r2"}; an empty
-            // attribute leaves RevealerIds null, which ReadDepictionDataFromStream uses to drop
-            // elements not on the main canvas.
-            if (!reader.GetAttribute("Revealers").Equals(string.Empty)) newElement.RevealerIds = reader.GetAttribute("Revealers").Split(',');
+            newElement.IconSize = Convert.ToDouble(reader.GetAttribute("IconSize"), CultureInfo.InvariantCulture);
+            // A comma-separated list such as "r1,r2" becomes the array {"r1","r2"}; an empty or
+            // missing attribute leaves RevealerIds null, which ReadDepictionDataFromStream uses to
+            // drop elements not on the main canvas.
+            if (!string.IsNullOrEmpty(reader.GetAttribute("Revealers"))) newElement.RevealerIds = reader.GetAttribute("Revealers").Split(',');
             newElement.InMainCanvas = Convert.ToBoolean(reader.GetAttribute("InMainCanvas"));
 
             newElement.BorderColor = new SolidColorBrush(ColorConverter.ConvertFromString(reader.GetAttribute("BorderColor")));
@@ -280,7 +281,7 @@ namespace DepictionSilverlight.Data
                                                                    TopLeftLatitudeLongitude = new LatitudeLongitude(reader.GetAttribute("TopLeft")),
                                                                    BottomRightLatitudeLongitude = new LatitudeLongitude(reader.GetAttribute("BottomRight")),
                                                                    Rotation =
-                                                                       Convert.ToDouble(reader.GetAttribute("Rotation")),
+                                                                       Convert.ToDouble(reader.GetAttribute("Rotation"), CultureInfo.InvariantCulture),
                                                                };
                                 break;
                         }
@@ -369,10 +370,9 @@ namespace DepictionSilverlight.Data
                                 break;
                             case "ZOIOutline":
                                 reader.Read();
-                                // Coordinates are comma-separated pairs, each pair
-                                // space-separated, so "47.6 -122.3,47.7 -122.4" yields
-                                // "47.6,-122.3" and "47.7,-122.4", each handed to
-                                // LatitudeLongitude.
+                                // Coordinates are comma-separated "longitude latitude" pairs,
+                                // so "-122.3 47.6,-122.4 47.7" yields "-122.3,47.6" and
+                                // "-122.4,47.7", each handed to LatitudeLongitude.
                                 var oldLats = reader.Value.Split(',');
                                 var newLatLons = new List<LatitudeLongitude>();
                                 foreach (var lat in oldLats)

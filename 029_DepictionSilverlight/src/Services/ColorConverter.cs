@@ -1,18 +1,29 @@
 /*
- * Turns color text into a Color and a brush back into hex text. ConvertFromString accepts either
- * comma-separated scRGB floats or 6- or 8-digit hex, after stripping "#" and "sc". ConvertBack
- * always writes the 8-digit #AARRGGBB form.
+ * Turns color text into a Color (or, as a binding converter, into a brush) and a brush back into
+ * hex text. ConvertFromString accepts either comma-separated scRGB floats or 6- or 8-digit hex,
+ * after stripping "#" and "sc". ConvertBack always writes the 8-digit #AARRGGBB form.
  */
 using System;
 using System.Windows.Media;
 using System.Globalization;
+using System.Windows.Data;
 
 namespace DepictionSilverlight.Services
 {
     // Convert hex colors into something Silverlight can display
 
-    public class ColorConverter 
+    public class ColorConverter : IValueConverter
     {
+        /// <summary>
+        /// Draws published colour text (an element's FillColor or StrokeColor); no text gives no
+        /// brush. Written explicitly so that Convert inside this class still names System.Convert.
+        /// </summary>
+        object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var text = value as string;
+            return string.IsNullOrEmpty(text) ? null : new SolidColorBrush(ConvertFromString(text));
+        }
+
         public static Color ConvertFromString(string value)
         {
             string colorString = value;

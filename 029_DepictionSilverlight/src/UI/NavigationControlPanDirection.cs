@@ -1,0 +1,13 @@
+/*
+ * The directions the navigation control pans in.
+ */
+namespace DepictionSilverlight.UI
+{
+    public enum NavigationControlPanDirection
+    {
+        Left,
+        Up,
+        Right,
+        Down
+    }
+}
