@@ -7,7 +7,7 @@ using Depiction.UI.Core.Interface;
 
 namespace Depiction.Core.Entity
 {
-    public class AnnotationElement : IDraggable, INotifyPropertyChanged
+    public class AnnotationElement : IAnnotationElement, INotifyPropertyChanged
     {
         private string annotationText;
         private Point pixelLocation;

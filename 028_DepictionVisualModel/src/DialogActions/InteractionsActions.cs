@@ -6,7 +6,7 @@ using System.Windows.Input;
 using Depiction.API;
 using Depiction.API.ExtensionMethods;
 using Depiction.API.ValueObject;
-using Depiction.Core.CommonData;
+using static Depiction.Core.CommonData;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Interaction;
 using Depiction.UI.Core.ViewInterface;

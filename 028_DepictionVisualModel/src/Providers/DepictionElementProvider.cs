@@ -23,7 +23,7 @@ using Depiction.UI.Core.ViewModels;
 using Depiction.UI.Core.Windows;
 using Depiction.DomainModel.Pusher;
 using Depiction.Core.Entity;
-using Depiction.Core.Entity.Tags;
+using static Depiction.Core.Entity.Tags;
 using Depiction.API.Entity.Parsers;
 using static Depiction.Core.CommonData;
 

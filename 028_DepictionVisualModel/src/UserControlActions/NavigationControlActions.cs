@@ -5,6 +5,7 @@ using Depiction.API;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.UI.Core;
+using Depiction.UI.Core.MapNavigation;
 using Depiction.UIElements.CustomControls;
 using Depiction.VisualModel.Command;
 using Depiction.TileProvider.HostView;
@@ -95,25 +96,25 @@ namespace Depiction.VisualModel.UserControlActions
         private static void navControl_TranslateDown()
         {
             var minor = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
-            moveViewport(MapNavigation.PanDirection.PanDown, minor);
+            moveViewport(PanDirection.Down, minor);
         }
 
         private static void navControl_TranslateUp()
         {
             var minor = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
-            moveViewport(MapNavigation.PanDirection.PanUp, minor);
+            moveViewport(PanDirection.Up, minor);
         }
 
         private static void navControl_TranslateLeft()
         {
             var minor = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
-            moveViewport(MapNavigation.PanDirection.PanLeft, minor);
+            moveViewport(PanDirection.Left, minor);
         }
 
         private static void navControl_TranslateRight()
         {
             var minor = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
-            moveViewport(MapNavigation.PanDirection.PanRight, minor);
+            moveViewport(PanDirection.Right, minor);
         }
 
         public void ShowControl(bool add)
@@ -124,7 +125,7 @@ namespace Depiction.VisualModel.UserControlActions
                 navControl.Visibility = Visibility.Collapsed;
         }
 
-        public static void moveViewport(MapNavigation.PanDirection direction, bool minor)
+        public static void moveViewport(PanDirection direction, bool minor)
         {
             double deltaX = 50;
             double deltaY = 50;
@@ -136,16 +137,16 @@ namespace Depiction.VisualModel.UserControlActions
 
             switch (direction)
             {
-                case MapNavigation.PanDirection.PanUp:
+                case PanDirection.Up:
                     VisualAccess.WorldCanvas.IncrementWorldTranslationTransform(0, deltaY);
                     break;
-                case MapNavigation.PanDirection.PanDown:
+                case PanDirection.Down:
                     VisualAccess.WorldCanvas.IncrementWorldTranslationTransform(0, -deltaY);
                     break;
-                case MapNavigation.PanDirection.PanLeft:
+                case PanDirection.Left:
                     VisualAccess.WorldCanvas.IncrementWorldTranslationTransform(deltaX, 0);
                     break;
-                case MapNavigation.PanDirection.PanRight:
+                case PanDirection.Right:
                     VisualAccess.WorldCanvas.IncrementWorldTranslationTransform(-deltaX, 0);
                     break;
             }

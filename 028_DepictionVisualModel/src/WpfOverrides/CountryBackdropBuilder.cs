@@ -15,7 +15,6 @@ using Depiction.Core.Entity;
 using Depiction.Core.NonWPFConverters;
 using Depiction.DataProvider;
 using Depiction.DomainModel.Data;
-using Depiction.UI.Core.UICoreHelpers;
 using NetTopologySuite.Geometries;
 using Polygon = NetTopologySuite.Geometries.Polygon;
 using Path = System.Windows.Shapes.Path;

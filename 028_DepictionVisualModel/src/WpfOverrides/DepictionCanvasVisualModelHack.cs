@@ -11,7 +11,6 @@ using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Entity;
 using Depiction.UI.Core.RevealerStuff;
-using Depiction.UI.Core.UICoreHelpers;
 using Depiction.UIElements;
 using System.Collections.Generic;
 using System;

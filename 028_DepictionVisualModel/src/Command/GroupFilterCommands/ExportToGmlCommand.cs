@@ -1,7 +1,6 @@
 using Depiction.DataExport;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
-using Depiction.UI.Core.UIAccess;
 using Depiction.DomainModel.Entity;
 using System.Windows;
 using System.Collections.Generic;

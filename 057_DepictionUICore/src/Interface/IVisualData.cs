@@ -1,0 +1,17 @@
+/*
+ * The map's saved view: its layers and its translation and scale.
+ */
+using Depiction.API.ValueObject;
+
+namespace Depiction.UI.Core.Interface
+{
+    public interface IVisualData
+    {
+        ThreadSafeObservableCollection<IRevealer> RevealerCollection { get; set; }
+        IElementDisplayer PrimaryDisplayer { get; set; }
+        double ScaleX { get; set; }
+        double ScaleY { get; set; }
+        double TransX { get; set; }
+        double TransY { get; set; }
+    }
+}
