@@ -144,10 +144,10 @@ namespace Depiction.VisualModel.UserControlActions
                 case ListByMode.All:
                     dataGrid.SortAll();
                     break;
-                case ListByMode.ByTag:
+                case ListByMode.Tags:
                     dataGrid.SortTags();
                     break;
-                case ListByMode.BySource:
+                case ListByMode.Types:
                     dataGrid.SortTypes();
                     break;
                 default:
@@ -164,10 +164,10 @@ namespace Depiction.VisualModel.UserControlActions
                 case ListByMode.All:
                     dataGrid.SortAll();
                     break;
-                case ListByMode.ByTag:
+                case ListByMode.Tags:
                     dataGrid.SortTags();
                     break;
-                case ListByMode.BySource:
+                case ListByMode.Types:
                     dataGrid.SortTypes();
                     break;
                 default:
