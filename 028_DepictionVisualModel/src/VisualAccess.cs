@@ -63,7 +63,7 @@ namespace Depiction.VisualModel
         private static QuickstartItem[] quickstartItems;
 
         #region UI objects
-        public static Window DepictionWindow { get; set; }
+        public static DepictionMainWindow DepictionWindow { get; set; }
         public static DepictionCanvasVisualModelHack WorldCanvas { get; set; }
         public static Canvas MainDialogCanvas { get; set; }
         public static Canvas MenuCanvas { get; set; }

@@ -1,0 +1,74 @@
+/*
+ * The program's main window: the map, the menus and panels over it, and the screens shown before
+ * a depiction is open (welcome, samples, choosing an area, loading).
+ */
+using System;
+using System.IO;
+using System.Windows;
+using Depiction.UI.Core;
+using Depiction.UI.Core.ValueObject;
+
+namespace Depiction.UIElements
+{
+    public partial class DepictionMainWindow : Window
+    {
+        public enum IntroScreens
+        {
+            WelcomeUi,
+            ChooseExampleUi,
+            SetAreaUi,
+            Loading,
+            MainMapUi,
+            QuickStartScreen
+        }
+
+        public DepictionMainWindow()
+        {
+            InitializeComponent();
+            Title = UIAccess.Product.ProductName;
+            welcomeTitle.Text = string.Format("Welcome to {0}", UIAccess.Product.ProductName);
+            SetIntroScreenTo(IntroScreens.WelcomeUi);
+        }
+
+        /// <summary>
+        /// The story file named on the command line, opened once the window is up.
+        /// </summary>
+        public string FileToOpen { get; set; }
+
+        public void SetIntroScreenTo(IntroScreens screen)
+        {
+            var intro = screen != IntroScreens.MainMapUi && screen != IntroScreens.QuickStartScreen;
+            introScreens.Visibility = Shown(intro);
+            welcomeScreen.Visibility = Shown(screen == IntroScreens.WelcomeUi || screen == IntroScreens.SetAreaUi);
+            welcomeChoices.Visibility = Shown(screen == IntroScreens.WelcomeUi);
+            backButton.Visibility = Shown(screen == IntroScreens.SetAreaUi);
+            sampleScreen.Visibility = Shown(screen == IntroScreens.ChooseExampleUi);
+            loadingScreen.Visibility = Shown(screen == IntroScreens.Loading);
+            quickStartBar.Visibility = Shown(screen == IntroScreens.QuickStartScreen);
+            menuAndInfoGrid.Visibility = Shown(screen == IntroScreens.MainMapUi);
+            MenuLayoutCanvas.Visibility = Shown(screen == IntroScreens.MainMapUi);
+            if (screen == IntroScreens.ChooseExampleUi)
+                sampleList.ItemsSource = SampleFile.FindSamples(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples"), UIAccess.Product.FileExtension);
+        }
+
+        public void GoToWorldCanvasScreen()
+        {
+            SetIntroScreenTo(IntroScreens.MainMapUi);
+        }
+
+        public void EnableMainWindowRoot()
+        {
+            LayoutRoot.IsEnabled = true;
+        }
+
+        public void DisableMainWindowRoot()
+        {
+            LayoutRoot.IsEnabled = false;
+        }
+
+        private static Visibility Shown(bool shown)
+        {
+            return shown ? Visibility.Visible : Visibility.Collapsed;
+        }
+    }
+}
