@@ -1,0 +1,264 @@
+/*
+ * The world canvas: the map's layers in world pixels, panned by dragging and by the navigation
+ * commands and zoomed about the view's centre or the mouse. It places new elements where the user
+ * clicks (add mode), shows the depiction's region, hosts the revealers, and tells its listeners
+ * when its scale or the part of the world in view changes.
+ */
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Depiction.API;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.UI.Core;
+using Depiction.UI.Core.Entity;
+using Depiction.UI.Core.Interface;
+using Depiction.UIElements.ViewDialogs;
+
+namespace Depiction.UIElements
+{
+    public class DraggableElementAddCanvas : Canvas, IScaleTransCanvas, IViewportWatcher, IWorldCanvas
+    {
+        public static readonly DependencyProperty UserScaleProperty =
+            DependencyProperty.Register("UserScale", typeof(double), typeof(DraggableElementAddCanvas), new PropertyMetadata(1.0));
+
+        private readonly ScaleTransform scale = new ScaleTransform(1, 1);
+        private readonly TranslateTransform translate = new TranslateTransform();
+        private Rectangle regionVisual;
+        private BoundingBox region;
+        private IElement elementToAdd;
+        private bool addMultiple;
+        private Point? dragStart;
+
+        /// <summary>
+        /// The hints shown while a zone of influence is being edited.
+        /// </summary>
+        protected ZoiEditHints zoiEditHintsDialog;
+
+        public event Action<IScaleTransCanvas> ScaleChanged;
+        public event Action<IViewportWatcher> ViewportChangedAction;
+        public event Action<MouseButtonEventArgs, IElement> ElementAdded;
+
+        public DraggableElementAddCanvas()
+        {
+            TransGroup = new TransformGroup();
+            TransGroup.Children.Add(scale);
+            TransGroup.Children.Add(translate);
+            RenderTransform = TransGroup;
+            Dragger = new Thumb { Width = 0, Height = 0, Focusable = true };
+            Children.Add(Dragger);
+            Loaded += (s, e) => AttachToViewport();
+        }
+
+        public TransformGroup TransGroup { get; private set; }
+        public Thumb Dragger { get; private set; }
+
+        public MouseTracker MouseTracker
+        {
+            get { return UICoreHelpers.MouseTracker; }
+        }
+
+        public IElementDisplayer Backdrop
+        {
+            get { return UIAccess.PrimaryDisplayer; }
+        }
+
+        public double UserScale
+        {
+            get { return (double)GetValue(UserScaleProperty); }
+        }
+
+        public double InverseScale
+        {
+            get { return 1 / scale.ScaleX; }
+        }
+
+        public double OnePixelWidthInWorldCanvas
+        {
+            get { return InverseScale; }
+        }
+
+        private FrameworkElement Viewport
+        {
+            get { return Parent as FrameworkElement; }
+        }
+
+        /// <summary>
+        /// The part of the canvas, in its own pixels, that the viewport shows.
+        /// </summary>
+        public Rect VisibleViewportPixelSize
+        {
+            get
+            {
+                var viewport = Viewport;
+                var size = viewport == null ? new Size(0, 0) : new Size(viewport.ActualWidth, viewport.ActualHeight);
+                return TransGroup.Inverse.TransformBounds(new Rect(size));
+            }
+        }
+
+        public BoundingBox VisibleViewportLatLongSize
+        {
+            get
+            {
+                var pixels = VisibleViewportPixelSize;
+                var converter = DepictionAccess.PixelConverter;
+                return new BoundingBox(converter.GeoCanvasToWorld(pixels.TopLeft), converter.GeoCanvasToWorld(pixels.BottomRight));
+            }
+        }
+
+        public virtual void Zoom(double zoomFactor)
+        {
+            ZoomAboutCenter(zoomFactor);
+        }
+
+        public void ZoomAboutCenter(double zoomFactor)
+        {
+            var viewport = Viewport;
+            if (viewport == null) return;
+            ZoomAbout(zoomFactor, new Point(viewport.ActualWidth / 2, viewport.ActualHeight / 2));
+        }
+
+        public void ZoomAboutMouse(double zoomFactor)
+        {
+            var viewport = Viewport;
+            if (viewport == null) return;
+            ZoomAbout(zoomFactor, Mouse.GetPosition(viewport));
+        }
+
+        /// <summary>
+        /// Scales by the factor, keeping the world point under the given viewport point in place.
+        /// </summary>
+        private void ZoomAbout(double zoomFactor, Point viewportPoint)
+        {
+            var worldPoint = TransGroup.Inverse.Transform(viewportPoint);
+            var newScale = scale.ScaleX * zoomFactor;
+            SetTranslationAndScaleValues(viewportPoint.X - worldPoint.X * newScale, viewportPoint.Y - worldPoint.Y * newScale, newScale, newScale);
+        }
+
+        public void IncrementWorldTranslationTransform(double dx, double dy)
+        {
+            SetTranslationAndScaleValues(translate.X + dx, translate.Y + dy, scale.ScaleX, scale.ScaleY);
+        }
+
+        public void SetTranslationAndScaleValues(double transX, double transY, double scaleX, double scaleY)
+        {
+            var scaleChanged = !scale.ScaleX.Equals(scaleX) || !scale.ScaleY.Equals(scaleY);
+            translate.X = transX;
+            translate.Y = transY;
+            scale.ScaleX = scaleX;
+            scale.ScaleY = scaleY;
+            if (scaleChanged) SetScaleValuesFromeScale();
+            if (ViewportChangedAction != null) ViewportChangedAction(this);
+        }
+
+        /// <summary>
+        /// Tells the scale's listeners the scale the transform now has, as after a story is loaded.
+        /// </summary>
+        public void SetScaleValuesFromeScale()
+        {
+            SetValue(UserScaleProperty, scale.ScaleX);
+            if (ScaleChanged != null) ScaleChanged(this);
+        }
+
+        /// <summary>
+        /// The offset of the pixel converter's origin; the region outline is placed again by it.
+        /// </summary>
+        public virtual void SetMapOffset(double xOffset, double yOffset)
+        {
+            if (region != null) AddBoundingBoxVisual(region);
+        }
+
+        public virtual void ClearWorldCanvasData()
+        {
+            if (regionVisual != null) Children.Remove(regionVisual);
+            regionVisual = null;
+            region = null;
+            EndAddMode();
+        }
+
+        /// <summary>
+        /// Outlines the depiction's region on the map.
+        /// </summary>
+        public void AddBoundingBoxVisual(BoundingBox box)
+        {
+            if (regionVisual != null) Children.Remove(regionVisual);
+            region = box;
+            var converter = DepictionAccess.PixelConverter;
+            var bounds = new Rect(converter.WorldToGeoCanvas(box.TopLeft), converter.WorldToGeoCanvas(box.BottomRight));
+            regionVisual = new Rectangle { Width = bounds.Width, Height = bounds.Height, Stroke = Brushes.DarkRed, IsHitTestVisible = false };
+            regionVisual.SetBinding(Shape.StrokeThicknessProperty, new System.Windows.Data.Binding("InverseScale") { Source = this });
+            SetLeft(regionVisual, bounds.Left);
+            SetTop(regionVisual, bounds.Top);
+            Children.Add(regionVisual);
+        }
+
+        public void AddAndDisplayARevealer(IRevealer revealer)
+        {
+            if (UIAccess.RevealerCollection != null && !UIAccess.RevealerCollection.Contains(revealer))
+                UIAccess.RevealerCollection.Add(revealer);
+            revealer.PlaceDepictionCanvasOnParent(this);
+        }
+
+        /// <summary>
+        /// The next click on the map places the element (each click, with addMultiple, until a
+        /// right click); ElementAdded says where.
+        /// </summary>
+        public void StartAddMode(IElement element, bool multiple)
+        {
+            elementToAdd = element;
+            addMultiple = multiple;
+            if (Viewport != null) Viewport.Cursor = Cursors.Cross;
+        }
+
+        private void EndAddMode()
+        {
+            elementToAdd = null;
+            if (Viewport != null) Viewport.Cursor = null;
+        }
+
+        private void AttachToViewport()
+        {
+            var viewport = Viewport;
+            if (viewport == null) return;
+            viewport.MouseLeftButtonDown += Viewport_MouseLeftButtonDown;
+            viewport.MouseMove += Viewport_MouseMove;
+            viewport.MouseLeftButtonUp += Viewport_MouseLeftButtonUp;
+            viewport.MouseRightButtonDown += (s, e) => EndAddMode();
+            viewport.MouseWheel += (s, e) => Zoom(e.Delta > 0 ? 1.222 : 0.818);
+        }
+
+        private void Viewport_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (elementToAdd != null)
+            {
+                var element = elementToAdd;
+                if (!addMultiple) EndAddMode();
+                if (ElementAdded != null) ElementAdded(e, element);
+                e.Handled = true;
+                return;
+            }
+            Dragger.Focus();
+            dragStart = e.GetPosition(Viewport);
+            Viewport.CaptureMouse();
+        }
+
+        private void Viewport_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (dragStart == null) return;
+            var now = e.GetPosition(Viewport);
+            IncrementWorldTranslationTransform(now.X - dragStart.Value.X, now.Y - dragStart.Value.Y);
+            dragStart = now;
+        }
+
+        private void Viewport_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (dragStart == null) return;
+            dragStart = null;
+            Viewport.ReleaseMouseCapture();
+        }
+    }
+}
