@@ -1,12 +1,13 @@
 /*
  * Base of the program's panels and dialogs that float on the main window's canvases: IsShown
  * shows or hides one (raising Showing and Closed), and it can be centred on its canvas, brought
- * to the front or put back where its canvas places it.
+ * to the front or put back where its canvas places it. The Stop command closes it.
  */
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Depiction.UIElements.Extensions
@@ -22,6 +23,7 @@ namespace Depiction.UIElements.Extensions
         public DepictionPanel()
         {
             Visibility = Visibility.Collapsed;
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Stop, (s, e) => IsShown = false));
         }
 
         public bool? IsShown
