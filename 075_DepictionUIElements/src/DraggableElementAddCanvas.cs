@@ -21,13 +21,11 @@ using Depiction.UIElements.ViewDialogs;
 
 namespace Depiction.UIElements
 {
-    public class DraggableElementAddCanvas : Canvas, IScaleTransCanvas, IViewportWatcher, IWorldCanvas
+    public class DraggableElementAddCanvas : WorldCanvesBasicViewModel, IScaleTransCanvas, IViewportWatcher, IWorldCanvas
     {
         public static readonly DependencyProperty UserScaleProperty =
             DependencyProperty.Register("UserScale", typeof(double), typeof(DraggableElementAddCanvas), new PropertyMetadata(1.0));
 
-        private readonly ScaleTransform scale = new ScaleTransform(1, 1);
-        private readonly TranslateTransform translate = new TranslateTransform();
         private Rectangle regionVisual;
         private BoundingBox region;
         private IElement elementToAdd;
@@ -45,16 +43,11 @@ namespace Depiction.UIElements
 
         public DraggableElementAddCanvas()
         {
-            TransGroup = new TransformGroup();
-            TransGroup.Children.Add(scale);
-            TransGroup.Children.Add(translate);
-            RenderTransform = TransGroup;
             Dragger = new Thumb { Width = 0, Height = 0, Focusable = true };
             Children.Add(Dragger);
             Loaded += (s, e) => AttachToViewport();
         }
 
-        public TransformGroup TransGroup { get; private set; }
         public Thumb Dragger { get; private set; }
 
         public MouseTracker MouseTracker
@@ -74,7 +67,7 @@ namespace Depiction.UIElements
 
         public double InverseScale
         {
-            get { return 1 / scale.ScaleX; }
+            get { return 1 / Scale.ScaleX; }
         }
 
         public double OnePixelWidthInWorldCanvas
@@ -135,22 +128,22 @@ namespace Depiction.UIElements
         private void ZoomAbout(double zoomFactor, Point viewportPoint)
         {
             var worldPoint = TransGroup.Inverse.Transform(viewportPoint);
-            var newScale = scale.ScaleX * zoomFactor;
+            var newScale = Scale.ScaleX * zoomFactor;
             SetTranslationAndScaleValues(viewportPoint.X - worldPoint.X * newScale, viewportPoint.Y - worldPoint.Y * newScale, newScale, newScale);
         }
 
         public void IncrementWorldTranslationTransform(double dx, double dy)
         {
-            SetTranslationAndScaleValues(translate.X + dx, translate.Y + dy, scale.ScaleX, scale.ScaleY);
+            SetTranslationAndScaleValues(Translate.X + dx, Translate.Y + dy, Scale.ScaleX, Scale.ScaleY);
         }
 
         public void SetTranslationAndScaleValues(double transX, double transY, double scaleX, double scaleY)
         {
-            var scaleChanged = !scale.ScaleX.Equals(scaleX) || !scale.ScaleY.Equals(scaleY);
-            translate.X = transX;
-            translate.Y = transY;
-            scale.ScaleX = scaleX;
-            scale.ScaleY = scaleY;
+            var scaleChanged = !Scale.ScaleX.Equals(scaleX) || !Scale.ScaleY.Equals(scaleY);
+            Translate.X = transX;
+            Translate.Y = transY;
+            Scale.ScaleX = scaleX;
+            Scale.ScaleY = scaleY;
             if (scaleChanged) SetScaleValuesFromeScale();
             if (ViewportChangedAction != null) ViewportChangedAction(this);
         }
@@ -160,7 +153,7 @@ namespace Depiction.UIElements
         /// </summary>
         public void SetScaleValuesFromeScale()
         {
-            SetValue(UserScaleProperty, scale.ScaleX);
+            SetValue(UserScaleProperty, Scale.ScaleX);
             if (ScaleChanged != null) ScaleChanged(this);
         }
 

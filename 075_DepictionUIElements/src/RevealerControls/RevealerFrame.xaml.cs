@@ -1,0 +1,50 @@
+/*
+ * The frame of a revealer on the map: its outline, a title bar with the revealer's buttons, a
+ * handle to move it and one to size it; minimized, only a small tab that brings it back.
+ */
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using Depiction.UI.Core.Interface;
+
+namespace Depiction.UIElements.RevealerControls
+{
+    public partial class RevealerFrame : UserControl
+    {
+        public event Action<Vector> Moved;
+        public event Action<Vector> Sized;
+
+        public RevealerFrame()
+        {
+            InitializeComponent();
+        }
+
+        public void SetLook(bool circle, bool moveable, bool borderVisible, bool highlighted, bool minimized)
+        {
+            rectBorder.Visibility = borderVisible && !circle ? Visibility.Visible : Visibility.Collapsed;
+            circleBorder.Visibility = borderVisible && circle ? Visibility.Visible : Visibility.Collapsed;
+            rectBorder.StrokeThickness = circleBorder.StrokeThickness = highlighted ? 3 : 1;
+            mover.IsEnabled = sizer.IsEnabled = moveable;
+            full.Visibility = minimized ? Visibility.Collapsed : Visibility.Visible;
+            mini.Visibility = minimized ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void Mover_DragDelta(object sender, DragDeltaEventArgs e)
+        {
+            if (Moved != null) Moved(new Vector(e.HorizontalChange, e.VerticalChange));
+        }
+
+        private void Sizer_DragDelta(object sender, DragDeltaEventArgs e)
+        {
+            if (Sized != null) Sized(new Vector(e.HorizontalChange, e.VerticalChange));
+        }
+
+        private void Mini_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            var revealer = DataContext as IRevealer;
+            if (e.ClickCount == 2 && revealer != null) revealer.RevealerVisible = true;
+        }
+    }
+}
