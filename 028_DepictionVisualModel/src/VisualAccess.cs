@@ -35,8 +35,6 @@ using Depiction.UI.Core;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements.CustomControls;
-using Depiction.UIElements.Primitives;
-using Depiction.UIElements.Service;
 using Depiction.VisualModel.Command;
 using Depiction.VisualModel.Command.Context;
 using Depiction.VisualModel.Entity;

@@ -47,7 +47,6 @@ using Depiction.UI.Core.Service;
 using Depiction.UI.Core.ValueObject;
 using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements;
-using Depiction.UIElements.Animation;
 using Depiction.UIElements.CommandAccess;
 using Depiction.UIElements.CustomControls;
 using Depiction.UIElements.Dialog;

@@ -19,8 +19,6 @@ using Depiction.TileProvider.HostView;
 using Depiction.UI.Core;
 using Depiction.UIElements;
 using Depiction.UIElements.Dialog;
-using Depiction.UIElements.QuickStartDataSelector;
-using Depiction.UIElements.WorldCanvas;
 using Depiction.UtilityControls.LayeredDialog;
 using Depiction.VisualModel.DialogActions;
 using Depiction.VisualModel.Entity;

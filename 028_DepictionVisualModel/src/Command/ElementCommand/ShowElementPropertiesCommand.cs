@@ -9,7 +9,6 @@ using Depiction.DomainModel.Entity;
 using Depiction.UIElements.CustomControls;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Depiction.UIElements.StringToFormatConverters;
 using Depiction.VisualModel.UserControlActions;
 
 namespace Depiction.VisualModel.Command.ElementCommand
