@@ -41,8 +41,38 @@ namespace Depiction.UIElements
         public event Action<IViewportWatcher> ViewportChangedAction;
         public event Action<MouseButtonEventArgs, IElement> ElementAdded;
 
+        private static DraggableElementAddCanvas current;
+
+        /// <summary>
+        /// The zone editor asks the main window for its hints; the map that is current shows them.
+        /// </summary>
+        static DraggableElementAddCanvas()
+        {
+            CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(UIElementZOIAdorner.ToggleEditHelpCommand, ToggleEditHints));
+        }
+
+        private static void ToggleEditHints(object sender, ExecutedRoutedEventArgs e)
+        {
+            var adorner = e.Parameter as UIElementZOIAdorner;
+            if (current == null || adorner == null) return;
+            current.ShowZoiEditHints(!adorner.adornerRemoved);
+        }
+
+        private void ShowZoiEditHints(bool show)
+        {
+            var viewport = Parent as Panel;
+            if (viewport == null) return;
+            if (zoiEditHintsDialog == null)
+            {
+                zoiEditHintsDialog = new ZoiEditHints { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Top };
+                viewport.Children.Add(zoiEditHintsDialog);
+            }
+            zoiEditHintsDialog.IsShown = show;
+        }
+
         public DraggableElementAddCanvas()
         {
+            current = this;
             Dragger = new Thumb { Width = 0, Height = 0, Focusable = true };
             Children.Add(Dragger);
             Loaded += (s, e) => AttachToViewport();

@@ -332,6 +332,32 @@ namespace Depiction.DomainModel.Entity
             RunActions(ClickActions, true);
         }
 
+        /// <summary>
+        /// A click on the element's drawing runs its click actions; they act on the element, not
+        /// on the place clicked.
+        /// </summary>
+        public void RunClickActionsOnElement(Point clickPosition)
+        {
+            RunClickActions();
+        }
+
+        /// <summary>
+        /// Drawing order among the map's elements: raised while the element is being edited.
+        /// </summary>
+        public int ZIndex { get; private set; }
+
+        public void ElementToFront()
+        {
+            ZIndex = 1;
+            NotifyPropertyChanged("ZIndex");
+        }
+
+        public void ElementToNormal()
+        {
+            ZIndex = 0;
+            NotifyPropertyChanged("ZIndex");
+        }
+
         public IEnumerable<IDelegateActionCommand> ContextMenuCommands { get { return contextMenuCommands; } }
 
         public void AddCommand(string displayName, Func<object, CommandResult> executeAction, object commandData)

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using Depiction.UI.Core.Interface;
 
@@ -31,11 +32,23 @@ namespace Depiction.UIElements.DepictionItemsControls
         private Point dragStart;
         private Point originalLocation;
 
-        protected DepictionBaseItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer, string templateKey)
+        /// <summary>
+        /// Items of a positioned layer stand at their PixelLocation; the others draw in world
+        /// pixels from the canvas's origin.
+        /// </summary>
+        protected DepictionBaseItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer, string templateKey, bool positioned)
         {
             Displayer = displayer;
             ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
             if (resourceLocation != null) ItemTemplate = resourceLocation.TryFindResource(templateKey) as DataTemplate;
+            var container = new Style(typeof(ContentPresenter));
+            container.Setters.Add(new Setter(Panel.ZIndexProperty, new Binding("ZIndex")));
+            if (positioned)
+            {
+                container.Setters.Add(new Setter(Canvas.LeftProperty, new Binding("PixelLocation.X")));
+                container.Setters.Add(new Setter(Canvas.TopProperty, new Binding("PixelLocation.Y")));
+            }
+            ItemContainerStyle = container;
         }
 
         public IElementDisplayer Displayer { get; private set; }
@@ -92,25 +105,25 @@ namespace Depiction.UIElements.DepictionItemsControls
     public class DepictionIconItemsControl : DepictionBaseItemsControl
     {
         public DepictionIconItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "IconElementTemplate") { }
+            : base(resourceLocation, displayer, "IconElementTemplate", true) { }
     }
 
     public class DepictionZOIItemsControl : DepictionBaseItemsControl
     {
         public DepictionZOIItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "ZOIElementTemplate") { }
+            : base(resourceLocation, displayer, "ZOIElementTemplate", false) { }
     }
 
     public class DepictionImageItemsControl : DepictionBaseItemsControl
     {
         public DepictionImageItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "ImageElementTemplate") { }
+            : base(resourceLocation, displayer, "ImageElementTemplate", false) { }
     }
 
     public class DepictionAnnotationItemsControl : DepictionBaseItemsControl
     {
         public DepictionAnnotationItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "AnnotationElementTemplate") { }
+            : base(resourceLocation, displayer, "AnnotationElementTemplate", true) { }
     }
 
     /// <summary>
@@ -121,7 +134,7 @@ namespace Depiction.UIElements.DepictionItemsControls
         private readonly ObservableCollection<ILabelElement> labels = new ObservableCollection<ILabelElement>();
 
         public DepictionLabelsItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "LabelElementTemplate")
+            : base(resourceLocation, displayer, "LabelElementTemplate", false)
         {
             ItemsSource = labels;
         }
