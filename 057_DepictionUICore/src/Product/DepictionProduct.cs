@@ -13,6 +13,6 @@ namespace Depiction.UI.Core.Product
         public override string FileExtension { get { return ".dpn"; } }
         public override string LicenseFileDirectory { get { return "Depiction"; } }
         public override string LicenseFileName { get { return "Depiction.lic"; } }
-        public override string UiConfigXamlUri { get { return "Resources/DepictionUiConfig.xaml"; } }
+        public override string UiConfigXamlUri { get { return "/Depiction.Resources;component/Resources/DepictionUiConfig.xaml"; } }
     }
 }

@@ -1,13 +1,12 @@
 /*
  * The frame of a revealer on the map: its outline, a title bar with the revealer's buttons, a
- * handle to move it and one to size it; minimized, only a small tab that brings it back.
+ * handle to move it and one to size it; minimized, only the tab of the product's
+ * MiniRevealerTemplate, which brings it back.
  */
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Input;
-using Depiction.UI.Core.Interface;
 
 namespace Depiction.UIElements.RevealerControls
 {
@@ -41,10 +40,5 @@ namespace Depiction.UIElements.RevealerControls
             if (Sized != null) Sized(new Vector(e.HorizontalChange, e.VerticalChange));
         }
 
-        private void Mini_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            var revealer = DataContext as IRevealer;
-            if (e.ClickCount == 2 && revealer != null) revealer.RevealerVisible = true;
-        }
     }
 }

@@ -44,7 +44,7 @@ namespace Depiction.Resources.SecondGenResources.ElementTemplates
             if (element == null) return;
 
             var zoi = element.ZoneOfInfluence;
-            if (zoi.GeometryType != GeometryType.Poly) return;
+            if (zoi.GeometryType != GeometryType.Polygon) return;
 
             vh.Focus();  // adds zoi editing ability
 
