@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Depiction.Resources;
+using Depiction.UIElements.CustomControls;
 using Depiction.UI.Core.ValueObject;
 using Depiction.UI.Core.ViewModels;
 using Xunit;
@@ -47,6 +50,40 @@ namespace Depiction.Tests
                 Assert.Equal(new[] { "Austin", "Seattle" }, found.Select(s => s.Name));
                 Assert.Equal(Path.Combine(samples, "Austin.dpn"), found[0].FilePath);
                 Assert.Empty(SampleFile.FindSamples(Path.Combine(folder.Root, "none"), ".dpn"));
+            }
+        }
+
+        [Fact]
+        public void ADisabledButtonsTooltipSaysWhyTrialFirst()
+        {
+            var reasons = new List<KeyValuePair<bool, string>>
+                              {
+                                  new KeyValuePair<bool, string>(false, "Select an element."),
+                                  new KeyValuePair<bool, string>(true, "Apply changes first.")
+                              };
+
+            Assert.Equal("Send", ToolTipHelper.ToolTipDependentOnTrialMode("Send", true));
+            Assert.Equal("Send\n" + ToolTipHelper.NotInTrialMode, ToolTipHelper.ToolTipDependentOnWhatever("Send", false, reasons));
+            Assert.Equal("Send\nApply changes first.", ToolTipHelper.ToolTipDependentOnWhatever("Send", true, reasons));
+            Assert.Equal("Send", ToolTipHelper.ToolTipDependentOnWhatever("Send", true, reasons.Take(1)));
+        }
+
+        [Fact]
+        public void PublishingToTheWebCopiesTheViewersPageAndFailsWithoutTheViewer()
+        {
+            using (var folder = new TestFolder())
+            {
+                var web = Path.Combine(folder.Root, "web");
+                DefaultResourceCopier.CopySpecificResourcesToDirectory(new Dictionary<string, string>
+                                                                           {
+                                                                               { "Depiction.Resources.Silverlight.Silverlight.js", "Silverlight.js" },
+                                                                               { "Depiction.Resources.Silverlight.DepictionViewer.html", "DepictionViewer.html" }
+                                                                           }, web);
+
+                Assert.Contains("DepictionSilverlight.xap", File.ReadAllText(Path.Combine(web, "DepictionViewer.html")));
+                Assert.Contains("onViewerError", File.ReadAllText(Path.Combine(web, "Silverlight.js")));
+                Assert.Throws<FileNotFoundException>(() => DefaultResourceCopier.CopySpecificResourcesToDirectory(
+                    new Dictionary<string, string> { { "Depiction.Resources.Silverlight.Missing.xap", "Missing.xap" } }, web));
             }
         }
     }

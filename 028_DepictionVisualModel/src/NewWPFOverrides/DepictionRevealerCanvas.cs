@@ -452,12 +452,12 @@ namespace Depiction.VisualModel.NewWPFOverrides
 
         #region private methods
         /// <summary>
-        /// English measurement gives miles, any other system gives km; size events are fired again
+        /// Imperial measurement gives miles, any other system gives km; size events are fired again
         /// so Width and Height are reread in the new unit.
         /// </summary>
         private void SetUnits()
         {
-            Units = CommonData.depictionAccessInternalHandle.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.English) ? milesString : kmString;
+            Units = CommonData.depictionAccessInternalHandle.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.Imperial) ? milesString : kmString;
             NotifyPropertyChanged("Units");
             FireSizeAndPlaceChangeProperties();
         }

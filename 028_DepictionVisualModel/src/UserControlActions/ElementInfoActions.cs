@@ -222,17 +222,17 @@ namespace Depiction.VisualModel.UserControlActions
             MeasurementSystemAndScale primaryMeasurementSystem;
             MeasurementSystemAndScale feet;
             MeasurementSystemAndScale secondaryMeasurementSystem;
-            if (API.DepictionAccess.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.SI_Unit))
+            if (API.DepictionAccess.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.Metric))
             {
-                primaryMeasurementSystem = MeasurementSystemAndScale.SI_Unit;
-                secondaryMeasurementSystem = MeasurementSystemAndScale.U_S_Customary;
-                feet = MeasurementSystemAndScale.U_S_Customary_FEET;
+                primaryMeasurementSystem = MeasurementSystemAndScale.MetricLarge;
+                secondaryMeasurementSystem = MeasurementSystemAndScale.ImperialLarge;
+                feet = MeasurementSystemAndScale.Imperial;
             }
             else
             {
-                primaryMeasurementSystem = MeasurementSystemAndScale.U_S_Customary_Miles;
-                secondaryMeasurementSystem = MeasurementSystemAndScale.SI_Unit_Kilometres;
-                feet = MeasurementSystemAndScale.SI_Unit_Metre;
+                primaryMeasurementSystem = MeasurementSystemAndScale.ImperialLarge;
+                secondaryMeasurementSystem = MeasurementSystemAndScale.MetricLarge;
+                feet = MeasurementSystemAndScale.Metric;
             }
 
             IMeasurement milesOrKilometers = new Area(primaryMeasurementSystem, 0.0);

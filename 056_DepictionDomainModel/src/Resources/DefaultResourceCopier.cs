@@ -1,7 +1,9 @@
 /*
  * Copies the files the program ships as embedded resources (named "Depiction.Resources.<file>",
- * such as the element definitions) into a folder of the user's.
+ * such as the element definitions) into a folder of the user's, and the files of the published
+ * web viewer, which Depiction.Resources holds.
  */
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -27,6 +29,25 @@ namespace Depiction.Resources
                 using (var resource = assembly.GetManifestResourceStream(name))
                 using (var file = File.Create(target))
                     resource.CopyTo(file);
+            }
+        }
+
+        /// <summary>
+        /// Writes each named resource of Depiction.Resources into the directory under its file
+        /// name; a resource the program was built without is an error.
+        /// </summary>
+        public static void CopySpecificResourcesToDirectory(Dictionary<string, string> resourceToFileName, string directory)
+        {
+            var assembly = typeof(StringConstants).Assembly;
+            Directory.CreateDirectory(directory);
+            foreach (var pair in resourceToFileName)
+            {
+                using (var resource = assembly.GetManifestResourceStream(pair.Key))
+                {
+                    if (resource == null) throw new FileNotFoundException("This program was built without " + pair.Key, pair.Value);
+                    using (var file = File.Create(Path.Combine(directory, pair.Value)))
+                        resource.CopyTo(file);
+                }
             }
         }
     }
