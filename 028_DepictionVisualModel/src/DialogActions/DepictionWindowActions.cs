@@ -49,6 +49,7 @@ using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements;
 using Depiction.UIElements.CommandAccess;
 using Depiction.UIElements.CustomControls;
+using Depiction.UIElements.DepictionItemsControls;
 using Depiction.UIElements.Dialog;
 using Depiction.UIElements.SoftwareShieldUIElements;
 using Depiction.UIElements.ViewDialogs;
@@ -472,6 +473,7 @@ namespace Depiction.VisualModel.DialogActions
             //damned wpf!  We have to manually wire this up, can't find it in the visual tree
 
             bindings.Add(new CommandBinding(ResourceCommandHolder.ShowElementPropertiesCommand, ShowElementProperty));
+            bindings.Add(new CommandBinding(DepictionBaseItemsControl.MoveDraggableCommand, MoveDraggable));
 
         }
 
@@ -498,6 +500,12 @@ namespace Depiction.VisualModel.DialogActions
             showPropeties.ExecuteCommand();
         }
 
+
+        private static void MoveDraggable(object sender, ExecutedRoutedEventArgs e)
+        {
+            var move = (KeyValuePair<IDraggable, Point>)e.Parameter;
+            new MoveDragableCommand(move.Key, move.Value).ExecuteCommand();
+        }
 
         private static void RebuildAddinsExecute(object sender, ExecutedRoutedEventArgs e)
         {

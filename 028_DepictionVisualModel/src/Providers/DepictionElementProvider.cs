@@ -20,7 +20,6 @@ using Depiction.VisualModel.Factory;
 using Depiction.Serialization;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
-using Depiction.UI.Core.Windows;
 using Depiction.DomainModel.Pusher;
 using Depiction.Core.Entity;
 using static Depiction.Core.Entity.Tags;

@@ -9,7 +9,6 @@ using Depiction.DomainModel.Pusher;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
-using Depiction.UI.Core.Windows;
 using Depiction.UIElements.CustomControls;
 using System.Windows.Controls;
 
