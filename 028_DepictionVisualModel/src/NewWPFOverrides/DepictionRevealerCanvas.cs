@@ -474,10 +474,10 @@ namespace Depiction.VisualModel.NewWPFOverrides
 
             // All four displayers share one binding to the clipper's geometry, so moving or
             // resizing the window reclips icons, zones, images and labels together.
-            iconDisplayer.SetBinding(ClipProperty, ClipLocation);
-            zoiDisplayer.SetBinding(ClipProperty, ClipLocation);
-            imageDisplayer.SetBinding(ClipProperty, ClipLocation);
-            labelDisplayer.SetBinding(ClipProperty, ClipLocation);
+            iconDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            zoiDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            imageDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            labelDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
 
             //assigns properties of new clip to what we have stored in the class.
             if(ClipController!=null)

@@ -11,30 +11,30 @@ using System.Windows.Threading;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Cyrono.API;
-using Cyrono.API.Enums;
-using Cyrono.API.Interface;
-using Cyrono.API.ValueObject;
-using Cyrono.Core;
-using Cyrono.Core.Entity;
-using Cyrono.Core.Interface;
-using Cyrono.Core.Service;
-using Cyrono.DataExport;
-using Cyrono.UI.Core;
-using Cyrono.UI.Core.Interface;
-using Cyrono.UIElements.CyronoItemsControls;
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Core;
+using Depiction.Core.Entity;
+using Depiction.Core.Interface;
+using Depiction.Core.Service;
+using Depiction.DataExport;
+using Depiction.UI.Core;
+using Depiction.UI.Core.Interface;
+using Depiction.UIElements.DepictionItemsControls;
 using Polygon=System.Windows.Shapes.Polygon;
 using Rectangle=System.Windows.Shapes.Rectangle;
 
 #endregion
 
-namespace Cyrono.VisualModel.NewWPFOverrides
+namespace Depiction.VisualModel.NewWPFOverrides
 {
-    public class CyronoCanvas : NotifyPropertyChangedBase, IElementDisplayer, IXmlSerializable
+    public class DepictionCanvas : NotifyPropertyChangedBase, IElementDisplayer, IXmlSerializable
     {
         protected string CanvasGUID = Guid.NewGuid().ToString();
-        protected CyronoControlType canvasType = CyronoControlType.Page;
-        protected List<CyronoBaseItemsControl> canvasItemsControl = new List<CyronoBaseItemsControl>();
+        protected DepictionControlType canvasType = DepictionControlType.Page;
+        protected List<DepictionBaseItemsControl> canvasItemsControl = new List<DepictionBaseItemsControl>();
 
         #region internal state
 
@@ -45,11 +45,11 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         #region public props
 		
-        protected CyronoAnnotationItemsControl annotationControl;
-        protected CyronoIconItemsControl iconDisplayer;
-        protected CyronoImageItemsControl imageDisplayer;
-        protected CyronoZOIItemsControl zoiDisplayer;
-        protected CyronoLabelsItemsControl labelDisplayer;
+        protected DepictionAnnotationItemsControl annotationControl;
+        protected DepictionIconItemsControl iconDisplayer;
+        protected DepictionImageItemsControl imageDisplayer;
+        protected DepictionZOIItemsControl zoiDisplayer;
+        protected DepictionLabelsItemsControl labelDisplayer;
         protected ThreadSafeObservableCollection<IElement> manuallyAddedElements;
 	    
         protected string friendlyName;
@@ -64,14 +64,14 @@ namespace Cyrono.VisualModel.NewWPFOverrides
         ///<summary>
         /// No arg constructor needed, called by DataContextObject after deserialization for data association.
         ///</summary>
-        protected CyronoCanvas()
+        protected DepictionCanvas()
         {
             friendlyName = "DCanvas";
             VisualSetupComplete = false;
         }
 
 
-        public CyronoCanvas(string friendlyName)
+        public DepictionCanvas(string friendlyName)
         {
             this.friendlyName = friendlyName;
             VisualSetupComplete = false;
@@ -189,7 +189,7 @@ namespace Cyrono.VisualModel.NewWPFOverrides
         protected static void AddMergedResourceDictionaryToWorldCanvas(string resourceName)
         {
             String resourceUri =
-                            "pack://application:,,,/Cyrono.Resources;Component/SecondGenResources/ElementTemplates/"
+                            "pack://application:,,,/Depiction.Resources;Component/SecondGenResources/ElementTemplates/"
                             + resourceName + ".xaml";
 
             ResourceDictionary resourceDictionary = new ResourceDictionary()
@@ -206,18 +206,18 @@ namespace Cyrono.VisualModel.NewWPFOverrides
         public virtual void Delete()
         {
             DetachFromElementRepository();
-            RemoveCyronoCanvasFromParent();
+            RemoveDepictionCanvasFromParent();
         }
 
-        public virtual void RemoveCyronoCanvasFromParent()
+        public virtual void RemoveDepictionCanvasFromParent()
         {
             if (CanPlaceThingsOnDisplayer())
-                foreach (CyronoBaseItemsControl control in canvasItemsControl) parent.Children.Remove(control);
+                foreach (DepictionBaseItemsControl control in canvasItemsControl) parent.Children.Remove(control);
         }
 
-        public virtual void PlaceCyronoCanvasOnParent(Panel inParent)
+        public virtual void PlaceDepictionCanvasOnParent(Panel inParent)
         {
-            foreach (CyronoBaseItemsControl control in canvasItemsControl)
+            foreach (DepictionBaseItemsControl control in canvasItemsControl)
                 if (control.Parent == null) inParent.Children.Add(control);
                 else return;
             annotationControl.MouseDoubleClick -= EditAnnotation;
@@ -255,22 +255,22 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         private void CreateAndSetupElementItemsControls(FrameworkElement resourceLocation)
         {
-            iconDisplayer = new CyronoIconItemsControl(resourceLocation, this);
-            zoiDisplayer = new CyronoZOIItemsControl(resourceLocation, this);
-            imageDisplayer = new CyronoImageItemsControl(resourceLocation, this);
-            annotationControl = new CyronoAnnotationItemsControl(resourceLocation, this);
-            labelDisplayer = new CyronoLabelsItemsControl(resourceLocation, this);
+            iconDisplayer = new DepictionIconItemsControl(resourceLocation, this);
+            zoiDisplayer = new DepictionZOIItemsControl(resourceLocation, this);
+            imageDisplayer = new DepictionImageItemsControl(resourceLocation, this);
+            annotationControl = new DepictionAnnotationItemsControl(resourceLocation, this);
+            labelDisplayer = new DepictionLabelsItemsControl(resourceLocation, this);
 
             iconDisplayer.SetControlForDragAndDrop();
             zoiDisplayer.SetControlForDragAndDrop();
             annotationControl.SetControlForDragAndDrop();
             imageDisplayer.SetControlForDragAndDrop();
 
-            canvasItemsControl = new List<CyronoBaseItemsControl>();
+            canvasItemsControl = new List<DepictionBaseItemsControl>();
             canvasItemsControl.Add(iconDisplayer);
             canvasItemsControl.Add(zoiDisplayer);
             canvasItemsControl.Add(imageDisplayer);
-            if (canvasType == CyronoControlType.Page)
+            if (canvasType == DepictionControlType.Page)
                 canvasItemsControl.Add(annotationControl);
             canvasItemsControl.Add(labelDisplayer);
             foreach (var control in canvasItemsControl)
@@ -412,9 +412,9 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         private void AddQuickstartToRevealer(string sourceName, IElement element)
         {
-            if (CyronoAccess.ForegroundThreadDispatcher != null && !CyronoAccess.ForegroundThreadDispatcher.CheckAccess())
+            if (DepictionAccess.ForegroundThreadDispatcher != null && !DepictionAccess.ForegroundThreadDispatcher.CheckAccess())
             {
-                CyronoAccess.ForegroundThreadDispatcher.Invoke(DispatcherPriority.Normal, new Action<string, IElement>(AddQuickstartToRevealer), sourceName, element);
+                DepictionAccess.ForegroundThreadDispatcher.Invoke(DispatcherPriority.Normal, new Action<string, IElement>(AddQuickstartToRevealer), sourceName, element);
             }
             else
             {
@@ -556,7 +556,7 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         private void AssertIsReady()
         {
-            if (restoredElements != null) throw new Exception("Cannot access CyronoCanvas after deserialization without first calling method: RestoreElements");
+            if (restoredElements != null) throw new Exception("Cannot access DepictionCanvas after deserialization without first calling method: RestoreElements");
         }
 
         public void AddAnnotation(IAnnotationElement annotation)
@@ -579,7 +579,7 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         public void ReadXml(XmlReader reader)
         {
-            string ns = "http://cyrono.com";
+            string ns = "http://depiction.com";
             reader.ReadStartElement();
             InternalReadXml(reader);
             FriendlyName = reader.ReadElementContentAsString("FriendlyName", ns);
@@ -598,7 +598,7 @@ namespace Cyrono.VisualModel.NewWPFOverrides
 
         public void WriteXml(XmlWriter writer)
         {
-            string ns = "http://cyrono.com";
+            string ns = "http://depiction.com";
             InternalWriteXml(writer);
             writer.WriteElementString("FriendlyName", ns, FriendlyName);
 
