@@ -30,6 +30,7 @@ using Depiction.UIElements.DepictionItemsControls;
 using Depiction.UIElements.RevealerControls;
 using Depiction.VisualModel.Command.RevealerCommand;
 using Point=System.Windows.Point;
+using Geometry = System.Windows.Media.Geometry;
 using NetTopologySuite.Geometries;
 namespace Depiction.VisualModel.NewWPFOverrides
 {

@@ -2,8 +2,9 @@
  * The map's saved view: its layers and its translation and scale.
  */
 using Depiction.API.ValueObject;
+using Depiction.UI.Core.Interface;
 
-namespace Depiction.UI.Core.Interface
+namespace Depiction.Core.Interface
 {
     public interface IVisualData
     {
