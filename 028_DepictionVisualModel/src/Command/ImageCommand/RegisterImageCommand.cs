@@ -12,7 +12,7 @@ using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Interface;
-using Depiction.DomainModel.DomainAccess;
+using static Depiction.DomainModel.DomainAccess;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Repository;
 using Depiction.Resources;

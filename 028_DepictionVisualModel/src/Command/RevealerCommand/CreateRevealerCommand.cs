@@ -5,7 +5,7 @@ using System.Reflection;
 using Depiction.API;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
-using Depiction.DomainModel.DomainAccess;
+using static Depiction.DomainModel.DomainAccess;
 using Depiction.DomainModel.Entity;
 using Depiction.UIElements;
 using Depiction.VisualModel.NewWPFOverrides;
