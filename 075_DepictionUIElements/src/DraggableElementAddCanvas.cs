@@ -1,10 +1,12 @@
 /*
  * The world canvas: the map's layers in world pixels, panned by dragging and by the navigation
  * commands and zoomed about the view's centre or the mouse. It places new elements where the user
- * clicks (add mode), shows the depiction's region, hosts the revealers, and tells its listeners
- * when its scale or the part of the world in view changes.
+ * clicks (add mode), shows the depiction's region and the background tiles of its tile provider,
+ * hosts the revealers, and tells its listeners when its scale or the part of the world in view
+ * changes.
  */
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -12,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Depiction.API;
+using Depiction.API.Entity;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.UI.Core;
@@ -31,6 +34,10 @@ namespace Depiction.UIElements
         private IElement elementToAdd;
         private bool addMultiple;
         private Point? dragStart;
+        private readonly Canvas tiles = new Canvas { IsHitTestVisible = false };
+        private readonly Dictionary<string, ContentPresenter> tilesShown = new Dictionary<string, ContentPresenter>();
+        private ITileProvider tileProvider;
+        private string tilesZoom;
 
         /// <summary>
         /// The hints shown while a zone of influence is being edited.
@@ -74,6 +81,7 @@ namespace Depiction.UIElements
         {
             current = this;
             Dragger = new Thumb { Width = 0, Height = 0, Focusable = true };
+            Children.Add(tiles);
             Children.Add(Dragger);
             Loaded += (s, e) => AttachToViewport();
         }
@@ -175,6 +183,7 @@ namespace Depiction.UIElements
             Scale.ScaleX = scaleX;
             Scale.ScaleY = scaleY;
             if (scaleChanged) SetScaleValuesFromeScale();
+            RequestTiles();
             if (ViewportChangedAction != null) ViewportChangedAction(this);
         }
 
@@ -201,6 +210,61 @@ namespace Depiction.UIElements
             regionVisual = null;
             region = null;
             EndAddMode();
+            SetTileProvider(null);
+        }
+
+        /// <summary>
+        /// The source of the map's background tiles (none with null); the tiles for the view are
+        /// asked for now and whenever the view moves.
+        /// </summary>
+        public void SetTileProvider(ITileProvider provider)
+        {
+            if (tileProvider != null)
+            {
+                tileProvider.TileReceived -= TileProvider_TileReceived;
+                tileProvider.CancelRequest();
+            }
+            tiles.Children.Clear();
+            tilesShown.Clear();
+            tileProvider = provider;
+            if (tileProvider == null) return;
+            tileProvider.TileReceived += TileProvider_TileReceived;
+            RequestTiles();
+        }
+
+        private void RequestTiles()
+        {
+            var viewport = Viewport;
+            if (tileProvider == null || viewport == null || viewport.ActualWidth <= 0 || DepictionAccess.PixelConverter == null) return;
+            tileProvider.CancelRequest();
+            tileProvider.RetrieveTilesAsync(VisibleViewportLatLongSize, (int)(viewport.ActualWidth / 256) + 1);
+        }
+
+        /// <summary>
+        /// Shows a tile where its corners fall on the map, drawn by the "TileTemplate" resource;
+        /// the first tile of another zoom level replaces those shown.
+        /// </summary>
+        private void TileProvider_TileReceived(TileData tile, ITileService service)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action<TileData, ITileService>(TileProvider_TileReceived), tile, service);
+                return;
+            }
+            if (tile == null || tilesShown.ContainsKey(tile.TileKey)) return;
+            if (tile.Zoom != tilesZoom)
+            {
+                tiles.Children.Clear();
+                tilesShown.Clear();
+                tilesZoom = tile.Zoom;
+            }
+            var converter = DepictionAccess.PixelConverter;
+            var bounds = new Rect(converter.WorldToGeoCanvas(tile.TopLeft), converter.WorldToGeoCanvas(tile.BottomRight));
+            var shown = new ContentPresenter { Content = tile, ContentTemplate = TryFindResource("TileTemplate") as DataTemplate, Width = bounds.Width, Height = bounds.Height };
+            SetLeft(shown, bounds.Left);
+            SetTop(shown, bounds.Top);
+            tilesShown.Add(tile.TileKey, shown);
+            tiles.Children.Add(shown);
         }
 
         /// <summary>
