@@ -35,8 +35,6 @@ using Depiction.UI.Core;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements.CustomControls;
-using Depiction.UIElements.Primitives;
-using Depiction.UIElements.Service;
 using Depiction.VisualModel.Command;
 using Depiction.VisualModel.Command.Context;
 using Depiction.VisualModel.Entity;
@@ -63,7 +61,7 @@ namespace Depiction.VisualModel
         private static QuickstartItem[] quickstartItems;
 
         #region UI objects
-        public static Window DepictionWindow { get; set; }
+        public static DepictionMainWindow DepictionWindow { get; set; }
         public static DepictionCanvasVisualModelHack WorldCanvas { get; set; }
         public static Canvas MainDialogCanvas { get; set; }
         public static Canvas MenuCanvas { get; set; }

@@ -47,9 +47,9 @@ using Depiction.UI.Core.Service;
 using Depiction.UI.Core.ValueObject;
 using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements;
-using Depiction.UIElements.Animation;
 using Depiction.UIElements.CommandAccess;
 using Depiction.UIElements.CustomControls;
+using Depiction.UIElements.DepictionItemsControls;
 using Depiction.UIElements.Dialog;
 using Depiction.UIElements.SoftwareShieldUIElements;
 using Depiction.UIElements.ViewDialogs;
@@ -287,9 +287,9 @@ namespace Depiction.VisualModel.DialogActions
             window.Title = DomainAccess.DepictionWithVersion;
             splash.Close(TimeSpan.FromSeconds(0));
 
-            if (! String.IsNullOrEmpty(window.fileToOpen))
+            if (! String.IsNullOrEmpty(window.FileToOpen))
             {
-                var loadCommand = new LoadStoryCommand(window.fileToOpen, true);
+                var loadCommand = new LoadStoryCommand(window.FileToOpen, true);
                 loadCommand.StoryLoadDoneEvent += loadCommand_StoryLoadDoneEvent;
                 loadCommand.ExecuteCommand(false);
             }
@@ -473,6 +473,7 @@ namespace Depiction.VisualModel.DialogActions
             //damned wpf!  We have to manually wire this up, can't find it in the visual tree
 
             bindings.Add(new CommandBinding(ResourceCommandHolder.ShowElementPropertiesCommand, ShowElementProperty));
+            bindings.Add(new CommandBinding(DepictionBaseItemsControl.MoveDraggableCommand, MoveDraggable));
 
         }
 
@@ -499,6 +500,12 @@ namespace Depiction.VisualModel.DialogActions
             showPropeties.ExecuteCommand();
         }
 
+
+        private static void MoveDraggable(object sender, ExecutedRoutedEventArgs e)
+        {
+            var move = (KeyValuePair<IDraggable, Point>)e.Parameter;
+            new MoveDragableCommand(move.Key, move.Value).ExecuteCommand();
+        }
 
         private static void RebuildAddinsExecute(object sender, ExecutedRoutedEventArgs e)
         {
@@ -1007,7 +1014,7 @@ namespace Depiction.VisualModel.DialogActions
 
         private static void LiveEmailReportReaderAdded(IDataRequestViewInternal liveReportReader)
         {
-            DomainAccess.ExistingLiveReports.Add(liveReportReader);
+            UIAccess.ExistingLiveReports.Add(liveReportReader);
         }
 
         private static void LiveEmailReportReaderRemoved(IDataRequestViewInternal liveReportReader)
@@ -1017,7 +1024,7 @@ namespace Depiction.VisualModel.DialogActions
                 CommonData.depictionAccessInternalHandle.ForegroundThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<IDataRequestViewInternal>(LiveEmailReportReaderRemoved), liveReportReader);
                 return;
             }
-            DomainAccess.ExistingLiveReports.Remove(liveReportReader);
+            UIAccess.ExistingLiveReports.Remove(liveReportReader);
         }
 
         

@@ -30,6 +30,7 @@ using Depiction.UIElements.DepictionItemsControls;
 using Depiction.UIElements.RevealerControls;
 using Depiction.VisualModel.Command.RevealerCommand;
 using Point=System.Windows.Point;
+using Geometry = System.Windows.Media.Geometry;
 using NetTopologySuite.Geometries;
 namespace Depiction.VisualModel.NewWPFOverrides
 {
@@ -452,12 +453,12 @@ namespace Depiction.VisualModel.NewWPFOverrides
 
         #region private methods
         /// <summary>
-        /// English measurement gives miles, any other system gives km; size events are fired again
+        /// Imperial measurement gives miles, any other system gives km; size events are fired again
         /// so Width and Height are reread in the new unit.
         /// </summary>
         private void SetUnits()
         {
-            Units = CommonData.depictionAccessInternalHandle.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.English) ? milesString : kmString;
+            Units = CommonData.depictionAccessInternalHandle.UserConfigurableProperties.MeasurementSystemAndScale.Equals(MeasurementSystemAndScale.Imperial) ? milesString : kmString;
             NotifyPropertyChanged("Units");
             FireSizeAndPlaceChangeProperties();
         }
@@ -474,10 +475,10 @@ namespace Depiction.VisualModel.NewWPFOverrides
 
             // All four displayers share one binding to the clipper's geometry, so moving or
             // resizing the window reclips icons, zones, images and labels together.
-            iconDisplayer.SetBinding(ClipProperty, ClipLocation);
-            zoiDisplayer.SetBinding(ClipProperty, ClipLocation);
-            imageDisplayer.SetBinding(ClipProperty, ClipLocation);
-            labelDisplayer.SetBinding(ClipProperty, ClipLocation);
+            iconDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            zoiDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            imageDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
+            labelDisplayer.SetBinding(UIElement.ClipProperty, ClipLocation);
 
             //assigns properties of new clip to what we have stored in the class.
             if(ClipController!=null)
