@@ -81,7 +81,7 @@ namespace Depiction.Tests
                                                                            }, web);
 
                 Assert.Contains("DepictionSilverlight.xap", File.ReadAllText(Path.Combine(web, "DepictionViewer.html")));
-                Assert.Contains("onViewerError", File.ReadAllText(Path.Combine(web, "Silverlight.js")));
+                Assert.Contains("createObject", File.ReadAllText(Path.Combine(web, "Silverlight.js")));
                 Assert.Throws<FileNotFoundException>(() => DefaultResourceCopier.CopySpecificResourcesToDirectory(
                     new Dictionary<string, string> { { "Depiction.Resources.Silverlight.Missing.xap", "Missing.xap" } }, web));
             }
