@@ -46,9 +46,8 @@ namespace Depiction.ViewModel
                                               Password = this.Password,
                                               Filename = this.Filename
                                           };
+            publishToWebCommand.PublishCompleted += RaisePublishToWebCompleted;
             publishToWebCommand.ExecuteCommand();
-
-            RaisePublishToWebCompleted();
         }
 
         #region Data

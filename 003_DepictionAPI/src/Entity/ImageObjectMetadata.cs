@@ -2,7 +2,7 @@ using Depiction.API.ValueObject;
 
 namespace Depiction.API.Entity
 {
-    /// <summary>An image file placed on the map between two corners, with where it came from.</summary>
+    /// <summary>An image file placed on the map between two corners, turned by Rotation degrees, with where it came from.</summary>
     public class ImageObjectMetadata
     {
         public ImageObjectMetadata() {}
@@ -19,5 +19,6 @@ namespace Depiction.API.Entity
         public LatitudeLongitude TopLeft { get; set; }
         public LatitudeLongitude BottomRight { get; set; }
         public string RetrievedFrom { get; set; }
+        public double Rotation { get; set; }
     }
 }

@@ -15,6 +15,10 @@ namespace Depiction.API.Enums
         LabelCoverage = 3,
         HiResMapsAndImagery = 5,
         UserImagery = 6,
-        UsableCoverage = 7
+        UsableCoverage = 7,
+        Image = 8,
+        Annotation = 9,
+        AnnotationEllipse = 10,
+        AnnotationPolygon = 11
     }
 }

@@ -22,6 +22,8 @@ namespace Depiction.API.Enums
         NextStrongest,
         StronglyPreferred,
         /// <summary>Values the program fixes, such as the name of a generated element.</summary>
-        Unmodifiable
+        Unmodifiable,
+        /// <summary>Values the visual model sets while placing an element.</summary>
+        VISUAL_MODEL
     }
 }

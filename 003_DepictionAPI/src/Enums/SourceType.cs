@@ -15,6 +15,19 @@ namespace Depiction.API.Enums
         Portal,
         Address,
         Quickstart,
-        HighResTile
+        HighResTile,
+        User,
+        Manual,
+        Undo,
+        LocalApplicationData,
+        Backdrop,
+        QuickStartData,
+        DataGatherer,
+        AddIn,
+        WebResource,
+        KML_OVERLAY,
+        LocationService,
+        Unknown,
+        DetailTile
     }
 }

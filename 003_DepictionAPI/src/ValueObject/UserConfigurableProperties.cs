@@ -1,6 +1,7 @@
 /*
  * The user's display settings that measurements read: the unit system they are shown in and the
- * number of decimals.
+ * number of decimals; the notation of coordinates, the background tiles, the zoom anchor and the
+ * proxy account.
  */
 using Depiction.API.Enums;
 
@@ -23,5 +24,11 @@ namespace Depiction.API.ValueObject
         }
 
         public int Precision { get; set; } = 2;
+        public LatitudeLongitudeFormat LatitudeLongitudeFormat { get; set; }
+        public LatitudeLongitudeSeparator LatitudeLongitudeSeparator { get; set; }
+        public string TilingSourceName { get; set; }
+        public bool ZoomAboutCenter { get; set; }
+        public string ProxyUserName { get; set; }
+        public string ProxyPassword { get; set; }
     }
 }

@@ -9,6 +9,8 @@ namespace Depiction.Core.Enumerations
         TerraServer,
         Elevation,
         RoadNetwork,
-        WaterBody
+        WaterBody,
+        None,
+        Image
     };
 }

@@ -102,18 +102,31 @@ namespace Depiction.ViewModel.Commands
         {
         }
 
+        /// <summary>Raised once the publishing has ended, uploaded or not.</summary>
+        public event Action PublishCompleted;
+
         private void BgWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            DoSaveForWeb();
-            if (e.Error != null)
+            try
             {
-                SaveWasSuccessful = new CommandResult(false, e.Error.Message);
+                if (e.Error != null)
+                {
+                    SaveWasSuccessful = new CommandResult(false, e.Error.Message);
+                }
+                else if (e.Cancelled)
+                {
+                    SaveWasSuccessful = new CommandResult(false, string.Format("Canceled save"));
+                }
+                else
+                {
+                    DoSaveForWeb();
+                }
             }
-            else if (e.Cancelled)
+            finally
             {
-                SaveWasSuccessful = new CommandResult(false, string.Format("Canceled save"));
+                Directory.Delete(tempPath, true);
+                if (PublishCompleted != null) PublishCompleted();
             }
-            Directory.Delete(tempPath, true);
         }
 
         private void bgWorker_DoWork(object sender, DoWorkEventArgs e)

@@ -13,6 +13,7 @@ using Depiction.DomainModel.Entity;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
 using NetTopologySuite.Geometries;
+using Point = System.Windows.Point;
 using DomainAccess = Depiction.DomainModel.DomainAccess;
 
 namespace Depiction.ViewModel.Commands
@@ -33,7 +34,7 @@ namespace Depiction.ViewModel.Commands
             Directory.CreateDirectory(SaveToWebFolder);
             Directory.CreateDirectory(imageFolder);
 
-            using (var xmlWriter = new XmlTextWriter(SaveToWebFolder + "\\depictionForweb.xml",
+            using (var xmlWriter = new XmlTextWriter(Path.Combine(SaveToWebFolder, "depictionForweb.xml"),
                                                      System.Text.Encoding.UTF8))
             {
                 try
@@ -42,10 +43,10 @@ namespace Depiction.ViewModel.Commands
 
                     //Write data element that contains metadata about the overall map
                     xmlWriter.WriteStartElement("depictionData");
-                    xmlWriter.WriteAttributeString("topLeft",CommonData.Story.RegionExtent.TopLeft.Longitude + "," + CommonData.Story.RegionExtent.TopLeft.Latitude);
-                    xmlWriter.WriteAttributeString("bottomRight", CommonData.Story.RegionExtent.BottomRight.Longitude + "," + CommonData.Story.RegionExtent.BottomRight.Latitude);
-                    xmlWriter.WriteAttributeString("viewportTopLeft", DomainAccess.VisualData.ViewportExtent.NorthWest.Longitude + "," + DomainAccess.VisualData.ViewportExtent.NorthWest.Latitude);
-                    xmlWriter.WriteAttributeString("viewportBottomRight", DomainAccess.VisualData.ViewportExtent.SouthEast.Longitude + "," + DomainAccess.VisualData.ViewportExtent.SouthEast.Latitude);
+                    xmlWriter.WriteAttributeString("topLeft",LonLat(CommonData.Story.RegionExtent.TopLeft));
+                    xmlWriter.WriteAttributeString("bottomRight", LonLat(CommonData.Story.RegionExtent.BottomRight));
+                    xmlWriter.WriteAttributeString("viewportTopLeft", LonLat(DomainAccess.VisualData.ViewportExtent.NorthWest));
+                    xmlWriter.WriteAttributeString("viewportBottomRight", LonLat(DomainAccess.VisualData.ViewportExtent.SouthEast));
                     xmlWriter.WriteAttributeString("latitudeLongitudeSeparator", DepictionAccess.UserConfigurableProperties.LatitudeLongitudeSeparator.ToString());
                     xmlWriter.WriteAttributeString("latitudeLongitudeFormat", DepictionAccess.UserConfigurableProperties.LatitudeLongitudeFormat.ToString());
                     xmlWriter.WriteEndElement();
@@ -58,11 +59,11 @@ namespace Depiction.ViewModel.Commands
                         var bottomRight = CommonData.PixelConverter.GeoCanvasToWorld(revealer.ClipController.Rect.BottomRight);
                         var revealerGuid = Guid.NewGuid();
                         revealerKeys.Add(revealer, revealerGuid.ToString());
-                        xmlWriter.WriteAttributeString("topLeft", topLeft.Longitude + "," + topLeft.Latitude);
-                        xmlWriter.WriteAttributeString("bottomRight", bottomRight.Longitude + "," + bottomRight.Latitude);
+                        xmlWriter.WriteAttributeString("topLeft", LonLat(topLeft));
+                        xmlWriter.WriteAttributeString("bottomRight", LonLat(bottomRight));
                         xmlWriter.WriteAttributeString("revealerId", revealerGuid.ToString());
                         xmlWriter.WriteAttributeString("revealerName", revealer.FriendlyName);
-                        xmlWriter.WriteAttributeString("opacity", revealer.Opacity.ToString());
+                        xmlWriter.WriteAttributeString("opacity", Invariant(revealer.Opacity));
                         xmlWriter.WriteAttributeString("isRectangle", revealer.RectShape.ToString());
                         xmlWriter.WriteEndElement();
                     }
@@ -131,11 +132,11 @@ namespace Depiction.ViewModel.Commands
                 var prCoordPlus1 = new Point(annotation.PixelLocation.X, annotation.PixelLocation.Y + 1);
                 var prCoordPlus1Proj = CommonData.PixelConverter.GeoCanvasToWorld(prCoordPlus1);
                 var pixelHeight = prCoord.Latitude - prCoordPlus1Proj.Latitude;
-                writer.WriteAttributeString("TopLeft", prCoord.Longitude + "," + prCoord.Latitude);
-                writer.WriteAttributeString("BottomRight", neCoordProj.Longitude + "," + neCoordProj.Latitude);
-                writer.WriteAttributeString("IconWidth", annotation.IconSize.ToString());
-                writer.WriteAttributeString("PixelHeightLon", pixelHeight.ToString());
-                writer.WriteAttributeString("FontSize", annotation.FontSize.ToString());
+                writer.WriteAttributeString("TopLeft", LonLat(prCoord));
+                writer.WriteAttributeString("BottomRight", LonLat(neCoordProj));
+                writer.WriteAttributeString("IconWidth", Invariant(annotation.IconSize));
+                writer.WriteAttributeString("PixelHeightLon", Invariant(pixelHeight));
+                writer.WriteAttributeString("FontSize", Invariant(annotation.FontSize));
                 writer.WriteAttributeString("Visibility", annotation.Visibility.ToString());
                 writer.WriteAttributeString("collapsed", annotation.Collapsed.ToString());
                 writer.WriteAttributeString("backgroundColor", annotation.BackgroundColor.ToString());
@@ -156,7 +157,7 @@ namespace Depiction.ViewModel.Commands
             string ZOI = string.Empty;
             foreach (var coordinate in geometry.Coordinates)
             {
-                ZOI += coordinate.X + " " + coordinate.Y + ",";
+                ZOI += Invariant(coordinate.X) + " " + Invariant(coordinate.Y) + ",";
             }
             writer.WriteValue(ZOI.Trim(','));
             writer.WriteEndElement();
@@ -171,7 +172,7 @@ namespace Depiction.ViewModel.Commands
             System.Text.StringBuilder ZOI = new System.Text.StringBuilder();
             foreach (var coordinate in polygon.Shell.Coordinates)
             {
-                ZOI.Append(coordinate.X + " " + coordinate.Y + ",");
+                ZOI.Append(Invariant(coordinate.X) + " " + Invariant(coordinate.Y) + ",");
             }
             ZOI.Remove(ZOI.Length - 1, 1);
 
@@ -187,7 +188,7 @@ namespace Depiction.ViewModel.Commands
                     ZOI = new System.Text.StringBuilder();
                     foreach (var coordinate in hole.Coordinates)
                     {
-                        ZOI.Append(coordinate.X + " " + coordinate.Y + ",");
+                        ZOI.Append(Invariant(coordinate.X) + " " + Invariant(coordinate.Y) + ",");
                     }
                     ZOI.Remove(ZOI.Length - 1, 1);
 

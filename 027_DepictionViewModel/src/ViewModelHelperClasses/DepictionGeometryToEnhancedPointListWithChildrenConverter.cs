@@ -5,6 +5,9 @@ using System.Windows.Media;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
+using Point = System.Windows.Point;
+using Geometry = NetTopologySuite.Geometries.Geometry;
+using GeometryCollection = NetTopologySuite.Geometries.GeometryCollection;
 
 namespace Depiction.ViewModel.ViewModelHelperClasses
 {

@@ -163,8 +163,8 @@ namespace Depiction.VisualModel.Command
             LatitudeLongitude topLeft = box.TopLeft;
             LatitudeLongitude topRight = box.TopRight;
             LatitudeLongitude bottomLeft = box.BottomLeft;
-            double width = topLeft.DistanceTo(topRight, MeasurementSystemAndScale.StandardMapViewing); //in meters
-            double height = topLeft.DistanceTo(bottomLeft, MeasurementSystemAndScale.StandardMapViewing);
+            double width = topLeft.DistanceTo(topRight, MeasurementSystemAndScale.Metric); //in meters
+            double height = topLeft.DistanceTo(bottomLeft, MeasurementSystemAndScale.Metric);
 
             double area = width * height;
             bool continueWithRegion = true;

@@ -1,6 +1,6 @@
 /*
  * Sends the chosen elements, one mail each, to an e-mail address (where live reports can read
- * them back).
+ * them back), through the outgoing server, sender and account given.
  */
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -30,5 +30,10 @@ namespace Depiction.UIElements.CustomControls
         }
 
         public string EmailAddress { get { return addressBox.Text; } }
+        public string OutgoingServer { get { return serverBox.Text; } }
+        public string FromAddress { get { return fromBox.Text; } }
+        public string UserName { get { return userBox.Text; } }
+        public string Password { get { return passwordBox.Password; } }
+        public bool UseSsl { get { return sslBox.IsChecked == true; } }
     }
 }

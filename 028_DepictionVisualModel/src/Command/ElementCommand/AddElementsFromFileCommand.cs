@@ -55,7 +55,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
             }
             if (elementType.Equals("Depiction.Plugin.Elevation"))
             {
-                coverageType = CoverageType.Terrain;
+                coverageType = CoverageType.Elevation;
             }
         }
 
@@ -74,7 +74,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 CommandResult result = new AddImageFromFileCommand(filePathToLoad).ExecuteCommand();
                 return result;
             }
-            if (coverageType == CoverageType.Terrain)
+            if (coverageType == CoverageType.Elevation)
             {
                 CommandResult result = new AddElevationFromFileCommand(filePathToLoad).ExecuteCommand();
                 return result;

@@ -70,7 +70,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 if (iconPath != null && !String.IsNullOrEmpty(iconPath.Path) && iconPath.IsValid)
                 {
 
-                    if (iconPath.Source == IconPathSource.ResourceBitmap)
+                    if (iconPath.Source == IconPathSource.Story)
                     {
                         RasterImageElementProcessor.AddReplaceBitmapResourceToStory(iconPath.Path, iconPath.Path);
                     }
