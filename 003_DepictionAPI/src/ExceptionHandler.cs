@@ -1,6 +1,6 @@
 /*
  * Reports a caught exception: it always goes to the log, and to the user as a notification when
- * notifyUser is set.
+ * notifyUser is set (a message given with it is always shown).
  */
 using System;
 
@@ -18,6 +18,20 @@ namespace Depiction.API
             var notifications = DepictionAccess.NotificationService;
             notifications.WriteToLog(message, exception);
             if (notifyUser) notifications.SendNotification(message + ": " + exception.Message);
+        }
+
+        public static void HandleException(string message, Exception exception)
+        {
+            HandleException(message, exception, true);
+        }
+
+        /// <summary>The exception's message followed by those of its inner exceptions.</summary>
+        public static string MessageFromExceptionAndInnerException(this Exception exception)
+        {
+            var message = exception.Message;
+            for (var inner = exception.InnerException; inner != null; inner = inner.InnerException)
+                message += Environment.NewLine + inner.Message;
+            return message;
         }
     }
 }

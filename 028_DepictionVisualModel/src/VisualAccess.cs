@@ -12,46 +12,33 @@ using Depiction.API;
 using Depiction.API.Entity;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
-using Depiction.API.MiscUtil.Converters;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.Core.Service;
 using Depiction.DomainModel;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Interface;
-using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel.Repository;
-using Depiction.DomainModel.Service.Converter;
 using Depiction.DomainModel.Service.Geocoder;
 using Depiction.DomainModel.WebService;
-using Depiction.MapService.Folder;
-using Depiction.MapService.Interface;
-using Depiction.MapService.MapLogic;
 using Depiction.PortalAccess.Repository;
 using Depiction.PortalAccess.Service;
 using Depiction.Resources;
-using Depiction.Serialization;
 using Depiction.UI.Core;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
 using Depiction.UIElements.CustomControls;
 using Depiction.VisualModel.Command;
-using Depiction.VisualModel.Command.Context;
 using Depiction.VisualModel.Entity;
 using Depiction.VisualModel.Factory;
 using Depiction.VisualModel.WpfOverrides;
 using Microsoft.Win32;
 using Depiction.VisualModel;
-using Depiction.VisualModel.Service;
-using Depiction.VisualModel.Main;
-using Depiction.Utility.Helper;
 using Depiction.UIElements;
 using Depiction.Core;
 using Depiction.Utility;
 using System.Windows.Shapes;
-using Depiction.ImportFilters;
 using Depiction.UI.Core.Factory;
-using Depiction.MapService.Adapter;
 using Media = System.Windows.Media;
 
 namespace Depiction.VisualModel
@@ -163,10 +150,10 @@ namespace Depiction.VisualModel
             {
                 string[] regionCodes = WebServiceFacade.GetRegionCodesForRegion(CommonData.Story.RegionExtent);
                 if (regionCodes != null)
-                    Story.AddRegionCodes(regionCodes);
+                    ((Story)CommonData.Story).AddRegionCodes(regionCodes);
                 else
                 {
-                    Story.AddRegionCodes(new string[] { });
+                    ((Story)CommonData.Story).AddRegionCodes(new string[] { });
                 }
             }
 
@@ -324,13 +311,13 @@ namespace Depiction.VisualModel
         /// </summary>
         public static void ClearDataRequests()
         {
-			var existingDataRequests = DomainAccess.ExistingDataRequests.ToArray();
+			var existingDataRequests = UIAccess.ExistingDataRequests.ToArray();
 			foreach (var dataRequest in existingDataRequests)
 			{
 				dataRequest.Cancel();
 			}
 
-			DomainAccess.ExistingDataRequests.Clear();
+			UIAccess.ExistingDataRequests.Clear();
 
 			var existingActiveFeeds = UIAccess.ExistingActiveFeeds.ToArray();
 			foreach (var existingActiveFeed in existingActiveFeeds)

@@ -22,6 +22,11 @@ namespace Depiction.DomainModel
         /// </summary>
         public static Router Router { get; set; }
 
+        /// <summary>
+        /// The commands run lately, for bug reports.
+        /// </summary>
+        public static readonly CommandLogger CommandLogger = new CommandLogger();
+
         public static bool LogUse { get; set; }
 
         public static string LogKey { get; set; }

@@ -96,6 +96,7 @@ namespace Depiction.UIElements
         public IElementDisplayer Backdrop
         {
             get { return UIAccess.PrimaryDisplayer; }
+            set { UIAccess.PrimaryDisplayer = value; }
         }
 
         public double UserScale

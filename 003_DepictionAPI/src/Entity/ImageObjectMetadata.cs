@@ -20,5 +20,7 @@ namespace Depiction.API.Entity
         public LatitudeLongitude BottomRight { get; set; }
         public string RetrievedFrom { get; set; }
         public double Rotation { get; set; }
+        /// <summary>True when the corners come from the image's world file or a geo-alignment.</summary>
+        public bool IsGeoReferenced { get; set; }
     }
 }

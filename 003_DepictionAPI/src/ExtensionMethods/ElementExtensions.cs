@@ -63,6 +63,17 @@ namespace Depiction.API.ExtensionMethods
             return Query(element, ".ShowElementPropertiesOnCreate", false);
         }
 
+        /// <summary>Whether the element's context menu offers to delete it.</summary>
+        public static bool ShowDeleteInContextMenu(this IElement element)
+        {
+            return Query(element, ".ShowDeleteInContextMenu", false);
+        }
+
+        public static ElementClassification Classification(this IElement element)
+        {
+            return Query(element, ".ElementClassification", ElementClassification.SimObject);
+        }
+
         /// <summary>
         /// Whether the user may reshape the element's zone of influence on the map.
         /// </summary>

@@ -36,6 +36,10 @@ namespace Depiction.Core.Entity
             SetWeight = SetWeight.Add;
         }
 
+        public Property(string name, string displayName, object value) : this(name, displayName, value, null, null, true)
+        {
+        }
+
         public object Value { get { return value; } }
         public object DefaultValue { get; private set; }
         public bool Editable { get; set; }
@@ -58,6 +62,18 @@ namespace Depiction.Core.Entity
         /// Actions run on the element after each set, by action name with their arguments.
         /// </summary>
         public Dictionary<string, string[]> PostSetActions { get; private set; }
+
+        public ValidationResult Set(object newValue)
+        {
+            return Set(newValue, SetWeight.User);
+        }
+
+        /// <summary>Gives the property the value and the value's type.</summary>
+        public void ChangePropertyValue(object newValue)
+        {
+            PropertyType = newValue.GetType();
+            value = newValue;
+        }
 
         public ValidationResult Set(object newValue, SetWeight newSetWeight)
         {

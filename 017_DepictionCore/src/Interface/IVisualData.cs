@@ -1,6 +1,7 @@
 /*
- * The map's saved view: its layers and its translation and scale.
+ * The map's saved view: its layers, its translation and scale, and the extent it shows.
  */
+using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.UI.Core.Interface;
 
@@ -14,5 +15,6 @@ namespace Depiction.Core.Interface
         double ScaleY { get; set; }
         double TransX { get; set; }
         double TransY { get; set; }
+        IGeoExtent ViewportExtent { get; set; }
     }
 }

@@ -197,7 +197,7 @@ namespace Depiction.VisualModel.Command
 
         public static bool VerifyValidRegionArea(BoundingBox boundingBox)
         {
-            if (boundingBox.Width < 0 || boundingBox.Height < 0)
+            if (boundingBox.Top <= boundingBox.Bottom || boundingBox.Right <= boundingBox.Left)
             {
                 CommonData.depictionAccessInternalHandle.NotificationService.SendNotificationDialog(string.Format("The {0} area is less than zero.  Please make the area larger.", UIAccess.Product.StoryName));
                 return false;

@@ -15,7 +15,6 @@ using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Entity;
-using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel.Repository;
 using Depiction.DomainModel.WebService;
 using Depiction.UI.Core;
@@ -312,8 +311,7 @@ namespace Depiction.VisualModel.Command
             }
             catch (Exception)
             {
-                DepictionAccess.NotificationService.SendCouldNotGetDataNotification(sourceType,
-                                                                                    quickStartChoice.Name);
+                elements = null; // told once, below
             }
             finally
             {
@@ -329,7 +327,7 @@ namespace Depiction.VisualModel.Command
         public static bool RemoveExistingQuickstartData(string sourceName, SourceType sourceType,
             IEnumerable<IElement> elements, out ICollection<IElementDisplayer> revealers)
         {
-            if (sourceType.Equals(SourceType.AddIn))
+            if (sourceType.Equals(SourceType.AddIn) || sourceType.Equals(SourceType.QuickStartData))
             {
                 string tag = ElementRepositoryBase.CreateSourceTag(sourceName, sourceType);
                 revealers = new HashSet<IElementDisplayer>();

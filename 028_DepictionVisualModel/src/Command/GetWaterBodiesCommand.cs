@@ -36,9 +36,9 @@ namespace Depiction.VisualModel.Command
         protected override CommandResult Execute()
         {
             var resourceRetriever = new PortalElementRetriever("Depiction.Plugin.WaterBody", autoAdd);
-            resourceRetriever.LoadPortalData(portalCatalogID, dataSourceName, SourceType.QuickStartData);
             resourceRetriever.AddingElements += resourceRetriever_AddingElements;
             resourceRetriever.AddingElements += resourceRetriever_RequestComplete;
+            resourceRetriever.LoadPortalData(portalCatalogID, dataSourceName, SourceType.QuickStartData);
 
             return new CommandResult(true);
         }
@@ -50,6 +50,7 @@ namespace Depiction.VisualModel.Command
         }
         private void resourceRetriever_AddingElements(IDataRequest request)
         {
+            if (request.ElementsCreated == null) return;
             request.DataRequestResponse.RequestData.AutoAddToBackdrop =
                 !GetElementsFromGathererCommand.RemoveExistingQuickstartData(dataSourceName,
                                                                              SourceType.QuickStartData,

@@ -8,7 +8,6 @@ using Depiction.API.Entity;
 using Depiction.API.Enums;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.Entity;
-using Function=Depiction.API.Enums.Function;
 using Depiction.DomainModel.Entity;
 using Depiction.API.ValueObject;
 using Depiction.UI.Core;

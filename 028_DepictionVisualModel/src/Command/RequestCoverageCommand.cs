@@ -1,17 +1,13 @@
 using System.Reflection;
 
-using Depiction.API.AbstractObjects;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core;
-using Depiction.DataAdapter.Access.ImageParser;
 using Depiction.DataProvider;
-using Depiction.DataProvider.Access.ImageParser;
 using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Data.Converters;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Interface;
-using Depiction.MapService.Data;
 using Depiction.API.Enums;
 
 namespace Depiction.VisualModel.Command

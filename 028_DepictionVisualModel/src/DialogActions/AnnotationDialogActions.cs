@@ -10,7 +10,6 @@ using Depiction.UI.Core.Interface;
 using Depiction.UIElements.Dialog;
 using Depiction.VisualModel.Command.AnnotationCommand;
 using Depiction.VisualModel.Command.ElementCommand;
-using Depiction.VisualModel.ExtensionMethods;
 
 
 namespace Depiction.VisualModel.DialogActions
@@ -104,12 +103,9 @@ namespace Depiction.VisualModel.DialogActions
                 object parentWindow = annotationDialog.Parent;
                 try
                 {
-                    while (!(parentWindow is System.Windows.Window))
+                    while (parentWindow != null && !(parentWindow is System.Windows.Window))
                     {
-                        if (parentWindow is Panel)
-                        {
-                            parentWindow = ((Panel)parentWindow).Parent;
-                        }
+                        parentWindow = parentWindow is FrameworkElement ? ((FrameworkElement)parentWindow).Parent : null;
                     }
                 }
                 catch (Exception e)

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Depiction.VisualModel.UtilityMessageBox;
 using Depiction.API.ValueObject;
 using Depiction.VisualModel.Command;
 using Depiction.Core;
@@ -13,8 +14,6 @@ using Depiction.DomainModel.ValueObject;
 using Depiction.VisualModel.NewWPFOverrides;
 using Depiction.VisualModel.WpfOverrides;
 using Depiction.Core.Service;
-using Depiction.VisualModel.UtilityMessageBox;
-using Depiction.VisualModel.Resources;
 using Depiction.UI.Core.Interface;
 
 namespace Depiction.VisualModel.Entity
@@ -114,6 +113,7 @@ namespace Depiction.VisualModel.Entity
             //Read the revealers
             var revealers = SerializationService.DeserializeItemList<IRevealer>("revealers", typeof(DepictionRevealerCanvas), reader);
             RevealerCollection = new ThreadSafeObservableCollection<IRevealer>(revealers);
+            AttachCollectionChangeEventsToDisplayers();
             //we need this to end on the close tag, which will be its parents
             //next root
             while (!reader.NodeType.Equals(XmlNodeType.EndElement))

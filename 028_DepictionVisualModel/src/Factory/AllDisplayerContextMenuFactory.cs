@@ -9,9 +9,7 @@ using Depiction.DomainModel.Factory;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
 using Depiction.VisualModel.Command;
-using Depiction.VisualModel.Command.ElementAccessorCommand;
 using Depiction.VisualModel.Command.ElementCommand;
-using Depiction.VisualModel.Command.ImageCommand.ElevationImage;
 
 #endregion
 
@@ -65,8 +63,8 @@ namespace Depiction.VisualModel.Factory
                         }
                         if (itemsMoving.Count > 0 && cm.Tag.Equals("NotRegion"))
                         {
-                            menu.Items.Add(itemsMoving[0]);
-                            menu.Items.Add(itemsMoving[1]);
+                            foreach (var item in itemsMoving)
+                                menu.Items.Add(item);
                         }
                     }
                     else

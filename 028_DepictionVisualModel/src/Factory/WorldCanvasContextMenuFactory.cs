@@ -4,25 +4,21 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Depiction.API;
-using Depiction.API.AbstractObjects;
 using Depiction.API.Enums;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Factory;
-using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel.Repository;
 using Depiction.DomainModel.WebService;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
 using Depiction.VisualModel.Command;
 using Depiction.VisualModel.Command.AnnotationCommand;
-using Depiction.VisualModel.Command.ElementAccessorCommand;
 using Depiction.VisualModel.Command.ElementCommand;
 using Depiction.VisualModel.Command.ImageCommand;
 using Depiction.VisualModel.Command.DialogCommand;
-using Depiction.VisualModel.Command.ImageCommand.ElevationImage;
 using Depiction.VisualModel.Data;
 using Depiction.VisualModel.WpfOverrides;
 
@@ -98,7 +94,7 @@ namespace Depiction.VisualModel.Factory
             }
             //Cleared adding Quickstart options.
 
-            return menuCommandItem.ChildCommands.Length > 0 ? menuCommandItem : null;
+            return menuCommandItem.ChildCommands.Count > 0 ? menuCommandItem : null;
         }
     }
 }

@@ -16,7 +16,6 @@ using System.Windows.Media;
 using System.Xml;
 using Depiction.API;
 using Depiction.API.Enums;
-using Depiction.API.HostViewAbstractions;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.API.ExtensionMethods;
@@ -297,6 +296,12 @@ namespace Depiction.VisualModel.NewWPFOverrides
             private set { units = value; }
         }
 
+        /// <summary>The scale of Units: miles or kilometres.</summary>
+        private MeasurementSystemAndScale UnitScale
+        {
+            get { return units == milesString ? MeasurementSystemAndScale.ImperialLarge : MeasurementSystemAndScale.MetricLarge; }
+        }
+
         /// <summary>
         /// Converts the clip bounds' corners to map coordinates and takes the box centre, rounded
         /// to two decimals through a string round trip; X holds latitude and Y holds longitude.
@@ -326,7 +331,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 var bounds = clipper.ClipGeometry.Bounds;
                 var topleft = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.TopLeft);
                 var topright = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.TopRight);
-                var distanceAcross = topleft.DistanceTo(topright);
+                var distanceAcross = topleft.DistanceTo(topright, UnitScale);
                 if (!rectShape)
                     distanceAcross = distanceAcross/2;
 
@@ -341,7 +346,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 var topleft = bounds.TopLeft;
 
                 var top1LL = VisualAccess.PixelConverter.GeoCanvasToWorld(topleft);
-                var top2LL = top1LL.TranslateTo(90, width, Units);
+                var top2LL = top1LL.TranslateTo(90, width, UnitScale);
                 var top2 = VisualAccess.PixelConverter.WorldToGeoCanvas(top2LL);
 
                 var rect = new BoundingBox(top1LL, VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.BottomRight));
@@ -375,7 +380,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 var bounds = clipper.ClipGeometry.Bounds;
                 var topleft = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.BottomRight);
                 var topright = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.TopRight);
-                var distanceAcross = topright.DistanceTo(topleft);
+                var distanceAcross = topright.DistanceTo(topleft, UnitScale);
                 if (!rectShape)
                     distanceAcross = distanceAcross/2;
 
@@ -390,7 +395,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 var topleft = bounds.TopLeft;
 
                 var top1LL = VisualAccess.PixelConverter.GeoCanvasToWorld(topleft);
-                var bottom2LL = top1LL.TranslateTo(180, height, Units);
+                var bottom2LL = top1LL.TranslateTo(180, height, UnitScale);
                 var bottom2 = VisualAccess.PixelConverter.WorldToGeoCanvas(bottom2LL);
 
                 var rect = new BoundingBox(top1LL, VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.BottomRight));

@@ -11,19 +11,14 @@ using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Core;
-using Depiction.Core.Domain;
-using Depiction.Core.Extension;
 using Depiction.Core.Interface;
 using Depiction.Core.Service;
 using Depiction.DomainModel;
 using Depiction.VisualModel.Factory;
-using Depiction.Serialization;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;
-using Depiction.DomainModel.Pusher;
 using Depiction.Core.Entity;
 using static Depiction.Core.Entity.Tags;
-using Depiction.API.Entity.Parsers;
 using static Depiction.Core.CommonData;
 
 namespace Depiction.VisualModel.Providers

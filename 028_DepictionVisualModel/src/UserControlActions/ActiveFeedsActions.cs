@@ -1,11 +1,7 @@
-using Depiction.API.MVVM;
-using Depiction.API.ServiceRegistration;
 using Depiction.API.ValueObject;
 using Depiction.Core;
-using Depiction.Core.Domain;
 using Depiction.Core.Service;
 using Depiction.DomainModel;
-using Depiction.DomainModel.Pusher;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.ViewModels;

@@ -580,6 +580,7 @@ namespace Depiction.VisualModel.UserControlActions
                 {
                     tagmodels.Add(new Tag { Name = s });
                 }
+                model.Tags = tagmodels;
             }
 
             model.IsImage = true;

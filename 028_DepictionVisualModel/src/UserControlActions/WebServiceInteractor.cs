@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CarbonTools.Content.OGC.Capabilities;
 using CarbonTools.Content.OGC;
 using Depiction.API;
+using Depiction.API.Enums;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.UIElements.Dialog;
@@ -35,7 +36,7 @@ namespace Depiction.VisualModel.UserControlActions
             try
             {
                 var command = new AddElementsFromUrlCommand(serverUrl, serverUrl, layer, serverType,
-                                                            format, "", "", elementType);
+                                                            format, "", "", elementType, SourceType.WebResource);
                 CommandResult result = command.ExecuteCommand();
 
                 if (!result.Succeeded && !(bool) result.ReturnableResult)

@@ -8,7 +8,6 @@ using System.IO;
 using System.Reflection;
 using Depiction.API;
 using Depiction.API.Enums;
-using Depiction.API.ObjectModel;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
@@ -65,7 +64,7 @@ namespace Depiction.VisualModel.WpfOverrides
                             if (feature.OgrGeometry is MultiPolygon)
                             {
                                 MultiPolygon multi = (MultiPolygon)feature.OgrGeometry;
-                                foreach (Geometry geom in multi.Geometries)
+                                foreach (NetTopologySuite.Geometries.Geometry geom in multi.Geometries)
                                 {
                                     Polygon poly = (Polygon)geom;
                                     polys.Add(poly);
@@ -80,7 +79,7 @@ namespace Depiction.VisualModel.WpfOverrides
                 }
                 catch (Exception e)
                 {
-                    DepictionAccess.NotificationService.SendEmptyNotification(string.Format("Unable to retrieve {0} : {1}", "Country WorldCanvas", e.Message));
+                    DepictionAccess.NotificationService.SendNotification(string.Format("Unable to retrieve {0} : {1}", "Country WorldCanvas", e.Message));
                 }
                 if (polys.Count == 0)
                 {

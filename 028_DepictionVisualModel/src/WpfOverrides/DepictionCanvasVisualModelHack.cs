@@ -4,7 +4,6 @@ using Depiction.API;
 using Depiction.API.Enums;
 using Depiction.API.ExtensionMethods;
 using Depiction.API.Interface;
-using Depiction.API.MappingModel;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
@@ -71,7 +70,7 @@ namespace Depiction.VisualModel.WpfOverrides
 
         public override void ClearWorldCanvasData()
         {
-            MouseTracker.ClearLocationInfoSources();
+            UI.Core.Entity.MouseTracker.ClearLocationInfoSources();
             base.ClearWorldCanvasData();
 
             GC.Collect();

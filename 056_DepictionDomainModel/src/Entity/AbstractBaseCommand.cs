@@ -35,6 +35,7 @@ namespace Depiction.DomainModel.Entity
 
         public CommandResult ExecuteCommand(bool shouldShowMessage)
         {
+            DomainAccess.CommandLogger.LogCommand(GetType().Name);
             if (ShowsBusyCursor) BusyCursorManager.SetBusy();
             try
             {

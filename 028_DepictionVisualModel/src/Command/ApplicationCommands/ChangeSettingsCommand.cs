@@ -6,7 +6,6 @@ using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Interface;
 using Depiction.DomainModel.Repository;
 using Depiction.VisualModel.DialogActions;
-using Depiction.VisualModel.Presenter;
 using Depiction.VisualModel.Properties;
 
 namespace Depiction.VisualModel.Command.ApplicationCommands

@@ -19,12 +19,10 @@ using Depiction.TileProvider.HostView;
 using Depiction.UI.Core;
 using Depiction.UIElements;
 using Depiction.UIElements.Dialog;
-using Depiction.UtilityControls.LayeredDialog;
 using Depiction.VisualModel.DialogActions;
 using Depiction.VisualModel.Entity;
 using Depiction.VisualModel.NewWPFOverrides;
 using Depiction.VisualModel.Providers;
-using Depiction.VisualModel.UtilityMessageBox;
 
 namespace Depiction.VisualModel.Command.ApplicationCommands
 {

@@ -2,15 +2,14 @@ using System;
 using System.Reflection;
 using System.Windows;
 using System.IO;
+using Depiction.VisualModel.UtilityMessageBox;
 using Depiction.API;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel.Entity;
 using Depiction.UI.Core;
 using Depiction.UI.Core.Product;
 using Depiction.Resources;
-using Depiction.UtilityControls;
 using Depiction.VisualModel.Entity;
-using Depiction.VisualModel.UtilityMessageBox;
 
 namespace Depiction.VisualModel.Command.ApplicationCommands
 {

@@ -1,6 +1,5 @@
 using System.Reflection;
 using Depiction.API;
-using Depiction.API.AbstractObjects;
 using Depiction.API.Enums;
 using Depiction.API.ValueObject;
 using Depiction.Core;
@@ -112,7 +111,10 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                         CommonData.depictionAccessInternalHandle.NotificationService.
                             SendNotificationDialog(string.Format("Cannot save to \"{0}\". It is a read-only file.<br/><br/>Please change it to be writable, or use \"Save as\" to save to a different file.", saveFileName),
                                                                  string.Format("Cannot save {0}", UIAccess.Product.StoryName));
-                        return new CommandResult(false);
+                        saveWasSuccessful = new CommandResult(false);
+                        if (StorySaveDoneEvent != null)
+                            StorySaveDoneEvent(saveWasSuccessful);
+                        return saveWasSuccessful;
                     }
                 }
                 try
@@ -126,7 +128,10 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                         CommonData.depictionAccessInternalHandle.NotificationService.
                             SendNotificationDialog(string.Format("Cannot save to \"{0}\".<br/><br/>Please use \"Save as\" to save to a different file.", saveFileName),
                                                                  string.Format("Cannot save {0}", UIAccess.Product.StoryName));
-                        return new CommandResult(false);
+                        saveWasSuccessful = new CommandResult(false);
+                        if (StorySaveDoneEvent != null)
+                            StorySaveDoneEvent(saveWasSuccessful);
+                        return saveWasSuccessful;
                     }
                 }
                 finally

@@ -4,7 +4,6 @@ using System.Windows;
 using Depiction.API.ExtensionMethods;
 using Depiction.API;
 using Depiction.API.Enums;
-using Depiction.API.Interface.LibraryInterfaces;
 using Depiction.UI.Core.Entity;
 using Depiction.UI.Core.Interface;
 using Microsoft.Win32;
@@ -132,6 +131,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
         }
         private void DoneSettingProperties(CommandResult obj)
         {
+            DomainAccess.Router.InteractionsDisabled = false;
             IElement elementMade = null;
             var returnElements = obj.ReturnableResult as List<IElement>;
 
@@ -146,7 +146,6 @@ namespace Depiction.VisualModel.Command.ElementCommand
                     elementMade = returnElements[0];
                     CommonData.Story.ElementRepository.Add(elementMade, "", this.sourceType);
                     CommonData.Story.UnregisteredElementRepository.DeleteElement(elementMade);
-                    DomainAccess.Router.InteractionsDisabled = false;
                     elementMade.UpdateInteractions();
                 }
 

@@ -3,7 +3,6 @@ using Depiction.API.ExtensionMethods;
 using Depiction.API;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
-using Depiction.API.Interface.LibraryInterfaces;
 using Depiction.Core;
 using Depiction.DomainModel.Entity;
 using Depiction.UI.Core.Entity;
@@ -24,7 +23,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
         private IElement singleAddElement;
         private bool relocate;
         private readonly System.Action onCloseAction;
-        private static bool listeningForAdd;
+        private static AddElementToVellumCommand listeningCommand;
 
         /// <summary>
         /// Call this to add a new element to the vellum
@@ -74,11 +73,10 @@ namespace Depiction.VisualModel.Command.ElementCommand
         /// </summary>
         protected void StartListenForAdd()
         {
-            if (!listeningForAdd)
-            {
-                VisualAccess.WorldCanvas.ElementAdded += WorldCanvas_ElementAdded;
-                listeningForAdd = true;
-            }
+            if (listeningCommand != null)
+                listeningCommand.StopListenForAdd();
+            VisualAccess.WorldCanvas.ElementAdded += WorldCanvas_ElementAdded;
+            listeningCommand = this;
         }
         /// <summary>
         /// When we no longer need to place a new element on the vellum this method will stop listening for the vellum.
@@ -86,6 +84,8 @@ namespace Depiction.VisualModel.Command.ElementCommand
         protected void StopListenForAdd()
         {
             VisualAccess.WorldCanvas.ElementAdded -= WorldCanvas_ElementAdded;
+            if (listeningCommand == this)
+                listeningCommand = null;
         }
 
         protected override CommandResult Execute()
@@ -129,6 +129,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 singleAddElement.SetPosition(latlong);                
                 CommonData.Story.UnregisteredElementRepository.DeleteElement(singleAddElement);
                 CommonData.Story.ElementRepository.Add(singleAddElement, "", SourceType.User);
+                StopListenForAdd();
             }
         }
 

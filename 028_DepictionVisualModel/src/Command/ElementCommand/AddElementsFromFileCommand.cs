@@ -13,7 +13,6 @@ using Depiction.Core.Enumerations;
 using Depiction.Core.Interface;
 using Depiction.DataAdapter.Access;
 using Depiction.DataAdapter.Access.CsvParser;
-using Depiction.DataAdapter.Access.GMLParser;
 using Depiction.DataExport;
 using Depiction.DataProvider;
 using Depiction.DomainModel.Data;

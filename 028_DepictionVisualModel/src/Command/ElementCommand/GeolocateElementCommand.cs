@@ -8,7 +8,6 @@ using Depiction.API.Service;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel;
-using Depiction.DomainModel.Availability;
 using Depiction.DomainModel.Entity;
 using Depiction.Core.Interface;
 using Depiction.Resources;
@@ -39,7 +38,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
         {
             AddElementToVellumCommand cmd = new AddElementToVellumCommand(element, true);
             cmd.ExecuteCommand();
-            ApplicationCommands.Stop.Execute(null, geolocateDialog);
+            System.Windows.Input.ApplicationCommands.Stop.Execute(null, geolocateDialog);
         }
         protected override CommandResult Execute()
         {
@@ -71,7 +70,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
             addNewElementToVellumCommand.ExecuteCommand();
             element.GetProperty("Draggable").Set(false, SetWeight.Prototype);
             element.NotifyPropertyChanged("PixelLocation");
-            ApplicationCommands.Stop.Execute(null, geolocateDialog);
+            System.Windows.Input.ApplicationCommands.Stop.Execute(null, geolocateDialog);
         }
     }
 }

@@ -10,8 +10,6 @@ using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Utility;
 using Depiction.DomainModel.Entity;
-using Depiction.Core.Enum;
-using Depiction.DomainModel.Utility;
 
 namespace Depiction.VisualModel.Command.ElementCommand
 {

@@ -18,7 +18,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
     {
         private bool IsElementNew { get; set; }
 
-        private readonly List<IElement> elements;
+        private readonly List<IElement> elements = new List<IElement>();
         readonly bool alwaysOpen;
 
         public ShowElementPropertiesCommand()

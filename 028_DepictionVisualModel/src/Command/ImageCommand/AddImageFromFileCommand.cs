@@ -107,10 +107,8 @@ namespace Depiction.VisualModel.Command.ImageCommand
             return new ImageObjectMetadata()
                        {
                            ImageFilename = filePath,
-                           TopLeftLatitude = newLatLon.Latitude,
-                           TopLeftLongitude = newLatLon.Longitude,
-                           BottomRightLatitude = otherNewLatLon.Latitude,
-                           BottomRightLongitude = otherNewLatLon.Longitude,
+                           TopLeft = newLatLon,
+                           BottomRight = otherNewLatLon,
                            IsGeoReferenced = true
                        };
         }

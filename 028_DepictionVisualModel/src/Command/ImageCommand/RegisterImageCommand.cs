@@ -113,10 +113,8 @@ namespace Depiction.VisualModel.Command.ImageCommand
             ImageObjectMetadata metaData = element.ImageMetaData;
             LatitudeLongitude topLeft = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(rcEventArgs.TopLeftPixelPosition);
             LatitudeLongitude bottomRight = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(rcEventArgs.BottomRightPixelPosition);
-            metaData.TopLeftLatitude = topLeft.Latitude;
-            metaData.TopLeftLongitude = topLeft.Longitude;
-            metaData.BottomRightLatitude = bottomRight.Latitude;
-            metaData.BottomRightLongitude = bottomRight.Longitude;
+            metaData.TopLeft = topLeft;
+            metaData.BottomRight = bottomRight;
             metaData.Rotation = rcEventArgs.Rotation;
 
             RestoreAllOtherDialogsAndMenus();

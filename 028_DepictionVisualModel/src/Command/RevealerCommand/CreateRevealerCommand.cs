@@ -34,7 +34,7 @@ namespace Depiction.VisualModel.Command.RevealerCommand
                 revealer.AddElements(elements);
             }
 
-            ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).SetScaleValuesFromeScale();
+            VisualAccess.WorldCanvas.SetScaleValuesFromeScale();
 
             return new CommandResult(true, revealer);
         }

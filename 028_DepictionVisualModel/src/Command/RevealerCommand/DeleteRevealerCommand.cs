@@ -1,5 +1,4 @@
 using System.Reflection;
-using Depiction.API.AbstractObjects;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.DomainModel;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Depiction.API.Interface;
 using System.ComponentModel;
-using Depiction.API.AbstractObjects;
 using System.Windows.Media;
 
 namespace Depiction.VisualModel.Command.Thematic

@@ -63,7 +63,7 @@ namespace Depiction.VisualModel.Command.Thematic
                 case GeometryType.Polygon:
                 case GeometryType.MultiPolygon:
                     element.SetRequiredProperty("FillColor", mappedColor, true);
-                    element.NotifyPropertyChanged("StrokeColor");
+                    element.NotifyPropertyChanged("FillColor");
                     break;
                 case GeometryType.LineString:
                 case GeometryType.MultiLineString:
