@@ -233,6 +233,11 @@ namespace Depiction.API.Interface
         ValidationResult Set(object newValue, SetWeight newSetWeight);
 
         /// <summary>
+        /// Change the value of the property as the user does (SetWeight.User).
+        /// </summary>
+        ValidationResult Set(object newValue);
+
+        /// <summary>
         /// Change the value of the property, validating it as well.
         /// </summary>
         /// <param name="newValue">New value to set for the property</param>

@@ -25,7 +25,7 @@ using Depiction.UI.Core.Interface;
 
 namespace Depiction.DomainModel.Entity
 {
-    public class BaseElement : IElementInternal
+    public class BaseElement : IElementInternal, IElementView
     {
         public const string PositionPropertyName = "Position";
         public const string IconPathPropertyName = "IconPath";
@@ -204,9 +204,13 @@ namespace Depiction.DomainModel.Entity
             LabelWidth = labelWidth;
             LabelHeight = labelHeight;
             LabelData = labelData;
+            if (LabelElement != null && LabelShown != null)
+                LabelShown(LabelElement, true);
         }
 
         public ILabelElement LabelElement { get; set; }
+
+        public event Func<ILabelElement, bool, bool> LabelShown;
 
         #endregion
 
@@ -468,6 +472,15 @@ namespace Depiction.DomainModel.Entity
         #region Copies and change notification
 
         public event Action<IElementView, string> OnHideElement;
+
+        /// <summary>True while the element is only shown as it is being placed.</summary>
+        public bool IsElementPreview { get; set; }
+
+        public void Hide(string canvasGuid)
+        {
+            if (OnHideElement != null)
+                OnHideElement(this, canvasGuid);
+        }
 
         public IElementInternal Clone()
         {

@@ -5,6 +5,7 @@ using Depiction.DomainModel.Entity;
 using System.Windows;
 using System.Collections.Generic;
 using Microsoft.Win32;
+using static Depiction.UI.Core.UIAccess;
 
 namespace Depiction.VisualModel.Command.GroupFilterCommands
 {
