@@ -1,12 +1,13 @@
 /*
  * Static access to the domain side of the running program: the main window, the trial state of
- * the product, the geocoder in use, the story's interaction router and the usage-log settings
- * from licensing.
+ * the product, the geocoder in use, the story's interaction router, view and file persistence,
+ * and the usage-log settings from licensing.
  */
 using System.Windows;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel.Interaction;
+using Depiction.DomainModel.Interface;
 using Depiction.UI.Core;
 
 namespace Depiction.DomainModel
@@ -21,6 +22,16 @@ namespace Depiction.DomainModel
         /// The interaction router of the open story.
         /// </summary>
         public static Router Router { get; set; }
+
+        /// <summary>
+        /// The view of the open story, saved and loaded with it.
+        /// </summary>
+        public static IVisualData VisualData { get; set; }
+
+        /// <summary>
+        /// Saves the open story to its file (Save, Save As, publish to the web).
+        /// </summary>
+        public static StoryPersistence DepictionPersistence { get; set; }
 
         public static bool LogUse { get; set; }
 

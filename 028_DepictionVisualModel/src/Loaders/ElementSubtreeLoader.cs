@@ -13,8 +13,7 @@ namespace Depiction.VisualModel.Loaders
     {
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
-            SerializationService.SerializeToFolder<ElementRepository>("ElementRepository", (ElementRepository)memento.Story.ElementRepository, fullPath, subtreeInfo.DataPath);
+            SerializationService.SerializeToFolder<ElementRepository>("ElementRepository", (ElementRepository)memento.Story.ElementRepository, subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

@@ -17,8 +17,7 @@ namespace Depiction.VisualModel.Loaders
 
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
-            SerializationService.SerializeToFolder<IElementRepository>("ElementRepository", GetElementRepository(memento.Story), fullPath, subtreeInfo.DataPath);
+            SerializationService.SerializeToFolder<IElementRepository>("ElementRepository", GetElementRepository(memento.Story), subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

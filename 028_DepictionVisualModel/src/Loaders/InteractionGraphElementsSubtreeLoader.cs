@@ -12,9 +12,7 @@ namespace Depiction.VisualModel.Loaders
 	{
 		public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
 		{
-			var path = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
-			Debug.Assert(null != path, "path != null");
-			SerializationService.SerializeToFolder("InteractionGraphElements", memento.ElementRulePairs, path, subtreeInfo.DataPath);
+			SerializationService.SerializeToFolder("InteractionGraphElements", memento.ElementRulePairs, subtreeInfo.XMLFileName, subtreeInfo.DataPath);
 		}
 
 		protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

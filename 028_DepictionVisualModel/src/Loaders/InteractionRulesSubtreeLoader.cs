@@ -13,9 +13,8 @@ namespace Depiction.VisualModel.Loaders
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
             if (memento.Story.InteractionRuleRepository == null) return;
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
             SerializationService.SerializeToFolder<InteractionRuleRepository>("InteractionRules",
-                memento.Story.InteractionRuleRepository as InteractionRuleRepository, fullPath, subtreeInfo.DataPath);
+                memento.Story.InteractionRuleRepository as InteractionRuleRepository, subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

@@ -16,9 +16,8 @@ namespace Depiction.VisualModel.Loaders
     {
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
             SerializationService.SerializeToFolder<RasterImageResourceDictionary>("RasterImages",
-                (RasterImageResourceDictionary)memento.Story.BitmapResources, fullPath, subtreeInfo.DataPath);
+                (RasterImageResourceDictionary)memento.Story.BitmapResources, subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

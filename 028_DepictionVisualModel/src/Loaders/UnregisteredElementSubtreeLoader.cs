@@ -10,9 +10,8 @@ namespace Depiction.VisualModel.Loaders
     {
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
             SerializationService.SerializeToFolder<UnregisteredElementRepository>("ElementRepository", (UnregisteredElementRepository)memento.Story.UnregisteredElementRepository,
-                fullPath, subtreeInfo.DataPath);
+                subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

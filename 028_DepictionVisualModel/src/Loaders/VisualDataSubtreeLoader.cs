@@ -15,8 +15,7 @@ namespace Depiction.VisualModel.Loaders
     {
         public override void SaveSubtree(PersistenceMemento memento, SubtreeInfo subtreeInfo)
         {
-            string fullPath = Path.Combine(subtreeInfo.DataPath, subtreeInfo.XMLFileName);
-            SerializationService.SerializeToFolder<VisualData>("VisualData", memento.VisualData as VisualData, fullPath, subtreeInfo.DataPath);
+            SerializationService.SerializeToFolder<VisualData>("VisualData", memento.VisualData as VisualData, subtreeInfo.XMLFileName, subtreeInfo.DataPath);
         }
 
         protected override void Load(PersistenceMemento memento, Stream stream, SubtreeInfo subtreeInfo)

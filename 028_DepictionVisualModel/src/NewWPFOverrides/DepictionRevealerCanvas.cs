@@ -9,6 +9,7 @@
  * offset.
  */
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -716,7 +717,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
         protected override void InternalWriteXml(XmlWriter writer)
         {
             const string ns = "http://depiction.com";
-            writer.WriteElementString("revealerOpacity", ns, opacity.ToString());
+            writer.WriteElementString("revealerOpacity", ns, XmlConvert.ToString(opacity));
             writer.WriteElementString("instanceNumber", ns, instanceNumber.ToString());
             writer.WriteElementString("revealerId", ns, revealerId);
             writer.WriteElementString("moveable", ns, moveable.ToString().ToLower());
@@ -735,14 +736,14 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 p = new Point((revealerExtent.TopLeft.X + VisualAccess.PixelConverter.Offsetx) / multiplier, (revealerExtent.TopLeft.Y + VisualAccess.PixelConverter.Offsety) / multiplier);
                 size = new Size(revealerExtent.Width / multiplier, revealerExtent.Height / multiplier);
                 tempr = new Rect(p, size);
-                writer.WriteElementString("revealerExtent", ns, tempr.ToString());
+                writer.WriteElementString("revealerExtent", ns, tempr.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
                 p = new Point((clipper.Rect.TopLeft.X + VisualAccess.PixelConverter.Offsetx) / multiplier, (clipper.Rect.TopLeft.Y + VisualAccess.PixelConverter.Offsety) / multiplier);
                 size = new Size(clipper.Rect.Width / multiplier, clipper.Rect.Height / multiplier);
                 tempr = new Rect(p, size);
-                writer.WriteElementString("revealerExtent", ns, tempr.ToString());
+                writer.WriteElementString("revealerExtent", ns, tempr.ToString(CultureInfo.InvariantCulture));
             }
             writer.WriteElementString("rectShape", ns, rectShape.ToString().ToLower());
             writer.WriteElementString("buttonsVisible", ns, buttonsVisible.ToString().ToLower());

@@ -15,13 +15,14 @@ using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Repository;
+using Depiction.DomainModel.Service;
 
 namespace Depiction.DomainModel.Entity
 {
     public class Story : IStory, IDepiction
     {
         private readonly ThreadSafeObservableCollection<AnnotationElement> annotations = new ThreadSafeObservableCollection<AnnotationElement>();
-        private readonly ResourceDictionary bitmapResources = new ResourceDictionary();
+        private ResourceDictionary bitmapResources = new RasterImageResourceDictionary();
         private readonly ResourceDictionary vectorResources = new ResourceDictionary();
         private IElementRepository elementRepository;
         private IElementRepository unregisteredElementRepository;
@@ -76,7 +77,11 @@ namespace Depiction.DomainModel.Entity
 
         public bool HasRegion { get { return regionExtent != null; } }
 
-        public ResourceDictionary BitmapResources { get { return bitmapResources; } }
+        public ResourceDictionary BitmapResources
+        {
+            get { return bitmapResources; }
+            set { bitmapResources = value; NotifyPropertyChanged("BitmapResources"); }
+        }
 
         public ResourceDictionary VectorResources { get { return vectorResources; } }
 

@@ -33,7 +33,13 @@ namespace Depiction.DomainModel.Interaction
         {
             this.elementRepository = elementRepository;
             this.ruleRepository = ruleRepository;
+            ElementRulePairs = new ElementTupleList();
         }
+
+        /// <summary>
+        /// The rules fired so far, from which publisher to which subscriber; saved with the story.
+        /// </summary>
+        public ElementTupleList ElementRulePairs { get; set; }
 
         /// <summary>
         /// While set, element changes start no interactions (an element being placed).
@@ -158,6 +164,7 @@ namespace Depiction.DomainModel.Interaction
                     try
                     {
                         rule.ExecuteRule(publisher, subscriber);
+                        ElementRulePairs.Add(rule.Name, publisher, subscriber);
                     }
                     catch (Exception ex)
                     {

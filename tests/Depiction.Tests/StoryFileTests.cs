@@ -1,0 +1,84 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Depiction.API;
+using Depiction.Core;
+using Depiction.Core.Service;
+using Depiction.DomainModel;
+using Depiction.DomainModel.DepictionExceptions;
+using Depiction.DomainModel.Interaction;
+using Xunit;
+
+namespace Depiction.Tests
+{
+    // Story files: the zip container, the parts written by SerializationService as the subtree
+    // loaders write them, and the version check with the import filters on old trees.
+    public class StoryFileTests
+    {
+        internal static string Tree(TestFolder folder, string name, int? version)
+        {
+            var tree = Path.Combine(folder.Root, name);
+            Directory.CreateDirectory(tree);
+            if (version != null)
+                new XDocument(new XElement("storyMemento", new XAttribute("version", version))).Save(Path.Combine(tree, StoryPersistence.StoryFilename));
+            return tree;
+        }
+
+        [Fact]
+        public void APackedTreeUnpacksWithItsFilesAndEmptyFolders()
+        {
+            using (var folder = new TestFolder())
+            {
+                CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
+                var tree = Tree(folder, "tree", StoryPersistence.CurrentFileVersion);
+                Directory.CreateDirectory(Path.Combine(tree, "RasterImages", "binaryFiles"));
+                File.WriteAllBytes(Path.Combine(tree, "RasterImages", "binaryFiles", "0.png"), new byte[] { 137, 80, 78, 71, 0, 255 });
+                Directory.CreateDirectory(Path.Combine(tree, "ElementTypes"));
+                var file = Path.Combine(folder.Root, "story.dpn");
+
+                StoryPersistence.PackTree(tree, file);
+                var unpacked = Path.Combine(folder.Root, "unpacked");
+                StoryPersistence.UnpackTree(file, unpacked);
+
+                Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 255 }, File.ReadAllBytes(Path.Combine(unpacked, "RasterImages", "binaryFiles", "0.png")));
+                Assert.Equal(File.ReadAllText(Path.Combine(tree, StoryPersistence.StoryFilename)), File.ReadAllText(Path.Combine(unpacked, StoryPersistence.StoryFilename)));
+                Assert.True(Directory.Exists(Path.Combine(unpacked, "ElementTypes")));
+            }
+        }
+
+        [Fact]
+        public void InteractionRulesWrittenToTheirFolderReadBackFromTheFileStream()
+        {
+            using (var folder = new TestFolder())
+            {
+                var dataPath = Path.Combine(folder.Root, "tree", "InteractionRules");
+                var rules = new InteractionRuleRepository();
+                rules.LoadRules(new[] { InteractionRuleTests.Rule("Flood", "Depiction.Plugin.Elevation", "Depiction.Plugin.Flood", "Depiction.Plugin.RoadNetwork") });
+
+                SerializationService.SerializeToFolder("InteractionRules", rules, "InteractionRules.xml", dataPath);
+                InteractionRuleRepository read;
+                using (var stream = File.OpenRead(Path.Combine(dataPath, "InteractionRules.xml")))
+                    read = SerializationService.DeserializeFromFolder<InteractionRuleRepository>("InteractionRules", stream, dataPath);
+
+                var rule = read.InteractionRules.Single();
+                Assert.Equal("Flood", rule.Name);
+                Assert.Equal("Depiction.Plugin.Elevation", rule.Publisher);
+                Assert.Equal(new[] { "Depiction.Plugin.Flood", "Depiction.Plugin.RoadNetwork" }, rule.Subscribers);
+            }
+        }
+
+        [Fact]
+        public void ACurrentTreeLoadsAsItIsAndANewerOneIsRefused()
+        {
+            using (var folder = new TestFolder())
+            {
+                var current = Tree(folder, "current", StoryPersistence.CurrentFileVersion);
+                Assert.Equal(current, StoryPersistence.UpgradeTree(current));
+                Assert.Equal(StoryPersistence.CurrentFileVersion, StoryPersistence.OriginalVersionOfCurrentLoadedDepiction);
+
+                var newer = Tree(folder, "newer", StoryPersistence.CurrentFileVersion + 1);
+                Assert.Throws<DepictionDeserializationException>(() => StoryPersistence.UpgradeTree(newer));
+            }
+        }
+    }
+}
