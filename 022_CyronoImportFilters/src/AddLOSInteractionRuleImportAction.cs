@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
-using Cyrono.Core.Service;
-using Cyrono.DomainModel.Interaction;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Interaction;
 
 namespace Cyrono.ImportFilters
 {

@@ -1,7 +1,7 @@
 using System.IO;
-using Cyrono.API;
-using Cyrono.Core.Service;
-using Cyrono.DomainModel.Repository;
+using Depiction.API;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Repository;
 
 namespace Cyrono.ImportFilters
 {
@@ -29,13 +29,13 @@ namespace Cyrono.ImportFilters
                     if (element.Children.Length > 0)
                     {
                         var child = element.Children[0];
-                        child.AddProperty(CyronoAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
+                        child.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
                     }
 
                     if (element.Children.Length > 1)
                     {
                         var child = element.Children[element.Children.Length - 1];
-                        child.AddProperty(CyronoAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
+                        child.AddProperty(DepictionAccess.PropertyFactory.CreateProperty("ShowDeleteInContextMenu", string.Empty, false, null, null, false, false));
                     }
                 }
             }

@@ -1,5 +1,5 @@
 using System.IO;
-using Cyrono.DomainModel.Factory;
+using Depiction.DomainModel.Factory;
 
 namespace Cyrono.ImportFilters
 {

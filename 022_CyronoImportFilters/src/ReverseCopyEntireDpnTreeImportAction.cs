@@ -1,4 +1,4 @@
-using Cyrono.Utility;
+using Depiction.Utility;
 
 namespace Cyrono.ImportFilters
 {

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
-using Cyrono.API.Interface;
-using Cyrono.Core.Interface;
-using Cyrono.Core.Service;
-using Cyrono.DomainModel.Factory;
-using Cyrono.DomainModel.Repository;
+using Depiction.API.Interface;
+using Depiction.Core.Interface;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Factory;
+using Depiction.DomainModel.Repository;
 
 namespace Cyrono.ImportFilters
 {

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
-using Cyrono.API.Enums;
-using Cyrono.API.Interface;
-using Cyrono.API.Rule;
-using Cyrono.API.ValueObject;
-using Cyrono.Core.Entity;
-using Cyrono.Core.Interface;
-using Cyrono.Core.Service;
-using Cyrono.DomainModel.Repository;
+using Depiction.API.Enums;
+using Depiction.API.Interface;
+using Depiction.API.Rule;
+using Depiction.API.ValueObject;
+using Depiction.Core.Entity;
+using Depiction.Core.Interface;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Repository;
 
 namespace Cyrono.ImportFilters
 {
@@ -46,7 +46,7 @@ namespace Cyrono.ImportFilters
             //change the displayname if it has the sample name
             var displayNameProperty = element.GetProperty("DisplayName");
             if(displayNameProperty != null && displayNameProperty.Value.Equals("Tower - line of sight"))
-                displayNameProperty.Set("Antenna");
+                displayNameProperty.Set("Antenna", false, displayNameProperty.SetWeight);
 
             var validationRules = new List<IValidationRule>
                                       {
@@ -70,28 +70,28 @@ namespace Cyrono.ImportFilters
             property.Visible = false;
 
             var range = element.GetProperty("Range");
-            var distance = new Distance(MeasurementSystemAndScale.MetricMeters, 2);
+            var distance = new Distance(MeasurementSystemAndScale.Metric, 2);
             if(range != null)
             {
                 var oldDistance = range.Value as Distance;
                 if(oldDistance != null)
-                    distance.SetValue(oldDistance.GetValue(MeasurementSystemAndScale.MetricMeters), MeasurementSystemAndScale.MetricMeters);
+                    distance.SetValue(oldDistance.GetValue(MeasurementSystemAndScale.Metric), MeasurementSystemAndScale.Metric);
                 element.RemoveProperty(range);
             }
             validationRules = new List<IValidationRule>
                                    {
                                        new DataTypeValidationRule(typeof (Distance), "Range must be a distance."),
-                                       new MinValueValidationRule(new Distance(MeasurementSystemAndScale.MetricMeters, 0))
+                                       new MinValueValidationRule(new Distance(MeasurementSystemAndScale.Metric, 0))
                                    };
             element.AddProperty(new Property("Range", "Maximum distance", distance, validationRules.ToArray(), null, false));
 
             validationRules = new List<IValidationRule>
                                    {
                                        new DataTypeValidationRule(typeof (Distance), "Horizontal sampling must be a distance."),
-                                       new MinValueValidationRule(new Distance(MeasurementSystemAndScale.CyronoMiles, 0))
+                                       new MinValueValidationRule(new Distance(MeasurementSystemAndScale.ImperialLarge, 0))
                                    };
             element.AddProperty(new Property("Resolution", "Horizontal sampling (larger => faster)",
-                                                 new Distance(MeasurementSystemAndScale.CyronoMiles, 150), validationRules.ToArray(), null, false));
+                                                 new Distance(MeasurementSystemAndScale.ImperialLarge, 150), validationRules.ToArray(), null, false));
 
             validationRules = new List<IValidationRule>
                                    {

@@ -7,12 +7,14 @@ using Depiction.Core.Service;
 using Depiction.DomainModel;
 using Depiction.DomainModel.DepictionExceptions;
 using Depiction.DomainModel.Interaction;
+using Depiction.DomainModel.Repository;
 using Xunit;
 
 namespace Depiction.Tests
 {
     // Story files: the zip container, the parts written by SerializationService as the subtree
     // loaders write them, and the version check with the import filters on old trees.
+    [Collection("CommonData")]
     public class StoryFileTests
     {
         internal static string Tree(TestFolder folder, string name, int? version)
@@ -78,6 +80,38 @@ namespace Depiction.Tests
 
                 var newer = Tree(folder, "newer", StoryPersistence.CurrentFileVersion + 1);
                 Assert.Throws<DepictionDeserializationException>(() => StoryPersistence.UpgradeTree(newer));
+                var unknown = Tree(folder, "unknown", 0);
+                Assert.Throws<DepictionDeserializationException>(() => StoryPersistence.UpgradeTree(unknown));
+            }
+        }
+
+        [Fact]
+        public void AVersion4TreeIsUpgradedOnACopyByTheImportFilters()
+        {
+            using (var folder = new TestFolder())
+            {
+                CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
+                var old = Tree(folder, "old", 4);
+                var rules = new InteractionRuleRepository();
+                rules.AddInteractionRule(new InteractionRule
+                                             {
+                                                 Name = "Calculate line of sight when elevation data changes", Author = "Cyrono, Inc.", Publisher = "Cyrono.Plugin.Elevation",
+                                                 Description = "Any line-of-sight element, e.g. Tower, will automatically recalculate its coverage whenever a change is made to the underlying elevation data."
+                                             }, false);
+                SerializationService.SerializeToFolder("InteractionRules", rules, "InteractionRules.xml", Path.Combine(old, "InteractionRules"));
+                SerializationService.SerializeToFolder("ElementRepository", new ElementRepository(), "Elements.xml", Path.Combine(old, "Elements"));
+                Directory.CreateDirectory(Path.Combine(old, "ElementTypes"));
+                File.WriteAllText(Path.Combine(old, "ElementTypes", "Cyrono.Plugin.Tower.dml"), "<elementDefinition />");
+
+                var upgraded = StoryPersistence.UpgradeTree(old);
+
+                Assert.NotEqual(old, upgraded);
+                Assert.Equal(4, StoryPersistence.OriginalVersionOfCurrentLoadedDepiction);
+                var upgradedRules = SerializationService.DeserializeFromFolder<InteractionRuleRepository>("InteractionRules", "InteractionRules.xml", Path.Combine(upgraded, "InteractionRules"));
+                Assert.Equal(new[] { "Calculate line of sight arc when elevation data changes" }, upgradedRules.InteractionRules.Select(r => r.Name));
+                Assert.False(File.Exists(Path.Combine(upgraded, "ElementTypes", "Cyrono.Plugin.Tower.dml")));
+                var elements = SerializationService.DeserializeFromFolder<ElementRepository>("ElementRepository", "Elements.xml", Path.Combine(upgraded, "Elements"));
+                Assert.Empty(elements.AllElements);
             }
         }
     }

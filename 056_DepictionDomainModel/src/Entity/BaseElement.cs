@@ -13,6 +13,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Depiction.API;
 using Depiction.API.Entity;
 using Depiction.API.Enums;
@@ -21,11 +25,13 @@ using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
+using Depiction.Core.Service;
+using Depiction.DomainModel.Factory;
 using Depiction.UI.Core.Interface;
 
 namespace Depiction.DomainModel.Entity
 {
-    public class BaseElement : IElementInternal
+    public class BaseElement : IElementInternal, IXmlSerializable
     {
         public const string PositionPropertyName = "Position";
         public const string IconPathPropertyName = "IconPath";
@@ -435,6 +441,81 @@ namespace Depiction.DomainModel.Entity
         {
             elementImage = null;
             NotifyPropertyChanged("ElementImage");
+        }
+
+        #endregion
+
+        #region Saved with the story
+
+        private BaseElement() : this(null)
+        {
+        }
+
+        public XmlSchema GetSchema()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The element as the story file holds it: its key; its type, properties and actions as an
+        /// element definition holds them; its zone of influence (WKT and colours); its image (the
+        /// file goes to the part's binaryFiles); its children.
+        /// </summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteElementString("elementKey", ElementKey);
+            PrototypeRepository.CreateDefinition(this).ToXml().WriteTo(writer);
+            writer.WriteStartElement("zoneOfInfluence");
+            writer.WriteAttributeString("fillColor", zoneOfInfluence.FillColor);
+            writer.WriteAttributeString("strokeColor", zoneOfInfluence.StrokeColor);
+            var geometry = zoneOfInfluence.Geometry as DepictionGeometry;
+            if (geometry != null && !geometry.IsEmpty)
+                writer.WriteString(geometry.Geometry.AsText());
+            writer.WriteEndElement();
+            if (imageMetaData != null && File.Exists(ImagePath))
+            {
+                var fileName = ElementKey + Path.GetExtension(ImagePath);
+                SerializationService.SaveBinaryFile(fileName, path => { File.Copy(ImagePath, path, true); return true; });
+                var corner = TypeDescriptor.GetConverter(typeof(LatitudeLongitude));
+                writer.WriteStartElement("image");
+                writer.WriteAttributeString("file", fileName);
+                writer.WriteAttributeString("retrievedFrom", imageMetaData.RetrievedFrom ?? string.Empty);
+                writer.WriteAttributeString("topLeft", corner.ConvertToInvariantString(imageMetaData.TopLeft));
+                writer.WriteAttributeString("bottomRight", corner.ConvertToInvariantString(imageMetaData.BottomRight));
+                writer.WriteEndElement();
+            }
+            SerializationService.SerializeHeterogeneousItemList("children", "child", children, writer);
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            reader.ReadStartElement();
+            reader.MoveToContent();
+            ElementKey = reader.ReadElementContentAsString();
+            reader.MoveToContent();
+            PrototypeRepository.Fill(this, ElementDefinition.Read((XElement)XNode.ReadFrom(reader)));
+            reader.MoveToContent();
+            var zoi = new ZoneOfInfluence { FillColor = reader.GetAttribute("fillColor"), StrokeColor = reader.GetAttribute("strokeColor") };
+            var wkt = reader.ReadElementContentAsString();
+            if (!string.IsNullOrEmpty(wkt))
+                zoi.SetGeometry(new NetTopologySuite.IO.WKTReader().Read(wkt));
+            SetZoneOfInfluence(zoi, false);
+            reader.MoveToContent();
+            if (reader.LocalName == "image")
+            {
+                var corner = TypeDescriptor.GetConverter(typeof(LatitudeLongitude));
+                var fileName = reader.GetAttribute("file");
+                var imagePath = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileName);
+                SerializationService.ReadBinaryFile(fileName, path => { File.Copy(path, imagePath, true); return true; });
+                imageMetaData = new ImageObjectMetadata(imagePath, (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("topLeft")),
+                                                        (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("bottomRight")), reader.GetAttribute("retrievedFrom"));
+                reader.Skip();
+                reader.MoveToContent();
+            }
+            foreach (var child in SerializationService.DeserializeHeterogeneousItemList<IElement>("children", "child", reader))
+                AddChild(child);
+            reader.ReadEndElement();
+            Restore();
         }
 
         #endregion

@@ -1,25 +1,30 @@
 /*
  * A story (a depiction): its region, its elements (placed and not yet placed), annotations, the
  * element types and interaction rules it uses, and the bitmaps and vector icons it draws with. It
- * is also what add-ins see as the IDepiction.
+ * is also what add-ins see as the IDepiction. Its own part of the story file holds the region,
+ * the region codes and the annotations; the elements, rules, types and images have parts of their own.
  */
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
+using Depiction.Core.Service;
 using Depiction.DomainModel.Repository;
 using Depiction.DomainModel.Service;
 
 namespace Depiction.DomainModel.Entity
 {
-    public class Story : IStory, IDepiction
+    public class Story : IStory, IDepiction, IXmlSerializable
     {
         private readonly ThreadSafeObservableCollection<AnnotationElement> annotations = new ThreadSafeObservableCollection<AnnotationElement>();
         private ResourceDictionary bitmapResources = new RasterImageResourceDictionary();
@@ -171,6 +176,54 @@ namespace Depiction.DomainModel.Entity
         public IElement[] GetElementsByType(string elementType)
         {
             return ElementRepository.AllElements.Where(e => e.ElementType == elementType).Cast<IElement>().ToArray();
+        }
+
+        public XmlSchema GetSchema()
+        {
+            return null;
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            reader.ReadStartElement();
+            reader.MoveToContent();
+            if (reader.LocalName == "regionExtent")
+                RegionExtent = SerializationService.Deserialize<BoundingBox>("regionExtent", reader);
+            RegionCodes = SerializationService.Deserialize<string[]>("regionCodes", reader);
+            reader.MoveToContent();
+            bool noAnnotations = reader.IsEmptyElement;
+            reader.ReadStartElement("annotations");
+            reader.MoveToContent();
+            while (!noAnnotations && reader.NodeType == XmlNodeType.Element)
+            {
+                var annotation = new AnnotationElement(XmlConvert.ToDouble(reader.GetAttribute("onePixel")))
+                                     {
+                                         PixelLocation = new Point(XmlConvert.ToDouble(reader.GetAttribute("x")), XmlConvert.ToDouble(reader.GetAttribute("y")))
+                                     };
+                annotation.AnnotationText = reader.ReadElementContentAsString();
+                annotations.Add(annotation);
+                reader.MoveToContent();
+            }
+            if (!noAnnotations) reader.ReadEndElement();
+            reader.ReadEndElement();
+        }
+
+        public void WriteXml(XmlWriter writer)
+        {
+            if (regionExtent != null)
+                SerializationService.Serialize("regionExtent", regionExtent, writer);
+            SerializationService.Serialize("regionCodes", RegionCodes ?? new string[0], writer);
+            writer.WriteStartElement("annotations");
+            foreach (var annotation in annotations)
+            {
+                writer.WriteStartElement("annotation");
+                writer.WriteAttributeString("x", XmlConvert.ToString(annotation.PixelLocation.X));
+                writer.WriteAttributeString("y", XmlConvert.ToString(annotation.PixelLocation.Y));
+                writer.WriteAttributeString("onePixel", XmlConvert.ToString(annotation.CurrentOnePixelInWorldCanvasCoordinates));
+                writer.WriteString(annotation.AnnotationText);
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -138,6 +138,11 @@ namespace Depiction.DomainModel.Factory
 
         public void Save(string path)
         {
+            new XDocument(ToXml()).Save(path);
+        }
+
+        public XElement ToXml()
+        {
             var root = new XElement(ns + "elementDefinition",
                                     new XAttribute("version", DefinitionVersion),
                                     new XAttribute("elementType", ElementType),
@@ -146,7 +151,7 @@ namespace Depiction.DomainModel.Factory
                 root.Add(WriteProperty(property));
             foreach (var list in ActionLists())
                 root.Add(WriteActions(list.Key, list.Value));
-            new XDocument(root).Save(path);
+            return root;
         }
 
         private static XElement WriteProperty(Property property)

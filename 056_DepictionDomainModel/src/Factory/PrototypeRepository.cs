@@ -83,14 +83,24 @@ namespace Depiction.DomainModel.Factory
 
         public static BaseElement CreatePrototype(ElementDefinition definition)
         {
-            var prototype = new BaseElement(definition.ElementType) { TypeDisplayName = definition.TypeDisplayName };
-            foreach (var property in definition.Properties)
-                prototype.AddProperty(property);
-            prototype.CreateActions = new SerializableDictionary<string, string[]>(definition.CreateActions);
-            prototype.ClickActions = new SerializableDictionary<string, string[]>(definition.ClickActions);
-            prototype.DeleteActions = new SerializableDictionary<string, string[]>(definition.DeleteActions);
-            prototype.GenerateZoiActions = new SerializableDictionary<string, string[]>(definition.GenerateZoiActions);
+            var prototype = new BaseElement(definition.ElementType);
+            Fill(prototype, definition);
             return prototype;
+        }
+
+        /// <summary>
+        /// Gives the element the definition's type, properties and actions.
+        /// </summary>
+        public static void Fill(BaseElement element, ElementDefinition definition)
+        {
+            element.ElementType = definition.ElementType;
+            element.TypeDisplayName = definition.TypeDisplayName;
+            foreach (var property in definition.Properties)
+                element.AddProperty(property);
+            element.CreateActions = new SerializableDictionary<string, string[]>(definition.CreateActions);
+            element.ClickActions = new SerializableDictionary<string, string[]>(definition.ClickActions);
+            element.DeleteActions = new SerializableDictionary<string, string[]>(definition.DeleteActions);
+            element.GenerateZoiActions = new SerializableDictionary<string, string[]>(definition.GenerateZoiActions);
         }
 
         public static ElementDefinition CreateDefinition(IElementInternal element)

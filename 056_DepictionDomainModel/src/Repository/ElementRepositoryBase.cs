@@ -1,25 +1,30 @@
 /*
  * Element bookkeeping shared by the story's repositories: the elements in the order they came, the
  * tags that record where each came from, collection-change events that can be held back while a
- * batch is added, and removal of elements that are deleted.
+ * batch is added, and removal of elements that are deleted. Saved with the story as its elements
+ * (each under its type name) and their tags.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
+using Depiction.Core.Service;
 
 namespace Depiction.DomainModel.Repository
 {
-    public abstract class ElementRepositoryBase : IElementRepository
+    public abstract class ElementRepositoryBase : IElementRepository, IXmlSerializable
     {
         private readonly List<IElementInternal> elements = new List<IElementInternal>();
         private readonly object sync = new object();
-        private readonly Tags tags = new Tags();
+        private Tags tags = new Tags();
         private int notificationsDisabled;
         private bool changedWhileDisabled;
 
@@ -174,6 +179,33 @@ namespace Depiction.DomainModel.Repository
             }
             if (CollectionChanged != null) CollectionChanged(this, args);
             if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("AllElements"));
+        }
+
+        public XmlSchema GetSchema()
+        {
+            return null;
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            bool isEmpty = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            if (isEmpty) return;
+            reader.MoveToContent();
+            var loaded = SerializationService.DeserializeHeterogeneousItemList<IElementInternal>("elements", "element", reader);
+            lock (sync) elements.AddRange(loaded);
+            foreach (var element in loaded)
+                element.OnDeleted += ElementDeleted;
+            reader.MoveToContent();
+            tags = SerializationService.Deserialize<Tags>("tags", reader);
+            tags.RestoreElements(GetAllElementsAndChildren().Cast<IElementInternal>());
+            reader.ReadEndElement();
+        }
+
+        public void WriteXml(XmlWriter writer)
+        {
+            SerializationService.SerializeHeterogeneousItemList("elements", "element", AllElements, writer);
+            SerializationService.Serialize("tags", tags, writer);
         }
     }
 }
