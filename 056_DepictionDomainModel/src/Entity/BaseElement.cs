@@ -458,13 +458,16 @@ namespace Depiction.DomainModel.Entity
 
         /// <summary>
         /// The element as the story file holds it: its key; its type, properties and actions as an
-        /// element definition holds them; its zone of influence (WKT and colours); its image (the
+        /// element definition holds them (a value that has no text form, such as a road graph, is
+        /// left out); its zone of influence (WKT and colours); its image (the
         /// file goes to the part's binaryFiles); its children.
         /// </summary>
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteElementString("elementKey", ElementKey);
-            PrototypeRepository.CreateDefinition(this).ToXml().WriteTo(writer);
+            var definition = PrototypeRepository.CreateDefinition(this);
+            definition.Properties.RemoveAll(p => p.Value != null && !TypeDescriptor.GetConverter(p.PropertyType).CanConvertFrom(typeof(string)));
+            definition.ToXml().WriteTo(writer);
             writer.WriteStartElement("zoneOfInfluence");
             writer.WriteAttributeString("fillColor", zoneOfInfluence.FillColor);
             writer.WriteAttributeString("strokeColor", zoneOfInfluence.StrokeColor);
