@@ -25,6 +25,8 @@ namespace Cyrono.ImportFilters
             foreach (IImportAction action in actions)
             {
                 action.DoImportAction(fromDirectory, toDirectory);
+                // the actions read fromDirectory and write toDirectory: the next action reads what this one wrote
+                new ReverseCopyEntireDpnTreeImportAction().DoImportAction(fromDirectory, toDirectory);
             }
         } //DoImport
 
