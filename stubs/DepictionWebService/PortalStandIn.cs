@@ -1,0 +1,88 @@
+/*
+ * Stand-in for the data portal (its catalogue and its GeoServer WFS; the real one can't be had).
+ * The catalogue has, for each 10-degree region, a water-body entry served as WFS and an elevation
+ * entry served as WCS. The WFS answers GetFeature with GML 2 built from the requested box: one
+ * lake, the middle ninth of the box, named after the box's region.
+ *   catalog/auth/?request=GetEntries&bbox=left,bottom,right,top   entries of the regions the box touches
+ *   catalog/auth/?request=GetEntry&id=ID                          one entry
+ *   geoserver/wfs/?request=GetFeature&typeName=NAME&bbox=left,bottom,right,top
+ */
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Web;
+using System.Xml.Linq;
+
+namespace DepictionWebService
+{
+    public class PortalStandIn
+    {
+        public const string ElevationEntry = "elevation-";
+        public const string WaterEntry = "water-";
+        private static readonly XNamespace gml = "http://www.opengis.net/gml";
+        private static readonly XNamespace wfs = "http://www.opengis.net/wfs";
+        private static readonly XNamespace depiction = "http://www.mapstory.example/portal";
+        private readonly string prefix;
+
+        public PortalStandIn(string prefix)
+        {
+            this.prefix = prefix.EndsWith("/") ? prefix : prefix + "/";
+        }
+
+        public string Answer(Uri url, out string contentType)
+        {
+            contentType = "text/xml";
+            var query = HttpUtility.ParseQueryString(url.Query);
+            var path = url.AbsolutePath.TrimEnd('/');
+            var request = (query["request"] ?? "").ToLowerInvariant();
+            if (path.EndsWith("catalog/auth") && request == "getentries")
+            {
+                var box = Box(query["bbox"]);
+                var codes = WebServiceStandIn.RegionCodes(box[3], box[0], box[1], box[2]);
+                return new XElement("entries", codes.SelectMany(c => new[] { Entry(WaterEntry + c), Entry(ElevationEntry + c) })).ToString();
+            }
+            if (path.EndsWith("catalog/auth") && request == "getentry")
+                return (Entry(query["id"]) ?? new XElement("entries")).ToString();
+            if (path.EndsWith("geoserver/wfs") && request == "getfeature")
+                return Features(query["typeName"], Box(query["bbox"])).ToString();
+            return null;
+        }
+
+        private XElement Entry(string id)
+        {
+            id = id ?? "";
+            var water = id.StartsWith(WaterEntry);
+            var code = id.Substring(id.IndexOf('-') + 1);
+            if (!(water || id.StartsWith(ElevationEntry)) || WebServiceStandIn.ParseRegionCode(code) == null) return null;
+            return new XElement("entry", new XAttribute("id", id),
+                new XAttribute("title", (water ? "Water bodies " : "Elevation ") + code),
+                new XAttribute("service", water ? "WFS" : "WCS"),
+                new XAttribute("url", prefix + (water ? "geoserver/wfs/" : "geoserver/wcs/")),
+                new XAttribute("layer", "depiction:test:" + id),
+                new XAttribute("elementType", water ? "Depiction.Plugin.WaterBody" : "Depiction.Plugin.Elevation"));
+        }
+
+        private static double[] Box(string bbox)
+        {
+            return (bbox ?? "0,0,0,0").Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        private static XElement Features(string typeName, double[] box)
+        {
+            double left = box[0], bottom = box[1], width = box[2] - box[0], height = box[3] - box[1];
+            var ring = new[] { new[] { 1, 1 }, new[] { 2, 1 }, new[] { 2, 2 }, new[] { 1, 2 }, new[] { 1, 1 } }
+                .Select(p => string.Format(CultureInfo.InvariantCulture, "{0},{1}", left + width * p[0] / 3, bottom + height * p[1] / 3));
+            var code = WebServiceStandIn.RegionCodes(bottom + height / 2, left + width / 2, bottom + height / 2, left + width / 2)[0];
+            var layer = (typeName ?? "feature").Split(':').Last();
+            return new XElement(wfs + "FeatureCollection",
+                new XAttribute(XNamespace.Xmlns + "gml", gml), new XAttribute(XNamespace.Xmlns + "wfs", wfs), new XAttribute(XNamespace.Xmlns + "depiction", depiction),
+                new XElement(gml + "featureMember",
+                    new XElement(depiction + layer,
+                        new XElement(depiction + "laname", "Lake " + code),
+                        new XElement(depiction + "the_geom",
+                            new XElement(gml + "Polygon", new XAttribute("srsName", "EPSG:4326"),
+                                new XElement(gml + "outerBoundaryIs", new XElement(gml + "LinearRing",
+                                    new XElement(gml + "coordinates", string.Join(" ", ring)))))))));
+        }
+    }
+}
