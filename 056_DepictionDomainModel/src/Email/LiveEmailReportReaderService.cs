@@ -1,0 +1,94 @@
+/*
+ * Runs the story's live-report readers: each is polled in turn on a background thread, every
+ * PollInterval, until it is cancelled or the service stops.
+ */
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Depiction.API;
+using Depiction.Core.Interface;
+using Depiction.UI.Core.Interface;
+
+namespace Depiction.DataAdapter.Access.Email
+{
+    public class LiveEmailReportReaderService : ILiveEmailReportReaderService
+    {
+        private readonly LiveEmailReportReaderFactory factory;
+        private readonly List<LiveEmailReportReader> readers = new List<LiveEmailReportReader>();
+        private readonly AutoResetEvent wake = new AutoResetEvent(false);
+        private Thread poller;
+
+        public LiveEmailReportReaderService(LiveEmailReportReaderFactory factory)
+        {
+            this.factory = factory;
+            PollInterval = TimeSpan.FromMinutes(1);
+        }
+
+        public TimeSpan PollInterval { get; set; }
+        public bool IsRunning { get { return poller != null; } }
+        public bool IsStopping { get; private set; }
+
+        public event Action<IDataRequestViewInternal> LiveEmailReportReaderAdded;
+        public event Action<IDataRequestViewInternal> LiveEmailReportReaderRemoved;
+
+        public bool AddEmailReportReader(string UserName, string Password, string Pop3Server, bool useSSL, string elementType)
+        {
+            var reader = factory.CreateReader(UserName, Password, Pop3Server, useSSL, elementType);
+            reader.Canceled += Remove;
+            lock (readers) readers.Add(reader);
+            LiveEmailReportReaderAdded?.Invoke(reader);
+            wake.Set();
+            return true;
+        }
+
+        private void Remove(LiveEmailReportReader reader)
+        {
+            bool removed;
+            lock (readers) removed = readers.Remove(reader);
+            if (removed) LiveEmailReportReaderRemoved?.Invoke(reader);
+        }
+
+        public void Start()
+        {
+            if (IsRunning) return;
+            IsStopping = false;
+            poller = new Thread(Poll) { IsBackground = true, Name = "Live e-mail reports" };
+            poller.Start();
+        }
+
+        /// <summary>Cancels every reader and ends the polling.</summary>
+        public void Stop()
+        {
+            IsStopping = true;
+            LiveEmailReportReader[] running;
+            lock (readers) running = readers.ToArray();
+            foreach (var reader in running) reader.Cancel();
+            wake.Set();
+            poller?.Join();
+            poller = null;
+            IsStopping = false;
+        }
+
+        private void Poll()
+        {
+            while (!IsStopping)
+            {
+                LiveEmailReportReader[] running;
+                lock (readers) running = readers.ToArray();
+                foreach (var reader in running)
+                {
+                    if (IsStopping || reader.IsCanceled) continue;
+                    try
+                    {
+                        reader.ReadIntoStory();
+                    }
+                    catch (Exception ex)
+                    {
+                        DepictionAccess.NotificationService.WriteToLog(reader.ToolTipText, ex);
+                    }
+                }
+                wake.WaitOne(PollInterval);
+            }
+        }
+    }
+}

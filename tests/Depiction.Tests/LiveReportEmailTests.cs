@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Net.Mail;
+using Depiction.DataAdapter.Access.Email;
+using Depiction.DomainModel.Service;
+using MailServer;
+using Xunit;
+
+namespace Depiction.Tests
+{
+    public class LiveReportEmailTests
+    {
+        [Fact]
+        public void AnElementSentBySmtpIsReadBackOnceAsALiveReportThroughPop3()
+        {
+            using (var folder = new TestFolder())
+            using (var mail = new MailStandIn(0, 0, folder.Root))
+            {
+                new SendElementLiveReportEmailService().Send("Fire crew 7", "47.61, -122.33", "Status: on scene\r\nCrewSize: 4\r\n",
+                    "localhost:" + mail.SmtpPort, "reports@example.org", "field@example.org", "field", "secret", true, false);
+                var reader = new LiveEmailReportReader("reports@example.org", "secret", "localhost:" + mail.Pop3Port, false, "Depiction.Plugin.Tower");
+
+                var errors = new List<string>();
+                var report = Assert.Single(reader.ReadNewReports(errors));
+                Assert.Empty(errors);
+                Assert.Equal("Fire crew 7", report.Name);
+                Assert.Equal("47.61, -122.33", report.Location);
+                Assert.Equal("on scene", report.Properties["Status"]);
+                Assert.Equal("4", report.Properties["CrewSize"]);
+
+                Assert.Empty(reader.ReadNewReports(errors));
+            }
+        }
+
+        [Fact]
+        public void AMailWithoutALocationInItsSubjectIsReportedAndSkipped()
+        {
+            using (var folder = new TestFolder())
+            using (var mail = new MailStandIn(0, 0, folder.Root))
+            {
+                using (var client = new SmtpClient("localhost", mail.SmtpPort))
+                    client.Send("field@example.org", "reports@example.org", "Just a note", "Status: fine");
+                var errors = new List<string>();
+
+                Assert.Empty(new LiveEmailReportReader("reports@example.org", "pw", "localhost:" + mail.Pop3Port, false, "Depiction.Plugin.Tower").ReadNewReports(errors));
+                Assert.Contains("Just a note", Assert.Single(errors));
+            }
+        }
+    }
+}
