@@ -1,6 +1,6 @@
 /*
- * Reports a caught exception: it always goes to the log, and to the user as a notification when
- * notifyUser is set.
+ * Reports a caught exception: it always goes to the log, to the user as a notification when
+ * notifyUser is set, and to whoever listens to OnErrorHandled (the bug-report poller).
  */
 using System;
 
@@ -8,6 +8,8 @@ namespace Depiction.API
 {
     public static class ExceptionHandler
     {
+        public static event Action<Exception> OnErrorHandled;
+
         public static void HandleException(Exception exception, bool notifyUser)
         {
             HandleException(exception.Message, exception, notifyUser);
@@ -18,6 +20,7 @@ namespace Depiction.API
             var notifications = DepictionAccess.NotificationService;
             notifications.WriteToLog(message, exception);
             if (notifyUser) notifications.SendNotification(message + ": " + exception.Message);
+            OnErrorHandled?.Invoke(exception);
         }
     }
 }

@@ -1,6 +1,7 @@
 /*
- * The domain model's user settings: where the product's web service and the data portal are.
- * Both point at this machine, where the stand-in server (stubs/DepictionWebService) answers.
+ * The domain model's user settings: where the product's web service and the data portal are
+ * (both point at this machine, where the stand-in server stubs/DepictionWebService answers), and
+ * the folder bug reports are filed in (empty: DepictionBugReports in the temp folder).
  */
 using System.Configuration;
 
@@ -25,6 +26,14 @@ namespace Depiction.DomainModel.Properties
         {
             get { return (string)this["PortalAddress"]; }
             set { this["PortalAddress"] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string BugReportFolder
+        {
+            get { return (string)this["BugReportFolder"]; }
+            set { this["BugReportFolder"] = value; }
         }
     }
 }
