@@ -1,12 +1,13 @@
 /*
  * Static access to the domain side of the running program: the main window, the trial state of
- * the product, the geocoder in use, the story's interaction router and the usage-log settings
- * from licensing.
+ * the product, the geocoder in use, the data portal's entries, the story's interaction router and
+ * the usage-log settings from licensing.
  */
 using System.Windows;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel.Interaction;
+using Depiction.PortalAccess;
 using Depiction.UI.Core;
 
 namespace Depiction.DomainModel
@@ -16,6 +17,8 @@ namespace Depiction.DomainModel
         public static Window DepictionWindow { get; set; }
 
         public static IGeocoder DepictionGeocoder { get; set; }
+
+        public static PortalAccessor PortalAccessor { get; set; }
 
         /// <summary>
         /// The interaction router of the open story.

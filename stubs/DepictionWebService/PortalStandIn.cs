@@ -1,10 +1,12 @@
 /*
  * Stand-in for the data portal (its catalogue and its GeoServer WFS; the real one can't be had).
- * The catalogue has, for each 10-degree region, a water-body entry served as WFS and an elevation
- * entry served as WCS. The WFS answers GetFeature with GML 2 built from the requested box: one
- * lake, the middle ninth of the box, named after the box's region.
+ * The catalogue has, for each 10-degree region, a water-body entry served as WFS (layer
+ * depiction:test:water) and an elevation entry served as WCS. The WFS lists its layer in its
+ * capabilities and answers GetFeature with GML 2 built from the requested box: one lake, the
+ * middle ninth of the box, named after the box's region.
  *   catalog/auth/?request=GetEntries&bbox=left,bottom,right,top   entries of the regions the box touches
  *   catalog/auth/?request=GetEntry&id=ID                          one entry
+ *   geoserver/wfs/?request=GetCapabilities
  *   geoserver/wfs/?request=GetFeature&typeName=NAME&bbox=left,bottom,right,top
  */
 using System;
@@ -19,6 +21,7 @@ namespace DepictionWebService
     {
         public const string ElevationEntry = "elevation-";
         public const string WaterEntry = "water-";
+        public const string WaterLayer = "depiction:test:water";
         private static readonly XNamespace gml = "http://www.opengis.net/gml";
         private static readonly XNamespace wfs = "http://www.opengis.net/wfs";
         private static readonly XNamespace depiction = "http://www.mapstory.example/portal";
@@ -43,6 +46,8 @@ namespace DepictionWebService
             }
             if (path.EndsWith("catalog/auth") && request == "getentry")
                 return (Entry(query["id"]) ?? new XElement("entries")).ToString();
+            if (path.EndsWith("geoserver/wfs") && request == "getcapabilities")
+                return Capabilities(new Uri(url, url.AbsolutePath).ToString()).ToString();
             if (path.EndsWith("geoserver/wfs") && request == "getfeature")
                 return Features(query["typeName"], Box(query["bbox"])).ToString();
             return null;
@@ -58,8 +63,21 @@ namespace DepictionWebService
                 new XAttribute("title", (water ? "Water bodies " : "Elevation ") + code),
                 new XAttribute("service", water ? "WFS" : "WCS"),
                 new XAttribute("url", prefix + (water ? "geoserver/wfs/" : "geoserver/wcs/")),
-                new XAttribute("layer", "depiction:test:" + id),
+                new XAttribute("layer", water ? WaterLayer : "depiction:test:elevation"),
                 new XAttribute("elementType", water ? "Depiction.Plugin.WaterBody" : "Depiction.Plugin.Elevation"));
+        }
+
+        private static XElement Capabilities(string address)
+        {
+            var get = new XElement(wfs + "DCPType", new XElement(wfs + "HTTP", new XElement(wfs + "Get", new XAttribute("onlineResource", address + "?"))));
+            return new XElement(wfs + "WFS_Capabilities", new XAttribute("version", "1.0.0"),
+                new XElement(wfs + "Service", new XElement(wfs + "Name", "WFS"), new XElement(wfs + "Title", "Portal"), new XElement(wfs + "OnlineResource", address)),
+                new XElement(wfs + "Capability", new XElement(wfs + "Request",
+                    new XElement(wfs + "GetCapabilities", get),
+                    new XElement(wfs + "GetFeature", new XElement(wfs + "ResultFormat", new XElement(wfs + "GML2")), new XElement(get)))),
+                new XElement(wfs + "FeatureTypeList", new XElement(wfs + "FeatureType",
+                    new XElement(wfs + "Name", WaterLayer), new XElement(wfs + "Title", "Water bodies"), new XElement(wfs + "SRS", "EPSG:4326"),
+                    new XElement(wfs + "LatLongBoundingBox", new XAttribute("minx", -180), new XAttribute("miny", -90), new XAttribute("maxx", 180), new XAttribute("maxy", 90)))));
         }
 
         private static double[] Box(string bbox)
