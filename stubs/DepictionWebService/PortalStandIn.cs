@@ -8,10 +8,13 @@
  *   catalog/auth/?request=GetEntry&id=ID                          one entry
  *   geoserver/wfs/?request=GetCapabilities
  *   geoserver/wfs/?request=GetFeature&typeName=NAME&bbox=left,bottom,right,top
+ *   geoserver/wcs/?request=GetCoverage&...   (CoverageStandIn)
  */
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using System.Web;
 using System.Xml.Linq;
 
@@ -32,10 +35,21 @@ namespace DepictionWebService
             this.prefix = prefix.EndsWith("/") ? prefix : prefix + "/";
         }
 
-        public string Answer(Uri url, out string contentType)
+        public byte[] Answer(Uri url, out string contentType)
+        {
+            var query = HttpUtility.ParseQueryString(url.Query);
+            if (url.AbsolutePath.TrimEnd('/').EndsWith("geoserver/wcs") && (query["request"] ?? "").ToLowerInvariant() == "getcoverage")
+            {
+                contentType = "image/tiff";
+                return CoverageStandIn.GetCoverage(Box(query["bbox"]), int.Parse(query["width"] ?? "100"), int.Parse(query["height"] ?? "100"));
+            }
+            var answer = AnswerXml(url, query, out contentType);
+            return answer == null ? null : Encoding.UTF8.GetBytes(answer);
+        }
+
+        private string AnswerXml(Uri url, NameValueCollection query, out string contentType)
         {
             contentType = "text/xml";
-            var query = HttpUtility.ParseQueryString(url.Query);
             var path = url.AbsolutePath.TrimEnd('/');
             var request = (query["request"] ?? "").ToLowerInvariant();
             if (path.EndsWith("catalog/auth") && request == "getentries")

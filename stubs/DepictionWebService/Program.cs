@@ -45,7 +45,7 @@ namespace DepictionWebService
                 {
                     string contentType;
                     var answer = portal.Answer(context.Request.Url, out contentType);
-                    var bytes = Encoding.UTF8.GetBytes(answer ?? "unknown request");
+                    var bytes = answer ?? Encoding.UTF8.GetBytes("unknown request");
                     context.Response.StatusCode = answer == null ? 400 : 200;
                     context.Response.ContentType = contentType;
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel.Properties;
 using Depiction.DomainModel.UnifiedDepictionWebService;
@@ -83,6 +84,22 @@ namespace Depiction.Tests
             var water = Assert.Single(sources, s => s.ElementType == "WaterBody");
             Assert.Equal("Portal", water.DataFacade);
             Assert.Equal("water-N40W130", water.Parameters["catalogid"]);
+        }
+
+        [Fact]
+        public void APublishedDepictionIsUploadedWithItsSiteAndOneWithoutCredentialsIsRefused()
+        {
+            var story = Path.Combine(servers.Folder.Root, "story.dpn");
+            var site = Path.Combine(servers.Folder.Root, "story.sfw");
+            File.WriteAllText(story, "the story");
+            File.WriteAllText(site, "the site");
+
+            WebServiceFacade.DoPublishToWeb("user", "pw", "Flood plan", "A plan", "story.dpn", new[] { "flood" }, story, site);
+            var published = Path.Combine(servers.Folder.Root, "published", "Flood_plan");
+            Assert.Equal("the story", File.ReadAllText(Path.Combine(published, "story.dpn")));
+            Assert.Equal("the site", File.ReadAllText(Path.Combine(published, "site.sfw")));
+
+            Assert.Throws<FaultException>(() => WebServiceFacade.DoPublishToWeb("user", "", "Other", "", "story.dpn", new string[0], story, site));
         }
 
         [Fact]
