@@ -1007,7 +1007,7 @@ namespace Depiction.VisualModel.DialogActions
 
         private static void LiveEmailReportReaderAdded(IDataRequestViewInternal liveReportReader)
         {
-            DomainAccess.ExistingLiveReports.Add(liveReportReader);
+            UIAccess.ExistingLiveReports.Add(liveReportReader);
         }
 
         private static void LiveEmailReportReaderRemoved(IDataRequestViewInternal liveReportReader)
@@ -1017,7 +1017,7 @@ namespace Depiction.VisualModel.DialogActions
                 CommonData.depictionAccessInternalHandle.ForegroundThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<IDataRequestViewInternal>(LiveEmailReportReaderRemoved), liveReportReader);
                 return;
             }
-            DomainAccess.ExistingLiveReports.Remove(liveReportReader);
+            UIAccess.ExistingLiveReports.Remove(liveReportReader);
         }
 
         
