@@ -4,7 +4,6 @@ using Depiction.DomainModel;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Interface;
 using Depiction.PortalAccess;
-using Depiction.PortalAccess.Interface;
 using Depiction.API.Enums;
 using Depiction.PortalAccess.DefaultResourceRetriever;
 using System.Reflection;
