@@ -45,5 +45,23 @@ namespace Depiction.Tests
                 Assert.Contains("Just a note", Assert.Single(errors));
             }
         }
+
+        [Fact]
+        public void StoppingTheServiceCancelsAndRemovesEveryReader()
+        {
+            var service = new LiveEmailReportReaderService(new LiveEmailReportReaderFactory());
+            var live = new List<Depiction.UI.Core.Interface.IDataRequestViewInternal>();
+            service.LiveEmailReportReaderAdded += live.Add;
+            service.LiveEmailReportReaderRemoved += r => live.Remove(r);
+            service.AddEmailReportReader("a@example.org", "pw", "localhost:1", false, "Depiction.Plugin.Tower");
+            service.AddEmailReportReader("b@example.org", "pw", "localhost:1", false, "Depiction.Plugin.Tower");
+            var first = live[0];
+
+            service.Stop();
+
+            Assert.Empty(live);
+            Assert.True(first.IsCanceled);
+            Assert.False(service.IsRunning);
+        }
     }
 }
