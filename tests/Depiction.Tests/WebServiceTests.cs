@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using Depiction.API.ValueObject;
 using Depiction.DomainModel.Properties;
+using Depiction.DomainModel.Service.Geocoder;
 using Depiction.DomainModel.UnifiedDepictionWebService;
 using Depiction.DomainModel.WebService;
 using standin::DepictionWebService;
@@ -84,6 +85,20 @@ namespace Depiction.Tests
             var water = Assert.Single(sources, s => s.ElementType == "WaterBody");
             Assert.Equal("Portal", water.DataFacade);
             Assert.Equal("water-N40W130", water.Parameters["catalogid"]);
+        }
+
+        [Fact]
+        public void TheWebGeocoderFindsWhatTheServiceKnowsAndSaysWhatItDoesNot()
+        {
+            var geocoder = new DepictionWebServiceGeocoder();
+
+            var found = geocoder.GeocodeAddress("N40W130");
+            Assert.True(found.IsValid);
+            Assert.Equal(45, found.Position.Latitude);
+            Assert.Equal(-125, found.Position.Longitude);
+            var unknown = geocoder.GeocodeAddress("Nowhere street 1");
+            Assert.False(unknown.IsValid);
+            Assert.Contains("Nowhere street 1", unknown.ErrorMessage);
         }
 
         [Fact]
