@@ -1,7 +1,7 @@
 /*
  * Static access to the domain side of the running program: the main window, the trial state of
- * the product, the geocoder in use, the story's interaction router, view and file persistence,
- * and the usage-log settings from licensing.
+ * the product, the geocoder in use, the data portal's entries, the story's interaction router, view
+ * and file persistence, and the usage-log settings from licensing.
  */
 using System.Windows;
 using Depiction.API.Interface;
@@ -9,6 +9,7 @@ using Depiction.API.ValueObject;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Interaction;
 using Depiction.DomainModel.Interface;
+using Depiction.PortalAccess;
 using Depiction.UI.Core;
 
 namespace Depiction.DomainModel
@@ -18,6 +19,8 @@ namespace Depiction.DomainModel
         public static Window DepictionWindow { get; set; }
 
         public static IGeocoder DepictionGeocoder { get; set; }
+
+        public static PortalAccessor PortalAccessor { get; set; }
 
         /// <summary>
         /// The interaction router of the open story.
