@@ -1,6 +1,7 @@
 /*
- * Reports a caught exception: it always goes to the log, and to the user as a notification when
- * notifyUser is set (a message given with it is always shown).
+ * Reports a caught exception: it always goes to the log, to the user as a notification when
+ * notifyUser is set (a message given with it is always shown), and to whoever listens to
+ * OnErrorHandled (the bug-report poller).
  */
 using System;
 
@@ -8,6 +9,8 @@ namespace Depiction.API
 {
     public static class ExceptionHandler
     {
+        public static event Action<Exception> OnErrorHandled;
+
         public static void HandleException(Exception exception, bool notifyUser)
         {
             HandleException(exception.Message, exception, notifyUser);
@@ -18,6 +21,7 @@ namespace Depiction.API
             var notifications = DepictionAccess.NotificationService;
             notifications.WriteToLog(message, exception);
             if (notifyUser) notifications.SendNotification(message + ": " + exception.Message);
+            OnErrorHandled?.Invoke(exception);
         }
 
         public static void HandleException(string message, Exception exception)
