@@ -23,6 +23,11 @@ namespace Depiction.DomainModel.Service
         public bool IsDeactivated { get { return false; } }
 
         public void DeactivateLicense() { }
+
+        public bool ActivateLicense(string licenseKey)
+        {
+            return false;
+        }
     }
 
     public static class TrialLicenseService

@@ -1,5 +1,5 @@
 /*
- * The behaviour and condition add-ins the program runs, found with System.AddIn in the pipeline
+ * The behaviour, condition and password add-ins the program runs, found with System.AddIn in the pipeline
  * folder (ApplicationPathService.AddinPipelinePath) and activated once each in the program's own
  * application domain, keyed by their [AddIn] names: the keys that element actions and interaction
  * rules use. Behaviours keep state between runs, so each key keeps its one instance.
@@ -12,6 +12,7 @@ using System.Linq;
 using Depiction.API;
 using Depiction.Behavior.HostView;
 using Depiction.Condition.HostView;
+using Depiction.PasswordUILess;
 using Depiction.Utility;
 
 namespace Depiction.DomainModel.Repository
@@ -26,6 +27,8 @@ namespace Depiction.DomainModel.Repository
 
         public static readonly Dictionary<string, BehaviorHostView> InstalledBehaviors = new Dictionary<string, BehaviorHostView>();
         public static readonly Dictionary<string, ConditionHostView> InstalledConditions = new Dictionary<string, ConditionHostView>();
+        /// <summary>Add-ins that supply a user name and password (offered in the settings for the proxy).</summary>
+        public static readonly Dictionary<string, IPasswordUILess> PasswordAddins = new Dictionary<string, IPasswordUILess>();
 
         /// <summary>
         /// The names of the add-ins found by the last Initialize.
@@ -47,9 +50,11 @@ namespace Depiction.DomainModel.Repository
 
             var behaviors = AddInStore.FindAddIns(typeof(BehaviorHostView), pipelinePath);
             var conditions = AddInStore.FindAddIns(typeof(ConditionHostView), pipelinePath);
+            var passwordAddins = AddInStore.FindAddIns(typeof(IPasswordUILess), pipelinePath);
             Activate(behaviors, InstalledBehaviors);
             Activate(conditions, InstalledConditions);
-            AvailableAddins = behaviors.Concat(conditions).Select(token => token.Name).ToList();
+            Activate(passwordAddins, PasswordAddins);
+            AvailableAddins = behaviors.Concat(conditions).Concat(passwordAddins).Select(token => token.Name).ToList();
         }
 
         private static void Activate<T>(IEnumerable<AddInToken> tokens, Dictionary<string, T> installed)

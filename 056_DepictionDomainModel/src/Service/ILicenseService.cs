@@ -27,6 +27,8 @@ namespace Depiction.DomainModel.Service
         DateTime ExpirationDate { get; }
         bool IsDeactivated { get; }
         void DeactivateLicense();
+        /// <summary>Activates (or renews) the licence with a key the user typed; false, with ErrorMessage set, when refused.</summary>
+        bool ActivateLicense(string licenseKey);
     }
 
     /// <summary>The trial key the user entered and the activation code it gave.</summary>
