@@ -15,6 +15,7 @@ using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.Core.Service;
+using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Interface;

@@ -14,6 +14,7 @@ using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
+using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Repository;
 using Depiction.DomainModel.WebService;

@@ -4,6 +4,7 @@ using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.DataProvider;
+using Depiction.MapService.Data;
 using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Data.Converters;
 using Depiction.DomainModel.Entity;

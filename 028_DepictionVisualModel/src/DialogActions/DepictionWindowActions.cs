@@ -20,6 +20,7 @@ using Depiction.Core.Service;
 using Depiction.DataAdapter.Access.Email;
 using Depiction.DataExport;
 using Depiction.DataProvider;
+using Depiction.MapService.Adapter;
 using Depiction.DomainModel;
 using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Entity;

@@ -8,6 +8,7 @@ using Depiction.API.Enums;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Core;
+using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Factory;
 using Depiction.DomainModel.Repository;

@@ -13,6 +13,7 @@ using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Interface;
 using Depiction.Core.Service;
+using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel;
 using Depiction.VisualModel.Factory;
 using Depiction.UI.Core.Interface;

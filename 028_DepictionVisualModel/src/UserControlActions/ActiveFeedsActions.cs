@@ -1,6 +1,7 @@
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Service;
+using Depiction.DomainModel.Pusher;
 using Depiction.DomainModel;
 using Depiction.Resources;
 using Depiction.UI.Core.Interface;

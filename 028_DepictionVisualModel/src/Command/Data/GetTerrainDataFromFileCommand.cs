@@ -4,6 +4,7 @@ using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Data.Converters;
 using Depiction.DomainModel.Data.DataProviders;
 using Depiction.DomainModel.Entity;
+using Depiction.DomainModel.Enumerations;
 using Depiction.DomainModel.Interface;
 using Depiction.API.ValueObject;
 // ReSharper disable RedundantNameQualifier
