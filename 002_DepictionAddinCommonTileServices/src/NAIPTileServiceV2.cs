@@ -79,7 +79,7 @@ namespace Depiction.Addin.Common.TileServices
 
 			var filename = "NAIPV2_" + row + "_" + column + "_" + zoom + ".jpg";
 
-			var existing = DepictionAccess.RetrieveCachedTileFilenameIfExists(filename);
+			var existing = DepictionAccess.RetrieveCachedTile(filename);
 			if (existing != null)
 				return new TileData(zoom.ToString(), filename, existing, northWest, southEast);
 

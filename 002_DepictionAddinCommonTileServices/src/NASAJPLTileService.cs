@@ -85,7 +85,7 @@ namespace Depiction.Addin.Common.TileServices
 			if (bottom  < -60)
 				bottomUsed = -60;
 
-			var existing = DepictionAccess.RetrieveCachedTileFilenameIfExists(filename);
+			var existing = DepictionAccess.RetrieveCachedTile(filename);
 			if (existing != null)
 				return new TileData(zoom.ToString(), filename, existing,
 				                    new LatitudeLongitude(topUsed, left),

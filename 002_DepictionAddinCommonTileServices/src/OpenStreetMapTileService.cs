@@ -46,7 +46,7 @@ namespace Depiction.Addin.Common.TileServices
 		{
 			var filename = "OpenStreetMapTileService_" + row + "_" + column + "_" + zoom + ".jpg";
 			
-			var existing = DepictionAccess.RetrieveCachedTileFilenameIfExists(filename);
+			var existing = DepictionAccess.RetrieveCachedTile(filename);
 			if (existing != null)
 				return new TileData(zoom.ToString(), filename, existing,
 				                    new LatitudeLongitude(TileRowToTopLeftLat(row, zoom), TileColToTopLeftLong(column, zoom)),

@@ -126,9 +126,9 @@ namespace Depiction.Addin.Common.TileServices
                 // cancel and failure.
                 CurrentlyRetrieving = true;
 
-                // The zoom search is bounded by the current layer's MaxZoomLevel, so the result is
-                // never a finer zoom than that layer allows (for limits up to 19).
-                int zoom = GetZoomLevel(boundingBox, minTilesAcross, this.layers[this.currentLayer].MaxZoomLevel);
+                // The zoom search is bounded by the coarser of the caller's maxZoomLevel and the
+                // current layer's MaxZoomLevel, so the result is never a finer zoom than either allows.
+                int zoom = GetZoomLevel(boundingBox, minTilesAcross, Math.Max(maxZoomLevel, this.layers[this.currentLayer].MaxZoomLevel));
 
                 // Rows come from northing and columns from easting. Going from the bottom-left to
                 // the top-right corner makes rows count upward toward the north, and both ranges
@@ -373,7 +373,7 @@ namespace Depiction.Addin.Common.TileServices
             
             // A cached image means no download is needed; only its lat/long bounds still have to
             // be found.
-            string filename = DepictionAccess.RetrieveCachedTileFilenameIfExists(unwarpedCacheImageName);
+            string filename = DepictionAccess.RetrieveCachedTile(unwarpedCacheImageName);
 
             const int radius = 1;
 
@@ -402,9 +402,9 @@ namespace Depiction.Addin.Common.TileServices
             using (var downloaded = DownloadImage(string.Format(CultureInfo.InvariantCulture, @"http://terraserver-usa.com/tile.ashx?T={4}&S={0}&X={1}&Y={2}&Z={3}", zoom, column, row, utmZone, layer)))
             using (Bitmap warped = DepictionAccess.ImageWarper.WarpImage(downloaded, topLeftLatLong.ConvertToUTM(), GetMetersPerPixelAtZoomLevel(zoom), GetMetersPerPixelAtZoomLevel(zoom), out topLeftLatLong, out bottomRightLatLong, radius))
             {
-                // Bounds are saved through CacheWarp only when no file of that name exists
-                // relative to the current directory.
-                if (!File.Exists(cacheWarpImageName))
+                // Bounds are saved through CacheWarp only when the tile cache holds none for
+                // this tile position.
+                if (DepictionAccess.RetrieveCachedWarp(cacheWarpImageName) == null)
                 {
                     DepictionAccess.CacheWarp(cacheWarpImageName, topLeftLatLong, bottomRightLatLong);
                 }

@@ -154,7 +154,7 @@ namespace Depiction.Addin.Common.TileServices
 
             var quadKey = TileToQuadKey(column, row, zoom);
 
-            string filename = DepictionAccess.RetrieveCachedTileFilenameIfExists(unwarpedCacheImageName);
+            string filename = DepictionAccess.RetrieveCachedTile(unwarpedCacheImageName);
 
             // A cache hit returns straight away, with no network request.
             if (filename != null)

@@ -34,7 +34,7 @@ namespace Depiction.API
         public static string CacheFile(byte[] buffer, string fileName) { return Instance.CacheFile(buffer, fileName); }
         public static string RetrieveCachedFilePath(string fileName) { return Instance.RetrieveCachedFilePath(fileName); }
         public static string CacheTile(System.Drawing.Bitmap tileToCache, string tileKey) { return Instance.CacheTile(tileToCache, tileKey); }
-        public static string RetrieveCachedTileFilenameIfExists(string tileKey) { return Instance.RetrieveCachedTile(tileKey); }
+        public static string RetrieveCachedTile(string tileKey) { return Instance.RetrieveCachedTile(tileKey); }
         public static void CacheWarp(string tileKey, LatitudeLongitude topLeft, LatitudeLongitude bottomRight) { Instance.CacheWarp(tileKey, topLeft, bottomRight); }
         public static BoundingBox RetrieveCachedWarp(string tileKey) { return Instance.RetrieveCachedWarp(tileKey); }
         public static void DeleteCachedFile(string fileName) { Instance.DeleteCachedFile(fileName); }

@@ -37,7 +37,7 @@ namespace ElementGeocoder {
             if (!ConnectivityService.IsInternetAvailable || String.IsNullOrEmpty(URI))
                 return null;
 
-            string uri = string.Format("{0}&location={1}", URI, addressString);
+            string uri = string.Format("{0}&location={1}", URI, Uri.EscapeDataString(addressString));
             System.Net.WebRequest webRequest = System.Net.WebRequest.Create(uri);
             try
             {

@@ -1,7 +1,6 @@
 using System;
 using System.AddIn;
 using Depiction.Addin.Common.TileServices;
-using Depiction.API.Exceptions;
 using Depiction.API.Interface;
 using Depiction.TileProvider.AddinView;
 using Depiction.API;

@@ -2,11 +2,8 @@ namespace FloodMapGatherer
 {
 	using System.ComponentModel;
 
-	using Depiction.API.AddinSupport;
-	using Depiction.API.DepictionAccess;
+	using Depiction.API;
 	using Depiction.API.Enums;
-	using Depiction.API.Exception;
-	using Depiction.API.MathAndScience;
 	using Depiction.API.Service;
 	using Depiction.API.ValueObject;
 	using Depiction.ElementGatherer.AddinView.V101j;

@@ -3,7 +3,6 @@ using System.AddIn;
 using Depiction.API.Entity;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
-using Depiction.API.ValueObject.Imagery;
 using Depiction.Addin.Common.TileServices;
 using Depiction.TileProvider.AddinView;
 

@@ -3,6 +3,7 @@
 using System;
 using System.AddIn;
 using System.Collections.Generic;
+using Depiction.API;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.ElementGatherer.AddinView.V101j;

@@ -6,7 +6,7 @@ using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.ElementGatherer.AddinView.V101j;
-using Depiction.API.DepictionAccess;
+using static Depiction.API.DepictionAccess;
 
 namespace PortalElementGatherer
 {

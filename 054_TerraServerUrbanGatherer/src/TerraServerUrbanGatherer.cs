@@ -11,7 +11,6 @@ using Depiction.API.Service;
 using System.Xml.Serialization;
 
 
-using Depiction.API.Exceptions;
 using System.Windows.Threading;
 using System.Net.NetworkInformation;
 

@@ -141,12 +141,12 @@ namespace UnitedStatesNationalWeatherGatherer
                 switch (xmlReader.Name)
                 {
                     case "app:maximumTemperature":
-                        var maximumTemperature = new Temperature(MeasurementSystemAndScale.English, xmlReader.ReadElementContentAsDouble());
+                        var maximumTemperature = new Temperature(MeasurementSystemAndScale.Imperial, xmlReader.ReadElementContentAsDouble());
                         if (maximumTemperature.Value == 9999) return null; // Missing data
                         element.GetProperty("maximumTemperature").Set(maximumTemperature, SetWeight.FirstTime);
                         break;
                     case "app:minimumTemperature":
-                        var minimumTemperature = new Temperature(MeasurementSystemAndScale.English, xmlReader.ReadElementContentAsDouble());
+                        var minimumTemperature = new Temperature(MeasurementSystemAndScale.Imperial, xmlReader.ReadElementContentAsDouble());
                         element.GetProperty("minimumTemperature").Set(minimumTemperature, SetWeight.FirstTime);
                         break;
                     case "app:rainAmount6Hourly":

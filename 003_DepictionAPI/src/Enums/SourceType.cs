@@ -15,6 +15,8 @@ namespace Depiction.API.Enums
         Portal,
         Address,
         Quickstart,
-        HighResTile
+        HighResTile,
+        ElementGatherer,
+        ElementSet
     }
 }

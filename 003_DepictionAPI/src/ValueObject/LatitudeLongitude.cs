@@ -5,6 +5,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using Depiction.API.Enums;
 
 namespace Depiction.API.ValueObject
@@ -21,6 +22,18 @@ namespace Depiction.API.ValueObject
         {
             Latitude = latitude;
             Longitude = longitude;
+        }
+
+        /// <summary>From decimal-degree text in the invariant culture; text that is no number gives an invalid position.</summary>
+        public LatitudeLongitude(string latitude, string longitude)
+            : this(ParseDegrees(latitude), ParseDegrees(longitude))
+        {
+        }
+
+        private static double ParseDegrees(string degrees)
+        {
+            double value;
+            return double.TryParse(degrees, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : double.NaN;
         }
 
         public double Latitude { get; set; }
