@@ -21,12 +21,12 @@ namespace OpenStreetMapRoadNetworkGatherer
 
 		protected class OSMNode
 		{
-			private int _NodeID;
+			private long _NodeID;
 			private LatitudeLongitude _latlong;
 			private string _User;
 			private DateTime _TimeStamp;
 
-			public int NodeID
+			public long NodeID
 			{
 				get { return _NodeID; }
 				set { _NodeID = value; }
@@ -53,13 +53,13 @@ namespace OpenStreetMapRoadNetworkGatherer
 
 		protected class OSMWay
 		{
-			private int _WayID;
+			private long _WayID;
 			private DateTime _TimeStamp;
 			private string _User;
-			private int[] _NodeIDs;
+			private long[] _NodeIDs;
 			private Dictionary<string, string> _Tags;
 
-			public int WayID
+			public long WayID
 			{
 				get { return _WayID; }
 				set { _WayID = value; }
@@ -76,7 +76,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 				set { _User = value; }
 			}
 
-			public int[] NodeIDs
+			public long[] NodeIDs
 			{
 				get { return _NodeIDs; }
 				set { _NodeIDs = value; }
@@ -99,8 +99,8 @@ namespace OpenStreetMapRoadNetworkGatherer
 
         public IElement[] GatherElements(BoundingBox Region, Dictionary<string, string> Parameters)
         {
-			Dictionary<int, OSMNode> nodes = new Dictionary<int, OSMNode>();
-        	Dictionary<int, OSMWay> ways = new Dictionary<int, OSMWay>();
+			Dictionary<long, OSMNode> nodes = new Dictionary<long, OSMNode>();
+        	Dictionary<long, OSMWay> ways = new Dictionary<long, OSMWay>();
 			
 			string url = "http://api.openstreetmap.org/api/0.6/map?bbox={0},{1},{2},{3}";
 
@@ -280,7 +280,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 			return new OSMNode
 			{
 				LatLong = new LatitudeLongitude(lat, lon),
-				NodeID = Convert.ToInt32(id),
+				NodeID = Convert.ToInt64(id),
 				TimeStamp = Convert.ToDateTime(timestamp),
 				User = user
 			};
@@ -292,7 +292,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 			string timestamp = reader.GetAttribute("timestamp");
 			string user = reader.GetAttribute("user");
 
-			List<int> nds = new List<int>();
+			List<long> nds = new List<long>();
 			Dictionary<string, string> tags = new Dictionary<string, string>();
 
 			while (reader.Read())
@@ -305,7 +305,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 						Tags = tags,
 						TimeStamp = Convert.ToDateTime(timestamp),
 						User = user,
-						WayID = Convert.ToInt32(id)
+						WayID = Convert.ToInt64(id)
 					};
 				}
 
@@ -313,7 +313,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 					continue;
 
 				if (reader.Name == "nd")
-					nds.Add(Convert.ToInt32(reader.GetAttribute("ref")));
+					nds.Add(Convert.ToInt64(reader.GetAttribute("ref")));
 
 				if (reader.Name != "tag") continue;
 				string k = reader.GetAttribute("k");
@@ -334,7 +334,7 @@ namespace OpenStreetMapRoadNetworkGatherer
 				Tags = tags,
 				TimeStamp = Convert.ToDateTime(timestamp),
 				User = user,
-				WayID = Convert.ToInt32(id)
+				WayID = Convert.ToInt64(id)
 			};
 		}
 

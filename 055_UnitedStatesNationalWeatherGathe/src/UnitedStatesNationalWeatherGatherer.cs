@@ -73,7 +73,9 @@ namespace UnitedStatesNationalWeatherGatherer
                         "http://www.weather.gov/forecasts/xml/OGC_services/ndfdOWSserver.php?SERVICE=WFS&Request=GetFeature&VERSION=1.0.0&latLonList={0}&TYPENAME=Forecast_Gml2Point&PropertyName=maxt,mint,pop12,wspd,wdir,wx,qpf",
                         points.Trim());
 
-                elements.AddRange(getElements(url, 0));
+                var found = getElements(url, 0);
+                if (found == null) return null;
+                elements.AddRange(found);
             }
 
             return elements.ToArray();
@@ -112,7 +114,7 @@ namespace UnitedStatesNationalWeatherGatherer
                         while (xmlReader.Read())
                         {
                             if (IsCanceled) return null;
-                            if (xmlReader.Name != "app:Forecast_Gml2Point") continue;
+                            if (xmlReader.Name != "app:Forecast_Gml2Point" || xmlReader.NodeType != XmlNodeType.Element) continue;
 
                             var element = buildElement(xmlReader);
                             if (element == null) continue;
@@ -134,10 +136,15 @@ namespace UnitedStatesNationalWeatherGatherer
             element.GetProperty("DisplayName")
                 .Set(string.Format("24-hour forecast as of {0}", forecastDate.ToString("h:mm tt d MMMM yyyy")), SetWeight.FirstTime);
 
-            while (xmlReader.Read() && (xmlReader.Name != "app:Forecast_Gml2Point" || xmlReader.NodeType != XmlNodeType.EndElement))
+            // ReadElementContentAs* leaves the reader on the node after the element it reads, so
+            // the next Read is skipped after one of them.
+            var onNextNode = false;
+            while ((onNextNode || xmlReader.Read()) && (xmlReader.Name != "app:Forecast_Gml2Point" || xmlReader.NodeType != XmlNodeType.EndElement))
             {
+                onNextNode = false;
                 if (xmlReader.NodeType != XmlNodeType.Element) continue;
 
+                onNextNode = true;
                 switch (xmlReader.Name)
                 {
                     case "app:maximumTemperature":
@@ -169,6 +176,9 @@ namespace UnitedStatesNationalWeatherGatherer
                         var latLongString = xmlReader.ReadElementContentAsString();
                         var latLong = latLongString.Split(',');
                         element.SetPosition(new LatitudeLongitude(latLong[1], latLong[0]));
+                        break;
+                    default:
+                        onNextNode = false;
                         break;
                 }
             }

@@ -1,8 +1,12 @@
 /*
- * The behaviour and condition add-ins the program runs, found with System.AddIn in the pipeline
- * folder (ApplicationPathService.AddinPipelinePath) and activated once each in the program's own
- * application domain, keyed by their [AddIn] names: the keys that element actions and interaction
- * rules use. Behaviours keep state between runs, so each key keeps its one instance.
+ * The add-ins the program runs, found with System.AddIn in the pipeline folder
+ * (ApplicationPathService.AddinPipelinePath) and keyed by their [AddIn] names: the keys that
+ * element actions, interaction rules, the tiling setting and quickstart items use. Behaviours,
+ * conditions and tilers are activated once each in the program's own application domain
+ * (behaviours keep state between runs); element gatherers and geocoders are kept as the means to
+ * activate them, which ElementGathererRetriever and GeocoderRetriever use when a request needs one.
+ * (No field names a System.AddIn type, so that the repository's type loads where System.AddIn
+ * can't.)
  */
 using System;
 using System.AddIn.Hosting;
@@ -10,8 +14,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Depiction.API;
+using Depiction.DomainModel.Pusher;
 using Depiction.Behavior.HostView;
 using Depiction.Condition.HostView;
+using Depiction.ElementGatherer.HostView;
+using Depiction.Geocoder.HostView;
+using Depiction.TileProvider.HostView;
 using Depiction.Utility;
 
 namespace Depiction.DomainModel.Repository
@@ -25,6 +33,9 @@ namespace Depiction.DomainModel.Repository
 
         public static readonly Dictionary<string, BehaviorHostView> InstalledBehaviors = new Dictionary<string, BehaviorHostView>();
         public static readonly Dictionary<string, ConditionHostView> InstalledConditions = new Dictionary<string, ConditionHostView>();
+        public static readonly Dictionary<string, TileProviderHostView> InstalledTilers = new Dictionary<string, TileProviderHostView>();
+        public static readonly Dictionary<string, Func<ElementGathererProxy>> InstalledElementGatherers = new Dictionary<string, Func<ElementGathererProxy>>();
+        public static readonly Dictionary<string, Func<GeocoderHostView>> InstalledGeocoders = new Dictionary<string, Func<GeocoderHostView>>();
 
         /// <summary>
         /// The names of the add-ins found by the last Initialize.
@@ -33,7 +44,8 @@ namespace Depiction.DomainModel.Repository
 
         /// <summary>
         /// Copies the shipped pipeline into the pipeline folder, updates (or with rebuild, rebuilds)
-        /// the add-in store there and activates the behaviours and conditions not yet held.
+        /// the add-in store there, activates the behaviours, conditions and tilers not yet held and
+        /// keeps the means to activate the element gatherers and geocoders.
         /// </summary>
         public static void Initialize(bool rebuild)
         {
@@ -46,9 +58,17 @@ namespace Depiction.DomainModel.Repository
 
             var behaviors = AddInStore.FindAddIns(typeof(BehaviorHostView), pipelinePath);
             var conditions = AddInStore.FindAddIns(typeof(ConditionHostView), pipelinePath);
+            var tilers = AddInStore.FindAddIns(typeof(TileProviderHostView), pipelinePath);
+            var gatherers = AddInStore.FindAddIns(typeof(ElementGathererHostView), pipelinePath);
+            var geocoders = AddInStore.FindAddIns(typeof(GeocoderHostView), pipelinePath);
             Activate(behaviors, InstalledBehaviors);
             Activate(conditions, InstalledConditions);
-            AvailableAddins = behaviors.Concat(conditions).Select(token => token.Name).ToList();
+            Activate(tilers, InstalledTilers);
+            foreach (var token in gatherers)
+                InstalledElementGatherers[token.Name] = () => new ElementGathererProxy(token.Activate<ElementGathererHostView>(AppDomain.CurrentDomain), token.Description);
+            foreach (var token in geocoders)
+                InstalledGeocoders[token.Name] = () => token.Activate<GeocoderHostView>(AppDomain.CurrentDomain);
+            AvailableAddins = behaviors.Concat(conditions).Concat(tilers).Concat(gatherers).Concat(geocoders).Select(token => token.Name).ToList();
         }
 
         private static void Activate<T>(IEnumerable<AddInToken> tokens, Dictionary<string, T> installed)
