@@ -129,6 +129,11 @@ namespace Depiction.Stubs.MapServices
                 type = "text/xml";
                 return Forecast(value);
             }
+            if (path.EndsWith("/servlet/com.esri.esrimap.esrimap"))
+            {
+                type = "text/xml";
+                return ArcImsImage(url, body);
+            }
             if (path.EndsWith("/mapserver"))
             {
                 type = "text/xml";
@@ -253,6 +258,22 @@ namespace Depiction.Stubs.MapServices
             return Encoding.UTF8.GetBytes(string.Format(
                 "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><soap:Body><{0}Response xmlns=\"{1}\">{2}</{0}Response></soap:Body></soap:Envelope>",
                 operation.LocalName, operation.NamespaceURI, result));
+        }
+
+        /// <summary>
+        /// The answer to an ArcIMS GET_IMAGE request: the asked envelope, and the address of an
+        /// image of the asked size for it (drawn like a WMS GetMap when fetched).
+        /// </summary>
+        private static byte[] ArcImsImage(Uri url, string arcXml)
+        {
+            var request = new XmlDocument();
+            request.LoadXml(arcXml);
+            var envelope = (XmlElement)request.SelectSingleNode("//PROPERTIES/ENVELOPE");
+            var size = (XmlElement)request.SelectSingleNode("//PROPERTIES/IMAGESIZE");
+            var box = string.Join(",", new[] { "minx", "miny", "maxx", "maxy" }.Select(envelope.GetAttribute));
+            var image = string.Format("http://{0}/output/image.jpg?request=GetMap&amp;width={1}&amp;height={2}&amp;bbox={3}", url.Host, size.GetAttribute("width"), size.GetAttribute("height"), box);
+            return Encoding.UTF8.GetBytes(string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ARCXML version=\"1.1\"><RESPONSE><IMAGE>{0}<OUTPUT url=\"{1}\"/></IMAGE></RESPONSE></ARCXML>",
+                                                        envelope.OuterXml, image));
         }
 
         /// <summary>

@@ -109,6 +109,21 @@ namespace Depiction.Tests
         }
 
         [Fact]
+        public void NaipV1TileComesFromTheArcImsImageServiceAtItsGivenEnvelope()
+        {
+            ((DepictionAccessInternal)DepictionAccess.Instance).ArcImsImageRetriever = new Depiction.MapService.Adapter.ArcImsImageRetriever();
+
+            var tiles = Tiles(new NAIPTileService(), Seattle, 2, 17);
+
+            Assert.Equal(9, tiles.Count);
+            var tile = tiles[0];
+            Assert.Equal("NAIP_5722_2624_14.jpg", tile.TileKey);
+            Assert.Equal(-122.34375, tile.TopLeft.Longitude, 9);
+            using (var image = Image.FromFile(tile.CachedFilePath))
+                Assert.Equal(new Size(256, 256), image.Size);
+        }
+
+        [Fact]
         public void TerraServerTilesFollowTheUtmGridAndTheCallersMaxZoom()
         {
             var service = new TerraServerSatelliteTileService();
