@@ -28,6 +28,8 @@ namespace Depiction.API.Enums
         KML_OVERLAY,
         LocationService,
         Unknown,
-        DetailTile
+        DetailTile,
+        ElementGatherer,
+        ElementSet
     }
 }
