@@ -1,8 +1,8 @@
 /*
  * An activated element-gatherer add-in as the program's commands and lists hold it: it passes the
  * requests on to the add-in and adds what the program keeps beside it (the add-in's description,
- * the source type its elements are added under, and the handle a live feed waits on between
- * gatherings, which Refresh sets to gather again at once).
+ * the Quickstart item it was asked for, the source type its elements are added under, and the
+ * handle a live feed waits on between gatherings, which Refresh sets to gather again at once).
  */
 using System;
 using System.Collections.Generic;
@@ -34,6 +34,7 @@ namespace Depiction.DomainModel.Pusher
 
         public string Description { get; private set; }
         public SourceType SourceType { get; set; }
+        public WebService.QuickstartItem QuickStartData { get; set; }
         public EventWaitHandle WaitHandle { get; set; }
 
         public event Action<int> ReportProgress;
