@@ -14,6 +14,7 @@ namespace Depiction.UIElements.CustomControls
         public delegate void RefreshActiveFeedHandler(IDataRequestViewInternal feed);
 
         public event RefreshActiveFeedHandler RefreshActiveFeed;
+        public event RefreshActiveFeedHandler CancelActiveFeed;
 
         public ActiveFeedsProgressDialog()
         {
@@ -34,7 +35,7 @@ namespace Depiction.UIElements.CustomControls
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
             var feed = ((FrameworkElement)sender).DataContext as IDataRequestViewInternal;
-            if (feed != null) feed.Cancel();
+            if (feed != null && CancelActiveFeed != null) CancelActiveFeed(feed);
         }
     }
 }
