@@ -28,18 +28,18 @@ namespace Depiction.DataExport
 
             Layer l1 = CreateLayer(wkbGeometryType.wkbLineString, ds, "lineStringLayer");
 
-            AddElementsToLayer(l1, GeometryType.Line, elementList);
-			AddElementsToLayer(l1, GeometryType.MultiLine, elementList);
+            AddElementsToLayer(l1, GeometryType.LineString, elementList);
+			AddElementsToLayer(l1, GeometryType.MultiLineString, elementList);
 
             Layer l2 = CreateLayer(wkbGeometryType.wkbPolygon, ds, "polygonLayer");
 
-			AddElementsToLayer(l2, GeometryType.Shape, elementList);
-			AddElementsToLayer(l2, GeometryType.MultiShape, elementList);
+			AddElementsToLayer(l2, GeometryType.Polygon, elementList);
+			AddElementsToLayer(l2, GeometryType.MultiPolygon, elementList);
 
             Layer l3 = CreateLayer(wkbGeometryType.wkbPoint, ds, "pointLayer");
 
-			AddElementsToLayer(l3, GeometryType.Pin, elementList);
-			AddElementsToLayer(l3, GeometryType.Map, elementList);
+			AddElementsToLayer(l3, GeometryType.Point, elementList);
+			AddElementsToLayer(l3, GeometryType.MultiPoint, elementList);
 
 			ds.Dispose();
 		}
@@ -150,12 +150,12 @@ namespace Depiction.DataExport
 		{
             switch (geomType)
 			{
-				case GeometryType.Pin:
-				case GeometryType.Line:
-				case GeometryType.Shape:
-				case GeometryType.Map:
-				case GeometryType.MultiLine:
-				case GeometryType.MultiShape:
+				case GeometryType.Point:
+				case GeometryType.LineString:
+				case GeometryType.Polygon:
+				case GeometryType.MultiPoint:
+				case GeometryType.MultiLineString:
+				case GeometryType.MultiPolygon:
 					return true;
 				default:
 					return false;

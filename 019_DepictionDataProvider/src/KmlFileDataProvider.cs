@@ -72,7 +72,7 @@ namespace Depiction.DataProvider
         //flattens every feature into members holding their elements and a single geometry member
         private static DataFeatures ExtractFeatures(DataFeatures df)
         {
-            if (df.Features == null)
+            if (df == null || df.Features == null)
                 return null;
 
             var result = new DataFeatures();
@@ -84,7 +84,7 @@ namespace Depiction.DataProvider
 
                 foreach (Item child in ((ItemMember)item).Items)
                 {
-                    var childMember = (ItemMember)child;
+                    var childMember = child as ItemMember;
                     if (childMember == null)
                         continue;
 
@@ -121,7 +121,8 @@ namespace Depiction.DataProvider
             responseOut = new Response
             {
                 ResponseFile = gmlFileString,
-                IsRequestSuccessful = succeeded
+                IsRequestSuccessful = succeeded && !isCancelled,
+                IsRequestCanceled = isCancelled
             };
 
             return gmlFileString;

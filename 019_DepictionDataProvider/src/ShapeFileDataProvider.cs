@@ -14,6 +14,7 @@ using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using OSGeo.OGR;
+using OSGeo.OSR;
 using Point = CarbonTools.Geometries.Point;
 
 namespace Depiction.DataProvider
@@ -51,7 +52,7 @@ namespace Depiction.DataProvider
 
                 var go = new GeoObject(handler.Data);
                 //this generates a prj path file from a shp file name, used for reprojecting layers
-                string projectionPath = shapeFileString.ToLower().Replace(".shp", ".prj");
+                string projectionPath = Path.ChangeExtension(shapeFileString, ".prj");
                 //if the prj file exists
                 if (File.Exists(projectionPath))
                 {

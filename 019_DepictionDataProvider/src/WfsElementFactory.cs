@@ -4,11 +4,10 @@ using System.Linq;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
 using Depiction.Core;
-using Depiction.Core.CommonData;
+using static Depiction.Core.CommonData;
 using Depiction.Core.Interface;
 using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Interface;
-using Depiction.Core.Geo;
 using Depiction.DomainModel.Data.Adapters;
 using Depiction.DomainModel.Data.Converters;
 
@@ -20,7 +19,7 @@ namespace Depiction.DataProvider
         {
             //  Our geocoder does not really handle what we get back from WFS, so we are going to
             //  have to build this by hand.
-            parameters.Add("ServiceType", "WFS");
+            parameters["ServiceType"] = "WFS";
 
             IDataRetriever dataProvider = new WxsDataProvider(parameters, Story.RegionExtent);
 

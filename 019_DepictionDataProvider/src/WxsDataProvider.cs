@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Xml;
 using Depiction.API;
 using Depiction.API.Interface;
@@ -29,7 +30,7 @@ namespace Depiction.DataProvider
 
         public string RequestGMLFileData(string filePath, out Response responseOut)
         {
-            string layerName=""; string serviceType="";
+            string layerName=""; string serviceType=""; string userName=null; string userPassword=null;
             
             //get the layer name and server type from the provider's filters
             foreach (var pair in filterParameters)
@@ -38,6 +39,8 @@ namespace Depiction.DataProvider
                 {
                     case "ServiceType": serviceType = pair.Value; break;
                     case "LayerName": layerName = pair.Value; break;
+                    case "UserName": userName = pair.Value; break;
+                    case "UserPassword": userPassword = pair.Value; break;
                 }
             }
 
@@ -45,7 +48,7 @@ namespace Depiction.DataProvider
             
 
             //  Construct the request, using the above varibale
-            request = new WxsRequest(layerName, serviceType, outputFilename, filePath, regionExtent);
+            request = new WxsRequest(layerName, serviceType, outputFilename, filePath, regionExtent) { Credentials = string.IsNullOrEmpty(userName) ? null : new NetworkCredential(userName, userPassword) };
 
             var repeaterService = new RepeaterService(request, 5);
             repeaterService.Execute();
@@ -75,6 +78,8 @@ namespace Depiction.DataProvider
         private readonly Response response;
         private LayerItemWFS layerItem;
         string requestor;
+
+        public NetworkCredential Credentials { get; set; }
 
         public WxsRequest(string layerName, string serverType, string outputFilename, string ConnectionString, IRegionExtent regionExtent)
         {
@@ -110,7 +115,8 @@ namespace Depiction.DataProvider
                 var sourceOGCCapabilities = new SourceOGCCapabilities
                 {
                     Address = new Uri(connectionString),
-                    ServiceType = OGCServiceTypes.WFS
+                    ServiceType = OGCServiceTypes.WFS,
+                    Credentials = Credentials
                 };
 
                 var handlerOGCCapabilities = new HandlerOGCCapabilities(sourceOGCCapabilities);
@@ -133,7 +139,7 @@ namespace Depiction.DataProvider
                 //Get the ogc capabilities data from the OGC Capabilities Handler
                 var dataOGCCapabilities = handlerOGCCapabilities.Data as DataOGCCapabilities;
 
-                var sourceWfs = new SourceWFS();
+                var sourceWfs = new SourceWFS { Credentials = Credentials };
 
                 //Find the CarbonTools layer item with the title that matches what we are looking for
                 layerItem = GetLayerItemFromOGCData(layerName, dataOGCCapabilities);
@@ -186,7 +192,7 @@ namespace Depiction.DataProvider
                     response.IsRequestSuccessful = true;
                     return;
                 }
-                if (df.Features == null)
+                if (df == null || df.Features == null)
                 {
                     response.ResponseFile = null;
                     response.IsRequestSuccessful = false;

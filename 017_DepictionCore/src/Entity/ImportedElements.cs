@@ -16,5 +16,13 @@ namespace Depiction.Core.Entity
 
         public List<IElement> GeocodedElements { get; private set; }
         public List<IElement> UngeocodedElements { get; private set; }
+
+        public int Count { get { return GeocodedElements.Count + UngeocodedElements.Count; } }
+        public int GeocodedElementCount { get { return GeocodedElements.Count; } }
+
+        public IElement GetFirstGeocodedElement()
+        {
+            return GeocodedElements.Count == 0 ? null : GeocodedElements[0];
+        }
     }
 }

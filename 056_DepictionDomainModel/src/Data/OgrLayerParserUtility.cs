@@ -1,0 +1,92 @@
+/*
+ * Reads a GML feature collection (as OGR, the WFS servers and the file providers write it) into
+ * features: each feature member's simple child elements become string fields, its first GML
+ * geometry a NetTopologySuite geometry. Only features whose geometry touches the region are kept;
+ * a feature without geometry is kept too, as an element that is not geocoded.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using Depiction.API;
+using Depiction.API.ValueObject;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO.GML2;
+
+namespace Depiction.DomainModel.Data
+{
+    public class OgrFeature
+    {
+        public OgrFeature(string layerName)
+        {
+            LayerName = layerName;
+            Fields = new Dictionary<string, string>();
+        }
+
+        public string LayerName { get; private set; }
+        public Dictionary<string, string> Fields { get; private set; }
+        public Geometry OgrGeometry { get; set; }
+    }
+
+    public class OgrLayerParserUtility
+    {
+        private const string GmlNamespace = "http://www.opengis.net/gml";
+        private static readonly string[] geometryNames = { "Point", "LineString", "Polygon", "MultiPoint", "MultiLineString", "MultiPolygon", "MultiGeometry", "GeometryCollection" };
+
+        public List<OgrFeature> GetFeaturesFromGmlFile(string gmlFile, BoundingBox region, string sourceName)
+        {
+            XDocument document;
+            try
+            {
+                document = XDocument.Load(gmlFile);
+            }
+            catch (XmlException e)
+            {
+                DepictionAccess.NotificationService.SendNotification(string.Format("Could not read the GML from {0}: {1}", sourceName, e.Message));
+                return new List<OgrFeature>();
+            }
+            var regionGeometry = region == null ? null
+                : new GeometryFactory().ToGeometry(new Envelope(region.Left, region.Right, region.Bottom, region.Top));
+            var members = document.Descendants(XName.Get("featureMember", GmlNamespace)).Elements()
+                .Concat(document.Descendants(XName.Get("featureMembers", GmlNamespace)).Elements());
+            return members.Select(ReadFeature)
+                .Where(f => regionGeometry == null || f.OgrGeometry == null || regionGeometry.Intersects(f.OgrGeometry))
+                .ToList();
+        }
+
+        private static OgrFeature ReadFeature(XElement member)
+        {
+            var feature = new OgrFeature(XmlConvert.DecodeName(member.Name.LocalName));
+            foreach (var child in member.Elements())
+            {
+                if (child.Name.NamespaceName == GmlNamespace)
+                    continue;
+                var geometryElement = child.DescendantsAndSelf().FirstOrDefault(IsGeometry);
+                if (geometryElement != null)
+                {
+                    if (feature.OgrGeometry == null)
+                        feature.OgrGeometry = ReadGeometry(geometryElement);
+                }
+                else if (!child.HasElements)
+                    feature.Fields[XmlConvert.DecodeName(child.Name.LocalName)] = child.Value;
+            }
+            return feature;
+        }
+
+        private static bool IsGeometry(XElement element)
+        {
+            return element.Name.NamespaceName == GmlNamespace && geometryNames.Contains(element.Name.LocalName);
+        }
+
+        private static Geometry ReadGeometry(XElement geometryElement)
+        {
+            // the GML reader knows the elements by their "gml" prefix
+            var copy = new XElement(geometryElement);
+            copy.SetAttributeValue(XNamespace.Xmlns + "gml", GmlNamespace);
+            if (copy.Name.LocalName == "MultiGeometry")
+                copy.Name = XName.Get("GeometryCollection", GmlNamespace);
+            return new GMLReader().Read(copy.ToString(SaveOptions.DisableFormatting));
+        }
+    }
+}
