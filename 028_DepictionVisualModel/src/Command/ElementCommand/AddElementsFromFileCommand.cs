@@ -94,7 +94,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 if (AddElevationFromFileCommand.ElevationFileTypes.Contains(fileInfo.Extension.ToLower()))
                 {
                     CommandResult result = new AddElevationFromFileCommand(filePathToLoad).ExecuteCommand();
-                    if (!result.Succeeded && !result.ReturnableResult.Equals(MessageBoxResult.Cancel))
+                    if (!result.Succeeded && !MessageBoxResult.Cancel.Equals(result.ReturnableResult))
                         DepictionAccess.NotificationService.SendNotificationDialog(string.Format("Cannot open file {0}", filePathToLoad));
                     return result;
                 }

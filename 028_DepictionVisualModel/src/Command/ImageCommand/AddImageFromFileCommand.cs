@@ -30,22 +30,21 @@ namespace Depiction.VisualModel.Command.ImageCommand
 
         protected static CommandResult AddContent(string filePath)
         {
-            var lowerCasePath = filePath.ToLower();
-            var fileInfo = new FileInfo(lowerCasePath);
+            var fileInfo = new FileInfo(filePath);
 
             var newPath = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileInfo.Name );
-            var addImageMetadata = new ImageObjectMetadata {ImageFilename = lowerCasePath};
+            var addImageMetadata = new ImageObjectMetadata {ImageFilename = filePath};
 
-            if (UIAccess.ImageFileTypes.Contains(fileInfo.Extension))
+            if (UIAccess.ImageFileTypes.Contains(fileInfo.Extension.ToLower()))
             {
                 var extension = fileInfo.Extension;
-                var extensionIndex = lowerCasePath.IndexOf(extension);
-                var beforeExtensionPath = lowerCasePath.Substring(0, extensionIndex);
+                var extensionIndex = filePath.LastIndexOf(extension);
+                var beforeExtensionPath = filePath.Substring(0, extensionIndex);
                 var worldFilePath = beforeExtensionPath + extension + "w"; //USA GIS spec has the original file extension followed by the letter "w", not the mod we seen more frequently
 
                 if (!File.Exists(worldFilePath)) //if the worldfile doesn't exist in the usa spec, try to try to convert the file to world file with the other extension
                 {
-                    worldFilePath = beforeExtensionPath + GetWorldFileExtension(extension);
+                    worldFilePath = beforeExtensionPath + GetWorldFileExtension(extension.ToLower());
                 }
 
                 if (File.Exists(worldFilePath))
@@ -53,7 +52,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
                     var parameters = File.ReadAllLines(worldFilePath);
                     if (parameters != null && parameters.Length >= 6)
                     {
-                        var georeferencedMetadata = GeoreferenceImage(lowerCasePath, parameters);
+                        var georeferencedMetadata = GeoreferenceImage(filePath, parameters);
                         if (georeferencedMetadata != null)
                             addImageMetadata = georeferencedMetadata;
                     }
