@@ -1,0 +1,221 @@
+/*
+ * Turns an elevation file into an elevation element whose Terrain property holds the grid as a
+ * TerrainLayer, heights in metres (a file in feet is converted). Read here: GeoTIFF (.tif, .tiff,
+ * .gtiff; 8/16/32-bit integer or 32/64-bit float samples, placed by its tie point and pixel scale
+ * in longitude/latitude, or over the request's region when it has none), SRTM .hgt and Binary
+ * Terrain .bt in geographic coordinates. Cells holding the file's no-data value become -32767, the
+ * grid's own no-data value.
+ */
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using BitMiracle.LibTiff.Classic;
+using Depiction.API;
+using Depiction.API.Enums;
+using Depiction.API.ValueObject;
+using Depiction.Core;
+using Depiction.Core.Entity;
+using Depiction.DomainModel.Interface;
+using DradaVex;
+
+namespace Depiction.DomainModel.Data.Converters
+{
+    public class CoverageDataToTerrainDataConverter : IDataConverter
+    {
+        public const float NoData = -32767f;
+        private const double MetresPerFoot = 0.3048;
+        private readonly string source;
+        private readonly string unit;
+        private static Tiff.TiffExtendProc parentExtender;
+
+        static CoverageDataToTerrainDataConverter()
+        {
+            RegisterGeoTiffTags();
+        }
+
+        /// <summary>Makes LibTiff know the GeoTIFF placement tags and GDAL's no-data tag, for every file it opens.</summary>
+        public static void RegisterGeoTiffTags()
+        {
+            if (parentExtender == null)
+                parentExtender = Tiff.SetTagExtender(tiff =>
+                {
+                    tiff.MergeFieldInfo(new[]
+                    {
+                        new TiffFieldInfo(TiffTag.GEOTIFF_MODELPIXELSCALETAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelPixelScaleTag"),
+                        new TiffFieldInfo(TiffTag.GEOTIFF_MODELTIEPOINTTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTiepointTag"),
+                        new TiffFieldInfo(TiffTag.GDAL_NODATA, -1, -1, TiffType.ASCII, FieldBit.Custom, true, false, "GDALNoDataValue")
+                    }, 3);
+                    if (parentExtender != null)
+                        parentExtender(tiff);
+                }) ?? (t => { });
+        }
+
+        /// <param name="source">Where the data comes from ("File", "GetMap").</param>
+        /// <param name="unit">The unit of the file's heights: "m" or "ft".</param>
+        public CoverageDataToTerrainDataConverter(string source, string unit)
+        {
+            this.source = source;
+            this.unit = unit;
+        }
+
+        public ImportedElements ConvertToElements(object data, RequestData requestData)
+        {
+            var result = new ImportedElements();
+            TerrainLayer terrain = ReadTerrain((string)data, unit, requestData.RegionExtent);
+            if (terrain == null)
+            {
+                DepictionAccess.NotificationService.SendNotification(string.Format("Could not read elevation data from {0} ({1})", requestData.SourceName, source));
+                return result;
+            }
+            var element = CommonData.ElementLibrarian.GetPrototype("Depiction.Plugin.Elevation");
+            element.AddProperty(new Property("Terrain", "Terrain", terrain, null, null, false) { Visible = false });
+            var topLeft = terrain.GetTopLeftPosition();
+            var bottomRight = terrain.GetBottomRightPosition();
+            element.ZoneOfInfluence.SetGeometry(new DepictionGeometry(topLeft, bottomRight));
+            terrain.UpdateVisual();
+            if (terrain.Visual != null)
+                element.SetImage(terrain.Visual);
+            result.GeocodedElements.Add(element);
+            return result;
+        }
+
+        /// <summary>The file's grid in metres; null when the file is of a kind not read here.</summary>
+        public static TerrainLayer ReadTerrain(string fileName, string unit, BoundingBox region)
+        {
+            double toMetres = string.Equals(unit, "ft", StringComparison.OrdinalIgnoreCase) ? MetresPerFoot : 1;
+            switch (Path.GetExtension(fileName).ToLowerInvariant())
+            {
+                case ".tif":
+                case ".tiff":
+                case ".gtiff":
+                    return ReadGeoTiff(fileName, toMetres, region);
+                case ".hgt":
+                    return ReadHgt(fileName, toMetres);
+                case ".bt":
+                    return ReadBinaryTerrain(fileName, toMetres);
+                default:
+                    return null;
+            }
+        }
+
+        private static TerrainLayer ReadGeoTiff(string fileName, double toMetres, BoundingBox region)
+        {
+            using (Tiff tiff = Tiff.Open(fileName, "r"))
+            {
+                if (tiff == null)
+                    return null;
+                int cols = tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt();
+                int rows = tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
+                int bits = tiff.GetField(TiffTag.BITSPERSAMPLE)?[0].ToInt() ?? 8;
+                var format = (SampleFormat)(tiff.GetField(TiffTag.SAMPLEFORMAT)?[0].ToInt() ?? (int)SampleFormat.UINT);
+                double? fileNoData = null;
+                var noDataField = tiff.GetField(TiffTag.GDAL_NODATA);
+                double parsed;
+                if (noDataField != null && double.TryParse(noDataField.Last().ToString().Trim('\0', ' '), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+                    fileNoData = parsed;
+
+                double left, top, xStep, yStep;
+                var scale = tiff.GetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG);
+                var tiePoint = tiff.GetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG);
+                if (scale != null && tiePoint != null)
+                {
+                    double[] s = scale.Last().ToDoubleArray(), t = tiePoint.Last().ToDoubleArray();
+                    xStep = s[0];
+                    yStep = s[1];
+                    left = t[3] + (0.5 - t[0]) * xStep;
+                    top = t[4] - (0.5 - t[1]) * yStep;
+                }
+                else if (region != null)
+                {
+                    xStep = region.Width / cols;
+                    yStep = region.Height / rows;
+                    left = region.Left + xStep / 2;
+                    top = region.Top - yStep / 2;
+                }
+                else
+                    return null;
+
+                var terrain = new TerrainLayer();
+                terrain.Create(top - (rows - 1) * yStep, top, left + (cols - 1) * xStep, left, cols, rows, true, NoData);
+                var line = new byte[tiff.ScanlineSize()];
+                int bytes = bits / 8;
+                for (int row = 0; row < rows; row++)
+                {
+                    tiff.ReadScanline(line, row);
+                    for (int col = 0; col < cols; col++)
+                    {
+                        double value = Sample(line, col * bytes, bits, format);
+                        terrain.SetElevationValue(col, row, fileNoData.HasValue && value == fileNoData.Value ? NoData : (float)(value * toMetres));
+                    }
+                }
+                return terrain;
+            }
+        }
+
+        private static double Sample(byte[] line, int offset, int bits, SampleFormat format)
+        {
+            if (format == SampleFormat.IEEEFP)
+                return bits == 64 ? BitConverter.ToDouble(line, offset) : BitConverter.ToSingle(line, offset);
+            bool signed = format == SampleFormat.INT;
+            switch (bits)
+            {
+                case 8: return signed ? (sbyte)line[offset] : line[offset];
+                case 16: return signed ? BitConverter.ToInt16(line, offset) : BitConverter.ToUInt16(line, offset);
+                default: return signed ? BitConverter.ToInt32(line, offset) : BitConverter.ToUInt32(line, offset);
+            }
+        }
+
+        /// <summary>SRTM: a square of big-endian 16-bit heights, its south-west corner in the file name (N47W123.hgt).</summary>
+        private static TerrainLayer ReadHgt(string fileName, double toMetres)
+        {
+            string name = Path.GetFileNameWithoutExtension(fileName).ToUpperInvariant();
+            if (name.Length < 7)
+                return null;
+            int south = int.Parse(name.Substring(1, 2), CultureInfo.InvariantCulture) * (name[0] == 'S' ? -1 : 1);
+            int west = int.Parse(name.Substring(4, 3), CultureInfo.InvariantCulture) * (name[3] == 'W' ? -1 : 1);
+            byte[] data = File.ReadAllBytes(fileName);
+            int size = (int)Math.Round(Math.Sqrt(data.Length / 2.0));
+            var terrain = new TerrainLayer();
+            terrain.Create(south, south + 1, west + 1, west, size, size, true, NoData);
+            for (int row = 0; row < size; row++)
+                for (int col = 0; col < size; col++)
+                {
+                    int i = 2 * (row * size + col);
+                    short value = (short)(data[i] << 8 | data[i + 1]);
+                    terrain.SetElevationValue(col, row, value == -32768 ? NoData : (float)(value * toMetres));
+                }
+            return terrain;
+        }
+
+        /// <summary>Binary Terrain 1.x: a 256-byte header, then the heights column by column from the south.</summary>
+        private static TerrainLayer ReadBinaryTerrain(string fileName, double toMetres)
+        {
+            using (var reader = new BinaryReader(File.OpenRead(fileName)))
+            {
+                if (!new string(reader.ReadChars(10)).StartsWith("binterr"))
+                    return null;
+                int cols = reader.ReadInt32(), rows = reader.ReadInt32();
+                short dataSize = reader.ReadInt16(), floatingPoint = reader.ReadInt16(), horizontalUnits = reader.ReadInt16();
+                if (horizontalUnits != 0)
+                    return null;
+                reader.ReadBytes(4);
+                double left = reader.ReadDouble(), right = reader.ReadDouble(), bottom = reader.ReadDouble(), top = reader.ReadDouble();
+                reader.ReadInt16();
+                float verticalScale = reader.ReadSingle();
+                if (verticalScale <= 0)
+                    verticalScale = 1;
+                reader.BaseStream.Position = 256;
+                var terrain = new TerrainLayer();
+                terrain.Create(bottom, top, right, left, cols, rows, true, NoData);
+                for (int col = 0; col < cols; col++)
+                    for (int row = rows - 1; row >= 0; row--)
+                    {
+                        double value = floatingPoint == 1 ? reader.ReadSingle() : dataSize == 4 ? reader.ReadInt32() : reader.ReadInt16();
+                        terrain.SetElevationValue(col, row, value == -32768 ? NoData : (float)(value * verticalScale * toMetres));
+                    }
+                return terrain;
+            }
+        }
+    }
+}
