@@ -1,42 +1,55 @@
-using BitMiracle.LibTiff.Classic;
-using Depiction.DomainModel.Data.Converters;
 using System;
 using System.IO;
+using BitMiracle.LibTiff.Classic;
+using Depiction.API.ValueObject;
+using Depiction.Core;
+using Depiction.DomainModel.Data.Converters;
+using Depiction.MapService.Data;
 using Xunit;
 
 namespace Depiction.Tests
 {
+    [Collection("CommonData")]
     public class TerrainImportTests
     {
+        /// <summary>A one-band float GeoTIFF of the heights (row 0 at the top), placed when tiePoint is given.</summary>
+        private static void WriteGrid(string file, float[,] heights, double[] tiePoint)
+        {
+            CoverageDataToTerrainDataConverter.RegisterGeoTiffTags();
+            int rows = heights.GetLength(0), cols = heights.GetLength(1);
+            using (Tiff tiff = Tiff.Open(file, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, cols);
+                tiff.SetField(TiffTag.IMAGELENGTH, rows);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 32);
+                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                tiff.SetField(TiffTag.SAMPLEFORMAT, SampleFormat.IEEEFP);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                tiff.SetField(TiffTag.ROWSPERSTRIP, rows);
+                if (tiePoint != null)
+                {
+                    tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new[] { 0.01, 0.01, 0 });
+                    tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, tiePoint);
+                    tiff.SetField(TiffTag.GDAL_NODATA, "-9999");
+                }
+                for (int row = 0; row < rows; row++)
+                {
+                    var line = new byte[cols * 4];
+                    for (int col = 0; col < cols; col++)
+                        Buffer.BlockCopy(BitConverter.GetBytes(heights[row, col]), 0, line, col * 4, 4);
+                    tiff.WriteScanline(line, row);
+                }
+            }
+        }
+
         [Fact]
         public void GeoTiffInFeetBecomesATerrainLayerInMetresPlacedByItsTiePoint()
         {
             using (var folder = new TestFolder())
             {
                 string file = Path.Combine(folder.Root, "dem.tif");
-                CoverageDataToTerrainDataConverter.RegisterGeoTiffTags();
-                float[,] heights = { { -9999, 10, 20 }, { 30, 40, 123.5f } };
-                using (Tiff tiff = Tiff.Open(file, "w"))
-                {
-                    tiff.SetField(TiffTag.IMAGEWIDTH, 3);
-                    tiff.SetField(TiffTag.IMAGELENGTH, 2);
-                    tiff.SetField(TiffTag.BITSPERSAMPLE, 32);
-                    tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-                    tiff.SetField(TiffTag.SAMPLEFORMAT, SampleFormat.IEEEFP);
-                    tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
-                    tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                    tiff.SetField(TiffTag.ROWSPERSTRIP, 2);
-                    tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new[] { 0.01, 0.01, 0 });
-                    tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, new[] { 0, 0, 0, 10.0, 50.0, 0 });
-                    tiff.SetField(TiffTag.GDAL_NODATA, "-9999");
-                    for (int row = 0; row < 2; row++)
-                    {
-                        var line = new byte[12];
-                        for (int col = 0; col < 3; col++)
-                            Buffer.BlockCopy(BitConverter.GetBytes(heights[row, col]), 0, line, col * 4, 4);
-                        tiff.WriteScanline(line, row);
-                    }
-                }
+                WriteGrid(file, new float[,] { { -9999, 10, 20 }, { 30, 40, 123.5f } }, new[] { 0, 0, 0, 10.0, 50.0, 0 });
 
                 var terrain = CoverageDataToTerrainDataConverter.ReadTerrain(file, "ft", null);
 
@@ -48,6 +61,36 @@ namespace Depiction.Tests
                 Assert.Equal(1, terrain.GetRow(49.986));
                 Assert.Equal(49.995, terrain.GetTopLeftPosition().Latitude, 6);
                 Assert.Equal(10.005, terrain.GetTopLeftPosition().Longitude, 6);
+            }
+        }
+
+        [Fact]
+        public void WmsCoverageWithoutPlacementIsSpreadOverTheRegion()
+        {
+            using (var folder = new TestFolder())
+            {
+                CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
+                string grid = Path.Combine(folder.Root, "served.tif");
+                WriteGrid(grid, new float[,] { { 1, 2 }, { 3, 4 } }, null);
+                string query = null;
+                using (var server = new LoopbackServer((request, response) =>
+                {
+                    query = request.Url.Query;
+                    response.ContentType = "image/tiff";
+                    return File.ReadAllBytes(grid);
+                }))
+                {
+                    var region = new BoundingBox(new LatitudeLongitude(51, 10), new LatitudeLongitude(50, 11));
+                    var provider = new CoverageDataProvider(region, server.Address, "dem", "image/geotiff", "GetMap", "");
+
+                    var terrain = CoverageDataToTerrainDataConverter.ReadTerrain((string)provider.GetData(null), "m", region);
+
+                    Assert.Contains("REQUEST=GetMap", query);
+                    Assert.Contains("BBOX=10,50,11,51", query);
+                    Assert.Equal(4f, terrain.GetValueAtGridCoordinate(1, 1));
+                    Assert.Equal(50.75, terrain.GetTopLeftPosition().Latitude, 6);
+                    Assert.Equal(10.75, terrain.GetBottomRightPosition().Longitude, 6);
+                }
             }
         }
     }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
@@ -44,34 +42,16 @@ namespace Depiction.Tests
         [Fact]
         public void WfsLayerIsFetchedWithTheUsersCredentialsAndReadInsideTheRegion()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string address = string.Format("http://127.0.0.1:{0}/wfs", port);
             var requests = new List<string>();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(address + "/");
-            listener.Start();
-            var server = new Thread(() =>
+            string expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ann:pw"));
+            string address = null;
+            using (var server = new LoopbackServer((request, response) =>
             {
-                try
-                {
-                    while (true)
-                    {
-                        var context = listener.GetContext();
-                        string expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ann:pw"));
-                        byte[] body = Encoding.UTF8.GetBytes(context.Request.Headers["Authorization"] == expected ? Answer(context.Request, address, requests) : "denied");
-                        context.Response.StatusCode = context.Request.Headers["Authorization"] == expected ? 200 : 401;
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true };
-            server.Start();
-            try
+                response.StatusCode = request.Headers["Authorization"] == expected ? 200 : 401;
+                return Encoding.UTF8.GetBytes(response.StatusCode == 200 ? Answer(request, address, requests) : "denied");
+            }))
             {
+                address = server.Address;
                 using (var folder = new TestFolder())
                 {
                     CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
@@ -87,10 +67,6 @@ namespace Depiction.Tests
                     Assert.Equal("A1", road.Fields["NAME"]);
                     Assert.Equal(2, road.OgrGeometry.NumPoints);
                 }
-            }
-            finally
-            {
-                listener.Stop();
             }
         }
     }
