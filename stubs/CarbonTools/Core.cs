@@ -58,7 +58,8 @@ namespace CarbonTools.Data
 
         /// <summary>
         /// Reads, then raises OperationDone. A failed read throws a CarbonToolsException on the
-        /// caller's thread; in the background it leaves Data null.
+        /// caller's thread; in the background it leaves Data null, and what a listener throws
+        /// there goes no further.
         /// </summary>
         protected void Run(Func<object> read)
         {
@@ -79,8 +80,15 @@ namespace CarbonTools.Data
                 {
                     Data = null;
                 }
-                if (OperationDone != null)
-                    OperationDone(this, EventArgs.Empty);
+                try
+                {
+                    if (OperationDone != null)
+                        OperationDone(this, EventArgs.Empty);
+                }
+                catch (Exception)
+                {
+                    // a listener's failure must not end the program from this thread; the listener reports its own outcome
+                }
             }) { IsBackground = true }.Start();
         }
 

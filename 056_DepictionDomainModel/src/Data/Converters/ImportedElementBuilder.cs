@@ -1,14 +1,13 @@
 /*
  * Makes an element of the requested type from the fields of an imported feature or row: a field
  * named ElementKey (as the GML export writes it) becomes the element's key, ElementType is left
- * out, a field the element has sets that property (converted to its type), and any other field is
+ * out, a field the element has sets that property (when it converts to its type), and any other field is
  * added as a property from the source.
  */
 using System.Collections.Generic;
 using Depiction.API;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
-using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
@@ -43,19 +42,8 @@ namespace Depiction.DomainModel.Data.Converters
                     element.AddProperty(new Property(field.Key, field.Key, field.Value, null, null, true) { PropertySource = source, Visible = true });
                     continue;
                 }
-                object value = field.Value;
-                if (property.PropertyType != null && property.PropertyType != typeof(string))
-                {
-                    try
-                    {
-                        value = DepictionTypeConverter.ChangeType(field.Value, property.PropertyType);
-                    }
-                    catch (System.Exception)
-                    {
-                        continue;
-                    }
-                }
-                property.Set(value, false, SetWeight.Add);
+                // a value that does not convert to the property's type is refused by the property's validation
+                property.Set(field.Value, false, SetWeight.Add);
             }
             return element;
         }

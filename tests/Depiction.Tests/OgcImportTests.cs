@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,12 +11,13 @@ using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.DataProvider;
 using Depiction.DomainModel.Data;
+using Depiction.DomainModel.Data.DataProviders;
 using Xunit;
 
 namespace Depiction.Tests
 {
     [Collection("CommonData")]
-    public class WfsImportTests
+    public class OgcImportTests
     {
         private const string Capabilities = @"<WFS_Capabilities version=""1.0.0"" xmlns=""http://www.opengis.net/wfs"">
   <Capability><Request><GetFeature><DCPType><HTTP><Get onlineResource=""{0}?""/></HTTP></DCPType></GetFeature></Request></Capability>
@@ -67,6 +70,36 @@ namespace Depiction.Tests
                     Assert.Equal("A1", road.Fields["NAME"]);
                     Assert.Equal(2, road.OgrGeometry.NumPoints);
                 }
+            }
+        }
+
+        [Fact]
+        public void WmsMapOfTheRegionIsFetchedWithItsCorners()
+        {
+            string query = null;
+            using (var server = new LoopbackServer((request, response) =>
+            {
+                query = request.Url.Query;
+                response.ContentType = "image/png";
+                using (var map = new Bitmap(4, 2))
+                using (var stream = new MemoryStream())
+                {
+                    map.Save(stream, ImageFormat.Png);
+                    return stream.ToArray();
+                }
+            }))
+            {
+                var region = new BoundingBox(new LatitudeLongitude(51, 10), new LatitudeLongitude(50, 12));
+                var provider = new WmsDataProvider(server.Address, "relief", region, "", "image/png", "", "Depiction.Plugin.Image", null);
+
+                var info = (ImageElementInfo)provider.GetData(null);
+
+                Assert.Contains("REQUEST=GetMap", query);
+                Assert.Contains("LAYERS=relief", query);
+                Assert.Contains("WIDTH=1024&HEIGHT=512", query);
+                Assert.Equal(4, info.Map.Width);
+                Assert.Equal(new LatitudeLongitude(51, 10), info.TopLeft);
+                Assert.Equal(new LatitudeLongitude(50, 12), info.BottomRight);
             }
         }
     }
