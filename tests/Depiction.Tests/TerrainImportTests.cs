@@ -93,5 +93,37 @@ namespace Depiction.Tests
                 }
             }
         }
+
+        [Fact]
+        public void UsgsDemProfilesBecomeATerrainLayer()
+        {
+            using (var folder = new TestFolder())
+            {
+                var header = new string(' ', 1024).ToCharArray();
+                Action<int, string> put = (start, value) => value.PadLeft(value.Length).CopyTo(0, header, start, value.Length);
+                put(156, "     0");
+                put(162, "     0");
+                put(816, "3.000000E+00");
+                put(828, "3.000000E+00");
+                put(840, "1.000000E+00");
+                put(852, "     1     3");
+                var text = new System.Text.StringBuilder(new string(header));
+                for (int profile = 0; profile < 3; profile++)
+                    text.Append(string.Format("     1{0,6}     2     1{1,24}{2,24}{3,24}{3,24}{3,24}{4,6}{5,6}", profile + 1,
+                        (36000 + 3 * profile) + ".0D+00", "180000.0D+00", "100.0D+00", 10 * profile, profile == 1 ? -32767 : 10 * profile + 5).PadRight(1024)).Append('\n');
+                string file = Path.Combine(folder.Root, "quad.dem");
+                File.WriteAllText(file, text.ToString());
+
+                var terrain = CoverageDataToTerrainDataConverter.ReadTerrain(file, "m", null);
+
+                Assert.Equal(3, terrain.GetGridWidthInPixels());
+                Assert.Equal(2, terrain.GetGridHeightInPixels());
+                Assert.Equal(125f, terrain.GetValueAtGridCoordinate(2, 0));
+                Assert.Equal(120f, terrain.GetValueAtGridCoordinate(2, 1));
+                Assert.Equal(CoverageDataToTerrainDataConverter.NoData, terrain.GetValueAtGridCoordinate(1, 0));
+                Assert.Equal(50 + 3 / 3600.0, terrain.GetTopLeftPosition().Latitude, 9);
+                Assert.Equal(10, terrain.GetTopLeftPosition().Longitude, 9);
+            }
+        }
     }
 }

@@ -3,7 +3,8 @@
  * TerrainLayer, heights in metres (a file in feet is converted). Read here: GeoTIFF (.tif, .tiff,
  * .gtiff; 8/16/32-bit integer or 32/64-bit float samples, placed by its tie point and pixel scale
  * in longitude/latitude, or over the request's region when it has none), SRTM .hgt and Binary
- * Terrain .bt in geographic coordinates. Cells holding the file's no-data value become -32767, the
+ * Terrain .bt in geographic coordinates, and USGS ASCII .dem (arc-second or UTM profiles, the
+ * latter re-gridded to longitude/latitude). Cells holding the file's no-data value become -32767, the
  * grid's own no-data value.
  */
 using System;
@@ -94,6 +95,8 @@ namespace Depiction.DomainModel.Data.Converters
                     return ReadHgt(fileName, toMetres);
                 case ".bt":
                     return ReadBinaryTerrain(fileName, toMetres);
+                case ".dem":
+                    return ReadUsgsDem(fileName, toMetres);
                 default:
                     return null;
             }
@@ -216,6 +219,68 @@ namespace Depiction.DomainModel.Data.Converters
                     }
                 return terrain;
             }
+        }
+
+        /// <summary>
+        /// USGS ASCII DEM in 1024-character blocks: a header (record A), then one profile (record B)
+        /// a column, west to east, its heights from the south; ground units arc-seconds or UTM metres.
+        /// </summary>
+        private static TerrainLayer ReadUsgsDem(string fileName, double toMetres)
+        {
+            string text = File.ReadAllText(fileName).Replace("\r", "").Replace("\n", "");
+            Func<int, int, double> field = (start, length) => double.Parse(text.Substring(start, length).Replace('D', 'E'), CultureInfo.InvariantCulture);
+            int system = (int)field(156, 6), zone = (int)field(162, 6), profiles = (int)field(858, 6);
+            double dx = field(816, 12), dy = field(828, 12), dz = field(840, 12);
+            if (system > 1)
+                return null;
+            var samples = new System.Collections.Generic.List<double[]>();
+            int block = 1024;
+            for (int p = 0; p < profiles; p++)
+            {
+                int count = (int)field(block + 12, 6);
+                double x = field(block + 24, 24), y = field(block + 48, 24), datum = field(block + 72, 24);
+                for (int i = 0; i < count; i++)
+                {
+                    // 146 heights (I6) after the profile's header in its first block, 170 in each further block
+                    int at = i < 146 ? block + 144 + 6 * i : block + 1024 * (1 + (i - 146) / 170) + 6 * ((i - 146) % 170);
+                    int value = (int)field(at, 6);
+                    samples.Add(new[] { x, y + i * dy, value == -32767 ? double.NaN : (datum + value * dz) * toMetres });
+                }
+                block += 1024 * (1 + (Math.Max(0, count - 146) + 169) / 170);
+            }
+            double west = samples.Min(v => v[0]), east = samples.Max(v => v[0]), south = samples.Min(v => v[1]), north = samples.Max(v => v[1]);
+            int cols = (int)Math.Round((east - west) / dx) + 1, rows = (int)Math.Round((north - south) / dy) + 1;
+            var grid = new float[cols, rows];
+            for (int c = 0; c < cols; c++)
+                for (int r = 0; r < rows; r++)
+                    grid[c, r] = NoData;
+            foreach (var v in samples)
+                grid[(int)Math.Round((v[0] - west) / dx), (int)Math.Round((north - v[1]) / dy)] = double.IsNaN(v[2]) ? NoData : (float)v[2];
+
+            var terrain = new TerrainLayer();
+            if (system == 0)
+            {
+                terrain.Create(south / 3600, north / 3600, east / 3600, west / 3600, cols, rows, true, NoData);
+                for (int c = 0; c < cols; c++)
+                    for (int r = 0; r < rows; r++)
+                        terrain.SetElevationValue(c, r, grid[c, r]);
+                return terrain;
+            }
+            var utm = ProjNet.CoordinateSystems.ProjectedCoordinateSystem.WGS84_UTM(Math.Abs(zone), zone > 0);
+            var factory = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory();
+            var toGeo = factory.CreateFromCoordinateSystems(utm, ProjNet.CoordinateSystems.GeographicCoordinateSystem.WGS84).MathTransform;
+            var toUtm = factory.CreateFromCoordinateSystems(ProjNet.CoordinateSystems.GeographicCoordinateSystem.WGS84, utm).MathTransform;
+            var corners = new[] { toGeo.Transform(new[] { west, north }), toGeo.Transform(new[] { east, north }), toGeo.Transform(new[] { west, south }), toGeo.Transform(new[] { east, south }) };
+            double left = corners.Min(c => c[0]), right = corners.Max(c => c[0]), bottom = corners.Min(c => c[1]), top = corners.Max(c => c[1]);
+            terrain.Create(bottom, top, right, left, cols, rows, true, NoData);
+            for (int c = 0; c < cols; c++)
+                for (int r = 0; r < rows; r++)
+                {
+                    double[] en = toUtm.Transform(new[] { left + c * (right - left) / Math.Max(cols - 1, 1), top - r * (top - bottom) / Math.Max(rows - 1, 1) });
+                    int uc = (int)Math.Round((en[0] - west) / dx), ur = (int)Math.Round((north - en[1]) / dy);
+                    terrain.SetElevationValue(c, r, uc >= 0 && ur >= 0 && uc < cols && ur < rows ? grid[uc, ur] : NoData);
+                }
+            return terrain;
         }
     }
 }
