@@ -1,7 +1,8 @@
 /*
  * Stand-in for the CarbonTools geodata SDK, which is not served: only the members the program
  * calls. This file holds the OGC web service client: GetCapabilities of a WFS (versions 1.0.0 and
- * 1.1.0: feature types with their titles and bounding boxes, and the GetFeature addresses) and
+ * 1.1.0: feature types with their titles and bounding boxes, and the GetFeature addresses) or a
+ * WMS (named layers with their titles and styles, the GetMap address and image formats) and
  * GetFeature in a bounding box, answered as GML and read into features, all over HTTP with
  * optional basic authentication.
  */
@@ -86,11 +87,29 @@ namespace CarbonTools.Content.OGC.Capabilities
         }
     }
 
+    public class LayerItemWMS : LayerItem
+    {
+        internal readonly List<MapStyle> Styles = new List<MapStyle>();
+
+        public List<MapStyle> GetStyles()
+        {
+            return Styles;
+        }
+    }
+
+    public class MapStyle
+    {
+        public string Name { get; set; }
+    }
+
     public class RequestItem
     {
         internal readonly List<Tuple<string, string, string>> Resources = new List<Tuple<string, string, string>>();
 
         public string Name { get; set; }
+
+        /// <summary>The formats the operation answers in (a WMS GetMap's image formats).</summary>
+        public List<string> Formats { get; } = new List<string>();
 
         /// <summary>The address for the protocol ("HTTP") and method ("GET", "POST"); null when there is none.</summary>
         public string GetDCPOnlineResource(string protocol, string method)
@@ -158,7 +177,15 @@ namespace CarbonTools.Content.OGC.Capabilities
                     layer.BoundingBoxes = new[] { layer.LLBoundingBox };
                 data.LayerItems.Add(layer);
             }
-            // WFS 1.0.0: Capability/Request/<name>/DCPType/HTTP/Get|Post@onlineResource
+            // WMS: Capability/Layer/.../Layer with a Name, its Title and Style/Name
+            foreach (var layerElement in document.Descendants().Where(e => e.Name.LocalName == "Layer" && Child(e, "Name") != null))
+            {
+                var layer = new LayerItemWMS { Name = Child(layerElement, "Name"), Title = Child(layerElement, "Title") };
+                foreach (var style in layerElement.Elements().Where(e => e.Name.LocalName == "Style"))
+                    layer.Styles.Add(new MapStyle { Name = Child(style, "Name") });
+                data.LayerItems.Add(layer);
+            }
+            // WFS 1.0.0 and WMS: Capability/Request/<name>/DCPType/HTTP/Get|Post@onlineResource
             var request = document.Descendants().FirstOrDefault(e => e.Name.LocalName == "Request" && e.Parent != null && e.Parent.Name.LocalName == "Capability");
             if (request != null)
                 foreach (var operation in request.Elements())
@@ -172,6 +199,7 @@ namespace CarbonTools.Content.OGC.Capabilities
         private static RequestItem Operation(string name, XElement operation, string addressAttribute)
         {
             var item = new RequestItem { Name = name };
+            item.Formats.AddRange(operation.Elements().Where(e => e.Name.LocalName == "Format").Select(e => e.Value.Trim()));
             foreach (var method in operation.Descendants().Where(e => e.Parent != null && e.Parent.Name.LocalName == "HTTP"))
             {
                 var address = method.Attributes().FirstOrDefault(a => a.Name.LocalName == addressAttribute);
