@@ -17,6 +17,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Depiction.UI.Core.Interface;
 using Depiction.VisualModel.Command;
+using Depiction.VisualModel.Command.RevealerCommand;
 using Depiction.VisualModel.Factory;
 using Depiction.ViewModel;
 using Depiction.UIElements.ViewDialogs;
@@ -39,8 +40,26 @@ namespace Depiction.VisualModel.WpfOverrides
             Loaded += DepictionCanvasVisualModelHack_Loaded;
         }
 
+        private static void RunOnRevealer(ExecutedRoutedEventArgs args, Func<IRevealer, AbstractBaseCommand> command)
+        {
+            var revealer = args.Parameter as IRevealer;
+            if (revealer == null) return;
+            var toRun = command(revealer);
+            if (toRun == null)
+            {
+                args.Handled = false; // unpinning is left to RevealerUICommands.ToggleMoveable
+                return;
+            }
+            toRun.ExecuteCommand();
+        }
+
         void DepictionCanvasVisualModelHack_Loaded(object sender, RoutedEventArgs e)
         {
+            // A revealer's hide, maximize and pin buttons run the revealer commands; these bindings
+            // come first, so they answer before RevealerUICommands' own.
+            CommandBindings.Add(new CommandBinding(RevealerUICommands.HideRevealer, (s, args) => RunOnRevealer(args, r => new HideRevealerCommand(r))));
+            CommandBindings.Add(new CommandBinding(RevealerUICommands.MaximizeRevealer, (s, args) => RunOnRevealer(args, r => new MaximizeRevealerCommand(r))));
+            CommandBindings.Add(new CommandBinding(RevealerUICommands.ToggleMoveable, (s, args) => RunOnRevealer(args, r => r.Moveable ? new AnchorRevealerCommand(r) : null)));
             RevealerUICommands.BindCommandsToWindow(this);
 
             if (countryOutlines.Parent == null)
