@@ -425,6 +425,8 @@ namespace Depiction.VisualModel.DialogActions
 
             // Others
             bindings.Add(new CommandBinding(ApplicationCommands.Help, OnHelp));
+            bindings.Add(new CommandBinding(ApplicationCommands.Undo, OnUndo, UndoCanExecute));
+            bindings.Add(new CommandBinding(ApplicationCommands.Redo, OnRedo, RedoCanExecute));
 
             // Welcome UI logic
             bindings.Add(new CommandBinding(DepictionRoutedCommands.StartNewStoryFromLocationCommand, NewStoryFromLocation, CanCreateNewRegions));
