@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using BitMiracle.LibTiff.Classic;
 using Depiction.API.ValueObject;
 using Depiction.Core;
@@ -91,6 +92,48 @@ namespace Depiction.Tests
                     Assert.Equal(50.75, terrain.GetTopLeftPosition().Latitude, 6);
                     Assert.Equal(10.75, terrain.GetBottomRightPosition().Longitude, 6);
                 }
+            }
+        }
+
+        /// <summary>The values big-endian, one after another; byte arrays as they are.</summary>
+        private static byte[] Msb(params object[] values)
+        {
+            return values.SelectMany(v => v as byte[] ?? Enumerable.Reverse(v is double ? BitConverter.GetBytes((double)v) : v is float ? BitConverter.GetBytes((float)v)
+                : v is short ? BitConverter.GetBytes((short)v) : BitConverter.GetBytes((int)v)).ToArray()).ToArray();
+        }
+
+        /// <summary>An Arc/Info binary grid of 3 by 2 cells 0.01 degrees apart from 10 E, 50 N, held in one 4 by 2 tile.</summary>
+        private static string WriteArcInfoGrid(string folder, int cellType, byte[] tile)
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "hdr.adf"), Msb(new byte[16], cellType, 0, new byte[232], 0.01, 0.01, 0.0, 0.0, 1, 1, 4, 1, 2));
+            File.WriteAllBytes(Path.Combine(folder, "dblbnd.adf"), Msb(10.0, 49.98, 10.03, 50.0));
+            File.WriteAllBytes(Path.Combine(folder, "w001001x.adf"), Msb(new byte[100], 50, tile.Length / 2));
+            File.WriteAllBytes(Path.Combine(folder, "w001001.adf"), Msb(new byte[100], (short)(tile.Length / 2), tile));
+            return Path.Combine(folder, "hdr.adf");
+        }
+
+        [Fact]
+        public void ArcInfoFloatAndRunLengthIntegerGridsBecomeTerrainLayers()
+        {
+            using (var folder = new TestFolder())
+            {
+                string floats = WriteArcInfoGrid(Path.Combine(folder.Root, "floats"), 2, Msb(1.5f, 2f, -float.MaxValue, 0f, 4f, 5f, 6f, 0f));
+                // literal runs of bytes above the tile's minimum (-10), with one no-data run (0xFF: one cell)
+                string integers = WriteArcInfoGrid(Path.Combine(folder.Root, "integers"), 1, new byte[] { 0xD7, 1, 0xF6, 2, 20, 30, 0xFF, 5, 60, 70, 80, 0, 0, 0 });
+
+                var floatTerrain = CoverageDataToTerrainDataConverter.ReadTerrain(floats, "m", null);
+                var integerTerrain = CoverageDataToTerrainDataConverter.ReadTerrain(integers, "ft", null);
+
+                Assert.Equal(3, floatTerrain.GetGridWidthInPixels());
+                Assert.Equal(2, floatTerrain.GetGridHeightInPixels());
+                Assert.Equal(5f, floatTerrain.GetValueAtGridCoordinate(1, 1));
+                Assert.Equal(CoverageDataToTerrainDataConverter.NoData, floatTerrain.GetValueAtGridCoordinate(2, 0));
+                Assert.Equal(49.995, floatTerrain.GetTopLeftPosition().Latitude, 6);
+                Assert.Equal(10.005, floatTerrain.GetTopLeftPosition().Longitude, 6);
+                Assert.Equal(20 * 0.3048, integerTerrain.GetValueAtGridCoordinate(1, 0), 3);
+                Assert.Equal(70 * 0.3048, integerTerrain.GetValueAtGridCoordinate(1, 1), 3);
+                Assert.Equal(CoverageDataToTerrainDataConverter.NoData, integerTerrain.GetValueAtGridCoordinate(2, 0));
             }
         }
 

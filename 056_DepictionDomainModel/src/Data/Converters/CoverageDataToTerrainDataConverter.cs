@@ -3,9 +3,10 @@
  * TerrainLayer, heights in metres (a file in feet is converted). Read here: GeoTIFF (.tif, .tiff,
  * .gtiff; 8/16/32-bit integer or 32/64-bit float samples, placed by its tie point and pixel scale
  * in longitude/latitude, or over the request's region when it has none), SRTM .hgt and Binary
- * Terrain .bt in geographic coordinates, and USGS ASCII .dem (arc-second or UTM profiles, the
- * latter re-gridded to longitude/latitude). Cells holding the file's no-data value become -32767, the
- * grid's own no-data value.
+ * Terrain .bt in geographic coordinates, USGS ASCII .dem (arc-second or UTM profiles, the latter
+ * re-gridded to longitude/latitude) and Arc/Info binary grids (.adf, any file of the grid's folder;
+ * float or integer cells, geographic or UTM, the latter re-gridded alike). Cells holding the file's
+ * no-data value become -32767, the grid's own no-data value.
  */
 using System;
 using System.Globalization;
@@ -97,6 +98,8 @@ namespace Depiction.DomainModel.Data.Converters
                     return ReadBinaryTerrain(fileName, toMetres);
                 case ".dem":
                     return ReadUsgsDem(fileName, toMetres);
+                case ".adf":
+                    return ReadArcInfoGrid(fileName, toMetres);
                 default:
                     return null;
             }
@@ -257,10 +260,119 @@ namespace Depiction.DomainModel.Data.Converters
             foreach (var v in samples)
                 grid[(int)Math.Round((v[0] - west) / dx), (int)Math.Round((north - v[1]) / dy)] = double.IsNaN(v[2]) ? NoData : (float)v[2];
 
-            var terrain = new TerrainLayer();
-            if (system == 0)
+            return system == 0 ? PlaceGrid(grid, west / 3600, north / 3600, dx / 3600, dy / 3600, 0) : PlaceGrid(grid, west, north, dx, dy, zone);
+        }
+
+        /// <summary>
+        /// Arc/Info binary grid, the folder of the chosen .adf: hdr.adf (cell type, tile layout), dblbnd.adf
+        /// (outer bounds), w001001x.adf (each tile's offset and size in 16-bit words), w001001.adf (the
+        /// tiles, row by row of tiles) and, if there, prj.adf naming the projection (geographic or UTM).
+        /// </summary>
+        private static TerrainLayer ReadArcInfoGrid(string fileName, double toMetres)
+        {
+            string folder = Path.GetDirectoryName(fileName);
+            byte[] header = File.ReadAllBytes(Path.Combine(folder, "hdr.adf")), bounds = File.ReadAllBytes(Path.Combine(folder, "dblbnd.adf"));
+            byte[] index = File.ReadAllBytes(Path.Combine(folder, "w001001x.adf")), data = File.ReadAllBytes(Path.Combine(folder, "w001001.adf"));
+            bool isFloat = BigEndian(header, 16, 4) == 2, compressed = !isFloat && BigEndian(header, 20, 4) == 0;
+            double dx = BigEndianDouble(header, 256), dy = BigEndianDouble(header, 264);
+            int tilesPerRow = BigEndian(header, 288, 4), tileWidth = BigEndian(header, 296, 4), tileHeight = BigEndian(header, 304, 4);
+            double west = BigEndianDouble(bounds, 0), south = BigEndianDouble(bounds, 8), east = BigEndianDouble(bounds, 16), north = BigEndianDouble(bounds, 24);
+            int cols = (int)Math.Round((east - west) / dx), rows = (int)Math.Round((north - south) / dy), zone = 0;
+            string prj = Path.Combine(folder, "prj.adf");
+            if (File.Exists(prj))
             {
-                terrain.Create(south / 3600, north / 3600, east / 3600, west / 3600, cols, rows, true, NoData);
+                var entries = File.ReadAllLines(prj).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 1).ToList();
+                Func<string, string> entry = key => entries.Where(w => w[0].Equals(key, StringComparison.OrdinalIgnoreCase)).Select(w => w[1]).FirstOrDefault();
+                string projection = entry("Projection") ?? "GEOGRAPHIC";
+                if (projection.Equals("UTM", StringComparison.OrdinalIgnoreCase))
+                    zone = int.Parse(entry("Zone"), CultureInfo.InvariantCulture);
+                else if (!projection.Equals("GEOGRAPHIC", StringComparison.OrdinalIgnoreCase))
+                    return null;
+            }
+            var grid = new float[cols, rows];
+            for (int t = 0; 108 + 8 * t <= index.Length; t++)
+            {
+                int at = 2 * BigEndian(index, 100 + 8 * t, 4) + 2, size = 2 * BigEndian(index, 104 + 8 * t, 4);
+                var cells = Enumerable.Repeat(double.NaN, tileWidth * tileHeight).ToArray();
+                for (int i = 0; i < cells.Length && !compressed && 4 * i + 4 <= size; i++)
+                    cells[i] = isFloat ? BitConverter.ToSingle(BitConverter.GetBytes(BigEndian(data, at + 4 * i, 4)), 0) : BigEndian(data, at + 4 * i, 4);
+                if (compressed && size > 0)
+                    ReadIntegerTile(data, at, at + size, cells);
+                for (int i = 0; i < cells.Length; i++)
+                {
+                    int col = t % tilesPerRow * tileWidth + i % tileWidth, row = t / tilesPerRow * tileHeight + i / tileWidth;
+                    // no-data: the most negative float, or -2147483647 in an integer grid
+                    if (col < cols && row < rows)
+                        grid[col, row] = double.IsNaN(cells[i]) || cells[i] <= -float.MaxValue || cells[i] == -2147483647 ? NoData : (float)(cells[i] * toMetres);
+                }
+            }
+            return PlaceGrid(grid, west + dx / 2, north - dy / 2, dx, dy, zone);
+        }
+
+        /// <summary>
+        /// An integer tile: its type, the size and value of its minimum (added to every cell), then constant (0x00),
+        /// raw 1/4/8/16/32-bit cells (the type is the bit count), runs of literals or of no-data (0xCF 16-bit,
+        /// 0xD7 8-bit, 0xDF the minimum alone), or counted runs of one value (0xE0 32-bit, 0xF0 16-bit, 0xF8/0xFC 8-bit).
+        /// </summary>
+        private static void ReadIntegerTile(byte[] data, int at, int end, double[] cells)
+        {
+            int type = data[at], minSize = data[at + 1], min = minSize > 0 ? BigEndian(data, at + 2, minSize) : 0, p = at + 2 + minSize, n = 0;
+            Func<int, int, int> value = (offset, bytes) => bytes == 0 ? 0 : bytes == 1 ? data[offset] : BigEndian(data, offset, bytes);
+            if (type == 0x00)
+                for (int i = 0; i < cells.Length; i++)
+                    cells[i] = min;
+            else if (type <= 0x20)
+                for (int i = 0; i < cells.Length; i++)
+                    cells[i] = min + (type < 8 ? data[p + i * type / 8] >> (8 - type - i * type % 8) & ((1 << type) - 1) : value(p + i * type / 8, type / 8));
+            else
+            {
+                int literal = type == 0xCF ? 2 : type == 0xD7 ? 1 : 0, repeated = type == 0xE0 ? 4 : type == 0xF0 ? 2 : type == 0xF8 || type == 0xFC ? 1 : 0;
+                if (literal == 0 && repeated == 0 && type != 0xDF)
+                    return;
+                while (n < cells.Length && p < end)
+                {
+                    int marker = data[p++];
+                    if (repeated > 0)
+                    {
+                        int run = min + value(p, repeated);
+                        p += repeated;
+                        for (int k = 0; k < marker && n < cells.Length; k++)
+                            cells[n++] = run;
+                    }
+                    else if (marker > 127)
+                        n += 256 - marker;
+                    else
+                        for (int k = 0; k < marker && n < cells.Length; k++, p += literal)
+                            cells[n++] = min + value(p, literal);
+                }
+            }
+        }
+
+        private static int BigEndian(byte[] bytes, int at, int size)
+        {
+            int result = (sbyte)bytes[at];
+            for (int i = 1; i < size; i++)
+                result = result << 8 | bytes[at + i];
+            return result;
+        }
+
+        private static double BigEndianDouble(byte[] bytes, int at)
+        {
+            return BitConverter.Int64BitsToDouble((long)BigEndian(bytes, at, 4) << 32 | (uint)BigEndian(bytes, at + 4, 4));
+        }
+
+        /// <summary>
+        /// The grid (its north-west cell at west, north; cells dx, dy apart) as a TerrainLayer: in longitude/latitude
+        /// as it is, or, given a UTM zone (negative in the south), re-gridded to longitude/latitude.
+        /// </summary>
+        private static TerrainLayer PlaceGrid(float[,] grid, double west, double north, double dx, double dy, int zone)
+        {
+            int cols = grid.GetLength(0), rows = grid.GetLength(1);
+            double east = west + (cols - 1) * dx, south = north - (rows - 1) * dy;
+            var terrain = new TerrainLayer();
+            if (zone == 0)
+            {
+                terrain.Create(south, north, east, west, cols, rows, true, NoData);
                 for (int c = 0; c < cols; c++)
                     for (int r = 0; r < rows; r++)
                         terrain.SetElevationValue(c, r, grid[c, r]);
