@@ -28,6 +28,11 @@ namespace Depiction.DomainModel
         public static Router Router { get; set; }
 
         /// <summary>
+        /// The commands run lately, for bug reports.
+        /// </summary>
+        public static readonly CommandLogger CommandLogger = new CommandLogger();
+
+        /// <summary>
         /// The view of the open story, saved and loaded with it.
         /// </summary>
         public static IVisualData VisualData { get; set; }

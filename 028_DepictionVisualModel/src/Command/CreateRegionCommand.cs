@@ -163,8 +163,8 @@ namespace Depiction.VisualModel.Command
             LatitudeLongitude topLeft = box.TopLeft;
             LatitudeLongitude topRight = box.TopRight;
             LatitudeLongitude bottomLeft = box.BottomLeft;
-            double width = topLeft.DistanceTo(topRight, MeasurementSystemAndScale.StandardMapViewing); //in meters
-            double height = topLeft.DistanceTo(bottomLeft, MeasurementSystemAndScale.StandardMapViewing);
+            double width = topLeft.DistanceTo(topRight, MeasurementSystemAndScale.Metric); //in meters
+            double height = topLeft.DistanceTo(bottomLeft, MeasurementSystemAndScale.Metric);
 
             double area = width * height;
             bool continueWithRegion = true;
@@ -197,7 +197,7 @@ namespace Depiction.VisualModel.Command
 
         public static bool VerifyValidRegionArea(BoundingBox boundingBox)
         {
-            if (boundingBox.Width < 0 || boundingBox.Height < 0)
+            if (boundingBox.Top <= boundingBox.Bottom || boundingBox.Right <= boundingBox.Left)
             {
                 CommonData.depictionAccessInternalHandle.NotificationService.SendNotificationDialog(string.Format("The {0} area is less than zero.  Please make the area larger.", UIAccess.Product.StoryName));
                 return false;

@@ -9,19 +9,18 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using BugzScoutDotNet;
 using Depiction.API;
-using Depiction.API.Exception;
 using Depiction.API.Interface;
 using Depiction.API.Service;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
-using Depiction.Core.Factory;
 using Depiction.Core.Interface;
 using Depiction.Core.NonWPFConverters;
 using Depiction.Core.Service;
 using Depiction.DataAdapter.Access.Email;
 using Depiction.DataExport;
 using Depiction.DataProvider;
+using Depiction.MapService.Adapter;
 using Depiction.DomainModel;
 using Depiction.DomainModel.Data;
 using Depiction.DomainModel.Entity;
@@ -34,12 +33,10 @@ using Depiction.DomainModel.Service;
 using Depiction.DomainModel.UnifiedDepictionWebService;
 using Depiction.DomainModel.ValueObject;
 using Depiction.DomainModel.WebService;
-using Depiction.MapService.Adapter;
 using Depiction.PortalAccess;
 using Depiction.Resources;
 using Depiction.UI.Core;
 using Depiction.UI.Core.Entity;
-using Depiction.UI.Core.Factories;
 using Depiction.UI.Core.Interface;
 using Depiction.UI.Core.MapNavigation;
 using Depiction.UI.Core.Product;
@@ -54,12 +51,10 @@ using Depiction.UIElements.Dialog;
 using Depiction.UIElements.SoftwareShieldUIElements;
 using Depiction.UIElements.ViewDialogs;
 using Depiction.Utility;
-using Depiction.Utility.ExtensionMethods;
-using Depiction.VisualModel.Animation;
-using Depiction.VisualModel.BitmapFactory;
 using Depiction.VisualModel.Command;
 using Depiction.VisualModel.Command.ApplicationCommands;
 using Depiction.VisualModel.Command.ElementCommand;
+using Depiction.VisualModel.Command.Thematic;
 using Depiction.VisualModel.Entity;
 using Depiction.VisualModel.Factory;
 using Depiction.VisualModel.License;
@@ -430,6 +425,8 @@ namespace Depiction.VisualModel.DialogActions
 
             // Others
             bindings.Add(new CommandBinding(ApplicationCommands.Help, OnHelp));
+            bindings.Add(new CommandBinding(ApplicationCommands.Undo, OnUndo, UndoCanExecute));
+            bindings.Add(new CommandBinding(ApplicationCommands.Redo, OnRedo, RedoCanExecute));
 
             // Welcome UI logic
             bindings.Add(new CommandBinding(DepictionRoutedCommands.StartNewStoryFromLocationCommand, NewStoryFromLocation, CanCreateNewRegions));

@@ -1,5 +1,6 @@
 /*
- * The add-ins the program runs, found with System.AddIn in the pipeline folder
+ * The add-ins the program runs (behaviours, conditions, tilers, element gatherers, geocoders and
+ * password add-ins), found with System.AddIn in the pipeline folder
  * (ApplicationPathService.AddinPipelinePath) and keyed by their [AddIn] names: the keys that
  * element actions, interaction rules, the tiling setting and quickstart items use. Behaviours,
  * conditions and tilers are activated once each in the program's own application domain
@@ -17,6 +18,7 @@ using Depiction.API;
 using Depiction.DomainModel.Pusher;
 using Depiction.Behavior.HostView;
 using Depiction.Condition.HostView;
+using Depiction.PasswordUILess;
 using Depiction.ElementGatherer.HostView;
 using Depiction.Geocoder.HostView;
 using Depiction.TileProvider.HostView;
@@ -34,6 +36,8 @@ namespace Depiction.DomainModel.Repository
 
         public static readonly Dictionary<string, BehaviorHostView> InstalledBehaviors = new Dictionary<string, BehaviorHostView>();
         public static readonly Dictionary<string, ConditionHostView> InstalledConditions = new Dictionary<string, ConditionHostView>();
+        /// <summary>Add-ins that supply a user name and password (offered in the settings for the proxy).</summary>
+        public static readonly Dictionary<string, IPasswordUILess> PasswordAddins = new Dictionary<string, IPasswordUILess>();
         public static readonly Dictionary<string, TileProviderHostView> InstalledTilers = new Dictionary<string, TileProviderHostView>();
         public static readonly Dictionary<string, Func<ElementGathererProxy>> InstalledElementGatherers = new Dictionary<string, Func<ElementGathererProxy>>();
         public static readonly Dictionary<string, Func<GeocoderHostView>> InstalledGeocoders = new Dictionary<string, Func<GeocoderHostView>>();
@@ -62,14 +66,16 @@ namespace Depiction.DomainModel.Repository
             var tilers = AddInStore.FindAddIns(typeof(TileProviderHostView), pipelinePath);
             var gatherers = AddInStore.FindAddIns(typeof(ElementGathererHostView), pipelinePath);
             var geocoders = AddInStore.FindAddIns(typeof(GeocoderHostView), pipelinePath);
+            var passwordAddins = AddInStore.FindAddIns(typeof(IPasswordUILess), pipelinePath);
             Activate(behaviors, InstalledBehaviors);
             Activate(conditions, InstalledConditions);
             Activate(tilers, InstalledTilers);
+            Activate(passwordAddins, PasswordAddins);
             foreach (var token in gatherers)
                 InstalledElementGatherers[token.Name] = () => new ElementGathererProxy(token.Activate<ElementGathererHostView>(AppDomain.CurrentDomain), token.Description);
             foreach (var token in geocoders)
                 InstalledGeocoders[token.Name] = () => token.Activate<GeocoderHostView>(AppDomain.CurrentDomain);
-            AvailableAddins = behaviors.Concat(conditions).Concat(tilers).Concat(gatherers).Concat(geocoders).Select(token => token.Name).ToList();
+            AvailableAddins = behaviors.Concat(conditions).Concat(tilers).Concat(gatherers).Concat(geocoders).Concat(passwordAddins).Select(token => token.Name).ToList();
         }
 
         private static void Activate<T>(IEnumerable<AddInToken> tokens, Dictionary<string, T> installed)

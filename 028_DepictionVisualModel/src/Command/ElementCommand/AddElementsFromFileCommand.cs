@@ -13,7 +13,6 @@ using Depiction.Core.Enumerations;
 using Depiction.Core.Interface;
 using Depiction.DataAdapter.Access;
 using Depiction.DataAdapter.Access.CsvParser;
-using Depiction.DataAdapter.Access.GMLParser;
 using Depiction.DataExport;
 using Depiction.DataProvider;
 using Depiction.DomainModel.Data;
@@ -55,7 +54,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
             }
             if (elementType.Equals("Depiction.Plugin.Elevation"))
             {
-                coverageType = CoverageType.Terrain;
+                coverageType = CoverageType.Elevation;
             }
         }
 
@@ -74,7 +73,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 CommandResult result = new AddImageFromFileCommand(filePathToLoad).ExecuteCommand();
                 return result;
             }
-            if (coverageType == CoverageType.Terrain)
+            if (coverageType == CoverageType.Elevation)
             {
                 CommandResult result = new AddElevationFromFileCommand(filePathToLoad).ExecuteCommand();
                 return result;

@@ -10,8 +10,6 @@ using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Utility;
 using Depiction.DomainModel.Entity;
-using Depiction.Core.Enum;
-using Depiction.DomainModel.Utility;
 
 namespace Depiction.VisualModel.Command.ElementCommand
 {
@@ -70,7 +68,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 if (iconPath != null && !String.IsNullOrEmpty(iconPath.Path) && iconPath.IsValid)
                 {
 
-                    if (iconPath.Source == IconPathSource.ResourceBitmap)
+                    if (iconPath.Source == IconPathSource.Story)
                     {
                         RasterImageElementProcessor.AddReplaceBitmapResourceToStory(iconPath.Path, iconPath.Path);
                     }
