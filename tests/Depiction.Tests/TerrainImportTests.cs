@@ -66,6 +66,28 @@ namespace Depiction.Tests
         }
 
         [Fact]
+        public void AGridWrittenForTheStoryFileReadsBackCellForCellInPlace()
+        {
+            using (var folder = new TestFolder())
+            {
+                string file = Path.Combine(folder.Root, "element.terrain.tif");
+                var grid = TerrainGrids.Grid(new float[,] { { CoverageDataToTerrainDataConverter.NoData, 10 }, { 20, 812.25f }, { 0, -3.5f } });
+
+                CoverageDataToTerrainDataConverter.WriteGeoTiff(grid, file);
+                var terrain = CoverageDataToTerrainDataConverter.ReadTerrain(file, "m", null);
+
+                Assert.Equal(2, terrain.GetGridWidthInPixels());
+                Assert.Equal(3, terrain.GetGridHeightInPixels());
+                Assert.Equal(812.25f, terrain.GetValueAtGridCoordinate(1, 1));
+                Assert.Equal(CoverageDataToTerrainDataConverter.NoData, terrain.GetValueAtGridCoordinate(0, 0));
+                Assert.Equal(TerrainGrids.Top, terrain.GetTopLeftPosition().Latitude, 9);
+                Assert.Equal(TerrainGrids.Left, terrain.GetTopLeftPosition().Longitude, 9);
+                Assert.Equal(TerrainGrids.Lat(2), terrain.GetBottomRightPosition().Latitude, 9);
+                Assert.Equal(TerrainGrids.Lon(1), terrain.GetBottomRightPosition().Longitude, 9);
+            }
+        }
+
+        [Fact]
         public void WmsCoverageWithoutPlacementIsSpreadOverTheRegion()
         {
             using (var folder = new TestFolder())

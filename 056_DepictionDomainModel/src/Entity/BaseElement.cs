@@ -26,6 +26,7 @@ using Depiction.Core;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Service;
+using Depiction.DomainModel.Data.Converters;
 using Depiction.DomainModel.Factory;
 using Depiction.UI.Core.Interface;
 
@@ -488,8 +489,9 @@ namespace Depiction.DomainModel.Entity
 
         /// <summary>
         /// The element as the story file holds it: its key; its type, properties and actions as an
-        /// element definition holds them (a value that has no text form, such as a road graph, is
-        /// left out); its zone of influence (WKT and colours); its image (the
+        /// element definition holds them (a value that has no text form is left out: a terrain grid
+        /// goes to the part's binaryFiles as a GeoTIFF, a road graph is rebuilt on load from the road
+        /// segments its zone holds); its zone of influence (WKT and colours); its image (the
         /// file goes to the part's binaryFiles); its children.
         /// </summary>
         public void WriteXml(XmlWriter writer)
@@ -517,6 +519,15 @@ namespace Depiction.DomainModel.Entity
                 writer.WriteAttributeString("bottomRight", corner.ConvertToInvariantString(imageMetaData.BottomRight));
                 writer.WriteEndElement();
             }
+            var terrain = GetProperty("Terrain")?.Value as ITerrain;
+            if (terrain != null)
+            {
+                var terrainFile = ElementKey + ".terrain.tif";
+                SerializationService.SaveBinaryFile(terrainFile, path => CoverageDataToTerrainDataConverter.WriteGeoTiff(terrain, path));
+                writer.WriteElementString("terrain", terrainFile);
+            }
+            if (GetProperty("RoadGraph")?.Value is IWeightedGraph)
+                writer.WriteElementString("roadGraph", string.Empty);
             SerializationService.SerializeHeterogeneousItemList("children", "child", children, writer);
         }
 
@@ -542,6 +553,20 @@ namespace Depiction.DomainModel.Entity
                 SerializationService.ReadBinaryFile(fileName, path => { File.Copy(path, imagePath, true); return true; });
                 imageMetaData = new ImageObjectMetadata(imagePath, (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("topLeft")),
                                                         (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("bottomRight")), reader.GetAttribute("retrievedFrom"));
+                reader.Skip();
+                reader.MoveToContent();
+            }
+            if (reader.LocalName == "terrain")
+            {
+                var terrainFile = reader.ReadElementContentAsString();
+                SerializationService.ReadBinaryFile(terrainFile, path => { SetRequiredProperty("Terrain", CoverageDataToTerrainDataConverter.ReadTerrain(path, "m", null), false); return true; });
+                reader.MoveToContent();
+            }
+            if (reader.LocalName == "roadGraph")
+            {
+                var zone = zoneOfInfluence.Geometry as DepictionGeometry;
+                var segments = zone == null ? new NetTopologySuite.Geometries.LineString[0] : Enumerable.Range(0, zone.NumGeometries).Select(zone.Geometry.GetGeometryN).OfType<NetTopologySuite.Geometries.LineString>().ToArray();
+                SetRequiredProperty("RoadGraph", CommonData.RoadGraphFactory.BuildRoadGraph(segments), false);
                 reader.Skip();
                 reader.MoveToContent();
             }

@@ -6,7 +6,8 @@
  * Terrain .bt in geographic coordinates, USGS ASCII .dem (arc-second or UTM profiles, the latter
  * re-gridded to longitude/latitude) and Arc/Info binary grids (.adf, any file of the grid's folder;
  * float or integer cells, geographic or UTM, the latter re-gridded alike). Cells holding the file's
- * no-data value become -32767, the grid's own no-data value.
+ * no-data value become -32767, the grid's own no-data value. WriteGeoTiff writes a grid as a float GeoTIFF
+ * for a story file to keep.
  */
 using System;
 using System.Globalization;
@@ -15,6 +16,7 @@ using System.Linq;
 using BitMiracle.LibTiff.Classic;
 using Depiction.API;
 using Depiction.API.Enums;
+using Depiction.API.Interface;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Entity;
@@ -157,6 +159,35 @@ namespace Depiction.DomainModel.Data.Converters
                 }
                 return terrain;
             }
+        }
+
+        /// <summary>
+        /// Writes the grid as a one-band float GeoTIFF that ReadTerrain reads back as it is: the tie point puts
+        /// the middle of the first cell at the grid's top-left position; no-data cells keep the grid's own value.
+        /// </summary>
+        public static bool WriteGeoTiff(ITerrain terrain, string fileName)
+        {
+            int cols = terrain.GetGridWidthInPixels(), rows = terrain.GetGridHeightInPixels();
+            LatitudeLongitude topLeft = terrain.GetTopLeftPosition(), bottomRight = terrain.GetBottomRightPosition();
+            using (Tiff tiff = Tiff.Open(fileName, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, cols);
+                tiff.SetField(TiffTag.IMAGELENGTH, rows);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 32);
+                tiff.SetField(TiffTag.SAMPLEFORMAT, SampleFormat.IEEEFP);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                tiff.SetField(TiffTag.ROWSPERSTRIP, rows);
+                tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new[] { (bottomRight.Longitude - topLeft.Longitude) / Math.Max(cols - 1, 1), (topLeft.Latitude - bottomRight.Latitude) / Math.Max(rows - 1, 1), 0 });
+                tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, new[] { 0.5, 0.5, 0, topLeft.Longitude, topLeft.Latitude, 0 });
+                var line = new byte[cols * 4];
+                for (int row = 0; row < rows; row++)
+                {
+                    for (int col = 0; col < cols; col++)
+                        Buffer.BlockCopy(BitConverter.GetBytes(terrain.GetValueAtGridCoordinate(col, row)), 0, line, col * 4, 4);
+                    tiff.WriteScanline(line, row);
+                }
+            }
+            return true;
         }
 
         private static double Sample(byte[] line, int offset, int bits, SampleFormat format)
