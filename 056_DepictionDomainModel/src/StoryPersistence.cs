@@ -141,7 +141,8 @@ namespace Depiction.DomainModel
                     memento.Story.InteractionRuleRepository = new InteractionRuleRepository();
                 if (memento.VisualData != null)
                     DomainAccess.VisualData = memento.VisualData;
-                if (memento.ElementRulePairs != null && DomainAccess.Router != null)
+                DomainAccess.Router = new Router(memento.Story.ElementRepository, memento.Story.InteractionRuleRepository);
+                if (memento.ElementRulePairs != null)
                     DomainAccess.Router.ElementRulePairs = memento.ElementRulePairs;
                 return memento.Story;
             }

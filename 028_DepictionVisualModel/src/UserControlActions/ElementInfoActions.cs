@@ -331,11 +331,7 @@ namespace Depiction.VisualModel.UserControlActions
                     PropertyViewModel pvm = (PropertyViewModel)o;
                     if (pvm.Delete)
                     {
-                        foreach (var element in ctrl.Elements)
-                        {
-                            IElementInternal elementInternal = (IElementInternal)element;
-                            elementInternal.RemoveProperty(elementInternal.GetProperty(pvm.Name));
-                        }
+                        new DeleteElementPropertyCommand(pvm.Name, ctrl.Elements.Cast<IElementInternal>().ToArray()).ExecuteCommand();
                     }
                     else
                     {

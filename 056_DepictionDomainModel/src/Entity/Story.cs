@@ -2,13 +2,15 @@
  * A story (a depiction): its region, its elements (placed and not yet placed), annotations, the
  * element types and interaction rules it uses, and the bitmaps and vector icons it draws with. It
  * is also what add-ins see as the IDepiction. Its own part of the story file holds the region,
- * the region codes and the annotations; the elements, rules, types and images have parts of their own.
+ * the region codes and the annotations (text, place, colours, collapsed); the elements, rules, types and images have parts of their own.
  */
+using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
+using System.Windows.Media;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -200,6 +202,12 @@ namespace Depiction.DomainModel.Entity
                                      {
                                          PixelLocation = new Point(XmlConvert.ToDouble(reader.GetAttribute("x")), XmlConvert.ToDouble(reader.GetAttribute("y")))
                                      };
+                if (reader.GetAttribute("background") != null)
+                {
+                    annotation.BackgroundColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(reader.GetAttribute("background")));
+                    annotation.ForegroundColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(reader.GetAttribute("foreground")));
+                    annotation.Collapsed = (Visibility)Enum.Parse(typeof(Visibility), reader.GetAttribute("collapsed"));
+                }
                 annotation.AnnotationText = reader.ReadElementContentAsString();
                 annotations.Add(annotation);
                 reader.MoveToContent();
@@ -220,6 +228,9 @@ namespace Depiction.DomainModel.Entity
                 writer.WriteAttributeString("x", XmlConvert.ToString(annotation.PixelLocation.X));
                 writer.WriteAttributeString("y", XmlConvert.ToString(annotation.PixelLocation.Y));
                 writer.WriteAttributeString("onePixel", XmlConvert.ToString(annotation.CurrentOnePixelInWorldCanvasCoordinates));
+                writer.WriteAttributeString("background", annotation.BackgroundColor.Color.ToString());
+                writer.WriteAttributeString("foreground", annotation.ForegroundColor.Color.ToString());
+                writer.WriteAttributeString("collapsed", annotation.Collapsed.ToString());
                 writer.WriteString(annotation.AnnotationText);
                 writer.WriteEndElement();
             }

@@ -165,6 +165,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             GC.Collect();
             CommonData.Story = newStory;
             CommonData.Story.CurrentStoryName = fileName;
+            DomainAccess.Router.BeginAsync();
 
             //fix up the depictionelementprovider and visualholder:
             DepictionElementProvider.ResetDepictionElementProvider();
