@@ -54,6 +54,8 @@ namespace Depiction.VisualModel.Command.ElementCommand
 
         public CommandResult AddContent()
         {
+            if (serverType == "WMS" && elementType.Equals("Depiction.Plugin.Elevation"))
+                return new RequestCoverageCommand(true, serverUrl, layerName, imageFormat).ExecuteCommand();
             if (serverType == "WMS")
                 return DoWMS();
 
