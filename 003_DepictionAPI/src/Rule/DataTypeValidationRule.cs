@@ -4,15 +4,11 @@
  */
 using System;
 using System.Xml;
-using System.Xml.Schema;
-using Depiction.API.Entity;
-using Depiction.API.Interface;
 using Depiction.API.Service;
-using Depiction.API.ValueObject;
 
 namespace Depiction.API.Rule
 {
-    public class DataTypeValidationRule : IValidationRule
+    public class DataTypeValidationRule : ValidationRuleBase
     {
         private Type dataType;
         private string invalidMessage;
@@ -25,41 +21,24 @@ namespace Depiction.API.Rule
             this.invalidMessage = invalidMessage;
         }
 
-        public ValidationRuleParameter[] Parameters
+        protected override string InvalidMessage
         {
-            get { return new ValidationRuleParameter[0]; }
+            get { return invalidMessage; }
         }
 
-        public ValidationResult Validate(object valueToValidate)
+        protected override bool Accepts(object valueToValidate)
         {
-            try
-            {
-                bool converted = DepictionTypeConverter.ChangeType(valueToValidate, dataType) != null || valueToValidate == null;
-                return new ValidationResult { IsValid = converted, Message = converted ? null : invalidMessage };
-            }
-            catch (Exception)
-            {
-                return new ValidationResult { IsValid = false, Message = invalidMessage };
-            }
+            return DepictionTypeConverter.ChangeType(valueToValidate, dataType) != null || valueToValidate == null;
         }
 
-        public XmlSchema GetSchema()
+        protected override void ReadParts(XmlReader reader, string ns)
         {
-            return null;
-        }
-
-        public void ReadXml(XmlReader reader)
-        {
-            string ns = Constants.DepictionXmlNameSpace;
-            reader.ReadStartElement();
             dataType = Type.GetType(reader.ReadElementContentAsString("dataType", ns), true);
             invalidMessage = reader.ReadElementContentAsString("message", ns);
-            reader.ReadEndElement();
         }
 
-        public void WriteXml(XmlWriter writer)
+        protected override void WriteParts(XmlWriter writer, string ns)
         {
-            string ns = Constants.DepictionXmlNameSpace;
             writer.WriteElementString("dataType", ns, dataType.AssemblyQualifiedName);
             writer.WriteElementString("message", ns, invalidMessage);
         }

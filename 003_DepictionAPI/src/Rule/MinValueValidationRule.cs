@@ -6,15 +6,12 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
-using System.Xml.Schema;
-using Depiction.API.Entity;
 using Depiction.API.Interface;
 using Depiction.API.Service;
-using Depiction.API.ValueObject;
 
 namespace Depiction.API.Rule
 {
-    public class MinValueValidationRule : IValidationRule
+    public class MinValueValidationRule : ValidationRuleBase
     {
         private object minimum;
 
@@ -25,46 +22,28 @@ namespace Depiction.API.Rule
             this.minimum = minimum;
         }
 
-        public ValidationRuleParameter[] Parameters
+        protected override string InvalidMessage
         {
-            get { return new ValidationRuleParameter[0]; }
+            get { return string.Format("The value must be at least {0}.", minimum); }
         }
 
-        public ValidationResult Validate(object valueToValidate)
+        protected override bool Accepts(object valueToValidate)
         {
-            string message = string.Format("The value must be at least {0}.", minimum);
-            try
-            {
-                var value = DepictionTypeConverter.ChangeType(valueToValidate, minimum.GetType());
-                var measurement = minimum as IMeasurement;
-                bool notBelow = measurement != null
-                                    ? ((IMeasurement)value).GetValue(measurement.InternalSystemAndScale) >= measurement.Value
-                                    : ((IComparable)value).CompareTo(minimum) >= 0;
-                return new ValidationResult { IsValid = notBelow, Message = notBelow ? null : message };
-            }
-            catch (Exception)
-            {
-                return new ValidationResult { IsValid = false, Message = message };
-            }
+            var value = DepictionTypeConverter.ChangeType(valueToValidate, minimum.GetType());
+            var measurement = minimum as IMeasurement;
+            return measurement != null
+                       ? ((IMeasurement)value).GetValue(measurement.InternalSystemAndScale) >= measurement.Value
+                       : ((IComparable)value).CompareTo(minimum) >= 0;
         }
 
-        public XmlSchema GetSchema()
+        protected override void ReadParts(XmlReader reader, string ns)
         {
-            return null;
-        }
-
-        public void ReadXml(XmlReader reader)
-        {
-            string ns = Constants.DepictionXmlNameSpace;
-            reader.ReadStartElement();
             var type = Type.GetType(reader.ReadElementContentAsString("dataType", ns), true);
             minimum = TypeDescriptor.GetConverter(type).ConvertFromInvariantString(reader.ReadElementContentAsString("minimum", ns));
-            reader.ReadEndElement();
         }
 
-        public void WriteXml(XmlWriter writer)
+        protected override void WriteParts(XmlWriter writer, string ns)
         {
-            string ns = Constants.DepictionXmlNameSpace;
             writer.WriteElementString("dataType", ns, minimum.GetType().AssemblyQualifiedName);
             writer.WriteElementString("minimum", ns, TypeDescriptor.GetConverter(minimum).ConvertToInvariantString(minimum));
         }

@@ -2,17 +2,12 @@
  * Accepts a number between the rule's bounds, both included. Saved with an element definition as
  * the two bounds.
  */
-using System;
 using System.Xml;
-using System.Xml.Schema;
-using Depiction.API.Entity;
-using Depiction.API.Interface;
 using Depiction.API.Service;
-using Depiction.API.ValueObject;
 
 namespace Depiction.API.Rule
 {
-    public class RangeValidationRule : IValidationRule
+    public class RangeValidationRule : ValidationRuleBase
     {
         private double minimum;
         private double maximum;
@@ -25,43 +20,25 @@ namespace Depiction.API.Rule
             this.maximum = maximum;
         }
 
-        public ValidationRuleParameter[] Parameters
+        protected override string InvalidMessage
         {
-            get { return new ValidationRuleParameter[0]; }
+            get { return string.Format("The value must be between {0} and {1}.", minimum, maximum); }
         }
 
-        public ValidationResult Validate(object valueToValidate)
+        protected override bool Accepts(object valueToValidate)
         {
-            string message = string.Format("The value must be between {0} and {1}.", minimum, maximum);
-            try
-            {
-                var value = (double)DepictionTypeConverter.ChangeType(valueToValidate, typeof(double));
-                bool inRange = value >= minimum && value <= maximum;
-                return new ValidationResult { IsValid = inRange, Message = inRange ? null : message };
-            }
-            catch (Exception)
-            {
-                return new ValidationResult { IsValid = false, Message = message };
-            }
+            var value = (double)DepictionTypeConverter.ChangeType(valueToValidate, typeof(double));
+            return value >= minimum && value <= maximum;
         }
 
-        public XmlSchema GetSchema()
+        protected override void ReadParts(XmlReader reader, string ns)
         {
-            return null;
-        }
-
-        public void ReadXml(XmlReader reader)
-        {
-            string ns = Constants.DepictionXmlNameSpace;
-            reader.ReadStartElement();
             minimum = reader.ReadElementContentAsDouble("minimum", ns);
             maximum = reader.ReadElementContentAsDouble("maximum", ns);
-            reader.ReadEndElement();
         }
 
-        public void WriteXml(XmlWriter writer)
+        protected override void WriteParts(XmlWriter writer, string ns)
         {
-            string ns = Constants.DepictionXmlNameSpace;
             writer.WriteElementString("minimum", ns, XmlConvert.ToString(minimum));
             writer.WriteElementString("maximum", ns, XmlConvert.ToString(maximum));
         }
