@@ -1,4 +1,6 @@
+using System;
 using System.Windows;
+using System.Windows.Controls;
 using Depiction.DomainModel.Service;
 using Depiction.UIElements.SoftwareShieldUIElements;
 
@@ -11,21 +13,28 @@ namespace Depiction.VisualModel.DialogActions
     public class ActivateDepictionDialogActions
     {
         private readonly ILicenseService licenseService;
-        private readonly ActivateDepictionWindow window;
+        private readonly Window window;
+        private readonly Func<string> licenseKey;
+        private readonly TextBlock status;
 
         public ActivateDepictionDialogActions(ILicenseService licenseService, ActivateDepictionWindow window)
+            : this(licenseService, window, window.btnActivate, () => window.LicenseKey, window.txtStatus) {}
+
+        protected ActivateDepictionDialogActions(ILicenseService licenseService, Window window, Button activate, Func<string> licenseKey, TextBlock status)
         {
             this.licenseService = licenseService;
             this.window = window;
-            window.btnActivate.Click += Activate_Click;
+            this.licenseKey = licenseKey;
+            this.status = status;
+            activate.Click += Activate_Click;
         }
 
         private void Activate_Click(object sender, RoutedEventArgs e)
         {
-            if (licenseService.ActivateLicense(window.LicenseKey))
+            if (licenseService.ActivateLicense(licenseKey()))
                 window.DialogResult = true;
             else
-                window.txtStatus.Text = licenseService.ErrorMessage;
+                status.Text = licenseService.ErrorMessage;
         }
 
         public bool ShowDialog()
