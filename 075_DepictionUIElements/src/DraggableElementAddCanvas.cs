@@ -38,6 +38,7 @@ namespace Depiction.UIElements
         private readonly Dictionary<string, ContentPresenter> tilesShown = new Dictionary<string, ContentPresenter>();
         private ITileProvider tileProvider;
         private string tilesZoom;
+        private IElementDisplayer backdropPlaced;
 
         /// <summary>
         /// The hints shown while a zone of influence is being edited.
@@ -93,10 +94,18 @@ namespace Depiction.UIElements
             get { return UICoreHelpers.MouseTracker; }
         }
 
+        /// <summary>
+        /// The story's backdrop layer; its layers replace those of the one placed before.
+        /// </summary>
         public IElementDisplayer Backdrop
         {
             get { return UIAccess.PrimaryDisplayer; }
-            set { UIAccess.PrimaryDisplayer = value; }
+            set
+            {
+                if (backdropPlaced != null && backdropPlaced != value) backdropPlaced.RemoveDepictionCanvasFromParent();
+                UIAccess.PrimaryDisplayer = backdropPlaced = value;
+                if (value != null) value.PlaceDepictionCanvasOnParent(this);
+            }
         }
 
         public double UserScale

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
+using Depiction.API.ValueObject;
+using Depiction.Core.Interface;
 using Depiction.DomainModel.Repository;
 using Xunit;
 
@@ -30,6 +32,16 @@ namespace Depiction.Tests
             repository.EnableNotifications();
             repository.Clear();
             Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, events.ToArray());
+        }
+
+        [Fact]
+        public void ListenersAreToldWithTheElementCollectionAsSenderAsTheElementListsOfTheViewExpect()
+        {
+            var repository = new ElementRepository();
+            object sender = null;
+            repository.CollectionChanged += (s, args) => sender = s;
+            repository.Clear();
+            Assert.IsType<ThreadSafeObservableCollection<IElementInternal>>(sender);
         }
     }
 }

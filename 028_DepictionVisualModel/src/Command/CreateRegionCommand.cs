@@ -108,6 +108,11 @@ namespace Depiction.VisualModel.Command
             CommonData.Story.InteractionRuleRepository.Clear();
             CommonData.Story.InteractionRuleRepository.LoadRules(interactionsLibrary.MergedInteractions);
             CommonData.Story.PrototypeRepository.LoadAllPrototypesFromLibrary();
+            if (DomainAccess.Router != null)
+                DomainAccess.Router.CancelAsync();
+            DomainAccess.Router = new Router(CommonData.Story.ElementRepository, CommonData.Story.InteractionRuleRepository);
+            DomainAccess.Router.BeginAsync();
+            VisualAccess.ConnectActivityWidgetToRouter();
             CommonData.Story.RegionExtent = boundingBox;
             VisualAccess.WorldCanvas.AddBoundingBoxVisual(boundingBox);
 

@@ -39,8 +39,7 @@ namespace Depiction.VisualModel.Command
             offset.X -= pt.X;
             offset.Y -= pt.Y;
 
-            ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Translate.X += offset.X;
-            ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Translate.Y += offset.Y;
+            VisualAccess.WorldCanvas.IncrementWorldTranslationTransform(offset.X, offset.Y);
 
             return new CommandResult(true);
         }

@@ -27,6 +27,7 @@ using Depiction.DomainModel.Entity;
 using Depiction.DomainModel.Service.Geocoder;
 using Depiction.DomainModel.Factory;
 using Depiction.DomainModel.Interaction;
+using Depiction.VisualModel.NewWPFOverrides;
 using Depiction.DomainModel.Interface;
 using Depiction.DomainModel.Repository;
 using Depiction.DomainModel.Service;
@@ -210,6 +211,9 @@ namespace Depiction.VisualModel.DialogActions
             VisualAccess.MainDialogCanvas = window.mainDialogCanvas;
             VisualAccess.MenuCanvas = window.MenuLayoutCanvas;
             VisualAccess.WorldCanvas = worldCanvas;
+            var backdrop = new DepictionCanvas("Backdrop");
+            backdrop.AttachToElementRepository();
+            worldCanvas.Backdrop = backdrop;
             VisualAccess.MenuAndInfoHolderGrid = window.menuAndInfoGrid;
             VisualAccess.LayoutRootGrid = window.LayoutRoot;
             VisualAccess.DepictionElementInfo = new List<ElementInfo>();

@@ -14,6 +14,7 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using Depiction.API.Enums;
 using Depiction.API.Interface;
+using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Service;
@@ -22,7 +23,8 @@ namespace Depiction.DomainModel.Repository
 {
     public abstract class ElementRepositoryBase : IElementRepository, IXmlSerializable
     {
-        private readonly List<IElementInternal> elements = new List<IElementInternal>();
+        // Listeners such as the element lists of the view are told of changes with this collection as the sender.
+        private readonly ThreadSafeObservableCollection<IElementInternal> elements = new ThreadSafeObservableCollection<IElementInternal>();
         private readonly object sync = new object();
         private Tags tags = new Tags();
         private int notificationsDisabled;
@@ -177,7 +179,7 @@ namespace Depiction.DomainModel.Repository
                     return;
                 }
             }
-            if (CollectionChanged != null) CollectionChanged(this, args);
+            if (CollectionChanged != null) CollectionChanged(elements, args);
             if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("AllElements"));
         }
 
@@ -193,7 +195,8 @@ namespace Depiction.DomainModel.Repository
             if (isEmpty) return;
             reader.MoveToContent();
             var loaded = SerializationService.DeserializeHeterogeneousItemList<IElementInternal>("elements", "element", reader);
-            lock (sync) elements.AddRange(loaded);
+            lock (sync)
+                foreach (var element in loaded) elements.Add(element);
             foreach (var element in loaded)
                 element.OnDeleted += ElementDeleted;
             reader.MoveToContent();

@@ -3,6 +3,7 @@
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Windows.Controls;
 using Depiction.API.Interface;
 
 namespace Depiction.UI.Core.Interface
@@ -20,5 +21,7 @@ namespace Depiction.UI.Core.Interface
         void DeleteAnnotation(IAnnotationElement annotation);
         void CreateCanvasItemsControl();
         void AttachCollectionsToItemsControlsForVisuals();
+        void PlaceDepictionCanvasOnParent(Panel parent);
+        void RemoveDepictionCanvasFromParent();
     }
 }

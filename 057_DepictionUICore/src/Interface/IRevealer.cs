@@ -1,8 +1,6 @@
 /*
  * A revealer: a movable window on the map that shows the layers chosen for it.
  */
-using System.Windows.Controls;
-
 namespace Depiction.UI.Core.Interface
 {
     public interface IRevealer : IElementDisplayer
@@ -13,7 +11,5 @@ namespace Depiction.UI.Core.Interface
         bool Moveable { get; set; }
         bool RevealerVisible { get; set; }
         void Maximize();
-        void PlaceDepictionCanvasOnParent(Panel parent);
-        void RemoveDepictionCanvasFromParent();
     }
 }

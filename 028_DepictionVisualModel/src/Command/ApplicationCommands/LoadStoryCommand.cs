@@ -185,6 +185,13 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             waitingWindow.BusyProgressBar.Value = ++StoryPersistence.PercentOfOperationCompleted;
 
             waitingWindow.Caption = "Setting element visuals...";
+            //the saved layers name their elements by key: join them to the loaded elements
+            var loadedElements = CommonData.Story.ElementRepository.GetAllElementsAndChildren();
+            var backdrop = (DepictionCanvas)DomainAccess.VisualData.PrimaryDisplayer;
+            backdrop.RestoreElements(loadedElements);
+            backdrop.AttachToElementRepository();
+            foreach (DepictionRevealerCanvas revealerCanvas in DomainAccess.VisualData.RevealerCollection)
+                revealerCanvas.RestoreElements(loadedElements);
             //add a dumby primary and reveal displayer, in case this is from an earlier version of the app.
             if (DomainAccess.VisualData.PrimaryDisplayer != null && !DomainAccess.VisualData.PrimaryDisplayer.VisualSetupComplete)
             {

@@ -91,10 +91,12 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             DomainAccess.Router.BeginAsync();
             VisualAccess.ConnectActivityWidgetToRouter();
 
+            ((DepictionCanvas)DomainAccess.VisualData.PrimaryDisplayer).RemoveManuallyAddedElements();
             DomainAccess.VisualData.PrimaryDisplayer.AttachCollectionsToItemsControlsForVisuals();
 
             foreach (DepictionRevealerCanvas revealer in DomainAccess.VisualData.RevealerCollection)
             {
+                revealer.RemoveManuallyAddedElements();
                 revealer.AttachCollectionsToItemsControlsForVisuals();
             }
             
