@@ -53,10 +53,10 @@ namespace Depiction.VisualModel.UserControlActions
         /// <summary>The map place of the frame's top left corner.</summary>
         public LatitudeLongitude GeoPosition
         {
-            get { return screenConverter.GeoCanvasToWorld(TopLeft); }
+            get { return ToWorld(TopLeft); }
             set
             {
-                var point = screenConverter.WorldToGeoCanvas(value);
+                var point = VisualAccess.WorldCanvasHolderGrid.TranslatePoint(screenConverter.WorldToGeoCanvas(value), HostCanvas);
                 Canvas.SetLeft(RegionSelectorVisual, point.X);
                 Canvas.SetTop(RegionSelectorVisual, point.Y);
             }
@@ -71,6 +71,15 @@ namespace Depiction.VisualModel.UserControlActions
             }
         }
 
+        /// <summary>
+        /// The map place of a point of the host canvas, measured on the panel that holds the map (the
+        /// screen converter's panel), not on the host canvas, which sits below the menu bar.
+        /// </summary>
+        private LatitudeLongitude ToWorld(Point onHost)
+        {
+            return screenConverter.GeoCanvasToWorld(HostCanvas.TranslatePoint(onHost, VisualAccess.WorldCanvasHolderGrid));
+        }
+
         private void MoveBy(double dx, double dy, double dWidth, double dHeight)
         {
             var topLeft = TopLeft;
@@ -83,8 +92,8 @@ namespace Depiction.VisualModel.UserControlActions
         private void CreateRegion()
         {
             var topLeft = TopLeft;
-            var box = new BoundingBox(screenConverter.GeoCanvasToWorld(topLeft),
-                                      screenConverter.GeoCanvasToWorld(new Point(topLeft.X + RegionSelectorVisual.Width, topLeft.Y + RegionSelectorVisual.Height)));
+            var box = new BoundingBox(ToWorld(topLeft), ToWorld(new Point(topLeft.X + RegionSelectorVisual.Width, topLeft.Y + RegionSelectorVisual.Height)))
+                          { MapImageSize = new Size(RegionSelectorVisual.Width, RegionSelectorVisual.Height) };
             if (!CreateRegionCommand.VerifyValidRegionArea(box) || !CreateRegionCommand.VerifyLargeRegionArea(box)) return;
             HostCanvas.Children.Remove(RegionSelectorVisual);
             if (RegionCreated != null) RegionCreated(box);

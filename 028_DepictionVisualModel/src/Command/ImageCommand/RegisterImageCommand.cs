@@ -111,8 +111,9 @@ namespace Depiction.VisualModel.Command.ImageCommand
             registerInPlaceWidget.RegistrationComplete -= RegistrationComplete;
             registerInPlaceWidget.RegistrationCancelled -= CancelRegistration;
             ImageObjectMetadata metaData = element.ImageMetaData;
-            LatitudeLongitude topLeft = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(rcEventArgs.TopLeftPixelPosition);
-            LatitudeLongitude bottomRight = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(rcEventArgs.BottomRightPixelPosition);
+            // The widget's corners are on MenuCanvas, below the menu bar; the converter measures on the map's panel.
+            LatitudeLongitude topLeft = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(VisualAccess.MenuCanvas.TranslatePoint(rcEventArgs.TopLeftPixelPosition, VisualAccess.WorldCanvasHolderGrid));
+            LatitudeLongitude bottomRight = VisualAccess.ScreenPixelConverter.GeoCanvasToWorld(VisualAccess.MenuCanvas.TranslatePoint(rcEventArgs.BottomRightPixelPosition, VisualAccess.WorldCanvasHolderGrid));
             metaData.TopLeft = topLeft;
             metaData.BottomRight = bottomRight;
             metaData.Rotation = rcEventArgs.Rotation;
