@@ -41,6 +41,7 @@ namespace Depiction.VisualModel.DialogActions
                 annotationDialog.AnnotationBackground = annotation.BackgroundColor;
                 annotationDialog.AnnotationForeground = annotation.ForegroundColor;
                 annotationDialog.SetOwningAnnotation(annotation);
+                annotationDialog.Closed += (s, e) => annotation.AnnotationDialogVisible = false;
                 if (!VisualAccess.MenuCanvas.Children.Contains(annotationDialog))
                 {
                     VisualAccess.MenuCanvas.Children.Add(annotationDialog);

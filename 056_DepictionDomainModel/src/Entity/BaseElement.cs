@@ -388,8 +388,13 @@ namespace Depiction.DomainModel.Entity
 
         #region Icon, image and visibility
 
+        /// <summary>
+        /// Sets the element's icon; a null path (the properties dialog's, when the icon is not
+        /// changed) leaves the icon as it is.
+        /// </summary>
         public void SetElementIconPath(IconPath iconPath)
         {
+            if (iconPath == null) return;
             SetRequiredProperty(IconPathPropertyName, iconPath.ToString(), false);
             InvalidateIcon();
         }
