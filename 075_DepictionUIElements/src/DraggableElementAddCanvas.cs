@@ -284,10 +284,11 @@ namespace Depiction.UIElements
             Children.Add(regionVisual);
         }
 
+        /// <summary>
+        /// Shows a revealer on the map; its callers add it to the revealer collection.
+        /// </summary>
         public void AddAndDisplayARevealer(IRevealer revealer)
         {
-            if (UIAccess.RevealerCollection != null && !UIAccess.RevealerCollection.Contains(revealer))
-                UIAccess.RevealerCollection.Add(revealer);
             revealer.PlaceDepictionCanvasOnParent(this);
         }
 

@@ -44,22 +44,18 @@ namespace Depiction.VisualModel.WpfOverrides
         {
             var revealer = args.Parameter as IRevealer;
             if (revealer == null) return;
-            var toRun = command(revealer);
-            if (toRun == null)
-            {
-                args.Handled = false; // unpinning is left to RevealerUICommands.ToggleMoveable
-                return;
-            }
-            toRun.ExecuteCommand();
+            command(revealer).ExecuteCommand();
         }
 
         void DepictionCanvasVisualModelHack_Loaded(object sender, RoutedEventArgs e)
         {
             // A revealer's hide, maximize and pin buttons run the revealer commands; these bindings
-            // come first, so they answer before RevealerUICommands' own.
+            // come first, so they answer before RevealerUICommands' own. The pin binding can execute
+            // only on a moveable revealer: unpinning falls through to RevealerUICommands.ToggleMoveable.
             CommandBindings.Add(new CommandBinding(RevealerUICommands.HideRevealer, (s, args) => RunOnRevealer(args, r => new HideRevealerCommand(r))));
             CommandBindings.Add(new CommandBinding(RevealerUICommands.MaximizeRevealer, (s, args) => RunOnRevealer(args, r => new MaximizeRevealerCommand(r))));
-            CommandBindings.Add(new CommandBinding(RevealerUICommands.ToggleMoveable, (s, args) => RunOnRevealer(args, r => r.Moveable ? new AnchorRevealerCommand(r) : null)));
+            CommandBindings.Add(new CommandBinding(RevealerUICommands.ToggleMoveable, (s, args) => RunOnRevealer(args, r => new AnchorRevealerCommand(r)),
+                                                   (s, args) => args.CanExecute = args.Parameter is IRevealer && ((IRevealer)args.Parameter).Moveable));
             RevealerUICommands.BindCommandsToWindow(this);
 
             if (countryOutlines.Parent == null)

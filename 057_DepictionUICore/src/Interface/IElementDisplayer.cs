@@ -14,6 +14,7 @@ namespace Depiction.UI.Core.Interface
         ReadOnlyCollection<IElement> GetElements();
         bool ContainsElement(IElement element);
         void AddElements(IEnumerable<IElement> elements);
+        void RemoveElements(IEnumerable<IElement> elements);
         void AddElementVisuals(IEnumerable<IElement> elements);
         void RemoveElementVisuals(IEnumerable<IElement> elements);
         void AddAnnotation(IAnnotationElement annotation);

@@ -1,9 +1,8 @@
 /*
  * An element, an element type or a data-source command as the panels list them: its names, tags
- * and properties, and whether the user has picked it to act on (in a list, on the backdrop, or in
- * the revealer selected now).
+ * and properties, whether the user has picked it to act on in a list, and whether the backdrop or
+ * the revealer selected now shows it (the display-content panel's check boxes).
  */
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
 using Depiction.API.Interface;
@@ -14,13 +13,11 @@ namespace Depiction.UI.Core.ViewModels
 {
     public class ElementViewModel : NotifyPropertyChangedBase
     {
-        private readonly Dictionary<IRevealer, bool?> actOnRevealer = new Dictionary<IRevealer, bool?>();
         private string name;
         private string description;
         private ObservableCollection<Tag> tags = new ObservableCollection<Tag>();
         private ObservableCollection<object> properties;
         private bool? actOn = false;
-        private bool? actOnBackdrop = false;
         private bool isImage;
 
         public string Name
@@ -83,29 +80,36 @@ namespace Depiction.UI.Core.ViewModels
             set { actOn = value; NotifyPropertyChanged("ActOn"); }
         }
 
+        /// <summary>
+        /// Whether the backdrop (UIAccess.PrimaryDisplayer) shows the element; setting it adds the
+        /// element to the backdrop or removes it.
+        /// </summary>
         public bool? ActOnBackdrop
         {
-            get { return actOnBackdrop; }
-            set { actOnBackdrop = value; NotifyPropertyChanged("ActOnBackdrop"); }
+            get { return Shows(UIAccess.PrimaryDisplayer); }
+            set { Show(UIAccess.PrimaryDisplayer, value); NotifyPropertyChanged("ActOnBackdrop"); }
         }
 
         /// <summary>
-        /// Kept for each revealer; reads and writes the choice for UIAccess.CurrentRevealer.
+        /// The same for the revealer selected now, UIAccess.CurrentRevealer.
         /// </summary>
         public bool? ActOnRevealer
         {
-            get
-            {
-                bool? value;
-                var revealer = UIAccess.CurrentRevealer;
-                return revealer != null && actOnRevealer.TryGetValue(revealer, out value) ? value : false;
-            }
-            set
-            {
-                if (UIAccess.CurrentRevealer == null) return;
-                actOnRevealer[UIAccess.CurrentRevealer] = value;
-                NotifyPropertyChanged("ActOnRevealer");
-            }
+            get { return Shows(UIAccess.CurrentRevealer); }
+            set { Show(UIAccess.CurrentRevealer, value); NotifyPropertyChanged("ActOnRevealer"); }
+        }
+
+        private bool? Shows(IElementDisplayer displayer)
+        {
+            return displayer != null && Element != null && displayer.ContainsElement(Element);
+        }
+
+        private void Show(IElementDisplayer displayer, bool? shown)
+        {
+            if (displayer == null || Element == null) return;
+            var elements = new[] { Element };
+            if (shown == true) displayer.AddElements(elements);
+            else displayer.RemoveElements(elements);
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
- * The frame of a revealer on the map: its outline, a title bar with the revealer's buttons, a
- * handle to move it and one to size it; minimized, only the tab of the product's
+ * The frame of a revealer on the map: its outline, a title bar with the revealer's buttons and
+ * its opacity, a handle to move it and one to size it; minimized, only the tab of the product's
  * MiniRevealerTemplate, which brings it back.
  */
 using System;

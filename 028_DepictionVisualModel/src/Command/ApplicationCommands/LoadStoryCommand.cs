@@ -244,6 +244,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             {
                 VisualAccess.VisualElementHolder.AttachElementsToConrols();
                 VisualAccess.VisualElementHolder.DisplayContentActions.UpdateDisplayContentAfterLoad();
+                VisualAccess.VisualElementHolder.DisplayContentActions.SetupDisplayContent();
                 VisualAccess.VisualElementHolder.ManageContentActions.SetManageContentElements();
             }
 
