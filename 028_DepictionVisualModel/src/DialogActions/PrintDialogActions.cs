@@ -57,8 +57,8 @@ namespace Depiction.VisualModel.DialogActions
             if (!VisualAccess.MenuCanvas.Children.Contains(dialog))
             {
                 VisualAccess.MenuCanvas.Children.Add(dialog);
-                dialog.IsShown = true;
             }
+            dialog.IsShown = true;
 
             lock (lockobj)
             {
