@@ -251,6 +251,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             {
                 VisualAccess.VisualElementHolder.AttachElementsToConrols();
                 VisualAccess.VisualElementHolder.DisplayContentActions.UpdateDisplayContentAfterLoad();
+                VisualAccess.VisualElementHolder.DisplayContentActions.SetupDisplayContent();
                 VisualAccess.VisualElementHolder.ManageContentActions.SetManageContentElements();
             }
 
