@@ -6,7 +6,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using System.Windows.Threading;
 using Depiction.API;
 using Depiction.API.Entity;
 using Depiction.API.Enums;
@@ -30,28 +29,14 @@ namespace Depiction.Core.Service
 
         public void SendNotification(string message)
         {
-            Add(new NotificationMessage(message));
+            Messages.Add(new NotificationMessage(message));
             WriteToLog(message);
         }
 
         public void SendNotification(string message, int seconds)
         {
-            Add(new NotificationMessage(message, seconds));
+            Messages.Add(new NotificationMessage(message, seconds));
             WriteToLog(message);
-        }
-
-        /// <summary>
-        /// Lists a message; the list is bound to the main window, so a message sent from another
-        /// thread is added on the window's thread.
-        /// </summary>
-        private void Add(INotificationMessage message)
-        {
-            if (DepictionAccess.ForegroundThreadDispatcher != null && !DepictionAccess.ForegroundThreadDispatcher.CheckAccess())
-            {
-                DepictionAccess.ForegroundThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<INotificationMessage>(Add), message);
-                return;
-            }
-            Messages.Add(message);
         }
 
         public void SendNotification(string message, CommandResult result)
