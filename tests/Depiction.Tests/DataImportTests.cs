@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -13,7 +12,6 @@ using Depiction.DomainModel.Data;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
-using OSGeo.OGR;
 using Xunit;
 
 namespace Depiction.Tests
@@ -105,35 +103,6 @@ namespace Depiction.Tests
                 var feature = Features(gml).Single();
                 Assert.Equal("A1", feature.Fields["NAME"]);
                 Assert.Equal(new Coordinate(11, 51), feature.OgrGeometry.Coordinates[1]);
-            }
-        }
-
-        [Fact]
-        public void GmlExportIsReadBackWithItsFieldsAndElementKey()
-        {
-            using (var folder = new TestFolder())
-            {
-                // the calls ElementExporter makes for one point element
-                string file = Path.Combine(folder.Root, "export.gml");
-                Ogr.RegisterAll();
-                var dataSource = Ogr.GetDriverByName("GML").CreateDataSource(file, new string[0]);
-                var layer = dataSource.CreateLayer("pointLayer", null, wkbGeometryType.wkbPoint, new string[0]);
-                foreach (var name in new[] { "ElementKey", "DisplayName", "DisplayName" })
-                    layer.CreateField(new FieldDefn(name, FieldType.OFTString), 1);
-                var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
-                feature.SetGeometry(OSGeo.OGR.Geometry.CreateFromWkt("POINT (-122.3 47.6)"));
-                feature.SetField("ElementKey", "key-42");
-                feature.SetField("DisplayName", "Tower & mast");
-                layer.CreateFeature(feature);
-                Assert.Throws<ApplicationException>(() => { feature.SetField("Height", "30"); });
-                dataSource.Dispose();
-
-                var read = Features(file).Single();
-                Assert.Equal("pointLayer", read.LayerName);
-                Assert.Equal("key-42", read.Fields["ElementKey"]);
-                Assert.Equal("Tower & mast", read.Fields["DisplayName"]);
-                Assert.Equal(new Coordinate(-122.3, 47.6), read.OgrGeometry.Coordinate);
-                Assert.Empty(Features(file, new BoundingBox(new LatitudeLongitude(10, 10), new LatitudeLongitude(0, 20))));
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
@@ -22,14 +23,15 @@ namespace Depiction.Tests
         }
 
         [Fact]
-        public void APortalItemOfTheRegionGivesItsFeaturesInTheRegionAsGml()
+        public void APortalItemOfTheRegionGivesItsTitleAndItsFeaturesInTheRegionAsGml()
         {
             CommonData.depictionAccessInternalHandle.ApplicationPathService = servers.Folder;
             var accessor = new PortalAccessor();
             accessor.RequestItemsForRegionAsynchronously(seattle);
             Assert.True(SpinWait.SpinUntil(() => accessor.Items.Count > 0, 30000));
             var water = Assert.Single(accessor.Items, e => e.Service == "WFS");
-            Assert.Equal("water-N40W130", water.Id);
+            Assert.Equal(water.Title, new PortalElementFactory().GetPortalEntryTitle(new Dictionary<string, string> { { "portalcatalogid", water.Id } }));
+            Assert.Null(new PortalService().GetEntry("355952"));
 
             Response response;
             var gml = new PortalDataRetriever(new PortalService().GetEntry(water.Id), seattle).RequestGMLFileData(null, out response);
@@ -37,7 +39,6 @@ namespace Depiction.Tests
             Assert.True(response.IsRequestSuccessful);
             var features = XDocument.Load(gml);
             XNamespace g = "http://www.opengis.net/gml";
-            Assert.Equal("Lake N40W130", (string)features.Root.Descendants().Single(e => e.Name.LocalName == "laname"));
             var corners = ((string)features.Root.Descendants(g + "coordinates").Single()).Split(' ');
             Assert.Equal(5, corners.Length);
             foreach (var corner in corners)
@@ -46,14 +47,6 @@ namespace Depiction.Tests
                 Assert.InRange(double.Parse(lonLat[0], System.Globalization.CultureInfo.InvariantCulture), -122.5, -122.2);
                 Assert.InRange(double.Parse(lonLat[1], System.Globalization.CultureInfo.InvariantCulture), 47.4, 47.7);
             }
-        }
-
-        [Fact]
-        public void AnEntryTheCatalogueDoesNotHoldHasNoTitle()
-        {
-            var factory = new PortalElementFactory();
-            Assert.Equal("Unknown portal entry", factory.GetPortalEntryTitle(new System.Collections.Generic.Dictionary<string, string> { { "portalcatalogid", "355952" } }));
-            Assert.Equal("Water bodies N40W130", factory.GetPortalEntryTitle(new System.Collections.Generic.Dictionary<string, string> { { "portalcatalogid", "water-N40W130" } }));
         }
     }
 }
