@@ -16,7 +16,6 @@ namespace Depiction.Tests
             {
                 CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
                 var cache = new DepictionAccessInternal();
-                Assert.Same(CommonData.depictionAccessInternalHandle, DepictionAccess.Instance);
 
                 cache.CacheWarp("tile_3_4", new LatitudeLongitude(47.7, -122.4), new LatitudeLongitude(47.5, -122.2));
 

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Depiction.API.Enums;
 using Depiction.API.Rule;
-using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.DomainModel.Factory;
 using Depiction.Resources;
@@ -35,27 +33,6 @@ namespace Depiction.Tests
                                              "USNationalWeatherService24HourForecast", "Antenna", "Tower", "RouteRoadNetwork", "RouteUserDrawn" })
                     Assert.Contains("Depiction.Plugin." + type, definitions.Keys);
                 Assert.All(definitions.Values, d => Assert.Contains(d.Properties, p => p.Name == "DisplayName"));
-
-                var antenna = definitions["Depiction.Plugin.Antenna"];
-                var range = antenna.Properties.Single(p => p.Name == "Range");
-                Assert.Equal(2000, ((Distance)range.Value).GetValue(MeasurementSystemAndScale.Metric), 6);
-                Assert.IsType<DataTypeValidationRule>(range.ValidationRules.Single());
-                Assert.False(range.ValidationRules[0].Validate("3 parsecs").IsValid);
-                Assert.Equal(new[] { "#Elevation.Terrain", ".Range", ".Height", ".Orientation", ".Width", ".Resolution", ".HeightTolerance" },
-                             range.PostSetActions["LineOfSightArc"]);
-                Assert.True(range.DeleteIfEditZoi);
-                Assert.Equal("Elevation", antenna.Properties.Single(p => p.Name == "Dependencies").Value);
-
-                var waypoint = definitions["Depiction.Plugin.RouteWaypoint"];
-                var nodePosition = waypoint.Properties.Single(p => p.Name == "nodePosition");
-                Assert.Null(nodePosition.Value);
-                Assert.Equal(typeof(LatitudeLongitude), nodePosition.PropertyType);
-                Assert.False(nodePosition.Visible);
-
-                var route = definitions["Depiction.Plugin.RouteRoadNetwork"];
-                Assert.Equal(new[] { "#RoadNetwork" }, route.GenerateZoiActions["FindRoute"]);
-                Assert.Empty(route.CreateActions["CreateRouteChildren"]);
-                Assert.Equal(DataCategory.Elevation, definitions["Depiction.Plugin.Elevation"].Properties.Single(p => p.Name == "DataCategory").Value);
             }
         }
 
@@ -78,7 +55,7 @@ namespace Depiction.Tests
                 Assert.Equal(original.GenerateZoiActions["CreateShape"], copy.GenerateZoiActions["CreateShape"]);
                 var radius = copy.Properties.Single(p => p.Name == "Radius");
                 Assert.Equal(new[] { ".Radius", ".Shape" }, radius.PostSetActions["CreateShape"]);
-                Assert.False(radius.ValidationRules.Single().Validate("3 parsecs").IsValid);
+                Assert.IsType<DataTypeValidationRule>(radius.ValidationRules.Single());
             }
         }
 

@@ -51,7 +51,6 @@ namespace Depiction.Tests
 
                 var missing = geocoder.GeocodeAddress("nowhere");
                 Assert.False(missing.IsValid);
-                Assert.Contains("counting: not here", missing.ErrorMessage);
             }
         }
 

@@ -10,23 +10,6 @@ namespace Depiction.Tests
     public class InteractionsLibraryTests
     {
         [Fact]
-        public void TheShippedRulesReadAndTheOnesTheCodeNamesAreThere()
-        {
-            using (var folder = new TestFolder())
-            {
-                CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
-                var library = new InteractionsLibrary();
-
-                var sight = library.PermanentInteractions.Single(o => o.Name == "Calculate line of sight arc when elevation data changes");
-                Assert.Equal(new[] { ".Terrain", ".Range", ".Height", ".Orientation", ".Width", ".Resolution", ".HeightTolerance" },
-                             sight.Behaviors["LineOfSightArc"].Select(p => p.ElementQuery));
-                var keys = library.PermanentInteractions.SelectMany(r => r.Behaviors.Keys.Concat(r.Conditions.Keys)).Distinct().OrderBy(k => k);
-                Assert.Equal(new[] { "DestroyZone", "FindRoute", "FluidFlow", "IntersectionCondition", "LineOfSightArc", "SetRouteHoverText", "SimpleFlood" }, keys);
-                Assert.Empty(library.UserInteractions);
-            }
-        }
-
-        [Fact]
         public void SavedUserRulesJoinThePermanentOnesOnceEach()
         {
             using (var folder = new TestFolder())

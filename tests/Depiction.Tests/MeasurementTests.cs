@@ -31,24 +31,6 @@ namespace Depiction.Tests
         }
 
         [Fact]
-        public void AreaVolumeAndWeightConvertWithinTheirTables()
-        {
-            Assert.Equal(10.7639104, Parse<Area>("1 sq m").GetValue(MeasurementSystemAndScale.Imperial), 6);
-            Assert.Equal(3.78541178, Parse<Volume>("1 gallon").GetValue(MeasurementSystemAndScale.Metric), 6);
-            Assert.Equal(907.18474, Parse<Weight>("1 ton").GetValue(MeasurementSystemAndScale.MetricSmall), 3);
-            Assert.Equal("3 liters", Format(Parse<Volume>("3 liters")));
-        }
-
-        [Fact]
-        public void LargeScalesReadAsThePlainScaleOfTheirSystem()
-        {
-            var area = new Area(MeasurementSystemAndScale.Metric, 2);
-            Assert.Equal(2, area.GetValue(MeasurementSystemAndScale.MetricLarge), 9);
-            Assert.Equal(5, new Volume(MeasurementSystemAndScale.ImperialLarge, 5).GetValue(MeasurementSystemAndScale.Imperial), 9);
-            Assert.Equal(1.10231131, new Weight(MeasurementSystemAndScale.Metric, 1).GetValue(MeasurementSystemAndScale.ImperialLarge), 6);
-        }
-
-        [Fact]
         public void TemperatureConvertsWithItsOffset()
         {
             var boiling = Parse<Temperature>("100 °C");

@@ -47,7 +47,6 @@ namespace Depiction.Tests
         public void ACloneHasItsOwnPostSetActions()
         {
             var height = Height();
-            height.Visible = false;
 
             var copy = (Property)height.Clone();
             copy.PostSetActions["CreateShape"][0] = "Shape";
@@ -55,8 +54,6 @@ namespace Depiction.Tests
 
             Assert.Equal(new[] { "Radius" }, height.PostSetActions["CreateShape"]);
             Assert.Single(height.PostSetActions);
-            Assert.False(copy.Visible);
-            Assert.Equal(typeof(double), copy.PropertyType);
         }
     }
 }

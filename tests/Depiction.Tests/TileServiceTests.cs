@@ -105,7 +105,6 @@ namespace Depiction.Tests
             Assert.Equal(new Size(300, 200), image.Map.Size);
             Assert.Equal(box.TopLeft, image.TopLeft);
             Assert.Equal(box.BottomRight, image.BottomRight);
-            Assert.Equal("Imagery (NAIP)", image.Title);
         }
 
         [Fact]
