@@ -24,17 +24,12 @@ namespace SeasideResearch.LibCurlNet
         private static readonly object sync = new object();
         private static int initCount;
 
-        /// <summary>The flags of the first initialisation still in force.</summary>
-        public static CURLinitFlag InitFlags { get; private set; }
-
-        public static bool IsInitialized { get { lock (sync) return initCount > 0; } }
-
         public static CURLcode GlobalInit(int flags)
         {
             if ((flags & ~(int)CURLinitFlag.CURL_GLOBAL_ALL) != 0) return CURLcode.CURLE_FAILED_INIT;
             lock (sync)
             {
-                if (initCount++ == 0) InitFlags = (CURLinitFlag)flags;
+                initCount++;
             }
             return CURLcode.CURLE_OK;
         }

@@ -160,11 +160,6 @@ namespace OSGeo.OGR
     {
         internal readonly List<FieldDefn> Fields = new List<FieldDefn>();
 
-        public int GetFieldCount()
-        {
-            return Fields.Count;
-        }
-
         public int GetFieldIndex(string field_name)
         {
             return Fields.FindIndex(f => f.GetName() == field_name);
