@@ -1,11 +1,13 @@
 /*
- * Stand-in for the C++ runtime that GarteTro's mixed-mode image linked in: Module1's start-up and
- * exit lists, the locale facet list's node release, the GC handle kept for the start-up failure
- * message, and the runtime's types that Module1 names. Managed bodies written from Module1's calls;
- * the image has no native per-process or per-domain data to set up.
+ * Stand-in for the C and C++ runtimes that GarteTro's mixed-mode image linked in: Module1's start-up
+ * and exit lists and load failures, the locale facet list's node release, the GC handle kept for the
+ * start-up failure message, the heap (malloc, free, new, delete), memset and memcpy, the runtime's
+ * lock, abort, the maths calls, and the runtime's types that Module1 names. Managed bodies written
+ * from Module1's calls; the image has no native per-process or per-domain data to set up.
  */
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 internal partial class Module1
 {
@@ -126,6 +128,128 @@ internal partial class Module1
             GCHandle.FromIntPtr(new IntPtr(managedHandle)).Free();
             managedHandle = null;
         }
+    }
+
+    /// <summary>A failed load or unload of the module ends in a TypeLoadException.</summary>
+    internal static void wu(string message, Exception inner)
+    {
+        throw new TypeLoadException(message, inner);
+    }
+
+    internal static void ww(Exception failure, Exception cleanupFailure)
+    {
+        throw new TypeLoadException("The C++ module failed to load and cleanup failed.", cleanupFailure ?? failure);
+    }
+
+    internal static void wx(EventHandler handler)
+    {
+        AppDomain.CurrentDomain.DomainUnload += handler;
+    }
+
+    internal static void _cexit()
+    {
+        _exit_callback();
+    }
+
+    /// <summary>Pointers are kept as they are.</summary>
+    internal static unsafe void* _encode_pointer(void* pointer)
+    {
+        return pointer;
+    }
+
+    internal static void abort()
+    {
+        Environment.FailFast("abort");
+    }
+
+    /// <summary>A std::string's text; the string is the target instance.</summary>
+    internal static unsafe sbyte* xc(std.Allocator* str)
+    {
+        return str->_Ptr;
+    }
+
+    /// <summary>The slot holds nothing, so assigning one leaves the target instance as it is.</summary>
+    internal static unsafe std.NativeSlotB* xi(std.NativeSlotB* target, std.NativeSlotB* source)
+    {
+        return target;
+    }
+
+    // The heap: malloc and free on the process heap, operator new and delete (single and array) over them.
+    internal static unsafe void* malloc(uint size)
+    {
+        return (void*) Marshal.AllocHGlobal((IntPtr) size);
+    }
+
+    internal static unsafe void free(void* block)
+    {
+        Marshal.FreeHGlobal((IntPtr) block);
+    }
+
+    internal static unsafe void* @new(uint size)
+    {
+        return malloc(size);
+    }
+
+    internal static unsafe void* xj(uint size)
+    {
+        return malloc(size);
+    }
+
+    internal static unsafe void delete(void* block)
+    {
+        free(block);
+    }
+
+    internal static unsafe void xd(void* block)
+    {
+        free(block);
+    }
+
+    internal static unsafe void* memset(void* destination, int value, uint count)
+    {
+        for (uint i = 0; i < count; i++)
+        {
+            ((byte*) destination)[i] = (byte) value;
+        }
+        return destination;
+    }
+
+    internal static unsafe void* memcpy(void* destination, void* source, uint count)
+    {
+        Buffer.MemoryCopy(source, destination, count, count);
+        return destination;
+    }
+
+    // The runtime's lock, held while the locale's facet list is tidied.
+    internal static void xe(int kind)
+    {
+        Monitor.Enter(lockit);
+    }
+
+    internal static void xf(int kind)
+    {
+        Monitor.Exit(lockit);
+    }
+
+    // Maths.
+    internal static double fabs(double x)
+    {
+        return Math.Abs(x);
+    }
+
+    internal static double acos(double x)
+    {
+        return Math.Acos(x);
+    }
+
+    internal static double cos(double x)
+    {
+        return Math.Cos(x);
+    }
+
+    internal static double sqrt(double x)
+    {
+        return Math.Sqrt(x);
     }
 }
 

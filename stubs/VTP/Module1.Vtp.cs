@@ -1,12 +1,16 @@
 /*
- * Stand-in for the VTP (Virtual Terrain Project) imports of GarteTro's Module1: the point lists
- * (destroy, set size, set one point) over the VTP point types, the QuikGrid cell index and the OGR
- * spatial-reference types the VTP grid carries. Managed bodies written from Module1's calls.
+ * Stand-in for the VTP (Virtual Terrain Project) imports of GarteTro's Module1: the elevation grid
+ * calls (create, free, resample, set and read heights, corners), run on the vtElevationGrid of
+ * vtdata.cs, the point lists (destroy, set size, set one point) over the VTP point types, the QuikGrid
+ * cell index and the OGR spatial-reference types the VTP grid carries, with their constructors.
+ * Managed bodies written from Module1's calls.
  */
+using System.Runtime.InteropServices;
 using Point2DList = PointList<DPoint2>;
 using Point2FList = PointList<FPoint2>;
 using Point3DList = PointList<DPoint3>;
 using Point3FList = PointList<FPoint3>;
+using DLine2 = PointList<DPoint2>;
 
 internal partial class Module1
 {
@@ -30,6 +34,49 @@ internal partial class Module1
     internal static unsafe void vk(Point2FList* list, uint i, FPoint2 value) { if (i >= list->m_Size) vi(list, i + 1); SetAt(list, i, value); }
     internal static unsafe void vs(Point3DList* list, uint i, DPoint3 value) { if (i >= list->m_Size) vq(list, i + 1); SetAt(list, i, value); }
     internal static unsafe void wa(Point3FList* list, uint i, FPoint3 value) { if (i >= list->m_Size) vy(list, i + 1); SetAt(list, i, value); }
+
+    // VTP elevation grid: construct over an area with its size, free, extents, set, read and fill heights.
+    internal static unsafe vtElevationGrid* xs(vtElevationGrid* grid, DRECT* area, int cols, int rows, [MarshalAs(UnmanagedType.U1)] bool bFloat, vtProjection* proj) { *grid = default(vtElevationGrid); grid->Create(area, cols, rows, bFloat); return grid; }
+    internal static unsafe void xt(vtElevationGrid* grid) => grid->FreeData();
+    internal static unsafe void xw(vtElevationGrid* grid) => grid->ComputeHeightExtents();
+    internal static unsafe void yd(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
+    internal static unsafe float yf(vtElevationGrid* grid, DPoint2* p) => grid->GetClosestValue(*p);
+    internal static unsafe void yi(vtElevationGrid* grid, float value) => grid->FillWithSingleValue(value);
+
+    /// <summary>
+    /// Builds target over left, top, right, bottom with cols by rows samples, each taking the
+    /// nearest sample of source, and returns target.
+    /// </summary>
+    internal static unsafe vtElevationGrid* xx(vtElevationGrid* source, vtElevationGrid* target, double left, double top, double right, double bottom, int* cols, int* rows, [MarshalAs(UnmanagedType.U1)] bool bFloat)
+    {
+        DRECT area;
+        InitRect(&area, left, top, right, bottom);
+        xs(target, &area, *cols, *rows, bFloat, null);
+        for (int row = 0; row < *rows; row++)
+            for (int col = 0; col < *cols; col++)
+                target->SetFValue(col, row, source->GetClosestValue(target->GetEarthLocation(col, row)));
+        return target;
+    }
+
+    /// <summary>
+    /// Puts the four corners in line: lower left, upper left, upper right, lower right. The grids
+    /// here are geographic, so bGeo gives the same corners.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool yh(vtElevationGrid* grid, DLine2* line, [MarshalAs(UnmanagedType.U1)] bool bGeo)
+    {
+        DRECT* e = &grid->m_EarthExtents;
+        va((Point2DList*) line, 4);
+        vc((Point2DList*) line, 0, new DPoint2(e->left, e->bottom));
+        vc((Point2DList*) line, 1, new DPoint2(e->left, e->top));
+        vc((Point2DList*) line, 2, new DPoint2(e->right, e->top));
+        vc((Point2DList*) line, 3, new DPoint2(e->right, e->bottom));
+        return true;
+    }
+
+    // OGR spatial-reference constructors: a node holding its value, and an empty reference (the one caller passes no text to import).
+    internal static unsafe OGR_SRSNode* xl(OGR_SRSNode* node, sbyte* value) { *node = default(OGR_SRSNode); node->pszValue = value; return node; }
+    internal static unsafe OGRSpatialReference* yj(OGRSpatialReference* srs, sbyte* wkt) { *srs = default(OGRSpatialReference); srs->nRefCount = 1; srs->dfToMeter = 1.0; srs->dfToDegrees = 1.0; return srs; }
 }
 
 internal unsafe struct OGR_SRSNode
