@@ -174,7 +174,7 @@ internal partial class Module1
         return target;
     }
 
-    // The heap: malloc and free on the process heap, operator new and delete (single and array) over them.
+    // The heap: malloc and free on the process heap; new and delete, and the other allocation pair (xj, xd), over them.
     internal static unsafe void* malloc(uint size)
     {
         return (void*) Marshal.AllocHGlobal((IntPtr) size);
