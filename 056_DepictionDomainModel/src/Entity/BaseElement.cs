@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -492,7 +493,7 @@ namespace Depiction.DomainModel.Entity
         /// element definition holds them (a value that has no text form is left out: a terrain grid
         /// goes to the part's binaryFiles as a GeoTIFF, a road graph is rebuilt on load from the road
         /// segments its zone holds); its zone of influence (WKT and colours); its image (the
-        /// file goes to the part's binaryFiles); its children.
+        /// file goes to the part's binaryFiles) with its corners, rotation and geo-referencing; its children.
         /// </summary>
         public void WriteXml(XmlWriter writer)
         {
@@ -517,6 +518,8 @@ namespace Depiction.DomainModel.Entity
                 writer.WriteAttributeString("retrievedFrom", imageMetaData.RetrievedFrom ?? string.Empty);
                 writer.WriteAttributeString("topLeft", corner.ConvertToInvariantString(imageMetaData.TopLeft));
                 writer.WriteAttributeString("bottomRight", corner.ConvertToInvariantString(imageMetaData.BottomRight));
+                writer.WriteAttributeString("rotation", Convert.ToString(imageMetaData.Rotation, CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("isGeoReferenced", imageMetaData.IsGeoReferenced.ToString());
                 writer.WriteEndElement();
             }
             var terrain = GetProperty("Terrain")?.Value as ITerrain;
@@ -552,7 +555,12 @@ namespace Depiction.DomainModel.Entity
                 var imagePath = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileName);
                 SerializationService.ReadBinaryFile(fileName, path => { File.Copy(path, imagePath, true); return true; });
                 imageMetaData = new ImageObjectMetadata(imagePath, (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("topLeft")),
-                                                        (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("bottomRight")), reader.GetAttribute("retrievedFrom"));
+                                                        (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("bottomRight")), reader.GetAttribute("retrievedFrom"))
+                                    {
+                                        // Missing from older files: 0 and false.
+                                        Rotation = Convert.ToDouble(reader.GetAttribute("rotation"), CultureInfo.InvariantCulture),
+                                        IsGeoReferenced = Convert.ToBoolean(reader.GetAttribute("isGeoReferenced"))
+                                    };
                 reader.Skip();
                 reader.MoveToContent();
             }
