@@ -20,7 +20,7 @@ namespace DepictionSilverlight.Data
         public double OriginalFontSize { get; set; }
         /// <summary>Whether the annotation's text box shows.</summary>
         public Visibility Visibility { get; set; }
-        /// <summary>Whether the annotation's collapsed marker shows.</summary>
+        /// <summary>Whether the annotation's text shows; Collapsed leaves only its frame.</summary>
         public Visibility Collapsed { get; set; }
         public SolidColorBrush BackgroundColor { get; set; }
         public SolidColorBrush ForegroundColor { get; set; }
