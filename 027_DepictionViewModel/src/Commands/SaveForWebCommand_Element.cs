@@ -51,9 +51,9 @@ namespace Depiction.ViewModel.Commands
             var position = element.Position();
             if (position != null)
                 writer.WriteElementString("Location", LonLat(position));
-            // The colours the map draws the zone in.
-            var fillColor = zoi == null || zoi.FillColor == null ? element.FillColor() : zoi.FillColor;
-            var strokeColor = zoi == null || zoi.StrokeColor == null ? element.StrokeColor() : zoi.StrokeColor;
+            // The colours the map draws the zone in, as the #AARRGGBB the viewer reads.
+            var fillColor = ColorText(zoi == null || zoi.FillColor == null ? element.FillColor() : zoi.FillColor);
+            var strokeColor = ColorText(zoi == null || zoi.StrokeColor == null ? element.StrokeColor() : zoi.StrokeColor);
             if (fillColor != null)
                 writer.WriteElementString("FillColor", fillColor);
             if (strokeColor != null)
