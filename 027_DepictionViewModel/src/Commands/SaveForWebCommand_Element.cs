@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
@@ -89,7 +90,7 @@ namespace Depiction.ViewModel.Commands
             }
             else
             {
-                var icon = element.IconSource as BitmapSource;
+                var icon = element.IconSource as BitmapSource ?? Rendered(element.IconSource);
                 if (icon == null) return null;
                 fileName = imageFilesSaved.Count + ".png";
                 var encoder = new PngBitmapEncoder();
@@ -99,6 +100,18 @@ namespace Depiction.ViewModel.Commands
             }
             imageFilesSaved.Add(key, fileName);
             return fileName;
+        }
+
+        /// <summary>An icon drawn from shapes (a "xaml:" DrawingImage) as a bitmap of its own size; null for none.</summary>
+        private static BitmapSource Rendered(ImageSource icon)
+        {
+            if (icon == null) return null;
+            var visual = new DrawingVisual();
+            using (var context = visual.RenderOpen())
+                context.DrawImage(icon, new Rect(0, 0, icon.Width, icon.Height));
+            var bitmap = new RenderTargetBitmap((int)Math.Ceiling(icon.Width), (int)Math.Ceiling(icon.Height), 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(visual);
+            return bitmap;
         }
 
         /// <summary>#AARRGGBB of a colour or a colour's name; null for none.</summary>
