@@ -73,6 +73,8 @@ namespace Depiction.VisualModel.Command.ImageCommand
             LatitudeLongitude newLatLon;
 
             int utmZone = centerPoint.ConvertToUTM().UTMZoneNumber;
+            // the band letter tells the north from the south (Sydney's 56H, not 56N)
+            string utmZoneLetter = centerPoint.ConvertToUTM().UTMZoneLetter;
 
             System.Drawing.Image image;
             try
@@ -91,6 +93,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
                                             {
                                                 Easting = double.Parse(parameters[4]),
                                                 Northing = double.Parse(parameters[5]),
+                                                UTMZoneLetter = utmZoneLetter,
                                                 UTMZoneNumber = utmZone
                                             };
             newLatLon = UTMCoordinate.UTMToLatLong();
@@ -99,6 +102,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
                                 {
                                     Easting = double.Parse(parameters[4]) + (double.Parse(parameters[0])) * imageWidth,
                                     Northing = double.Parse(parameters[5]) + (double.Parse(parameters[3])) * imageHeight,
+                                    UTMZoneLetter = utmZoneLetter,
                                     UTMZoneNumber = utmZone
                                 };
             LatitudeLongitude otherNewLatLon = UTMCoordinate.UTMToLatLong();
