@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BitMiracle.LibTiff.Classic;
+using Depiction.API.ExtensionMethods;
 using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.DomainModel.Data.Converters;
@@ -13,8 +14,11 @@ namespace Depiction.Tests
     [Collection("CommonData")]
     public class TerrainImportTests
     {
-        /// <summary>A one-band float GeoTIFF of the heights (row 0 at the top), placed when tiePoint is given.</summary>
-        private static void WriteGrid(string file, float[,] heights, double[] tiePoint)
+        /// <summary>
+        /// A one-band float GeoTIFF of the heights (row 0 at the top), placed when tiePoint is given (cells step apart, in
+        /// the projected system of EPSG code epsg when given), in tiles of tile by tile cells when tile is given.
+        /// </summary>
+        private static void WriteGrid(string file, float[,] heights, double[] tiePoint, int tile = 0, double step = 0.01, short epsg = 0)
         {
             CoverageDataToTerrainDataConverter.RegisterGeoTiffTags();
             int rows = heights.GetLength(0), cols = heights.GetLength(1);
@@ -27,20 +31,30 @@ namespace Depiction.Tests
                 tiff.SetField(TiffTag.SAMPLEFORMAT, SampleFormat.IEEEFP);
                 tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
                 tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                tiff.SetField(TiffTag.ROWSPERSTRIP, rows);
+                tiff.SetField(tile > 0 ? TiffTag.TILEWIDTH : TiffTag.ROWSPERSTRIP, tile > 0 ? tile : rows);
+                if (tile > 0)
+                    tiff.SetField(TiffTag.TILELENGTH, tile);
+                if (epsg != 0)
+                    tiff.SetField(TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG, 8, new short[] { 1, 1, 0, 1, 3072, 0, 1, epsg });
                 if (tiePoint != null)
                 {
-                    tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new[] { 0.01, 0.01, 0 });
+                    tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new[] { step, step, 0 });
                     tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, tiePoint);
                     tiff.SetField(TiffTag.GDAL_NODATA, "-9999");
                 }
-                for (int row = 0; row < rows; row++)
-                {
-                    var line = new byte[cols * 4];
-                    for (int col = 0; col < cols; col++)
-                        Buffer.BlockCopy(BitConverter.GetBytes(heights[row, col]), 0, line, col * 4, 4);
-                    tiff.WriteScanline(line, row);
-                }
+                int width = tile > 0 ? tile : cols, height = tile > 0 ? tile : 1;
+                for (int y = 0; y < rows; y += height)
+                    for (int x = 0; x < cols; x += width)
+                    {
+                        var block = new byte[width * height * 4];
+                        for (int row = y; row < Math.Min(rows, y + height); row++)
+                            for (int col = x; col < Math.Min(cols, x + width); col++)
+                                Buffer.BlockCopy(BitConverter.GetBytes(heights[row, col]), 0, block, ((row - y) * width + col - x) * 4, 4);
+                        if (tile > 0)
+                            tiff.WriteTile(block, x, y, 0, 0);
+                        else
+                            tiff.WriteScanline(block, y);
+                    }
             }
         }
 
@@ -62,6 +76,45 @@ namespace Depiction.Tests
                 Assert.Equal(1, terrain.GetRow(49.986));
                 Assert.Equal(49.995, terrain.GetTopLeftPosition().Latitude, 6);
                 Assert.Equal(10.005, terrain.GetTopLeftPosition().Longitude, 6);
+            }
+        }
+
+        [Fact]
+        public void ATiledGeoTiffIsReadTileByTile()
+        {
+            using (var folder = new TestFolder())
+            {
+                string file = Path.Combine(folder.Root, "tiled.tif");
+                var heights = new float[18, 20];
+                for (int row = 0; row < 18; row++)
+                    for (int col = 0; col < 20; col++)
+                        heights[row, col] = 100 * row + col;
+                WriteGrid(file, heights, new[] { 0, 0, 0, 10.0, 50.0, 0 }, 16);
+
+                var terrain = CoverageDataToTerrainDataConverter.ReadTerrain(file, "m", null);
+
+                Assert.Equal(20, terrain.GetGridWidthInPixels());
+                Assert.Equal(18, terrain.GetGridHeightInPixels());
+                Assert.Equal(203f, terrain.GetValueAtGridCoordinate(3, 2));
+                Assert.Equal(1719f, terrain.GetValueAtGridCoordinate(19, 17));
+                Assert.Equal(10.005 + 19 * 0.01, terrain.GetBottomRightPosition().Longitude, 6);
+            }
+        }
+
+        [Fact]
+        public void AUtmGeoTiffIsPlacedInItsZoneEvenInTheSouth()
+        {
+            using (var folder = new TestFolder())
+            {
+                string file = Path.Combine(folder.Root, "sydney.tif");
+                var corner = new LatitudeLongitude(-33.86, 151.21).ConvertToUTM();
+                WriteGrid(file, new float[,] { { 1, 2, 3 }, { 4, 5, 6 }, { 7, 8, 9 } }, new[] { 0, 0, 0, corner.Easting, corner.Northing, 0 }, 0, 30, 32756);
+
+                var terrain = CoverageDataToTerrainDataConverter.ReadTerrain(file, "m", null);
+
+                Assert.Equal(-33.86, terrain.GetTopLeftPosition().Latitude, 3);
+                Assert.Equal(151.21, terrain.GetTopLeftPosition().Longitude, 3);
+                Assert.Equal(5f, terrain.GetValueAtGridCoordinate(1, 1));
             }
         }
 

@@ -1,8 +1,9 @@
 /*
  * Turns an elevation file into an elevation element whose Terrain property holds the grid as a
  * TerrainLayer, heights in metres (a file in feet is converted). Read here: GeoTIFF (.tif, .tiff,
- * .gtiff; 8/16/32-bit integer or 32/64-bit float samples, placed by its tie point and pixel scale
- * in longitude/latitude, or over the request's region when it has none), SRTM .hgt and Binary
+ * .gtiff, in strips or tiles; 8/16/32-bit integer or 32/64-bit float samples, placed by its tie point
+ * and pixel scale in longitude/latitude or, when its GeoKeys name a WGS 84 UTM zone, in UTM re-gridded
+ * like a .dem; over the request's region when it has no tie point), SRTM .hgt and Binary
  * Terrain .bt in geographic coordinates, USGS ASCII .dem (arc-second or UTM profiles, the latter
  * re-gridded to longitude/latitude) and Arc/Info binary grids (.adf, any file of the grid's folder;
  * float or integer cells, geographic or UTM, the latter re-gridded alike). Cells holding the file's
@@ -48,8 +49,9 @@ namespace Depiction.DomainModel.Data.Converters
                     {
                         new TiffFieldInfo(TiffTag.GEOTIFF_MODELPIXELSCALETAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelPixelScaleTag"),
                         new TiffFieldInfo(TiffTag.GEOTIFF_MODELTIEPOINTTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTiepointTag"),
+                        new TiffFieldInfo(TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG, -1, -1, TiffType.SHORT, FieldBit.Custom, false, true, "GeoKeyDirectoryTag"),
                         new TiffFieldInfo(TiffTag.GDAL_NODATA, -1, -1, TiffType.ASCII, FieldBit.Custom, true, false, "GDALNoDataValue")
-                    }, 3);
+                    }, 4);
                     if (parentExtender != null)
                         parentExtender(tiff);
                 }) ?? (t => { });
@@ -124,6 +126,7 @@ namespace Depiction.DomainModel.Data.Converters
                     fileNoData = parsed;
 
                 double left, top, xStep, yStep;
+                int zone = 0;
                 var scale = tiff.GetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG);
                 var tiePoint = tiff.GetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG);
                 if (scale != null && tiePoint != null)
@@ -133,6 +136,11 @@ namespace Depiction.DomainModel.Data.Converters
                     yStep = s[1];
                     left = t[3] + (0.5 - t[0]) * xStep;
                     top = t[4] - (0.5 - t[1]) * yStep;
+                    // ProjectedCSTypeGeoKey (3072) of WGS 84 / UTM: EPSG 326zz in the north, 327zz in the south
+                    var keys = tiff.GetField(TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG)?.Last().ToUShortArray() ?? new ushort[0];
+                    for (int k = 4; k + 3 < keys.Length; k += 4)
+                        if (keys[k] == 3072 && (keys[k + 3] / 100 == 326 || keys[k + 3] / 100 == 327))
+                            zone = keys[k + 3] / 100 == 326 ? keys[k + 3] % 100 : -(keys[k + 3] % 100);
                 }
                 else if (region != null)
                 {
@@ -144,20 +152,25 @@ namespace Depiction.DomainModel.Data.Converters
                 else
                     return null;
 
-                var terrain = new TerrainLayer();
-                terrain.Create(top - (rows - 1) * yStep, top, left + (cols - 1) * xStep, left, cols, rows, true, NoData);
-                var line = new byte[tiff.ScanlineSize()];
+                var grid = new float[cols, rows];
                 int bytes = bits / 8;
-                for (int row = 0; row < rows; row++)
-                {
-                    tiff.ReadScanline(line, row);
-                    for (int col = 0; col < cols; col++)
+                // a strip file is read a row at a time, a tiled one a tile at a time
+                bool tiled = tiff.IsTiled();
+                int blockWidth = tiled ? tiff.GetField(TiffTag.TILEWIDTH)[0].ToInt() : cols, blockHeight = tiled ? tiff.GetField(TiffTag.TILELENGTH)[0].ToInt() : 1;
+                var block = new byte[tiled ? tiff.TileSize() : tiff.ScanlineSize()];
+                for (int y = 0; y < rows; y += blockHeight)
+                    for (int x = 0; x < cols; x += blockWidth)
                     {
-                        double value = Sample(line, col * bytes, bits, format);
-                        terrain.SetElevationValue(col, row, fileNoData.HasValue && value == fileNoData.Value ? NoData : (float)(value * toMetres));
+                        if (tiled ? tiff.ReadTile(block, 0, x, y, 0, 0) < 0 : !tiff.ReadScanline(block, y))
+                            return null;
+                        for (int row = y; row < Math.Min(rows, y + blockHeight); row++)
+                            for (int col = x; col < Math.Min(cols, x + blockWidth); col++)
+                            {
+                                double value = Sample(block, ((row - y) * blockWidth + col - x) * bytes, bits, format);
+                                grid[col, row] = fileNoData.HasValue && value == fileNoData.Value ? NoData : (float)(value * toMetres);
+                            }
                     }
-                }
-                return terrain;
+                return PlaceGrid(grid, left, top, xStep, yStep, zone);
             }
         }
 
