@@ -2,7 +2,9 @@
  * Reads a GML feature collection (as OGR, the WFS servers and the file providers write it) into
  * features: each feature member's simple child elements become string fields, its first GML
  * geometry a NetTopologySuite geometry. Only features whose geometry touches the region are kept;
- * a feature without geometry is kept too, as an element that is not geocoded.
+ * a feature without geometry is kept too, as an element that is not geocoded. GML 2, 3.1 and 3.2
+ * are read (a MultiSurface as a MultiPolygon, a MultiCurve as a MultiLineString); coordinates in an
+ * EPSG:4326 named by URN or URL come latitude first.
  */
 using System;
 using System.Collections.Generic;
@@ -12,6 +14,7 @@ using System.Xml.Linq;
 using Depiction.API;
 using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries.Utilities;
 using NetTopologySuite.IO.GML2;
 
 namespace Depiction.DomainModel.Data
@@ -32,7 +35,8 @@ namespace Depiction.DomainModel.Data
     public class OgrLayerParserUtility
     {
         private const string GmlNamespace = "http://www.opengis.net/gml";
-        private static readonly string[] geometryNames = { "Point", "LineString", "Polygon", "MultiPoint", "MultiLineString", "MultiPolygon", "MultiGeometry", "GeometryCollection" };
+        private const string Gml32Namespace = "http://www.opengis.net/gml/3.2";
+        private static readonly string[] geometryNames = { "Point", "LineString", "Polygon", "MultiPoint", "MultiLineString", "MultiPolygon", "MultiGeometry", "GeometryCollection", "MultiSurface", "MultiCurve" };
 
         public List<OgrFeature> GetFeaturesFromGmlFile(string gmlFile, BoundingBox region, string sourceName)
         {
@@ -46,6 +50,8 @@ namespace Depiction.DomainModel.Data
                 DepictionAccess.NotificationService.SendNotification(string.Format("Could not read the GML from {0}: {1}", sourceName, e.Message));
                 return new List<OgrFeature>();
             }
+            foreach (var element in document.Descendants().Where(e => e.Name.NamespaceName == Gml32Namespace).ToList())
+                element.Name = XName.Get(element.Name.LocalName, GmlNamespace);
             var regionGeometry = region == null ? null
                 : new GeometryFactory().ToGeometry(new Envelope(region.Left, region.Right, region.Bottom, region.Top));
             var members = document.Descendants(XName.Get("featureMember", GmlNamespace)).Elements()
@@ -81,12 +87,20 @@ namespace Depiction.DomainModel.Data
 
         private static Geometry ReadGeometry(XElement geometryElement)
         {
-            // the GML reader knows the elements by their "gml" prefix
+            // the GML reader knows the elements by their "gml" prefix, and GML 2's multi-geometries only
+            XNamespace gml = GmlNamespace;
             var copy = new XElement(geometryElement);
+            if (copy.Name.LocalName == "MultiSurface")
+                copy = new XElement(gml + "MultiPolygon", copy.Descendants(gml + "Polygon").Select(p => new XElement(gml + "polygonMember", p)));
+            if (copy.Name.LocalName == "MultiCurve")
+                copy = new XElement(gml + "MultiLineString", copy.Descendants(gml + "LineString").Select(l => new XElement(gml + "lineStringMember", l)));
             copy.SetAttributeValue(XNamespace.Xmlns + "gml", GmlNamespace);
             if (copy.Name.LocalName == "MultiGeometry")
                 copy.Name = XName.Get("GeometryCollection", GmlNamespace);
-            return new GMLReader().Read(copy.ToString(SaveOptions.DisableFormatting));
+            var geometry = new GMLReader().Read(copy.ToString(SaveOptions.DisableFormatting));
+            // "urn:ogc:def:crs:EPSG::4326" and "http://www.opengis.net/def/crs/EPSG/0/4326" put latitude first
+            var srsName = (string)geometryElement.AncestorsAndSelf().Attributes("srsName").FirstOrDefault() ?? "";
+            return srsName.EndsWith("4326") && (srsName.StartsWith("urn:") || srsName.Contains("/def/crs/")) ? AffineTransformation.ReflectionInstance(1, 1).Transform(geometry) : geometry;
         }
     }
 }
