@@ -137,6 +137,32 @@ namespace Depiction.Tests
             }
         }
 
+        [Fact]
+        public void Gml32SurfacesAndCurvesAreReadWithLatitudeFirst()
+        {
+            using (var folder = new TestFolder())
+            {
+                string file = Path.Combine(folder.Root, "zones.gml");
+                File.WriteAllText(file, @"<?xml version=""1.0""?>
+<wfs:FeatureCollection xmlns:wfs=""http://www.opengis.net/wfs/2.0"" xmlns:gml=""http://www.opengis.net/gml/3.2"" xmlns:app=""http://example.org/app"">
+  <gml:featureMember><app:zone gml:id=""z1""><app:name>Park</app:name><app:geom>
+    <gml:MultiSurface srsName=""http://www.opengis.net/def/crs/EPSG/0/4326""><gml:surfaceMember><gml:Polygon><gml:exterior><gml:LinearRing>
+      <gml:posList>47 -122 47 -121 48 -121 48 -122 47 -122</gml:posList></gml:LinearRing></gml:exterior></gml:Polygon></gml:surfaceMember></gml:MultiSurface>
+  </app:geom></app:zone></gml:featureMember>
+  <gml:featureMembers><app:road gml:id=""r1""><app:name>A1</app:name><app:geom>
+    <gml:MultiCurve srsName=""urn:ogc:def:crs:EPSG::4326""><gml:curveMember><gml:LineString><gml:posList>50 10 51 11</gml:posList></gml:LineString></gml:curveMember></gml:MultiCurve>
+  </app:geom></app:road></gml:featureMembers>
+</wfs:FeatureCollection>");
+
+                var features = Features(file);
+
+                Assert.Equal(new[] { "Park", "A1" }, features.Select(f => f.Fields["name"]));
+                Assert.Equal(1.0, ((MultiPolygon)features[0].OgrGeometry).Area, 6);
+                Assert.Equal(new Coordinate(-122, 47), features[0].OgrGeometry.Coordinates[0]);
+                Assert.Equal(new Coordinate(11, 51), ((MultiLineString)features[1].OgrGeometry).Coordinates[1]);
+            }
+        }
+
         private class FixedGeocoder : IGeocoder
         {
             private readonly string address;
