@@ -189,14 +189,10 @@ namespace OSGeo.OGR
             return name;
         }
 
+        /// <summary>The field's width in the schema; the GML driver writes each value whole all the same.</summary>
         public void SetWidth(int width)
         {
             this.width = width;
-        }
-
-        internal string Fit(string value)
-        {
-            return width > 0 && value.Length > width ? value.Substring(0, width) : value;
         }
     }
 
@@ -225,7 +221,7 @@ namespace OSGeo.OGR
             if (index < 0)
                 throw new ApplicationException(string.Format("Invalid field name: '{0}'", name));
             Values.RemoveAll(v => v.Key == name);
-            Values.Add(new KeyValuePair<string, string>(name, definition.Fields[index].Fit(value ?? "")));
+            Values.Add(new KeyValuePair<string, string>(name, value ?? ""));
         }
     }
 

@@ -163,6 +163,33 @@ namespace Depiction.Tests
             }
         }
 
+        [Fact]
+        public void AnExportedElementKeyAndALongPropertyAreWrittenWhole()
+        {
+            using (var folder = new TestFolder())
+            {
+                // the layer ElementExporter makes (ElementKey 32 characters wide, properties 256), with one point feature
+                string file = Path.Combine(folder.Root, "export.gml");
+                Ogr.RegisterAll();
+                var dataSource = Ogr.GetDriverByName("GML").CreateDataSource(file, new string[0]);
+                Func<string, object[], object> exporter = (name, arguments) => typeof(Depiction.DataExport.ElementExporter)
+                    .GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, arguments);
+                var layer = (Layer)exporter("CreateLayer", new object[] { wkbGeometryType.wkbPoint, dataSource, "pointLayer" });
+                exporter("AddFieldDefToLayer", new object[] { layer, "Notes", 256 });
+                var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetGeometry(OSGeo.OGR.Geometry.CreateFromWkt("POINT (-122.3 47.6)"));
+                string key = Guid.NewGuid().ToString(), notes = new string('n', 300);
+                feature.SetField("ElementKey", key);
+                feature.SetField("Notes", notes);
+                layer.CreateFeature(feature);
+                dataSource.Dispose();
+
+                var read = Features(file).Single();
+                Assert.Equal(key, read.Fields["ElementKey"]);
+                Assert.Equal(notes, read.Fields["Notes"]);
+            }
+        }
+
         private class FixedGeocoder : IGeocoder
         {
             private readonly string address;
