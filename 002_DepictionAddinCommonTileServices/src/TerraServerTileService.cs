@@ -126,9 +126,9 @@ namespace Depiction.Addin.Common.TileServices
                 // cancel and failure.
                 CurrentlyRetrieving = true;
 
-                // The zoom search is bounded by the coarser of the caller's maxZoomLevel and the
-                // current layer's MaxZoomLevel, so the result is never a finer zoom than either allows.
-                int zoom = GetZoomLevel(boundingBox, minTilesAcross, Math.Max(maxZoomLevel, this.layers[this.currentLayer].MaxZoomLevel));
+                // The zoom search is bounded by the current layer's MaxZoomLevel, so the result is
+                // never a finer zoom than that layer allows (for limits up to 19).
+                int zoom = GetZoomLevel(boundingBox, minTilesAcross, this.layers[this.currentLayer].MaxZoomLevel);
 
                 // Rows come from northing and columns from easting. Going from the bottom-left to
                 // the top-right corner makes rows count upward toward the north, and both ranges

@@ -124,13 +124,13 @@ namespace Depiction.Tests
         }
 
         [Fact]
-        public void TerraServerTilesFollowTheUtmGridAndTheCallersMaxZoom()
+        public void TerraServerTilesFollowTheUtmGridAndTheBoxNotTheTilersMaxZoom()
         {
             var service = new TerraServerSatelliteTileService();
             Assert.Equal(10, Seattle.TopLeft.ConvertToUTM().UTMZoneNumber);
 
             // With the cache holding the tiles and their warp bounds, nothing is downloaded or warped.
-            int zoom = 12, side = 800;
+            int zoom = 13, side = 1600;
             var bottomLeft = Seattle.BottomLeft.ConvertToUTM();
             var topRight = Seattle.TopRight.ConvertToUTM();
             int firstRow = (int)(bottomLeft.Northing / side), lastRow = (int)(topRight.Northing / side);
@@ -146,8 +146,8 @@ namespace Depiction.Tests
                     DepictionAccess.CacheWarp(key + ".jpg", new LatitudeLongitude(row, col), new LatitudeLongitude(row - 1, col + 1));
                 }
 
-            // 4.5 km wide and more than 20 tiles across: the layer would allow zoom 10 (200 m tiles), the caller no finer than 12 (800 m).
-            var tiles = Tiles(service, Seattle, 20, zoom);
+            // 4.5 km wide and more than 2 tiles across: zoom 13 (1600 m tiles), though the tilers pass 17.
+            var tiles = Tiles(service, Seattle, 2, 17);
 
             Assert.Equal(expected.OrderBy(k => k), tiles.Select(t => t.TileKey).OrderBy(k => k));
             Assert.Equal(new Size(200 * (lastCol + 1 - firstCol), 200 * (lastRow + 1 - firstRow)), service.TotalSize);
