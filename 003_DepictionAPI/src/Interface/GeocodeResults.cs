@@ -17,6 +17,6 @@ namespace Depiction.API.Interface
 
         public LatitudeLongitude Position { get; private set; }
         public string ErrorMessage { get; private set; }
-        public bool IsValid { get { return Position != null; } }
+        public bool IsValid { get { return Position != null && Position.IsValid(); } }
     }
 }
