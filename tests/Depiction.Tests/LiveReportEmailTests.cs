@@ -10,7 +10,7 @@ namespace Depiction.Tests
     public class LiveReportEmailTests
     {
         [Fact]
-        public void AnElementSentBySmtpIsReadBackOnceAsALiveReportThroughPop3()
+        public void AnElementSentBySmtpIsReadBackAsALiveReportThroughPop3UntilItIsReadIntoTheStory()
         {
             using (var folder = new TestFolder())
             using (var mail = new MailStandIn(0, 0, folder.Root))
@@ -27,7 +27,8 @@ namespace Depiction.Tests
                 Assert.Equal("on scene", report.Properties["Status"]);
                 Assert.Equal("4", report.Properties["CrewSize"]);
 
-                Assert.Empty(reader.ReadNewReports(errors));
+                // nothing has read it into a story (an element that failed, say), so the next poll has it again
+                Assert.Equal("Fire crew 7", Assert.Single(reader.ReadNewReports(errors)).Name);
             }
         }
 

@@ -26,6 +26,8 @@ namespace Depiction.DataAdapter.Access.Email
         public string Name { get; private set; }
         public string Location { get; private set; }
         public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+        /// <summary>The mail's id in the mailbox.</summary>
+        public string Uid { get; internal set; }
 
         /// <exception cref="FormatException">The subject has no "name @ location".</exception>
         public static EmailReport Parse(string subject, string body)
@@ -77,7 +79,10 @@ namespace Depiction.DataAdapter.Access.Email
             Canceled?.Invoke(this);
         }
 
-        /// <summary>Reads the mails not read before; a mail that can't be parsed is logged and left.</summary>
+        /// <summary>
+        /// Reads the mails not read before; a mail that can't be parsed is logged and left. The reports are
+        /// marked read once ReadIntoStory has read them into the story.
+        /// </summary>
         /// <param name="errors">Receives one message per mail that could not be parsed.</param>
         public List<EmailReport> ReadNewReports(List<string> errors)
         {
@@ -93,13 +98,15 @@ namespace Depiction.DataAdapter.Access.Email
                 {
                     if (readMessages.Contains(uids[i])) continue;
                     var message = client.GetMessage(i);
-                    readMessages.Add(uids[i]);
                     try
                     {
-                        reports.Add(EmailReport.Parse(message.Subject, message.TextBody));
+                        var report = EmailReport.Parse(message.Subject, message.TextBody);
+                        report.Uid = uids[i];
+                        reports.Add(report);
                     }
                     catch (FormatException ex)
                     {
+                        readMessages.Add(uids[i]);
                         errors.Add(ex.Message);
                     }
                 }
@@ -108,20 +115,32 @@ namespace Depiction.DataAdapter.Access.Email
             return reports;
         }
 
-        /// <summary>Reads the new mails and adds an element of the reader's type to the story for each.</summary>
+        /// <summary>
+        /// Reads the new mails and adds an element of the reader's type to the story for each; a report that
+        /// fails (a property value that does not convert, say) is told and costs only itself.
+        /// </summary>
         public void ReadIntoStory()
         {
             var errors = new List<string>();
             var elements = new List<IElement>();
-            foreach (var report in ReadNewReports(errors))
+            var reports = ReadNewReports(errors);
+            foreach (var report in reports)
             {
-                var element = CreateElement(report, errors);
-                if (element != null) elements.Add(element);
+                try
+                {
+                    var element = CreateElement(report, errors);
+                    if (element != null) elements.Add(element);
+                }
+                catch (Exception ex)
+                {
+                    errors.Add(ex.Message);
+                }
             }
             foreach (var error in errors)
                 DepictionAccess.NotificationService.SendNotification(error);
             if (elements.Count > 0 && !IsCanceled)
                 CommonData.Story.ElementRepository.AddElementList(elements, DisplayName, SourceType.Email, true);
+            readMessages.UnionWith(reports.Select(r => r.Uid));
         }
 
         private IElement CreateElement(EmailReport report, List<string> errors)
