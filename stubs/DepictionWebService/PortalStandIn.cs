@@ -1,9 +1,10 @@
 /*
  * Stand-in for the data portal (its catalogue and its GeoServer WFS; the real one can't be had).
  * The catalogue has, for each 10-degree region, a water-body entry served as WFS (layer
- * depiction:test:water) and an elevation entry served as WCS. The WFS lists its layer in its
- * capabilities and answers GetFeature with GML 2 built from the requested box: one lake, the
- * middle ninth of the box, named after the box's region.
+ * depiction:test:water) and an elevation entry served as WCS, and the flood hazard entry 355952
+ * (WFS layer depiction:test:flood). The WFS lists its layers in its capabilities and answers
+ * GetFeature with GML 2 built from the requested box: one lake or flood zone, the middle ninth of
+ * the box, named after the box's region.
  *   catalog/auth/?request=GetEntries&bbox=left,bottom,right,top   entries of the regions the box touches
  *   catalog/auth/?request=GetEntry&id=ID                          one entry
  *   geoserver/wfs/?request=GetCapabilities
@@ -25,6 +26,8 @@ namespace DepictionWebService
         public const string ElevationEntry = "elevation-";
         public const string WaterEntry = "water-";
         public const string WaterLayer = "depiction:test:water";
+        public const string FloodEntry = "355952";
+        public const string FloodLayer = "depiction:test:flood";
         private static readonly XNamespace gml = "http://www.opengis.net/gml";
         private static readonly XNamespace wfs = "http://www.opengis.net/wfs";
         private static readonly XNamespace depiction = "http://www.mapstory.example/portal";
@@ -71,14 +74,15 @@ namespace DepictionWebService
         {
             id = id ?? "";
             var water = id.StartsWith(WaterEntry);
+            var flood = id == FloodEntry;
             var code = id.Substring(id.IndexOf('-') + 1);
-            if (!(water || id.StartsWith(ElevationEntry)) || WebServiceStandIn.ParseRegionCode(code) == null) return null;
+            if (!flood && (!(water || id.StartsWith(ElevationEntry)) || WebServiceStandIn.ParseRegionCode(code) == null)) return null;
             return new XElement("entry", new XAttribute("id", id),
-                new XAttribute("title", (water ? "Water bodies " : "Elevation ") + code),
-                new XAttribute("service", water ? "WFS" : "WCS"),
-                new XAttribute("url", prefix + (water ? "geoserver/wfs/" : "geoserver/wcs/")),
-                new XAttribute("layer", water ? WaterLayer : "depiction:test:elevation"),
-                new XAttribute("elementType", water ? "Depiction.Plugin.WaterBody" : "Depiction.Plugin.Elevation"));
+                new XAttribute("title", flood ? "Flood hazard zones" : (water ? "Water bodies " : "Elevation ") + code),
+                new XAttribute("service", water || flood ? "WFS" : "WCS"),
+                new XAttribute("url", prefix + (water || flood ? "geoserver/wfs/" : "geoserver/wcs/")),
+                new XAttribute("layer", flood ? FloodLayer : water ? WaterLayer : "depiction:test:elevation"),
+                new XAttribute("elementType", flood ? "Depiction.Plugin.Image" : water ? "Depiction.Plugin.WaterBody" : "Depiction.Plugin.Elevation"));
         }
 
         private static XElement Capabilities(string address)
@@ -89,9 +93,9 @@ namespace DepictionWebService
                 new XElement(wfs + "Capability", new XElement(wfs + "Request",
                     new XElement(wfs + "GetCapabilities", get),
                     new XElement(wfs + "GetFeature", new XElement(wfs + "ResultFormat", new XElement(wfs + "GML2")), new XElement(get)))),
-                new XElement(wfs + "FeatureTypeList", new XElement(wfs + "FeatureType",
-                    new XElement(wfs + "Name", WaterLayer), new XElement(wfs + "Title", "Water bodies"), new XElement(wfs + "SRS", "EPSG:4326"),
-                    new XElement(wfs + "LatLongBoundingBox", new XAttribute("minx", -180), new XAttribute("miny", -90), new XAttribute("maxx", 180), new XAttribute("maxy", 90)))));
+                new XElement(wfs + "FeatureTypeList", new[] { WaterLayer, FloodLayer }.Select(layer => new XElement(wfs + "FeatureType",
+                    new XElement(wfs + "Name", layer), new XElement(wfs + "Title", layer == WaterLayer ? "Water bodies" : "Flood hazard zones"), new XElement(wfs + "SRS", "EPSG:4326"),
+                    new XElement(wfs + "LatLongBoundingBox", new XAttribute("minx", -180), new XAttribute("miny", -90), new XAttribute("maxx", 180), new XAttribute("maxy", 90))))));
         }
 
         private static double[] Box(string bbox)
@@ -110,7 +114,7 @@ namespace DepictionWebService
                 new XAttribute(XNamespace.Xmlns + "gml", gml), new XAttribute(XNamespace.Xmlns + "wfs", wfs), new XAttribute(XNamespace.Xmlns + "depiction", depiction),
                 new XElement(gml + "featureMember",
                     new XElement(depiction + layer,
-                        new XElement(depiction + "laname", "Lake " + code),
+                        new XElement(depiction + "laname", (typeName == FloodLayer ? "Flood zone " : "Lake ") + code),
                         new XElement(depiction + "the_geom",
                             new XElement(gml + "Polygon", new XAttribute("srsName", "EPSG:4326"),
                                 new XElement(gml + "outerBoundaryIs", new XElement(gml + "LinearRing",

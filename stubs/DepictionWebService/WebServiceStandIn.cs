@@ -3,7 +3,10 @@
  * region codes are the 10-degree cells a box touches ("N40W130" is 40..50 N, 130..120 W), each
  * region has an elevation and a water-body entry in the stand-in portal, an address that is a
  * region code geocodes to the cell's centre, metrics are appended to metrics.log and published
- * depictions are stored under published/ in the storage folder.
+ * depictions are stored under published/ in the storage folder. The Quickstart sources of regions
+ * are their portal entries and the gatherer add-ins that serve them (the world-wide ones
+ * everywhere, the United States ones, with the address geocoder, in cells of 20..50 N, 130..60 W),
+ * each by the name its add-in registers.
  */
 using System;
 using System.Collections.Generic;
@@ -58,16 +61,41 @@ namespace DepictionWebService
             var items = new List<QuickstartItem>();
             foreach (var code in regionCodes.Where(c => ParseRegionCode(c) != null))
             {
-                items.Add(PortalItem("Elevation " + code, "Terrain elevation of region " + code, "Elevation", PortalStandIn.ElevationEntry + code));
-                items.Add(PortalItem("Water bodies " + code, "Lakes and rivers of region " + code, "WaterBody", PortalStandIn.WaterEntry + code));
+                items.Add(Item("Elevation " + code, "Terrain elevation of region " + code, "Elevation", "Portal", "catalogid", PortalStandIn.ElevationEntry + code));
+                items.Add(Item("Water bodies " + code, "Lakes and rivers of region " + code, "WaterBody", "Portal", "catalogid", PortalStandIn.WaterEntry + code));
+                items.Add(Item("Water bodies " + code + " (portal gatherer)", "Lakes and rivers of region " + code, "ElementGatherer", "PortalElementGatherer",
+                               "portalcatalogid", PortalStandIn.WaterEntry + code));
+            }
+            var cells = regionCodes.Select(ParseRegionCode).Where(c => c != null).ToList();
+            if (cells.Count > 0)
+            {
+                items.Add(Item("Street Map (OpenStreetMap)", "OpenStreetMap's street map of the region as an image", "ElementGatherer", "OpenStreetMapsGatherer"));
+                items.Add(Item("Road Network (OpenStreetMap)", "OpenStreetMap's roads of the region as a road network", "ElementGatherer", "OpenStreetMapRoadNetworkGatherer.6"));
+                items.Add(Item("Imagery (NASA Landsat 7)", "Landsat 7 imagery of the region", "ElementGatherer", "NASAJPLGatherer"));
+            }
+            if (cells.Any(c => c[0] >= 20 && c[0] < 50 && c[1] >= -130 && c[1] < -60))
+            {
+                items.Add(Item("Imagery (NAIP)", "Aerial imagery of the region", "ElementGatherer", "NAIPGatherer"));
+                items.Add(Item("Imagery (TerraServer)", "Aerial photographs of the region", "ElementGatherer", "TerraServerSatelliteGatherer"));
+                items.Add(Item("Topographic Map (TerraServer)", "Topographic map of the region", "ElementGatherer", "TerraServerTopoGatherer"));
+                items.Add(Item("Imagery - Urban Hi-Res (TerraServer)", "High-resolution imagery of the region's towns", "ElementGatherer", "TerraServerUrbanGatherer"));
+                items.Add(Item("Weather Forecast (NOAA 24-hour)", "Forecasts over the region", "ElementGatherer", "UnitedStatesNationalWeather24HourGathererV2"));
+                items.Add(Item("Flood Hazard Map SFHA (FEMA)", "Flood hazard zones of the region", "ElementGatherer", "FloodMapGatherer",
+                               "portalcatalogid", PortalStandIn.FloodEntry));
+                items.Add(Item("Address geocoder", "Finds addresses", "Geocoder", "ElementGeocoder", "URI", GeocoderAddress));
             }
             return items.ToArray();
         }
 
-        private static QuickstartItem PortalItem(string name, string description, string elementType, string catalogId)
+        /// <summary>The geocoder's address, reached through the map-services stand-in as the web proxy (it answers any request with a location).</summary>
+        private const string GeocoderAddress = "http://geocoder.example/geocode?output=xml";
+
+        private static QuickstartItem Item(string name, string description, string elementType, string dataFacade, params string[] parameters)
         {
-            return new QuickstartItem { Name = name, Description = description, ElementType = elementType, DataFacade = "Portal",
-                                        Parameters = new Dictionary<string, string> { { "catalogid", catalogId } } };
+            var item = new QuickstartItem { Name = name, Description = description, ElementType = elementType, DataFacade = dataFacade };
+            for (int i = 0; i + 1 < parameters.Length; i += 2)
+                item.Parameters[parameters[i]] = parameters[i + 1];
+            return item;
         }
 
         /// <returns>South and west edge of the region's cell, or null when the text is no region code.</returns>

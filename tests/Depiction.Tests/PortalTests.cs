@@ -52,7 +52,7 @@ namespace Depiction.Tests
         public void AnEntryTheCatalogueDoesNotHoldHasNoTitle()
         {
             var factory = new PortalElementFactory();
-            Assert.Equal("Unknown portal entry", factory.GetPortalEntryTitle(new System.Collections.Generic.Dictionary<string, string> { { "portalcatalogid", "355952" } }));
+            Assert.Equal("Unknown portal entry", factory.GetPortalEntryTitle(new System.Collections.Generic.Dictionary<string, string> { { "portalcatalogid", "999999" } }));
             Assert.Equal("Water bodies N40W130", factory.GetPortalEntryTitle(new System.Collections.Generic.Dictionary<string, string> { { "portalcatalogid", "water-N40W130" } }));
         }
     }
