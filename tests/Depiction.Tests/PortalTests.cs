@@ -31,7 +31,7 @@ namespace Depiction.Tests
             Assert.True(SpinWait.SpinUntil(() => accessor.Items.Count > 0, 30000));
             var water = Assert.Single(accessor.Items, e => e.Service == "WFS");
             Assert.Equal(water.Title, new PortalElementFactory().GetPortalEntryTitle(new Dictionary<string, string> { { "portalcatalogid", water.Id } }));
-            Assert.Null(new PortalService().GetEntry("355952"));
+            Assert.Null(new PortalService().GetEntry("999999"));
 
             Response response;
             var gml = new PortalDataRetriever(new PortalService().GetEntry(water.Id), seattle).RequestGMLFileData(null, out response);
