@@ -1,7 +1,7 @@
 /*
  * Stand-in for the LibCurlNet wrapper of libcurl, which is not served. The program only brackets
- * its run with GlobalInit and GlobalCleanup; no transfer goes through libcurl, so the stand-in
- * keeps libcurl's rule for these two calls: a count of initialisations, undone by as many clean-ups.
+ * its run with GlobalInit and GlobalCleanup; no transfer goes through libcurl, so there is nothing to
+ * set up or free: GlobalInit checks its flags as libcurl does.
  */
 namespace SeasideResearch.LibCurlNet
 {
@@ -21,25 +21,13 @@ namespace SeasideResearch.LibCurlNet
 
     public static class Curl
     {
-        private static readonly object sync = new object();
-        private static int initCount;
-
         public static CURLcode GlobalInit(int flags)
         {
-            if ((flags & ~(int)CURLinitFlag.CURL_GLOBAL_ALL) != 0) return CURLcode.CURLE_FAILED_INIT;
-            lock (sync)
-            {
-                initCount++;
-            }
-            return CURLcode.CURLE_OK;
+            return (flags & ~(int)CURLinitFlag.CURL_GLOBAL_ALL) != 0 ? CURLcode.CURLE_FAILED_INIT : CURLcode.CURLE_OK;
         }
 
         public static void GlobalCleanup()
         {
-            lock (sync)
-            {
-                if (initCount > 0) initCount--;
-            }
         }
     }
 }

@@ -169,7 +169,6 @@ namespace OSGeo.OGR
     public class FieldDefn
     {
         private readonly string name;
-        private int width;
 
         public FieldDefn(string name, FieldType field_type)
         {
@@ -184,10 +183,9 @@ namespace OSGeo.OGR
             return name;
         }
 
-        /// <summary>The field's width in the schema; the GML driver writes each value whole all the same.</summary>
+        /// <summary>The GML driver keeps no field widths: each value is written whole.</summary>
         public void SetWidth(int width)
         {
-            this.width = width;
         }
     }
 
