@@ -141,10 +141,15 @@ namespace Depiction.UIElements
             }
         }
 
+        /// <summary>
+        /// The part of the world in view; asked from another thread (a save), it is read on the
+        /// canvas's own thread, which owns the transforms.
+        /// </summary>
         public BoundingBox VisibleViewportLatLongSize
         {
             get
             {
+                if (!CheckAccess()) return Dispatcher.Invoke(() => VisibleViewportLatLongSize);
                 var pixels = VisibleViewportPixelSize;
                 var converter = DepictionAccess.PixelConverter;
                 return new BoundingBox(converter.GeoCanvasToWorld(pixels.TopLeft), converter.GeoCanvasToWorld(pixels.BottomRight));

@@ -14,8 +14,9 @@ namespace Depiction.Core.Entity
         private string annotationText;
         private Point pixelLocation;
         private double currentOnePixelInWorldCanvasCoordinates;
-        private SolidColorBrush backgroundColor = new SolidColorBrush(Colors.LightYellow);
-        private SolidColorBrush foregroundColor = new SolidColorBrush(Colors.Black);
+        // The brushes are kept frozen: the story is saved and loaded on other threads than the screen's.
+        private SolidColorBrush backgroundColor = Brushes.LightYellow;
+        private SolidColorBrush foregroundColor = Brushes.Black;
         private Visibility visibility = Visibility.Visible;
         private Visibility collapsed = Visibility.Visible;
         private double fontSize = 12;
@@ -33,8 +34,8 @@ namespace Depiction.Core.Entity
 
         public double CurrentOnePixelInWorldCanvasCoordinates { get { return currentOnePixelInWorldCanvasCoordinates; } set { Change(ref currentOnePixelInWorldCanvasCoordinates, value, "CurrentOnePixelInWorldCanvasCoordinates"); } }
 
-        public SolidColorBrush BackgroundColor { get { return backgroundColor; } set { Change(ref backgroundColor, value, "BackgroundColor"); } }
-        public SolidColorBrush ForegroundColor { get { return foregroundColor; } set { Change(ref foregroundColor, value, "ForegroundColor"); } }
+        public SolidColorBrush BackgroundColor { get { return backgroundColor; } set { Change(ref backgroundColor, Frozen(value), "BackgroundColor"); } }
+        public SolidColorBrush ForegroundColor { get { return foregroundColor; } set { Change(ref foregroundColor, Frozen(value), "ForegroundColor"); } }
         public Visibility Visibility { get { return visibility; } set { Change(ref visibility, value, "Visibility"); } }
         /// <summary>Collapsed when only the note's frame shows.</summary>
         public Visibility Collapsed { get { return collapsed; } set { Change(ref collapsed, value, "Collapsed"); } }
@@ -55,6 +56,11 @@ namespace Depiction.Core.Entity
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private static SolidColorBrush Frozen(SolidColorBrush brush)
+        {
+            return brush == null || brush.IsFrozen ? brush : (SolidColorBrush)brush.GetAsFrozen();
+        }
 
         private void Change<T>(ref T field, T value, string propertyName)
         {

@@ -7,11 +7,11 @@
  * and its new place) so the move can be undone.
  */
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Depiction.API.ValueObject;
 using Depiction.UI.Core.Interface;
 
 namespace Depiction.UIElements.DepictionItemsControls
@@ -131,7 +131,8 @@ namespace Depiction.UIElements.DepictionItemsControls
     /// </summary>
     public class DepictionLabelsItemsControl : DepictionBaseItemsControl
     {
-        private readonly ObservableCollection<ILabelElement> labels = new ObservableCollection<ILabelElement>();
+        // the backdrop's or revealer's save reads the shown labels as a ThreadSafeObservableCollection
+        private readonly ThreadSafeObservableCollection<ILabelElement> labels = new ThreadSafeObservableCollection<ILabelElement>();
 
         public DepictionLabelsItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
             : base(resourceLocation, displayer, "LabelElementTemplate", false)
