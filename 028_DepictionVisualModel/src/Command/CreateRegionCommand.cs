@@ -115,6 +115,7 @@ namespace Depiction.VisualModel.Command
             VisualAccess.ConnectActivityWidgetToRouter();
             CommonData.Story.RegionExtent = boundingBox;
             VisualAccess.WorldCanvas.AddBoundingBoxVisual(boundingBox);
+            VisualAccess.ClearQuickstartData();
 
             if (ConnectivityService.IsInternetAvailable)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -17,6 +18,7 @@ using Depiction.DomainModel.Factory;
 using Depiction.DomainModel.Interface;
 using Depiction.TileProvider.HostView;
 using Depiction.UI.Core;
+using Depiction.UI.Core.Interface;
 using Depiction.UIElements;
 using Depiction.UIElements.Dialog;
 using Depiction.VisualModel.DialogActions;
@@ -39,6 +41,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
 
         private readonly DepictionBusyWindow waitingWindow = new DepictionBusyWindow();
         private IVisualData oldData;
+        private List<IRevealer> oldRevealers;
         public IVisualData OldData
         {
             get { return oldData; }
@@ -109,6 +112,9 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                 CreateRegionCommand.quickStartThread.CancelAsync();
 
             oldData = DomainAccess.VisualData;
+            // the revealers live in a shared store that the loaded story replaces: keep them to take them off the map
+            oldRevealers = new List<IRevealer>(oldData.RevealerCollection);
+            VisualAccess.ClearQuickstartData();
 
             //reset the story before loading the new one
             CommonData.Story.ClearStory();
@@ -208,6 +214,8 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             //add to canvas and fit to window
             if (VisualAccess.WorldCanvas != null)
             {
+                foreach (var revealer in oldRevealers)
+                    revealer.RemoveDepictionCanvasFromParent();
                 VisualAccess.WorldCanvas.Backdrop = DomainAccess.VisualData.PrimaryDisplayer;
                 foreach (DepictionRevealerCanvas revealerCanvas in DomainAccess.VisualData.RevealerCollection)
                     revealerCanvas.PlaceDepictionCanvasOnParent(VisualAccess.WorldCanvas);
