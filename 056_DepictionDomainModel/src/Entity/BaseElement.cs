@@ -446,12 +446,29 @@ namespace Depiction.DomainModel.Entity
 
         public string ImagePath { get { return imageMetaData == null ? null : imageMetaData.ImageFilename; } }
 
+        /// <summary>
+        /// The image in world-canvas pixels: it fills the box between the metadata's corners, turned
+        /// by Rotation degrees about its centre.
+        /// </summary>
         public Image ElementImage
         {
             get
             {
                 if (elementImage == null && ImagePath != null && File.Exists(ImagePath))
+                {
                     elementImage = new Image { Source = new BitmapImage(new Uri(Path.GetFullPath(ImagePath))), Stretch = Stretch.Fill };
+                    var converter = CommonData.PixelConverter;
+                    if (converter != null && imageMetaData.TopLeft != null && imageMetaData.BottomRight != null)
+                    {
+                        var box = new Rect(converter.WorldToGeoCanvas(imageMetaData.TopLeft), converter.WorldToGeoCanvas(imageMetaData.BottomRight));
+                        elementImage.Width = box.Width;
+                        elementImage.Height = box.Height;
+                        var placement = new TransformGroup();
+                        placement.Children.Add(new RotateTransform(imageMetaData.Rotation, box.Width / 2, box.Height / 2));
+                        placement.Children.Add(new TranslateTransform(box.Left, box.Top));
+                        elementImage.RenderTransform = placement;
+                    }
+                }
                 return elementImage;
             }
         }
@@ -472,12 +489,12 @@ namespace Depiction.DomainModel.Entity
         }
 
         /// <summary>
-        /// Tells the views that the image file changed in place (after a geo-alignment).
+        /// Tells the views that the image's corners or rotation changed in place (after a
+        /// geo-alignment): the zone of influence becomes the new box and the image is placed again.
         /// </summary>
         public void ImageUpdated()
         {
-            elementImage = null;
-            NotifyPropertyChanged("ElementImage");
+            SetImage(imageMetaData);
         }
 
         #endregion

@@ -117,6 +117,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
             metaData.TopLeft = topLeft;
             metaData.BottomRight = bottomRight;
             metaData.Rotation = rcEventArgs.Rotation;
+            metaData.IsGeoReferenced = true;
 
             RestoreAllOtherDialogsAndMenus();
 
@@ -124,6 +125,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
             {
                 if (element is IElementInternal)
                     ((UnregisteredElementRepository)CommonData.Story.UnregisteredElementRepository).DeleteElement(element);
+                element.SetImage(metaData);
                 ((ElementRepository)CommonData.Story.ElementRepository).Add(element, element.ImageMetaData.RetrievedFrom, SourceType.LocalApplicationData);
             }
             else
