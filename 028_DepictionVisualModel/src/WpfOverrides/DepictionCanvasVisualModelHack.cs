@@ -152,6 +152,8 @@ namespace Depiction.VisualModel.WpfOverrides
 
             grid.ContextMenuOpening += DepictionCanvasVisualModelHack_ContextMenuOpening;
             ContextMenuOpening += DepictionCanvasVisualModelHack_ContextMenuOpening;
+            grid.MouseRightButtonDown += Grid_MouseRightButtonDown;
+            grid.PreviewMouseRightButtonUp += Grid_PreviewMouseRightButtonUp;
         }
 
         public void DisableContextMenu()
@@ -163,6 +165,22 @@ namespace Depiction.VisualModel.WpfOverrides
 
             grid.ContextMenuOpening -= DepictionCanvasVisualModelHack_ContextMenuOpening;
             ContextMenuOpening -= DepictionCanvasVisualModelHack_ContextMenuOpening;
+            grid.MouseRightButtonDown -= Grid_MouseRightButtonDown;
+            grid.PreviewMouseRightButtonUp -= Grid_PreviewMouseRightButtonUp;
+        }
+
+        // A right click on an empty part of the map lands on the map's panel, under the canvas's
+        // layers: it opens the canvas's menus too.
+        void Grid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource == sender)
+                DepictionCanvasVisualModelHack_PreviewMouseRightButtonDown(sender, e);
+        }
+
+        void Grid_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource == sender)
+                DepictionCanvasVisualModelHack_PreviewMouseRightButtonUp(sender, e);
         }
 
         void DepictionCanvasVisualModelHack_ContextMenuOpening(object sender, ContextMenuEventArgs e)
