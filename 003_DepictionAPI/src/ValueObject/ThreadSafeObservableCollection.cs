@@ -26,7 +26,7 @@ namespace Depiction.API.ValueObject
         /// <summary>
         /// Runs the change on the foreground thread and waits for it, when called from another thread.
         /// </summary>
-        private static bool RanOnForegroundThread(Action change)
+        public static bool RanOnForegroundThread(Action change)
         {
             var dispatcher = DepictionAccess.Instance == null ? null : DepictionAccess.ForegroundThreadDispatcher;
             if (dispatcher == null || dispatcher.CheckAccess()) return false;

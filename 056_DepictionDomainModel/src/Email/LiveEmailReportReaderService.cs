@@ -16,7 +16,7 @@ namespace Depiction.DataAdapter.Access.Email
         private readonly LiveEmailReportReaderFactory factory;
         private readonly List<LiveEmailReportReader> readers = new List<LiveEmailReportReader>();
         private readonly AutoResetEvent wake = new AutoResetEvent(false);
-        private Thread poller;
+        private volatile Thread poller;
 
         public LiveEmailReportReaderService(LiveEmailReportReaderFactory factory)
         {
@@ -56,28 +56,31 @@ namespace Depiction.DataAdapter.Access.Email
             poller.Start();
         }
 
-        /// <summary>Cancels every reader and ends the polling.</summary>
+        /// <summary>
+        /// Cancels every reader and ends the polling without waiting for it: a poll under way may be
+        /// waiting for the caller's (the window's) thread; it ends once that read is done.
+        /// </summary>
         public void Stop()
         {
             IsStopping = true;
             LiveEmailReportReader[] running;
             lock (readers) running = readers.ToArray();
             foreach (var reader in running) reader.Cancel();
-            wake.Set();
-            poller?.Join();
             poller = null;
+            wake.Set();
             IsStopping = false;
         }
 
         private void Poll()
         {
-            while (!IsStopping)
+            // a later Start polls on a thread of its own; this one ends when it is no longer the service's
+            while (poller == Thread.CurrentThread)
             {
                 LiveEmailReportReader[] running;
                 lock (readers) running = readers.ToArray();
                 foreach (var reader in running)
                 {
-                    if (IsStopping || reader.IsCanceled) continue;
+                    if (poller != Thread.CurrentThread || reader.IsCanceled) continue;
                     try
                     {
                         reader.ReadIntoStory();

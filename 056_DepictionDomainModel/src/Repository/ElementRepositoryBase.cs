@@ -4,6 +4,7 @@
  * batch is added, and removal of elements that are deleted. Saved with the story as its elements
  * (each under its type name) and their tags.
  */
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -61,11 +62,14 @@ namespace Depiction.DomainModel.Repository
         public void Add(IElement element, string sourceName, SourceType sourceType, bool autoAdd)
         {
             var elementInternal = (IElementInternal)element;
-            lock (sync)
+            bool added = false;
+            ChangeElements(() =>
             {
                 if (elements.Contains(elementInternal)) return;
                 elements.Add(elementInternal);
-            }
+                added = true;
+            });
+            if (!added) return;
             elementInternal.OnDeleted += ElementDeleted;
             if (!string.IsNullOrEmpty(sourceName))
                 tags.TagElement(element, CreateSourceTag(sourceName, sourceType));
@@ -104,10 +108,9 @@ namespace Depiction.DomainModel.Repository
         public void DeleteElement(IElement element)
         {
             var elementInternal = element as IElementInternal;
-            lock (sync)
-            {
-                if (elementInternal == null || !elements.Remove(elementInternal)) return;
-            }
+            bool removed = false;
+            ChangeElements(() => removed = elementInternal != null && elements.Remove(elementInternal));
+            if (!removed) return;
             elementInternal.OnDeleted -= ElementDeleted;
             foreach (var tag in tags.GetTagsByElement(element))
                 tags.UntagElement(element, tag);
@@ -136,16 +139,26 @@ namespace Depiction.DomainModel.Repository
 
         public void Clear()
         {
-            IElementInternal[] removed;
-            lock (sync)
+            IElementInternal[] removed = null;
+            ChangeElements(() =>
             {
                 removed = elements.ToArray();
                 elements.Clear();
-            }
+            });
             foreach (var element in removed)
                 element.OnDeleted -= ElementDeleted;
             tags.Clear();
             FireCollectionChangedEvent(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        /// <summary>
+        /// Changes the element list under the lock, on the foreground thread when there is one: the
+        /// list's changes wait for that thread, so no other thread holds the lock while they wait.
+        /// </summary>
+        private void ChangeElements(Action change)
+        {
+            if (!ThreadSafeObservableCollection<IElementInternal>.RanOnForegroundThread(() => ChangeElements(change)))
+                lock (sync) change();
         }
 
         public void DisableNotifications()
@@ -195,8 +208,10 @@ namespace Depiction.DomainModel.Repository
             if (isEmpty) return;
             reader.MoveToContent();
             var loaded = SerializationService.DeserializeHeterogeneousItemList<IElementInternal>("elements", "element", reader);
-            lock (sync)
+            ChangeElements(() =>
+            {
                 foreach (var element in loaded) elements.Add(element);
+            });
             foreach (var element in loaded)
                 element.OnDeleted += ElementDeleted;
             reader.MoveToContent();
