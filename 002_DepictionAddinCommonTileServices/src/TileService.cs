@@ -66,7 +66,7 @@ namespace Depiction.Addin.Common.TileServices
                 if (cancelled)
                     return;
                 var tileData = GetTile(tile.Key, tile.Value, zoom);
-                if (tileData != null && TileReceived != null)
+                if (tileData != null && !cancelled && TileReceived != null)
                     TileReceived(tileData);
             }
         }

@@ -54,8 +54,8 @@ namespace Depiction.DomainModel.Data
                 element.Name = XName.Get(element.Name.LocalName, GmlNamespace);
             var regionGeometry = region == null ? null
                 : new GeometryFactory().ToGeometry(new Envelope(region.Left, region.Right, region.Bottom, region.Top));
-            var members = document.Descendants(XName.Get("featureMember", GmlNamespace)).Elements()
-                .Concat(document.Descendants(XName.Get("featureMembers", GmlNamespace)).Elements());
+            // gml:featureMember(s), or the writer's own (GDAL's GML 3 writes ogr:featureMember)
+            var members = document.Descendants().Where(e => e.Name.LocalName == "featureMember" || e.Name.LocalName == "featureMembers").Elements();
             return members.Select(ReadFeature)
                 .Where(f => regionGeometry == null || f.OgrGeometry == null || regionGeometry.Intersects(f.OgrGeometry))
                 .ToList();

@@ -136,11 +136,12 @@ namespace Depiction.DomainModel.Data.Converters
                     yStep = s[1];
                     left = t[3] + (0.5 - t[0]) * xStep;
                     top = t[4] - (0.5 - t[1]) * yStep;
-                    // ProjectedCSTypeGeoKey (3072) of WGS 84 / UTM: EPSG 326zz in the north, 327zz in the south
+                    // ProjectedCSTypeGeoKey (3072) of UTM: WGS 84's EPSG 326zz in the north and 327zz in the south,
+                    // NAD83's 269zz (zones 1 to 23, northern; 26929 on are state planes)
                     var keys = tiff.GetField(TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG)?.Last().ToUShortArray() ?? new ushort[0];
                     for (int k = 4; k + 3 < keys.Length; k += 4)
-                        if (keys[k] == 3072 && (keys[k + 3] / 100 == 326 || keys[k + 3] / 100 == 327))
-                            zone = keys[k + 3] / 100 == 326 ? keys[k + 3] % 100 : -(keys[k + 3] % 100);
+                        if (keys[k] == 3072 && (keys[k + 3] / 100 == 326 || keys[k + 3] / 100 == 327 || keys[k + 3] / 100 == 269 && keys[k + 3] % 100 <= 23))
+                            zone = keys[k + 3] / 100 == 327 ? -(keys[k + 3] % 100) : keys[k + 3] % 100;
                 }
                 else if (region != null)
                 {
