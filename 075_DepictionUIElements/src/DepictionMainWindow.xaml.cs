@@ -37,15 +37,16 @@ namespace Depiction.UIElements
 
         public void SetIntroScreenTo(IntroScreens screen)
         {
+            // The program's start, which a failed or cancelled load goes back to: the welcome screen.
+            if (screen == IntroScreens.QuickStartScreen) screen = IntroScreens.WelcomeUi;
             // Loading is where the area is chosen: the map and the region frame on MenuLayoutCanvas are
             // in front. That canvas is never collapsed, so it has its size when the frame is sized on it.
-            var intro = screen != IntroScreens.MainMapUi && screen != IntroScreens.QuickStartScreen && screen != IntroScreens.Loading;
+            var intro = screen != IntroScreens.MainMapUi && screen != IntroScreens.Loading;
             introScreens.Visibility = Shown(intro);
             welcomeScreen.Visibility = Shown(screen == IntroScreens.WelcomeUi || screen == IntroScreens.SetAreaUi);
             welcomeChoices.Visibility = Shown(screen == IntroScreens.WelcomeUi);
             backButton.Visibility = Shown(screen == IntroScreens.SetAreaUi);
             sampleScreen.Visibility = Shown(screen == IntroScreens.ChooseExampleUi);
-            quickStartBar.Visibility = Shown(screen == IntroScreens.QuickStartScreen);
             menuAndInfoGrid.Visibility = Shown(screen == IntroScreens.MainMapUi);
             if (screen == IntroScreens.ChooseExampleUi)
                 sampleList.ItemsSource = SampleFile.FindSamples(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples"), UIAccess.Product.FileExtension);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -41,7 +40,8 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
 
         private readonly DepictionBusyWindow waitingWindow = new DepictionBusyWindow();
         private IVisualData oldData;
-        private List<IRevealer> oldRevealers;
+        private IElementDisplayer oldBackdrop;
+        private ThreadSafeObservableCollection<IRevealer> oldRevealers;
         public IVisualData OldData
         {
             get { return oldData; }
@@ -112,12 +112,15 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                 CreateRegionCommand.quickStartThread.CancelAsync();
 
             oldData = DomainAccess.VisualData;
-            // the revealers live in a shared store that the loaded story replaces: keep them to take them off the map
-            oldRevealers = new List<IRevealer>(oldData.RevealerCollection);
+            // the backdrop and revealers live in a shared store that the loaded story replaces: keep them to take
+            // them off the map, or to put them back if the load fails
+            oldBackdrop = oldData.PrimaryDisplayer;
+            oldRevealers = oldData.RevealerCollection;
             VisualAccess.ClearQuickstartData();
 
             //reset the story before loading the new one
             CommonData.Story.ClearStory();
+            CommonData.DoUndoStack.Reset();
             StoryPersistence.PercentOfOperationCompleted += 3;
             waitingWindow.BusyProgressBar.Value = StoryPersistence.PercentOfOperationCompleted;
         }
@@ -155,6 +158,21 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
         private void GoBackToOriginalStateIfLoadFailsIsCancelled()
         {
             VisualAccess.DepictionWindow.SetIntroScreenTo(DepictionMainWindow.IntroScreens.QuickStartScreen);
+            VisualAccess.DepictionWindow.Title = DomainAccess.DepictionWithVersion;
+            //the half-read view replaced the shared backdrop and revealers: put back those on the map, emptied as New does
+            DomainAccess.VisualData = oldData;
+            oldData.PrimaryDisplayer = oldBackdrop;
+            oldData.RevealerCollection = oldRevealers;
+            ((DepictionCanvas)oldBackdrop).RemoveManuallyAddedElements();
+            oldBackdrop.AttachCollectionsToItemsControlsForVisuals();
+            foreach (DepictionRevealerCanvas revealer in oldRevealers)
+            {
+                revealer.RemoveManuallyAddedElements();
+                revealer.AttachCollectionsToItemsControlsForVisuals();
+            }
+            //the load unhooked the element provider from this story (or from the half-read revealers)
+            DepictionElementProvider.Instance.UnAttachEvents();
+            DepictionElementProvider.Instance.AttachEvents();
             CommonData.Story.ClearStory();
             if (VisualAccess.DepictionWindow != null)
             {

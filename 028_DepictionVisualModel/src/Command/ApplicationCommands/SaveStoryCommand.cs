@@ -223,6 +223,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                     try
                     {
                         File.Copy(tempFileName, saveFileName, true);
+                        CommonData.Story.NeedSaving = false;
                     }
                     catch (Exception)
                     {
