@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
 using Depiction.API.Enums;
@@ -35,6 +37,18 @@ namespace Depiction.Tests
             Assert.Equal("47.6,-122.3", converter.ConvertToInvariantString(position));
             Assert.Throws<Exception>(() => converter.ConvertFromInvariantString("47.6;-122.3"));
             Assert.Throws<Exception>(() => converter.ConvertFromInvariantString("north,west"));
+
+            // a story's text is read in the culture handed in, not the system's (comma decimals here)
+            var systemCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(position, converter.ConvertFromInvariantString("47.6,-122.3"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = systemCulture;
+            }
         }
 
         [Fact]

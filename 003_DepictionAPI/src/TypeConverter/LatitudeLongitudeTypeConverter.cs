@@ -42,7 +42,7 @@ namespace Depiction.API.TypeConverter
                   {
                       double lat, lon;
 
-                      if (double.TryParse(latLongStrings[0], out lat) && double.TryParse(latLongStrings[1], out lon))
+                      if (double.TryParse(latLongStrings[0], NumberStyles.Float, info, out lat) && double.TryParse(latLongStrings[1], NumberStyles.Float, info, out lon))
                       {
                           return new LatitudeLongitude(lat, lon);
                       }

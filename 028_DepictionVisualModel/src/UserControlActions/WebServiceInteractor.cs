@@ -23,6 +23,10 @@ namespace Depiction.VisualModel.UserControlActions
             string layer = config.SelectedLayer;
             string serverType = config.ServerType.ToString();
             string serverUrl = serverOnlineAddress ?? config.WebUrl;
+            //the list shows the layers' titles: a WMS map is asked for by the layer's name
+            LayerItemWMS wmsLayer = serverType == "WMS" && ogcData != null ? GetLayerItemFromOGCData(layer, ogcData) : null;
+            if (wmsLayer != null)
+                layer = wmsLayer.Name;
 
 
             if (serverUrl == null)

@@ -56,7 +56,7 @@ namespace Depiction.DomainModel.Data
                 if (AddingElements != null)
                     AddingElements(this);
                 if (requestData.AutoAddToStory && CommonData.Story != null)
-                    CommonData.Story.AddElementsToRepositories(ElementsCreated, requestData.SourceName, requestData.SourceType, requestData.AutoAddToBackdrop);
+                    CommonData.Story.AddAndMergeElementsToRepositories(ElementsCreated, requestData.SourceName, requestData.SourceType, requestData.AutoAddToBackdrop);
             }
             catch (Exception e)
             {

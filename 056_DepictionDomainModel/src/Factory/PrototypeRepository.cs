@@ -152,7 +152,7 @@ namespace Depiction.DomainModel.Factory
         public void ClearPrototypes()
         {
             lock (sync) prototypes.Clear();
-            NotifyPropertyChanged("AvailableElementPrototypes");
+            NotifyPropertyChanged("Prototypes");
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Depiction.DomainModel.Factory
                     prototypes.Add(prototype);
                 }
             }
-            NotifyPropertyChanged("AvailableElementPrototypes");
+            NotifyPropertyChanged("Prototypes");
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
