@@ -44,7 +44,7 @@ namespace Depiction.DomainModel.Entity
         private readonly List<IDelegateActionCommand> contextMenuCommands = new List<IDelegateActionCommand>();
         private IZoneOfInfluence zoneOfInfluence;
         private ImageObjectMetadata imageMetaData;
-        private Image elementImage;
+        private BitmapSource imageBitmap;
         private Visibility visibility = Visibility.Visible;
         private string labelData;
         private string elementKey = Guid.NewGuid().ToString();
@@ -201,17 +201,25 @@ namespace Depiction.DomainModel.Entity
 
         public string LabelData
         {
+            get { return labelData; }
             set { labelData = value; NotifyPropertyChanged("LabelData"); }
         }
 
         public double LabelWidth { get; private set; }
         public double LabelHeight { get; private set; }
 
+        /// <summary>
+        /// Gives the element a label of the given size that shows the text beside it on the map
+        /// layers that show the element; the label is kept with the element in the story file.
+        /// </summary>
         public void CreateLabel(string labelData, double labelWidth, double labelHeight)
         {
             LabelWidth = labelWidth;
             LabelHeight = labelHeight;
+            NotifyPropertyChanged("LabelWidth");
+            NotifyPropertyChanged("LabelHeight");
             LabelData = labelData;
+            if (LabelElement == null) LabelElement = new ElementLabel(this);
             if (LabelElement != null && LabelShown != null)
                 LabelShown(LabelElement, true);
         }
@@ -407,13 +415,15 @@ namespace Depiction.DomainModel.Entity
         }
 
         /// <summary>
-        /// The icon named by the IconPath property: an application resource ("xaml:"), a bitmap of
-        /// the story ("story:") or a file of the user's icon folder ("file:").
+        /// The element's image when it has one; else the icon named by the IconPath property: an
+        /// application resource ("xaml:"), a bitmap of the story ("story:") or a file of the user's
+        /// icon folder ("file:").
         /// </summary>
         public ImageSource IconSource
         {
             get
             {
+                if (ImageBitmap != null) return ImageBitmap;
                 var iconProperty = GetProperty(IconPathPropertyName);
                 var iconPath = IconPath.Parse(iconProperty == null ? null : iconProperty.Value as string);
                 if (!iconPath.IsValid) return null;
@@ -447,27 +457,47 @@ namespace Depiction.DomainModel.Entity
         public string ImagePath { get { return imageMetaData == null ? null : imageMetaData.ImageFilename; } }
 
         /// <summary>
+        /// The image file, read once and frozen, so that every view of the element can share it.
+        /// </summary>
+        private BitmapSource ImageBitmap
+        {
+            get
+            {
+                if (imageBitmap == null && ImagePath != null && File.Exists(ImagePath))
+                {
+                    var bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.UriSource = new Uri(Path.GetFullPath(ImagePath));
+                    bitmap.EndInit();
+                    bitmap.Freeze();
+                    imageBitmap = bitmap;
+                }
+                return imageBitmap;
+            }
+        }
+
+        /// <summary>
         /// The image in world-canvas pixels: it fills the box between the metadata's corners, turned
-        /// by Rotation degrees about its centre.
+        /// by Rotation degrees about its centre. Each reader (the backdrop's and each revealer's
+        /// image layer) gets an Image of its own over the one bitmap.
         /// </summary>
         public Image ElementImage
         {
             get
             {
-                if (elementImage == null && ImagePath != null && File.Exists(ImagePath))
+                if (ImageBitmap == null) return null;
+                var elementImage = new Image { Source = ImageBitmap, Stretch = Stretch.Fill };
+                var converter = CommonData.PixelConverter;
+                if (converter != null && imageMetaData.TopLeft != null && imageMetaData.BottomRight != null)
                 {
-                    elementImage = new Image { Source = new BitmapImage(new Uri(Path.GetFullPath(ImagePath))), Stretch = Stretch.Fill };
-                    var converter = CommonData.PixelConverter;
-                    if (converter != null && imageMetaData.TopLeft != null && imageMetaData.BottomRight != null)
-                    {
-                        var box = new Rect(converter.WorldToGeoCanvas(imageMetaData.TopLeft), converter.WorldToGeoCanvas(imageMetaData.BottomRight));
-                        elementImage.Width = box.Width;
-                        elementImage.Height = box.Height;
-                        var placement = new TransformGroup();
-                        placement.Children.Add(new RotateTransform(imageMetaData.Rotation, box.Width / 2, box.Height / 2));
-                        placement.Children.Add(new TranslateTransform(box.Left, box.Top));
-                        elementImage.RenderTransform = placement;
-                    }
+                    var box = new Rect(converter.WorldToGeoCanvas(imageMetaData.TopLeft), converter.WorldToGeoCanvas(imageMetaData.BottomRight));
+                    elementImage.Width = box.Width;
+                    elementImage.Height = box.Height;
+                    var placement = new TransformGroup();
+                    placement.Children.Add(new RotateTransform(imageMetaData.Rotation, box.Width / 2, box.Height / 2));
+                    placement.Children.Add(new TranslateTransform(box.Left, box.Top));
+                    elementImage.RenderTransform = placement;
                 }
                 return elementImage;
             }
@@ -480,11 +510,12 @@ namespace Depiction.DomainModel.Entity
         public bool SetImage(ImageObjectMetadata visual)
         {
             imageMetaData = visual;
-            elementImage = null;
+            imageBitmap = null;
             if (visual != null && visual.TopLeft != null && visual.BottomRight != null)
                 zoneOfInfluence.SetGeometry(new DepictionGeometry(visual.TopLeft, visual.BottomRight));
             NotifyPropertyChanged("ImageMetaData");
             NotifyPropertyChanged("ElementImage");
+            InvalidateIcon();
             return visual != null;
         }
 
@@ -515,7 +546,8 @@ namespace Depiction.DomainModel.Entity
         /// element definition holds them (a value that has no text form is left out: a terrain grid
         /// goes to the part's binaryFiles as a GeoTIFF, a road graph is rebuilt on load from the road
         /// segments its zone holds); its zone of influence (WKT and colours); its image (the
-        /// file goes to the part's binaryFiles) with its corners, rotation and geo-referencing; its children.
+        /// file goes to the part's binaryFiles) with its corners, rotation and geo-referencing; its
+        /// label's text and size; its children.
         /// </summary>
         public void WriteXml(XmlWriter writer)
         {
@@ -538,8 +570,8 @@ namespace Depiction.DomainModel.Entity
                 writer.WriteStartElement("image");
                 writer.WriteAttributeString("file", fileName);
                 writer.WriteAttributeString("retrievedFrom", imageMetaData.RetrievedFrom ?? string.Empty);
-                writer.WriteAttributeString("topLeft", corner.ConvertToInvariantString(imageMetaData.TopLeft));
-                writer.WriteAttributeString("bottomRight", corner.ConvertToInvariantString(imageMetaData.BottomRight));
+                if (imageMetaData.TopLeft != null) writer.WriteAttributeString("topLeft", corner.ConvertToInvariantString(imageMetaData.TopLeft));
+                if (imageMetaData.BottomRight != null) writer.WriteAttributeString("bottomRight", corner.ConvertToInvariantString(imageMetaData.BottomRight));
                 writer.WriteAttributeString("rotation", Convert.ToString(imageMetaData.Rotation, CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("isGeoReferenced", imageMetaData.IsGeoReferenced.ToString());
                 writer.WriteEndElement();
@@ -553,6 +585,14 @@ namespace Depiction.DomainModel.Entity
             }
             if (GetProperty("RoadGraph")?.Value is IWeightedGraph)
                 writer.WriteElementString("roadGraph", string.Empty);
+            if (LabelElement != null)
+            {
+                writer.WriteStartElement("label");
+                writer.WriteAttributeString("width", Convert.ToString(LabelWidth, CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("height", Convert.ToString(LabelHeight, CultureInfo.InvariantCulture));
+                writer.WriteString(labelData);
+                writer.WriteEndElement();
+            }
             SerializationService.SerializeHeterogeneousItemList("children", "child", children, writer);
         }
 
@@ -576,10 +616,10 @@ namespace Depiction.DomainModel.Entity
                 var fileName = reader.GetAttribute("file");
                 var imagePath = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileName);
                 SerializationService.ReadBinaryFile(fileName, path => { File.Copy(path, imagePath, true); return true; });
-                imageMetaData = new ImageObjectMetadata(imagePath, (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("topLeft")),
-                                                        (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute("bottomRight")), reader.GetAttribute("retrievedFrom"))
+                Func<string, LatitudeLongitude> readCorner = name => reader.GetAttribute(name) == null ? null : (LatitudeLongitude)corner.ConvertFromInvariantString(reader.GetAttribute(name));
+                imageMetaData = new ImageObjectMetadata(imagePath, readCorner("topLeft"), readCorner("bottomRight"), reader.GetAttribute("retrievedFrom"))
                                     {
-                                        // Missing from older files: 0 and false.
+                                        // Missing from older files: 0 and false; a corner is missing while the image waits to be geo-aligned.
                                         Rotation = Convert.ToDouble(reader.GetAttribute("rotation"), CultureInfo.InvariantCulture),
                                         IsGeoReferenced = Convert.ToBoolean(reader.GetAttribute("isGeoReferenced"))
                                     };
@@ -598,6 +638,13 @@ namespace Depiction.DomainModel.Entity
                 var segments = zone == null ? new NetTopologySuite.Geometries.LineString[0] : Enumerable.Range(0, zone.NumGeometries).Select(zone.Geometry.GetGeometryN).OfType<NetTopologySuite.Geometries.LineString>().ToArray();
                 SetRequiredProperty("RoadGraph", CommonData.RoadGraphFactory.BuildRoadGraph(segments), false);
                 reader.Skip();
+                reader.MoveToContent();
+            }
+            if (reader.LocalName == "label")
+            {
+                var width = Convert.ToDouble(reader.GetAttribute("width"), CultureInfo.InvariantCulture);
+                var height = Convert.ToDouble(reader.GetAttribute("height"), CultureInfo.InvariantCulture);
+                CreateLabel(reader.ReadElementContentAsString(), width, height);
                 reader.MoveToContent();
             }
             foreach (var child in SerializationService.DeserializeHeterogeneousItemList<IElement>("children", "child", reader))

@@ -1,8 +1,9 @@
 /*
  * The layers a displayer (the backdrop or a revealer) draws its elements in: icons, zones of
  * influence, images, annotations and labels, each an items control on the world canvas whose
- * item template comes from the element templates merged into the canvas's resources. Layers of
- * revealers lie above the backdrop's, and a selected revealer's above the others. Items that can
+ * item template comes from the element templates merged into the canvas's resources. A displayer's
+ * images lie lowest, then its zones, icons, annotations and labels. Layers of revealers lie above
+ * the backdrop's, and a selected revealer's above the others. Items that can
  * be dragged are moved with the mouse; the drop raises MoveDraggableCommand (parameter: the item
  * and its new place) so the move can be undone.
  */
@@ -27,6 +28,8 @@ namespace Depiction.UIElements.DepictionItemsControls
     {
         public static readonly RoutedUICommand MoveDraggableCommand = new RoutedUICommand("Move", "MoveDraggable", typeof(DepictionBaseItemsControl));
 
+        private const int LayerCount = 5;
+        private readonly int layer;
         private DepictionControlType controlType;
         private IDraggable dragged;
         private Point dragStart;
@@ -34,10 +37,11 @@ namespace Depiction.UIElements.DepictionItemsControls
 
         /// <summary>
         /// Items of a positioned layer stand at their PixelLocation; the others draw in world
-        /// pixels from the canvas's origin.
+        /// pixels from the canvas's origin. The layer is the place in its displayer's stack, 0 lowest.
         /// </summary>
-        protected DepictionBaseItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer, string templateKey, bool positioned)
+        protected DepictionBaseItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer, string templateKey, bool positioned, int layer)
         {
+            this.layer = layer;
             Displayer = displayer;
             ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
             if (resourceLocation != null) ItemTemplate = resourceLocation.TryFindResource(templateKey) as DataTemplate;
@@ -60,7 +64,7 @@ namespace Depiction.UIElements.DepictionItemsControls
             set
             {
                 controlType = value;
-                Panel.SetZIndex(this, (int)value);
+                Panel.SetZIndex(this, (int)value * LayerCount + layer);
             }
         }
 
@@ -105,25 +109,25 @@ namespace Depiction.UIElements.DepictionItemsControls
     public class DepictionIconItemsControl : DepictionBaseItemsControl
     {
         public DepictionIconItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "IconElementTemplate", true) { }
+            : base(resourceLocation, displayer, "IconElementTemplate", true, 2) { }
     }
 
     public class DepictionZOIItemsControl : DepictionBaseItemsControl
     {
         public DepictionZOIItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "ZOIElementTemplate", false) { }
+            : base(resourceLocation, displayer, "ZOIElementTemplate", false, 1) { }
     }
 
     public class DepictionImageItemsControl : DepictionBaseItemsControl
     {
         public DepictionImageItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "ImageElementTemplate", false) { }
+            : base(resourceLocation, displayer, "ImageElementTemplate", false, 0) { }
     }
 
     public class DepictionAnnotationItemsControl : DepictionBaseItemsControl
     {
         public DepictionAnnotationItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "AnnotationElementTemplate", true) { }
+            : base(resourceLocation, displayer, "AnnotationElementTemplate", true, 3) { }
     }
 
     /// <summary>
@@ -135,7 +139,7 @@ namespace Depiction.UIElements.DepictionItemsControls
         private readonly ThreadSafeObservableCollection<ILabelElement> labels = new ThreadSafeObservableCollection<ILabelElement>();
 
         public DepictionLabelsItemsControl(FrameworkElement resourceLocation, IElementDisplayer displayer)
-            : base(resourceLocation, displayer, "LabelElementTemplate", false)
+            : base(resourceLocation, displayer, "LabelElementTemplate", true, 4)
         {
             ItemsSource = labels;
         }
