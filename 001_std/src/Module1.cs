@@ -978,7 +978,7 @@ internal partial class Module1
             }
             ky++;
         }
-        // A size of 0 by 0 makes le equal 1, which releases the table and resets kw.
+        // A size of 0 by 0 releases the table and resets kw.
         SwitchClear(0, 0);
     }
 
@@ -991,9 +991,9 @@ internal partial class Module1
     internal static unsafe void SwitchClear(int i, int j)
     {
         le = i * j / 8 + 1;
-        // An le of 1, which happens when i * j is below 8 and includes the 0, 0 call at the end of
-        // Contour, frees the buffer and leaves lc null and kw 0.
-        if (le <= 1)
+        // A size of no cells, as in the 0, 0 call at the end of Contour, frees the buffer and
+        // leaves lc null and kw 0. A grid of fewer than 8 cells still gets its one byte.
+        if (i * j == 0)
         {
             if (lc != null)
             {

@@ -529,7 +529,7 @@ namespace Depiction.LGPLCode
         {
             int used = (I * J) / 8 + 1;
 
-            if (used <= 1)
+            if (I * J == 0)
             {
                 SizeOfBitArray = 0;
                 return;
