@@ -79,7 +79,10 @@ namespace DradaVex
         unsafe private void GetCurrentCornersAndHeightExtents()
         {
             Module1.agz(m_pGrid);
-            // New four-byte buffers, each holding a single float, are taken on every call.
+            // The last call's buffers are freed and new four-byte buffers, each holding a single
+            // float, are taken.
+            Module1.free(m_minHeight);
+            Module1.free(m_maxHeight);
             m_minHeight = (float*)Module1.malloc(4);
             m_maxHeight = (float*)Module1.malloc(4);
             // Starting the maximum at -32768 and the minimum at 32767 lets the first kept cell

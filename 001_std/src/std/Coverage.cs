@@ -79,6 +79,8 @@ public partial class Coverage : IDisposable {
 	/// </summary>
 	unsafe void GetCurrentCornersAndHeightExtents() {
 		Module1.xw(m_pGrid);
+		Module1.free(this.m_minHeight);
+		Module1.free(this.m_maxHeight);
 		this.m_minHeight = (float*)Module1.malloc(4U);
 		this.m_maxHeight = (float*)Module1.malloc(4U);
 		float elev;
