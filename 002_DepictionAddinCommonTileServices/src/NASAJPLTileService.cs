@@ -98,7 +98,7 @@ namespace Depiction.Addin.Common.TileServices
 			                   "&bbox={0},{1},{2},{3}" +
 			                   "&format=image/jpeg&version=1.1.1&styles=visual";
 
-			using (var image = ImageDownloadService.DownloadImage(string.Format(decimalPlaces, urlString, left, bottom, right, top), 512, 512))
+			using (var image = ImageDownloadService.DownloadImage(string.Format(decimalPlaces, urlString, left, bottomUsed, right, topUsed), 512, 512))
 			{
 				return new TileData(zoom.ToString(), filename, DepictionAccess.CacheTile(image, filename),
 				                    new LatitudeLongitude(topUsed, left),
