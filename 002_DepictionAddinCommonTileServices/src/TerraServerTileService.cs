@@ -5,7 +5,7 @@
  * GetUTMTile, which reads the tile cache or downloads, warps and caches the image, and then raises
  * TileReceived with the result. Subclasses supply the ordered layer list; currentLayer steps
  * through it on InvalidZoomException and returns to 0 when each call ends. Cancel sets a flag that
- * is read after every tile.
+ * is read after every tile and cleared when the call ends.
  */
 namespace Depiction.Addin.Common.TileServices
 {
@@ -75,7 +75,7 @@ namespace Depiction.Addin.Common.TileServices
         {
             get
             {
-                // Only Cancel changes this flag, and only ever to true.
+                // Cancel sets this flag; it is cleared when a call to GetTiles ends.
                 return cancelled;
             }
         }
@@ -196,8 +196,9 @@ namespace Depiction.Addin.Common.TileServices
             finally
             {
                 // This also runs after the cancel return and after a rethrow, so every call starts
-                // from the first layer.
+                // from the first layer and uncancelled.
                 this.currentLayer = 0;
+                this.cancelled = false;
                 this.CurrentlyRetrieving = false;
             }
         }

@@ -64,11 +64,12 @@ namespace Depiction.Addin.Common.TileServices
             foreach (var tile in TilesFromCentre(topRow, bottomRow, leftCol, rightCol))
             {
                 if (cancelled)
-                    return;
+                    break;
                 var tileData = GetTile(tile.Key, tile.Value, zoom);
                 if (tileData != null && !cancelled && TileReceived != null)
                     TileReceived(tileData);
             }
+            cancelled = false;
         }
 
         public void GetTilesAsync(BoundingBox boundingBox)

@@ -152,5 +152,22 @@ namespace Depiction.Tests
             Assert.Equal(new Size(200 * (lastCol + 1 - firstCol), 200 * (lastRow + 1 - firstRow)), service.TotalSize);
             Assert.All(tiles, t => Assert.Equal(t.TopLeft.Latitude, double.Parse(t.TileKey.Split('_')[1].Substring(3))));
         }
+
+        [Fact]
+        public void ACancelStopsOnlyTheRequestUnderWay()
+        {
+            ((DepictionAccessInternal)DepictionAccess.Instance).ImageWarper = new Depiction.DomainModel.Service.ImageWarper();
+            foreach (var make in new Func<ITileService>[] { () => new OpenStreetMapTileService(), () => new TerraServerSatelliteTileService() })
+            {
+                var service = make();
+                Action<TileData> cancel = tile => service.Cancel();
+                service.TileReceived += cancel;
+                Assert.Single(Tiles(service, Seattle, 2, 17));
+                service.TileReceived -= cancel;
+
+                // The next request on the same service brings every tile, as a new service does.
+                Assert.Equal(Tiles(make(), Seattle, 2, 17).Count, Tiles(service, Seattle, 2, 17).Count);
+            }
+        }
     }
 }
