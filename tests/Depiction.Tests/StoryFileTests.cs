@@ -1,7 +1,12 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml;
 using System.Xml.Linq;
 using Depiction.API;
+using Depiction.API.ValueObject;
 using Depiction.Core;
 using Depiction.Core.Service;
 using Depiction.DomainModel;
@@ -66,6 +71,37 @@ namespace Depiction.Tests
                 Assert.Equal("Flood", rule.Name);
                 Assert.Equal("Depiction.Plugin.Elevation", rule.Publisher);
                 Assert.Equal(new[] { "Depiction.Plugin.Flood", "Depiction.Plugin.RoadNetwork" }, rule.Subscribers);
+            }
+        }
+
+        [Fact]
+        public void AnItemListThatFailsPartwayThrowsAndAMissingOneReadsEmpty()
+        {
+            const string strings = "<list xmlns='http://www.mapstory.example'><String>a</String>{0}</list>";
+            var reader = XmlReader.Create(new StringReader(string.Format(strings, "<Int32>5</Int32>")));
+            reader.ReadToFollowing("list", "http://www.mapstory.example");
+            Assert.Throws<SerializationException>(() => SerializationService.DeserializeItemList<string>("list", typeof(string), reader));
+
+            reader = XmlReader.Create(new StringReader(string.Format(strings, "")));
+            reader.ReadToFollowing("list", "http://www.mapstory.example");
+            Assert.Empty(SerializationService.DeserializeItemList<string>("missing", typeof(string), reader));
+            Assert.Equal(new[] { "a" }, SerializationService.DeserializeItemList<string>("list", typeof(string), reader));
+        }
+
+        [Fact]
+        public void APersistedObjectReadsBackAndAFileOfOtherTypesIsRefused()
+        {
+            using (var folder = new TestFolder())
+            {
+                var file = Path.Combine(folder.Root, "box.bin");
+                var persistence = new PersistenceService<BoundingBox>();
+                var box = new BoundingBox(new LatitudeLongitude(10, 20), new LatitudeLongitude(6, 26)) { MapImageSize = new System.Windows.Size(800, 600) };
+                persistence.Save(box, file);
+                Assert.Equal(box, persistence.Retrieve(file));
+
+                using (var stream = File.Create(file))
+                    new BinaryFormatter().Serialize(stream, new Version(1, 2));
+                Assert.Throws<SerializationException>(() => persistence.Retrieve(file));
             }
         }
 

@@ -308,29 +308,22 @@ namespace Depiction.Core.Service
             string namespaceUriOfTag = "http://www.mapstory.example";
             var items = new List<T>();
             // Story attributes may not be present.
-            if (reader.NodeType.Equals(System.Xml.XmlNodeType.EndElement))
+            if (reader.NodeType.Equals(System.Xml.XmlNodeType.EndElement) || !reader.IsStartElement(localName, namespaceUriOfTag))
                 return items;
 
-            try
+            // Cache the value since it is used often.
+            bool isEmptyElement = reader.IsEmptyElement;
+            // Move to contents for an element.
+            reader.ReadStartElement(localName, namespaceUriOfTag);
+            if (!isEmptyElement)
             {
-                // Cache the value since it is used often.
-                bool isEmptyElement = reader.IsEmptyElement;
-                // Move to contents for an element.
-                reader.ReadStartElement(localName, namespaceUriOfTag);
-                if (!isEmptyElement)
+                while (reader.NodeType != XmlNodeType.EndElement)
                 {
-                    while (reader.NodeType != XmlNodeType.EndElement)
-                    {
-                        var xrmlPresistableObject = DeserializeObject(type, reader);
-                        items.Add((T) xrmlPresistableObject);
-                        reader.MoveToContent();
-                    }
-                    reader.ReadEndElement();
+                    var xrmlPresistableObject = DeserializeObject(type, reader);
+                    items.Add((T) xrmlPresistableObject);
+                    reader.MoveToContent();
                 }
-            }
-            catch
-            {
-                return new List<T>();
+                reader.ReadEndElement();
             }
             return items;
         }
