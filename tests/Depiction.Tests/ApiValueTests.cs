@@ -44,6 +44,7 @@ namespace Depiction.Tests
             try
             {
                 Assert.Equal(position, converter.ConvertFromInvariantString("47.6,-122.3"));
+                Assert.Equal(position, converter.ConvertFromString(converter.ConvertToString(position)));
             }
             finally
             {
@@ -113,6 +114,12 @@ namespace Depiction.Tests
 
             var sliver = VisualizationService.CreateArc(5, 45, 45);
             Assert.Equal(3, sliver.Count);
+
+            var quarter = VisualizationService.CreateEllipse(20, 10, 0, 0, 90);
+            Assert.Equal(new System.Windows.Point(0, 0), quarter.First());
+            Assert.Equal(5, quarter[quarter.Count - 2].Y, 6);
+            Assert.Equal(new System.Windows.Point(0, 0), quarter.Last());
+            Assert.Equal(new System.Windows.Point(10, 0), VisualizationService.CreateEllipse(20, 10, 0).Last());
         }
 
         [Fact]

@@ -100,7 +100,10 @@ namespace Depiction.API.Service
                 pointList.Add(new Point(x, y));
             }
 
-            pointList.Add(new Point(c + a, 0));
+            double stopRadians = (Math.PI * (stopAngle % 360)) / 180.0;
+            pointList.Add(new Point(c + a * Math.Cos(stopRadians), b * Math.Sin(stopRadians)));
+            if (Math.Abs(startAngle - stopAngle) < 360)
+                pointList.Add(new Point(0, 0));
 
             return pointList;
         }

@@ -24,7 +24,7 @@ namespace Depiction.API.TypeConverter
                 
                   LatitudeLongitude latLong = ((LatitudeLongitude) value);
 				 
-                  return string.Format(culture, "{0},{1}", latLong.Latitude, latLong.Longitude);
+                  return string.Format(culture, "{0}{2}{1}", latLong.Latitude, latLong.Longitude, ListSeparator(culture));
               }
               return base.ConvertTo(context, culture, value, destinationType);
           }
@@ -37,7 +37,7 @@ namespace Depiction.API.TypeConverter
 
                   // no try catch, because how does one report the error?
                   
-                  string[] latLongStrings = latLongValueString.Split(',');
+                  string[] latLongStrings = latLongValueString.Split(ListSeparator(info));
                   if (latLongStrings.Length == 2)
                   {
                       double lat, lon;
@@ -52,6 +52,12 @@ namespace Depiction.API.TypeConverter
 
               }
               return base.ConvertFrom(context, info, value);
+          }
+
+          // where the culture writes decimals with a comma, latitude and longitude are parted by a semicolon
+          private static char ListSeparator(CultureInfo culture)
+          {
+              return (culture ?? CultureInfo.CurrentCulture).NumberFormat.NumberDecimalSeparator == "," ? ';' : ',';
           }
 
 
