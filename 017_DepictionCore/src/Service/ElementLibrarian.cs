@@ -115,7 +115,7 @@ namespace Depiction.Core.Service
             //Make a copy of the icon to ensure more personal icons work
             if (iconPath.IsValid && iconPath.Source == IconPathSource.Story)
             {
-                BitmapImage bitmap = (BitmapImage)CommonData.Story.BitmapResources[iconPath.Path];
+                BitmapSource bitmap = (BitmapSource)CommonData.Story.BitmapResources[iconPath.Path];
 
                 string imageFileName = Path.GetFileName(iconPath.Path);
                 string imagePath = Path.Combine(DepictionAccess.ApplicationPathService.ImagesDirectoryPath, imageFileName);
@@ -226,6 +226,7 @@ namespace Depiction.Core.Service
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                return false;
             }
 
             return true;

@@ -68,7 +68,7 @@ namespace Depiction.Core.Utility
         /// Retrieves the bitmap for an element's icon
         /// </summary>
         /// <param name="iconPath"></param>
-        /// <returns>The bitmap from the filesystem, or null if the file is not a supported image type</returns>
+        /// <returns>The bitmap from the filesystem, or null if the file can't be read or is not a supported image type</returns>
         private static BitmapImage GetIconBitmap(string iconPath)
         {
             try
@@ -85,9 +85,9 @@ namespace Depiction.Core.Utility
                 }
                 return img;
             }
-            catch (NotSupportedException)
+            catch (Exception exception) when (exception is NotSupportedException || exception is IOException || exception is UnauthorizedAccessException || exception is FileFormatException)
             {
-                //File is not a supported image type
+                //File is missing, unreadable or not a supported image type
                 return null;
             }
         }
@@ -113,9 +113,9 @@ namespace Depiction.Core.Utility
                 var img = new BitmapImage(iconPath);
                 return img;
             }
-            catch (NotSupportedException)
+            catch (Exception exception) when (exception is NotSupportedException || exception is IOException || exception is UnauthorizedAccessException || exception is FileFormatException)
             {
-                //File is not a supported image type
+                //File is missing, unreadable or not a supported image type
                 return null;
             }
         }
