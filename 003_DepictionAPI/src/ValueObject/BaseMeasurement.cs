@@ -103,7 +103,7 @@ namespace Depiction.API.ValueObject
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return internalSystemAndScale.GetHashCode() ^ value.GetHashCode();
         }
 
         string IFormattable.ToString(string format, IFormatProvider provider)

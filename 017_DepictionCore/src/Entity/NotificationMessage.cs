@@ -24,6 +24,7 @@ namespace Depiction.Core.Entity
 
 		private void TimerExpired(object sender, EventArgs e)
 		{
+			((DispatcherTimer)sender).Stop();
 			DepictionAccess.NotificationService.Remove(this);
 		}
 
