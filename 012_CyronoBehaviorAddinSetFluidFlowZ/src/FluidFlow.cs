@@ -319,40 +319,44 @@ namespace Cyrono.Behavior.Addin.SetFluidFlowZOIBehavior
 
         private void PropagateFlow(int seedColumn, int seedRow)
         {
-            if (EndCondition(seedColumn, seedRow))
+            // Cells still to spread from, the next on top: the neighbours of a cell are pushed in
+            // reverse so that each is spread from, with all it reaches, before the next one.
+            var pending = new Stack<Point>();
+            pending.Push(new Point(seedColumn, seedRow));
+            while (pending.Count > 0)
             {
-                return;
-            }
+                Point cell = pending.Pop();
+                seedColumn = cell.X;
+                seedRow = cell.Y;
 
-            double seedElevation = flowLayer.GetElevationFromGridCoordinates(seedColumn, seedRow);
-            statusArray.SetValue(1, (seedRow * gridWidthInPixels) + seedColumn);
+                if (EndCondition(seedColumn, seedRow))
+                {
+                    continue;
+                }
 
-            var differences = new List<double>();
-            GetNeighborDifferences(differences, seedColumn, seedRow);
+                double seedElevation = flowLayer.GetElevationFromGridCoordinates(seedColumn, seedRow);
+                statusArray.SetValue(1, (seedRow * gridWidthInPixels) + seedColumn);
 
-            if (differences.Count == 0)
-            {
-                return;
-            }
+                var differences = new List<double>();
+                GetNeighborDifferences(differences, seedColumn, seedRow);
 
-            try
-            {
-                PropagateToNeighbors(differences, seedElevation, seedColumn, seedRow);
-            }
-            catch (IndexOutOfRangeException)
-            {
-                return;
-            }
+                if (differences.Count == 0)
+                {
+                    continue;
+                }
 
-            for (int i = 0; i < differences.Count; i += 3)
-            {
                 try
                 {
-                    PropagateFlow((int)differences[i + 1], (int)differences[i + 2]);
+                    PropagateToNeighbors(differences, seedElevation, seedColumn, seedRow);
                 }
                 catch (IndexOutOfRangeException)
                 {
-                    break;
+                    continue;
+                }
+
+                for (int i = differences.Count - 3; i >= 0; i -= 3)
+                {
+                    pending.Push(new Point((int)differences[i + 1], (int)differences[i + 2]));
                 }
             }
         }
