@@ -19,7 +19,7 @@ namespace Depiction.DataProvider
         string kmlFileString;
         string gmlFileString;
         bool succeeded;
-        EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
+        EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
         private void ConvertKmlToGml()
         {

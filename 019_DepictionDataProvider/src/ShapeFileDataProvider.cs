@@ -26,7 +26,7 @@ namespace Depiction.DataProvider
         string shapeFileString;
         string gmlFileString;
         bool succeeded;
-        readonly EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset); 
+        readonly EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset); 
 
         private void ConvertShapeToGml()
         {

@@ -109,6 +109,32 @@ namespace Depiction.Tests
         }
 
         [Fact]
+        public void AProviderAskedAgainWaitsForTheNewConversion()
+        {
+            using (var folder = new TestFolder())
+            {
+                CommonData.depictionAccessInternalHandle.ApplicationPathService = folder;
+                string kml = Path.Combine(folder.Root, "sites.kml"), shp = Path.Combine(folder.Root, "Roads.shp");
+                File.WriteAllText(kml, Kml);
+                var road = new NetTopologySuite.Features.Feature(new LineString(new[] { new Coordinate(10, 50), new Coordinate(11, 51) }), new AttributesTable { { "NAME", "A1" } });
+                Shapefile.WriteAllFeatures(new IFeature[] { road }, shp);
+                var kmlProvider = new KmlFileDataProvider();
+                var shapeProvider = new ShapeFileDataProvider();
+
+                for (int request = 0; request < 2; request++)
+                {
+                    Response response;
+                    string gml = kmlProvider.RequestGMLFileData(kml, out response);
+                    Assert.True(response.IsRequestSuccessful);
+                    Assert.Equal(2, Features(gml).Count);
+                    gml = shapeProvider.RequestGMLFileData(shp, out response);
+                    Assert.True(response.IsRequestSuccessful);
+                    Assert.Equal("A1", Features(gml).Single().Fields["NAME"]);
+                }
+            }
+        }
+
+        [Fact]
         public void Gml32SurfacesAndCurvesAreReadWithLatitudeFirst()
         {
             using (var folder = new TestFolder())
