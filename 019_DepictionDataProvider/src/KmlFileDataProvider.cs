@@ -114,6 +114,7 @@ namespace Depiction.DataProvider
         public string RequestGMLFileData(string filePath, out Response responseOut)
         {
             succeeded = true;
+            isCancelled = false;
             kmlFileString = filePath;
             gmlFileString = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, Guid.NewGuid() + ".gml");
             ConvertKmlToGml();

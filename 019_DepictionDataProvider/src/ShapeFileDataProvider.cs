@@ -166,6 +166,7 @@ namespace Depiction.DataProvider
         public string RequestGMLFileData(string filePathAndName, out Response responseOut)
         {
             succeeded = false;
+            isCancelled = false;
             var fileInfo = new FileInfo(filePathAndName);
             gmlFileString = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileInfo.Name + ".gml");
             shapeFileString = filePathAndName;
