@@ -317,7 +317,7 @@ namespace Depiction.DataProvider
         private static LayerItemWFS GetLayerItemFromOGCData(string layerName, DataOGCCapabilities ogcData)
         {
             //Get the feature layer
-            if (ogcData.LayerItems != null)
+            if (ogcData != null && ogcData.LayerItems != null)
             {
                 //First try matching title
                 foreach (var layerItem in ogcData.LayerItems)
