@@ -76,7 +76,7 @@ namespace Depiction.DataExport
                 // Define fields
 	            foreach (IProperty property in element.Properties)
 	            {
-	                if (property.Value is string || property.Value is int || property.Value is double)
+	                if ((property.Value is string || property.Value is int || property.Value is double) && layer.GetLayerDefn().GetFieldIndex(property.Name) < 0)
 	                {
 	                    AddFieldDefToLayer(layer, property.Name, 256);
 	                }
