@@ -5,6 +5,7 @@
  */
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 
@@ -33,11 +34,11 @@ namespace Depiction.Resources {
             // Foo;component/Resources/MenuResourceDictionary.xaml.
             var assemblyName = Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().ManifestModule.Name);
             var path = assemblyName + ";component/Resources/" + dictionaryName + ".xaml";
-            if (!Application.Current.Resources.Contains(path)) {
-                // Application.Current must exist, and LoadComponent throws when the path names no
+            var source = new Uri(path, UriKind.Relative);
+            if (!Application.Current.Resources.MergedDictionaries.Any(merged => source.Equals(merged.Source))) {
+                // Application.Current must exist, and setting the source throws when the path names no
                 // resource in the assembly.
-                var dictionary = Application.LoadComponent(new Uri(path, UriKind.Relative)) as ResourceDictionary;
-                Application.Current.Resources.MergedDictionaries.Add(dictionary);
+                Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = source });
             }
         }
     }
