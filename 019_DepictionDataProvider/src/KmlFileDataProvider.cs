@@ -19,7 +19,7 @@ namespace Depiction.DataProvider
         string kmlFileString;
         string gmlFileString;
         bool succeeded;
-        EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
+        EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
         private void ConvertKmlToGml()
         {
@@ -114,6 +114,7 @@ namespace Depiction.DataProvider
         public string RequestGMLFileData(string filePath, out Response responseOut)
         {
             succeeded = true;
+            isCancelled = false;
             kmlFileString = filePath;
             gmlFileString = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, Guid.NewGuid() + ".gml");
             ConvertKmlToGml();

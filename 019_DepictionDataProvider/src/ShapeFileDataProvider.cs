@@ -26,7 +26,7 @@ namespace Depiction.DataProvider
         string shapeFileString;
         string gmlFileString;
         bool succeeded;
-        readonly EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset); 
+        readonly EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset); 
 
         private void ConvertShapeToGml()
         {
@@ -166,6 +166,7 @@ namespace Depiction.DataProvider
         public string RequestGMLFileData(string filePathAndName, out Response responseOut)
         {
             succeeded = false;
+            isCancelled = false;
             var fileInfo = new FileInfo(filePathAndName);
             gmlFileString = Path.Combine(DepictionAccess.ApplicationPathService.TempFolderPath, fileInfo.Name + ".gml");
             shapeFileString = filePathAndName;
