@@ -122,9 +122,15 @@ namespace Depiction.ViewModel.Commands
                     DoSaveForWeb();
                 }
             }
+            catch (Exception ex)
+            {
+                SaveWasSuccessful = new CommandResult(false, ex.Message);
+            }
             finally
             {
                 Directory.Delete(tempPath, true);
+                if (!SaveWasSuccessful.Succeeded)
+                    CommonData.depictionAccessInternalHandle.NotificationService.SendNotification(string.Format("Could not publish to web: {0}", SaveWasSuccessful.Exception.Message));
                 if (PublishCompleted != null) PublishCompleted();
             }
         }
