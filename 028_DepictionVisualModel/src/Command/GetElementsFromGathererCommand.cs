@@ -66,10 +66,13 @@ namespace Depiction.VisualModel.Command
 
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            viewportStack.Clear();
+            lock (viewportStack)
+            {
+                viewportStack.Clear();
 
-            viewportStack.Push(VisualAccess.WorldCanvas.VisibleViewportLatLongSize.TopLeft);
-            viewportStack.Push(VisualAccess.WorldCanvas.VisibleViewportLatLongSize.BottomRight);
+                viewportStack.Push(VisualAccess.WorldCanvas.VisibleViewportLatLongSize.TopLeft);
+                viewportStack.Push(VisualAccess.WorldCanvas.VisibleViewportLatLongSize.BottomRight);
+            }
 
             if (semaphoreCount > 0)
                 return;
@@ -80,15 +83,15 @@ namespace Depiction.VisualModel.Command
             try
             {
                 RefreshElements();
+
+                if (viewportStack.Count > 0)
+                    RefreshElements();
             }
             finally
             {
                 viewportWorkerSem.Release();
 
                 Interlocked.Decrement(ref semaphoreCount);
-
-                if (viewportStack.Count > 0)
-                    RefreshElements();
             }
         }
 
@@ -216,8 +219,14 @@ namespace Depiction.VisualModel.Command
 
             try
             {
-                LatitudeLongitude ll = (LatitudeLongitude)viewportStack.Pop();
-                LatitudeLongitude ur = (LatitudeLongitude)viewportStack.Pop();
+                LatitudeLongitude ll, ur;
+                lock (viewportStack)
+                {
+                    if (viewportStack.Count < 2)
+                        return;
+                    ll = (LatitudeLongitude)viewportStack.Pop();
+                    ur = (LatitudeLongitude)viewportStack.Pop();
+                }
 
                 if (ur == null || ll == null)
                     return;
