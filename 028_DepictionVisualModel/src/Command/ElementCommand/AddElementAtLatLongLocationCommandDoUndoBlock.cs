@@ -62,6 +62,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 CommonData.Story.UnregisteredElementRepository.Add(elementDesired, "", SourceType.Undo);
             }
             else if(positionValue != null) elementDesired.SetPosition(this.positionValue);
+            else ((IDeleteable)elementDesired).Delete();
             return true;
         }
         protected override bool Do()
@@ -117,10 +118,11 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 catch(Exception e)//This should never happen so I don't want to localize this exception or do anything other than the following.
                 {
                     DepictionAccess.NotificationService.SendNotification("Internal error: Element definition cannot be loaded.");
+                    addCancelled = true;
                 }
                 finally
                 {
-                    if (showProperties == null)
+                    if (showProperties == null || addCancelled)
                     {
                         DomainAccess.Router.InteractionsDisabled = false;
                         element.UpdateInteractions();
