@@ -392,6 +392,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
         private void LoadInForeground()
         {
             IStory newStory = LoadStoryFile(fileName, null, null);
+            LoadThingsThatCanBeDoneInBackground(newStory, null, null);
             ThingsToDoAfterStoryLoads(newStory);
         }
     }
