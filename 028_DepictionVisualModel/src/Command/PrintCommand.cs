@@ -36,6 +36,8 @@ namespace Depiction.VisualModel.Command
         /// <returns></returns>
         protected override CommandResult Execute()
         {
+            FrameworkElement ownerPanel = null;
+            Border border = null;
             try
             {
                 // Create a print dialog
@@ -60,11 +62,11 @@ namespace Depiction.VisualModel.Command
                     transforms.Children.Add(new ScaleTransform(scale, scale));
                     transforms.Children.Add(new TranslateTransform(48, 48));
 
-                    var ownerPanel = element.Parent as FrameworkElement;
+                    ownerPanel = element.Parent as FrameworkElement;
 
                     if (ownerPanel != null) ownerPanel.Visibility = Visibility.Hidden;
 
-                    Border border = new Border();
+                    border = new Border();
                     border.BorderBrush = new SolidColorBrush(Colors.Black);
                     border.BorderThickness = new Thickness(1 / scale);
                     border.SnapsToDevicePixels = true;
@@ -95,9 +97,6 @@ namespace Depiction.VisualModel.Command
                         pd.PrintVisual(dv, UIAccess.Product.ProductName);
                     }
                     catch (ArgumentNullException) { }
-                    element.Children.Remove(border);
-
-                    if (ownerPanel != null) ownerPanel.Visibility = Visibility.Visible;
                 }
 
                 return new CommandResult(true);
@@ -106,6 +105,12 @@ namespace Depiction.VisualModel.Command
             {
                 DepictionAccess.NotificationService.SendNotification(string.Format("Could not print\nbecause {0}", ex.Message));
                 return new CommandResult(false);
+            }
+            finally
+            {
+                if (border != null) element.Children.Remove(border);
+
+                if (ownerPanel != null) ownerPanel.Visibility = Visibility.Visible;
             }
         }
 
