@@ -122,6 +122,7 @@ namespace Depiction.VisualModel.Command
                 //Asynchronously retrieve quickstart data
                 quickStartThread = new BackgroundWorker();
                 quickStartThread.DoWork += new DoWorkEventHandler(quickStartThread_DoWork);
+                quickStartThread.RunWorkerCompleted += quickStartThread_RunWorkerCompleted;
                 quickStartThread.WorkerSupportsCancellation = true;
                 quickStartThread.RunWorkerAsync();
 
@@ -151,6 +152,16 @@ namespace Depiction.VisualModel.Command
 
             if (!quickStartThread.CancellationPending)
                 ShowQuickStartDialog(quickStartData);
+        }
+
+        static void quickStartThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // the list could not be had: say so, and show the loading dialog empty, as when the service can't be reached
+            if (e.Error != null && !((BackgroundWorker)sender).CancellationPending)
+            {
+                DepictionAccess.NotificationService.SendNotification(StringConstants.CouldNotRetrieveQuickstartData);
+                ShowQuickStartDialog(new QuickstartItem[0]);
+            }
         }
 
         private static void ShowQuickStartDialog(QuickstartItem[] quickStartData)
