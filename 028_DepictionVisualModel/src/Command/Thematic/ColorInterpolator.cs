@@ -111,6 +111,12 @@ namespace Depiction.VisualModel.Command.Thematic
                 return true;
             }
 
+            if (input == null)
+            {
+                output = double.NaN;
+                return false;
+            }
+
             if (toDoubleConverter.CanConvertFrom(input.GetType()))
             {
                 output = (double)toDoubleConverter.ConvertFrom(input);
