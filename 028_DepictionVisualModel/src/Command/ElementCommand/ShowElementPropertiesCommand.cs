@@ -52,6 +52,9 @@ namespace Depiction.VisualModel.Command.ElementCommand
             {
                 hasBeenRun = true;
 
+                if (elements.Count == 0)
+                    return new CommandResult(false);
+
                 if (elements.Count == 1 && elements[0].Parent != null)
                 {
                     elements[0] = elements[0].Parent;
