@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Depiction.API;
@@ -91,8 +92,8 @@ namespace Depiction.VisualModel.Command.ImageCommand
 
             UTMLocation UTMCoordinate = new UTMLocation
                                             {
-                                                Easting = double.Parse(parameters[4]),
-                                                Northing = double.Parse(parameters[5]),
+                                                Easting = double.Parse(parameters[4], CultureInfo.InvariantCulture),
+                                                Northing = double.Parse(parameters[5], CultureInfo.InvariantCulture),
                                                 UTMZoneLetter = utmZoneLetter,
                                                 UTMZoneNumber = utmZone
                                             };
@@ -100,8 +101,8 @@ namespace Depiction.VisualModel.Command.ImageCommand
 
             UTMCoordinate = new UTMLocation
                                 {
-                                    Easting = double.Parse(parameters[4]) + (double.Parse(parameters[0])) * imageWidth,
-                                    Northing = double.Parse(parameters[5]) + (double.Parse(parameters[3])) * imageHeight,
+                                    Easting = double.Parse(parameters[4], CultureInfo.InvariantCulture) + (double.Parse(parameters[0], CultureInfo.InvariantCulture)) * imageWidth,
+                                    Northing = double.Parse(parameters[5], CultureInfo.InvariantCulture) + (double.Parse(parameters[3], CultureInfo.InvariantCulture)) * imageHeight,
                                     UTMZoneLetter = utmZoneLetter,
                                     UTMZoneNumber = utmZone
                                 };
