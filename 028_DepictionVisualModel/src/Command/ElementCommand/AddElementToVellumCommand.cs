@@ -138,7 +138,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
             IElement elementMade = obj.ReturnableResult as IElement;
             if (elementMade == null) return;
             var elementView = elementMade as IElementView;
-            if (elementView != null) elementView.IsElementPreview = true;
+            if (elementView != null) elementView.IsElementPreview = false;
 
             VisualAccess.WorldCanvas.Backdrop.RemoveElementVisuals(new List<IElement> { elementMade });
             if (obj.Succeeded)
