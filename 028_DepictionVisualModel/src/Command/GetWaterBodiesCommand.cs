@@ -36,7 +36,7 @@ namespace Depiction.VisualModel.Command
         {
             var resourceRetriever = new PortalElementRetriever("Depiction.Plugin.WaterBody", autoAdd);
             resourceRetriever.AddingElements += resourceRetriever_AddingElements;
-            resourceRetriever.AddingElements += resourceRetriever_RequestComplete;
+            resourceRetriever.RequestComplete += resourceRetriever_RequestComplete;
             resourceRetriever.LoadPortalData(portalCatalogID, dataSourceName, SourceType.QuickStartData);
 
             return new CommandResult(true);

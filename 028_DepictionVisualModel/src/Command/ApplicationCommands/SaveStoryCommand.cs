@@ -216,13 +216,12 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             {
                 if (saveWasSuccessful.Succeeded)
                 {
-                    CommonData.Story.CurrentStoryName = saveFileName;
-                    VisualAccess.DepictionWindow.Title = string.Format("{0} : {1}", DomainAccess.DepictionWithVersion,
-                                                                     Path.GetFileNameWithoutExtension(saveFileName));
-
                     try
                     {
                         File.Copy(tempFileName, saveFileName, true);
+                        CommonData.Story.CurrentStoryName = saveFileName;
+                        VisualAccess.DepictionWindow.Title = string.Format("{0} : {1}", DomainAccess.DepictionWithVersion,
+                                                                         Path.GetFileNameWithoutExtension(saveFileName));
                         CommonData.Story.NeedSaving = false;
                     }
                     catch (Exception)
