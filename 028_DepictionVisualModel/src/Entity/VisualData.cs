@@ -127,10 +127,10 @@ namespace Depiction.VisualModel.Entity
         public void WriteXml(XmlWriter writer)
         {
             string visualDataNamespaceUri = "http://depiction.com";
-            writer.WriteElementString("TransX", visualDataNamespaceUri, TransX.ToString("R"));
-            writer.WriteElementString("TransY", visualDataNamespaceUri, TransY.ToString("R"));
-            writer.WriteElementString("ScaleX", visualDataNamespaceUri, ScaleX.ToString("R"));
-            writer.WriteElementString("ScaleY", visualDataNamespaceUri, ScaleY.ToString("R"));
+            writer.WriteElementString("TransX", visualDataNamespaceUri, XmlConvert.ToString(TransX));
+            writer.WriteElementString("TransY", visualDataNamespaceUri, XmlConvert.ToString(TransY));
+            writer.WriteElementString("ScaleX", visualDataNamespaceUri, XmlConvert.ToString(ScaleX));
+            writer.WriteElementString("ScaleY", visualDataNamespaceUri, XmlConvert.ToString(ScaleY));
 
 
             DepictionCanvasVisualModelHack canvas = VisualAccess.WorldCanvas as DepictionCanvasVisualModelHack;
