@@ -294,6 +294,7 @@ namespace Depiction.VisualModel.Providers
             foreach (var item in Story.ElementRepository.AllElements)
             {
                 var element = item;
+                if (element.Parent != null) continue;
                 ElementsInDepiction.Add(ElementViewModelFactory.Instance.GetViewModel(element));
             }
 
@@ -305,6 +306,7 @@ namespace Depiction.VisualModel.Providers
             foreach (var item in Story.UnregisteredElementRepository.AllElements)
             {
                 var element = item;
+                if (element.Parent != null) continue;
                 UnregisteredElementsInDepiction.Add(ElementViewModelFactory.Instance.GetViewModel(element));
             }
         }
