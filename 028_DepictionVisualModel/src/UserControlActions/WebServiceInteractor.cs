@@ -22,7 +22,7 @@ namespace Depiction.VisualModel.UserControlActions
             string format = config.SelectedFormat ?? "image/png";
             string layer = config.SelectedLayer;
             string serverType = config.ServerType.ToString();
-            string serverUrl = serverOnlineAddress ?? config.WebUrl;
+            string serverUrl = config.WebUrl == capabilitiesUrl ? serverOnlineAddress ?? config.WebUrl : config.WebUrl;
             //the list shows the layers' titles: a WMS map is asked for by the layer's name
             LayerItemWMS wmsLayer = serverType == "WMS" && ogcData != null ? GetLayerItemFromOGCData(layer, ogcData) : null;
             if (wmsLayer != null)
@@ -134,6 +134,9 @@ namespace Depiction.VisualModel.UserControlActions
 
         private ThreadSafeObservableCollection<string> GetLayerNamesFromServer(string serverUrl, string serverType)
         {
+            //the address found in the capabilities belongs to this url alone
+            capabilitiesUrl = serverUrl;
+            serverOnlineAddress = null;
             if (serverUrl == null)
                 return null;
 
@@ -218,6 +221,7 @@ namespace Depiction.VisualModel.UserControlActions
 
         private DataOGCCapabilities ogcData;
         private string serverOnlineAddress;
+        private string capabilitiesUrl;
 
         #endregion
     }
