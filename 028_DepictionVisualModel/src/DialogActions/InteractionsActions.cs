@@ -336,7 +336,14 @@ namespace Depiction.VisualModel.DialogActions
             var viewModel = ctrl.SelectedInteraction;
             var interaction = CreateInteractionFromModel(viewModel);
             var interactions = new List<IInteractionRule> { interaction };
-            InteractionRule.SaveRulesToXmlFile(interactions, target);
+            try
+            {
+                InteractionRule.SaveRulesToXmlFile(interactions, target);
+            }
+            catch (Exception ex)
+            {
+                DepictionAccess.NotificationService.SendNotification(string.Format("Could not export to file \"{0}\":\n\"{1}\"", target, ex.Message));
+            }
         }
 	}
 }
