@@ -35,6 +35,7 @@ namespace Depiction.VisualModel.WpfOverrides
                 VisualAccess.WorldCanvas.Children.Remove(path);
             }
             paths = null;
+            borderDrawn = false;
         }
 
         public static void CreateCountryBackdropOrChangeCountryStrokeThickness(double zoomFactor)
