@@ -79,10 +79,13 @@ namespace DepictionSilverlight.Data
             while (reader.Read())
             {
                 // The switch keys on the node name alone, so start and end tags of the same name
-                // both land here; the annotation and element cases filter out end tags themselves.
+                // both land here; each case filters out end tags itself.
                 switch (reader.Name)
                 {
                     case "depictionData":
+                        if (reader.NodeType == XmlNodeType.EndElement)
+                            break;
+
                         DepictionData.Instance.RegionTopLeft = new LatitudeLongitude(reader.GetAttribute("topLeft"));
                         DepictionData.Instance.RegionBottomRight = new LatitudeLongitude(reader.GetAttribute("bottomRight"));
                         DepictionData.Instance.ViewportTopLeft = new LatitudeLongitude(reader.GetAttribute("viewportTopLeft"));
@@ -123,6 +126,9 @@ namespace DepictionSilverlight.Data
                         depictionElements.Add(newElement);
                         break;
                     case "revealer":
+                        if (reader.NodeType == XmlNodeType.EndElement)
+                            break;
+
                         var newRevealer = ReadRevealer(reader);
                         revealers.Add(newRevealer);
                         break;
