@@ -6,7 +6,7 @@
  * displayers. Every pan, zoom, drag and recentre edits the shared Scale and Translate, then queues
  * TileVisibleArea and SetRegionBlackOutExtent on the dispatcher so that tiles are re-requested and
  * the clear hole in the blackout follows the region. TransGroup, Scale and Translate stay null
- * until loading finishes, so the handlers that use them depend on that order.
+ * until loading finishes, so the handlers that use them do nothing before then.
  */
 using System;
 using System.Collections.Generic;
@@ -96,6 +96,7 @@ namespace DepictionSilverlight.UI {
         /// </summary>
         private void Content_FullScreenChanged(object sender, EventArgs e) {
             RecalculateRegionBox();
+            if (TransGroup == null) return;
             CenterOnPoint(regionMetaData.RegionExtent.Center);
         }
 
@@ -230,6 +231,7 @@ namespace DepictionSilverlight.UI {
         }
 
         private void Pan(NavigationControlPanDirection direction) {
+            if (TransGroup == null) return;
             // Each step pans by 10% of the holder size; for example, a holder 1000 pixels wide
             // pans 100 pixels horizontally.
             double panX = worldCanvasHolder.ActualWidth*.1;
@@ -262,6 +264,7 @@ namespace DepictionSilverlight.UI {
         /// <param name="zoomFactor">The amount to scale by.</param>
         /// <param name="zoomAboutCenter">If true, zoom towards the center of the map.  Otherwise, zoom towards the mouse pointer.</param>
         public void Zoom(double zoomFactor, bool zoomAboutCenter) {
+            if (TransGroup == null) return;
             // The holder's centre, in the same screen coordinates as lastMousePointOnLayoutRoot.
             var transformOrigin = new Point(worldCanvasHolder.ActualWidth/2, worldCanvasHolder.ActualHeight/2);
             if (zoomAboutCenter)
@@ -346,6 +349,7 @@ namespace DepictionSilverlight.UI {
         /// When dragging the mouse, the starting point is captured here, which is used later in the MouseMove event.
         /// </summary>
         private void worldCanvas_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+            if (TransGroup == null) return;
             lastDragPoint = e.GetPosition(worldCanvasHolder);
             // Dragging starts only if capture succeeds, so MouseMove and MouseLeftButtonUp ignore
             // clicks that failed to capture the mouse.

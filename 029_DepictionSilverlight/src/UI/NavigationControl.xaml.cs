@@ -66,6 +66,7 @@ namespace DepictionSilverlight.UI
     /// </summary>
     private static void donutHole_Click(object sender, RoutedEventArgs e)
     {
+      if (DepictionViewer.Instance.TransGroup == null) return;
       DepictionViewer.Instance.CenterOnPoint(DepictionViewer.Instance.regionMetaData.RegionExtent.Center);
     }
 
