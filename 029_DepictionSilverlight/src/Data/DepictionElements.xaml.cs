@@ -66,6 +66,7 @@ namespace DepictionSilverlight.Data
                 InverseTransform.Children.Add(TranslateTransform1);
                 InverseTransform.Children.Add(ScaleTransform);
                 InverseTransform.Children.Add(TranslateTransform2);
+                NotifyPropertyChanged("InverseTransform");
             }
 
             // Children apply in order: move to the icon's pixel location, scale about that same
@@ -309,6 +310,8 @@ namespace DepictionSilverlight.Data
                 IconData.Height = IconData.Width = IconSize;                
                 Point iconLocation = SilverlightAccess.PixelConverter.WorldToGeoCanvas(Location);
                 IconData.PixelLocation = iconLocation;
+                // Called with the current zoom so the icon transform matches the new location.
+                UpdateRenderTransform(SilverlightAccess.VisualAccess.OnePixelWidthOnWorldCanvas);
                 NotifyPropertyChanged("IconData");
             }
             // Both visibilities are announced on every call because either branch, or neither, may
@@ -316,8 +319,6 @@ namespace DepictionSilverlight.Data
             NotifyPropertyChanged("IconVisibility");
             NotifyPropertyChanged("ImageVisibility");
 
-            // Elements without a zone return here, so their icon transform is only refreshed by
-            // zoom notifications.
             if (ZoneOfInfluence == null) return;
 
             List<CanvasPointZOI> zois = new List<CanvasPointZOI>();
@@ -378,9 +379,6 @@ namespace DepictionSilverlight.Data
                 }
             }
             CanvasPointZOI = zois.ToArray();
-            // Called with the current zoom so the icon transform matches the newly projected
-            // geometry.
-            UpdateRenderTransform(SilverlightAccess.VisualAccess.OnePixelWidthOnWorldCanvas);
             NotifyPropertyChanged("CanvasPointZOI");
 
         }
