@@ -41,13 +41,13 @@ namespace DepictionSilverlight.Services
             string[] rgba = split;
             // A comma means scRGB floats in A,R,G,B order, each scaled from 0..1 to 0..255. For
             // example, "1,0.5,0,0" gives A=255 and R=Convert.ToByte(127.5)=128. Values above 1
-            // overflow the byte, and parsing follows the current culture.
+            // overflow the byte, and the numbers are read in the invariant culture.
             if (split.Length > 1)
             {
-                alpha = Convert.ToByte(Convert.ToSingle(rgba[0]) * 255);
-                red = Convert.ToByte(Convert.ToSingle(rgba[1]) * 255);
-                green = Convert.ToByte(Convert.ToSingle(rgba[2]) * 255);
-                blue = Convert.ToByte(Convert.ToSingle(rgba[3]) * 255);
+                alpha = Convert.ToByte(Convert.ToSingle(rgba[0], CultureInfo.InvariantCulture) * 255);
+                red = Convert.ToByte(Convert.ToSingle(rgba[1], CultureInfo.InvariantCulture) * 255);
+                green = Convert.ToByte(Convert.ToSingle(rgba[2], CultureInfo.InvariantCulture) * 255);
+                blue = Convert.ToByte(Convert.ToSingle(rgba[3], CultureInfo.InvariantCulture) * 255);
                 return Color.FromArgb(alpha, red, green, blue);
             }
             else
