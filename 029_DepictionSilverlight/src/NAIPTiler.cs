@@ -3,8 +3,7 @@
  * turns the box corners into a row and column range, and orders the tiles nearest the centre
  * first. It then requests each tile's bounds from the image retriever. Replies arrive through the
  * subscribed handler, which crops each image to the box the reply covers, at that box's image
- * size, and raises TileReceived tagged with the stored zoomLevel. That field is overwritten by
- * later calls, so replies are labelled with the most recent request.
+ * size, and raises TileReceived tagged with the zoom whose tiles are as wide as that box.
  */
 using System;
 using System.Linq;
@@ -168,7 +167,10 @@ namespace DepictionSilverlight
             // for tiles from GetTile.
             iei.Crop(resultingBox, resultingBox.MapImageSize.Width, resultingBox.MapImageSize.Height);
 
-            TileData tileData = new TileData(zoomLevel.ToString(), iei.Map, iei.TopLeft, iei.BottomRight);
+            // A tile at zoom z spans 360/2^z degrees of longitude, so the reply's own box gives its
+            // zoom even when a later GetTiles has asked for another.
+            int tileZoom = (int)Math.Round(Math.Log(360 / (resultingBox.Right - resultingBox.Left), 2));
+            TileData tileData = new TileData(tileZoom.ToString(), iei.Map, iei.TopLeft, iei.BottomRight);
 
             if (TileReceived != null)
                 TileReceived(tileData);
