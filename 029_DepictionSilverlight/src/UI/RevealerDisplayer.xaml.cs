@@ -115,8 +115,7 @@ namespace DepictionSilverlight.UI
       double h = rmd.Height;
       double dx = e.HorizontalChange;
       double dy = e.VerticalChange;
-      // A left-edge resize is accepted when the new width is at least zero; the other edges accept
-      // only sizes above zero.
+      // Each edge accepts only sizes above zero.
       int minSize = 0;
       int minHeight = 0;
 
@@ -134,7 +133,7 @@ namespace DepictionSilverlight.UI
           // The left edge moves while the right edge stays put: Left 100, Width 50 and dx 10 give
           // Left 110, Width 40.
           w -= dx;
-          if (w >= minSize)
+          if (w > minSize)
           {
             left += dx;
             rmd.Width = w;
