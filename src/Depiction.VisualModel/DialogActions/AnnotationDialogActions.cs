@@ -34,7 +34,7 @@ namespace Depiction.VisualModel.DialogActions
                 //Set the hooks so if the user uses a keyboard shortcut, the action actually occurs!
                 var bindings = annotationDialog.CommandBindings;
                 bindings.Add(new CommandBinding(AnnotationDialog.AcceptAnnotationCommand, btnOKButton_Click));
-                bindings.Add(new CommandBinding(AnnotationDialog.DeleteAnnotationCommand, btnDeleteButton_Click, cmdBinding1_CanExecute));
+                bindings.Add(new CommandBinding(AnnotationDialog.DeleteAnnotationCommand, btnDeleteButton_Click, DeleteAnnotation_CanExecute));
                 bindings.Add(new CommandBinding(AnnotationDialog.SelectForegroundCommand, btnForeground_Click));
                 bindings.Add(new CommandBinding(AnnotationDialog.SelectBackgroundCommand, btnBackground_Click));
                 //end keyboard shortcut hooks
@@ -61,7 +61,7 @@ namespace Depiction.VisualModel.DialogActions
             }
         }
         
-        private void cmdBinding1_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        private void DeleteAnnotation_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = Core.CommonData.Story.Annotations.Contains(annotation);
         }

@@ -299,9 +299,9 @@ namespace Depiction.VisualModel.DialogActions
             }
         }
 
-        private void loadCommand_StoryLoadDoneEvent(CommandResult obj)
+        private void loadCommand_StoryLoadDoneEvent(CommandResult result)
         {
-            if (obj.Succeeded)
+            if (result.Succeeded)
             {
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.MainMapUi);
             }
@@ -319,7 +319,7 @@ namespace Depiction.VisualModel.DialogActions
                 var saveCommand = new AskForAndDoSaveCommand(question, MessageBoxButton.YesNo);
                 e.Cancel = true;
                 window.Closing -= DepictionWindow_Closing;
-                saveCommand.StorySaveCommandDone += FirstSaveHandler;
+                saveCommand.StorySaveCommandDone += CloseAfterSave;
                 saveCommand.ExecuteCommand();
             }
             else
@@ -339,12 +339,12 @@ namespace Depiction.VisualModel.DialogActions
                 var saveCommand = new AskForAndDoSaveCommand(question);
                 e.Cancel = true;
                 window.Closing -= DepictionWindow_Closing;
-                saveCommand.StorySaveCommandDone += SecondSaveCommandHandler;
+                saveCommand.StorySaveCommandDone += CloseOrUpdateAfterSave;
                 saveCommand.ExecuteCommand();
             }
         }
 
-        private void FirstSaveHandler(CommandResult obj)
+        private void CloseAfterSave(CommandResult result)
         {
             window.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -353,12 +353,12 @@ namespace Depiction.VisualModel.DialogActions
             }), DispatcherPriority.Send);
         }
 
-        private void SecondSaveCommandHandler(CommandResult obj)
+        private void CloseOrUpdateAfterSave(CommandResult saveResult)
         {
-            bool cancel = !obj.Succeeded;
-            if (obj.ReturnableResult is MessageBoxResult)
+            bool cancel = !saveResult.Succeeded;
+            if (saveResult.ReturnableResult is MessageBoxResult)
             {
-                var result = (MessageBoxResult)obj.ReturnableResult;
+                var result = (MessageBoxResult)saveResult.ReturnableResult;
                 if (result.Equals(MessageBoxResult.Cancel)) cancel = true;
             }
 
@@ -703,10 +703,10 @@ namespace Depiction.VisualModel.DialogActions
                 UserSettingLists.AddUserLocationLogItem(addressString);
                 GoToCreateRegionFromGeoCoder(addressString, geoResults.Position, .2);
             }
-            catch (Exception ngge)
+            catch (Exception ex)
             {   
-                ExceptionHandler.HandleException(ngge, false);
-                FailedToGeocode(ngge.Message);
+                ExceptionHandler.HandleException(ex, false);
+                FailedToGeocode(ex.Message);
             }
             finally
             {
@@ -838,13 +838,13 @@ namespace Depiction.VisualModel.DialogActions
 
         private void NewStoryCompleteToWelcomeScreen(CommandResult result)
         {
-            bool result1 = result.Succeeded;
+            bool succeeded = result.Succeeded;
             if (result.ReturnableResult is MessageBoxResult)
             {
                 var boxResult = (MessageBoxResult)result.ReturnableResult;
-                if (boxResult.Equals(MessageBoxResult.Cancel)) result1 = false;
+                if (boxResult.Equals(MessageBoxResult.Cancel)) succeeded = false;
             }
-            if (result1)
+            if (succeeded)
             {
                 canCreate = true;
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.WelcomeUi);
@@ -854,13 +854,13 @@ namespace Depiction.VisualModel.DialogActions
 
         private void NewStoryComplete(CommandResult result)
         {
-            bool result1 = result.Succeeded;
+            bool succeeded = result.Succeeded;
             if (result.ReturnableResult is MessageBoxResult)
             {
                 var boxResult = (MessageBoxResult)result.ReturnableResult;
-                if (boxResult.Equals(MessageBoxResult.Cancel)) result1 = false;
+                if (boxResult.Equals(MessageBoxResult.Cancel)) succeeded = false;
             }
-            if (result1)
+            if (succeeded)
             {
                 canCreate = true;
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.SetAreaUi);
@@ -888,14 +888,14 @@ namespace Depiction.VisualModel.DialogActions
             toExecute.ExecuteCommand();            
         }     
 
-        private void loadStory_StoryLoadDone(CommandResult obj)
+        private void loadStory_StoryLoadDone(CommandResult result)
         {
-            if (obj.Succeeded)
+            if (result.Succeeded)
             {
                 CommonData.Story.NeedSaving = false;          
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.MainMapUi);
             }
-            else if (!Equals(obj.ReturnableResult, MessageBoxResult.Cancel))
+            else if (!Equals(result.ReturnableResult, MessageBoxResult.Cancel))
                 window.SetIntroScreenTo(DepictionMainWindow.IntroScreens.WelcomeUi);
         }
 

@@ -379,9 +379,9 @@ namespace Depiction.VisualModel.NewWPFOverrides
             get
             {
                 var bounds = clipper.ClipGeometry.Bounds;
-                var topleft = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.BottomRight);
+                var bottomright = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.BottomRight);
                 var topright = VisualAccess.PixelConverter.GeoCanvasToWorld(bounds.TopRight);
-                var distanceAcross = topright.DistanceTo(topleft, UnitScale);
+                var distanceAcross = topright.DistanceTo(bottomright, UnitScale);
                 if (!rectShape)
                     distanceAcross = distanceAcross/2;
 
@@ -601,13 +601,13 @@ namespace Depiction.VisualModel.NewWPFOverrides
         public void Maximize()
         {
             var temp = VisualAccess.WorldCanvas.VisibleViewportPixelSize;
-            var opacity = MAXOPACITY;
+            var fillFraction = MAXOPACITY;
             var tempr = new Rect(temp.TopLeft,temp.BottomRight);
             // Rect.Scale scales the location too, so the location is reset to the viewport's
             // top-left before the offset is added.
-            tempr.Scale(opacity, opacity);
-            var xoffset = temp.Width*((1-opacity)/2);
-            var yoffset = temp.Height*((1-opacity)/2);
+            tempr.Scale(fillFraction, fillFraction);
+            var xoffset = temp.Width*((1-fillFraction)/2);
+            var yoffset = temp.Height*((1-fillFraction)/2);
             tempr.Location = temp.TopLeft;
             tempr.Offset(xoffset, yoffset);
             clipper.ReAdjustClipperRegion(tempr);

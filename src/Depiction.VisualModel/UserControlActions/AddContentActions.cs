@@ -56,8 +56,8 @@ namespace Depiction.VisualModel.UserControlActions
             addContent.ConfigPanelFile.FilePathChanged += ConfigPanelFile_FilePathChanged;
             addContent.Showing += addContent_Showing;
             addContent.Closed += addContent_Closed;
-            Binding m = new Binding("IsTrialProduct") { Source = UIAccess.Product };
-            addContent.SetBinding(AddContent.IsTrialModeProperty, m);
+            Binding trialModeBinding = new Binding("IsTrialProduct") { Source = UIAccess.Product };
+            addContent.SetBinding(AddContent.IsTrialModeProperty, trialModeBinding);
 
             BindCommands();
         }
@@ -144,8 +144,8 @@ namespace Depiction.VisualModel.UserControlActions
 
         private static void addContent_ModalityChanged(object sender, EventArgs e)
         {
-            AddContent a = (AddContent)sender;
-            UpdateElementListForModalityChange(a);
+            AddContent dlg = (AddContent)sender;
+            UpdateElementListForModalityChange(dlg);
         }
 
         /// <summary>
@@ -387,17 +387,17 @@ namespace Depiction.VisualModel.UserControlActions
         private static void AddContentCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Check that address is valid
-            AddContent abd = (AddContent)e.Source;
+            AddContent dlg = (AddContent)e.Source;
 
-            switch (abd.SelectedModality)
+            switch (dlg.SelectedModality)
             {
                 case Modality.QuickStart:
-                    int counter = abd.ElementList.Count(t => t.IsSelected.Equals(true));
+                    int counter = dlg.ElementList.Count(t => t.IsSelected.Equals(true));
                     e.CanExecute = (counter > 0);
                     break;
                 case Modality.Address:
-                    if (string.IsNullOrEmpty(abd.ConfigPanelAddress.Location) ||
-                        abd.SelectedElement == null)
+                    if (string.IsNullOrEmpty(dlg.ConfigPanelAddress.Location) ||
+                        dlg.SelectedElement == null)
                     {
                         e.CanExecute = false;
                     }
@@ -407,8 +407,8 @@ namespace Depiction.VisualModel.UserControlActions
                     }
                     break;
                 case Modality.File:
-                    if (string.IsNullOrEmpty(abd.ConfigPanelFile.FilePath) ||
-                        abd.SelectedElement == null)
+                    if (string.IsNullOrEmpty(dlg.ConfigPanelFile.FilePath) ||
+                        dlg.SelectedElement == null)
                     {
                         e.CanExecute = false;
                     }
@@ -418,15 +418,15 @@ namespace Depiction.VisualModel.UserControlActions
                     }
                     break;
                 default:
-                    e.CanExecute = (abd.SelectedElement != null);
+                    e.CanExecute = (dlg.SelectedElement != null);
                     break;
             }
         }
 
         private void AddContentExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            AddContent x = (AddContent)e.Source;
-            AddElements(x);
+            AddContent dlg = (AddContent)e.Source;
+            AddElements(dlg);
         }
 
         private void BindCommands()

@@ -72,15 +72,15 @@ namespace Depiction.VisualModel.UserControlActions
 
         private static void otherDelete_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var t = e.OriginalSource as Button;
-            if (t != null)
+            var button = e.OriginalSource as Button;
+            if (button != null)
             {
-                var revealerViewModel = t.DataContext as RevealerViewModel;
+                var revealerViewModel = button.DataContext as RevealerViewModel;
                 if (revealerViewModel != null)
                 {
-                    var c = new DeleteRevealerCommand(revealerViewModel.Revealer, true);
+                    var command = new DeleteRevealerCommand(revealerViewModel.Revealer, true);
                                                       
-                    c.ExecuteCommand();
+                    command.ExecuteCommand();
                 }
             }
         }

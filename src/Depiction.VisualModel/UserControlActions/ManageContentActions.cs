@@ -25,7 +25,7 @@ namespace Depiction.VisualModel.UserControlActions
     {
         private readonly ManageContent manageContent;
         private Binding regElementCountBinding;
-        private Binding enRegElementCountBinding;
+        private Binding unregElementCountBinding;
 
         public ManageContentActions(ManageContent manageContent)
         {
@@ -35,8 +35,8 @@ namespace Depiction.VisualModel.UserControlActions
             manageContent.ElementDoubleClick += new ManageContent.DoubleClick(manageContent_ElementDoubleClick);
             regElementCountBinding = new Binding("RegisteredElementCount") { Source = DepictionElementProvider.Instance };
             BindingOperations.SetBinding(manageContent, ManageContent.RegisteredElementCountProperty, regElementCountBinding);
-            enRegElementCountBinding = new Binding("UnRegisteredElementCount") { Source = DepictionElementProvider.Instance };
-            BindingOperations.SetBinding(manageContent, ManageContent.UnRegisteredElementCountProperty, enRegElementCountBinding);
+            unregElementCountBinding = new Binding("UnRegisteredElementCount") { Source = DepictionElementProvider.Instance };
+            BindingOperations.SetBinding(manageContent, ManageContent.UnRegisteredElementCountProperty, unregElementCountBinding);
             manageContent.GroupRegistered += manageContent_GroupRegistered;
             manageContent.GroupUnregistered += manageContent_GroupUnregistered;
             BindCommands();
@@ -48,8 +48,8 @@ namespace Depiction.VisualModel.UserControlActions
             manageContent.UnregisteredContent = DepictionElementProvider.Instance.UnregisteredElementsInDepiction;
             regElementCountBinding = new Binding("RegisteredElementCount") { Source = DepictionElementProvider.Instance };
             BindingOperations.SetBinding(manageContent, ManageContent.RegisteredElementCountProperty, regElementCountBinding);
-            enRegElementCountBinding = new Binding("UnRegisteredElementCount") { Source = DepictionElementProvider.Instance };
-            BindingOperations.SetBinding(manageContent, ManageContent.UnRegisteredElementCountProperty, enRegElementCountBinding);
+            unregElementCountBinding = new Binding("UnRegisteredElementCount") { Source = DepictionElementProvider.Instance };
+            BindingOperations.SetBinding(manageContent, ManageContent.UnRegisteredElementCountProperty, unregElementCountBinding);
         }
 
         private void BindCommands()

@@ -34,7 +34,7 @@ namespace Depiction.VisualModel.WpfOverrides
         public DepictionCanvasVisualModelHack()
         {
             PreviewMouseRightButtonUp += DepictionCanvasVisualModelHack_PreviewMouseRightButtonUp;
-            MouseRightButtonDown += DepictionCanvasVisualModelHack_PreviewMouseRightButtonDown;
+            MouseRightButtonDown += DepictionCanvasVisualModelHack_MouseRightButtonDown;
             ScaleChanged += DepictionCanvasVisualModelHack_ScaleChanged;
 
             Loaded += DepictionCanvasVisualModelHack_Loaded;
@@ -100,17 +100,17 @@ namespace Depiction.VisualModel.WpfOverrides
 
         }
 
-        void DepictionCanvasVisualModelHack_ScaleChanged(IScaleTransCanvas obj)
+        void DepictionCanvasVisualModelHack_ScaleChanged(IScaleTransCanvas canvas)
         {
             if (CommonData.Story.Annotations == null)
                 return;
             foreach (AnnotationElement annotation in CommonData.Story.Annotations)
             {
-                annotation.CurrentOnePixelInWorldCanvasCoordinates = 1.0/obj.InverseScale;
+                annotation.CurrentOnePixelInWorldCanvasCoordinates = 1.0/canvas.InverseScale;
             }
         }
 
-        void DepictionCanvasVisualModelHack_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        void DepictionCanvasVisualModelHack_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             showMenus = true;
             if (Dragger.IsFocused == false)
@@ -174,7 +174,7 @@ namespace Depiction.VisualModel.WpfOverrides
         void Grid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (e.OriginalSource == sender)
-                DepictionCanvasVisualModelHack_PreviewMouseRightButtonDown(sender, e);
+                DepictionCanvasVisualModelHack_MouseRightButtonDown(sender, e);
         }
 
         void Grid_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
