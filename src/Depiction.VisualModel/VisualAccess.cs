@@ -96,12 +96,12 @@ namespace Depiction.VisualModel
             ;
 
             if (DepictionWindow != null && DepictionWindow is DepictionMainWindow)
-                ((DepictionMainWindow)DepictionWindow).InteractionRunningIndicator.SetBinding(InteractionsStatusIndicator.LatchedIsVisibleProperty, processingBinding);
+                DepictionWindow.InteractionRunningIndicator.SetBinding(InteractionsStatusIndicator.LatchedIsVisibleProperty, processingBinding);
 
             processingBinding = new Binding { Path = new PropertyPath("ProgressMessage"), Mode = BindingMode.OneWay, Source = DomainAccess.Router }
             ;
             if (DepictionWindow != null && DepictionWindow is DepictionMainWindow)
-                ((DepictionMainWindow)DepictionWindow).InteractionRunningIndicator.SetBinding(InteractionsStatusIndicator.StatusMessageProperty, processingBinding);
+                DepictionWindow.InteractionRunningIndicator.SetBinding(InteractionsStatusIndicator.StatusMessageProperty, processingBinding);
         }
 
         /// <summary>

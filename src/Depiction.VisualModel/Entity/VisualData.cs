@@ -133,7 +133,7 @@ namespace Depiction.VisualModel.Entity
             writer.WriteElementString("ScaleY", visualDataNamespaceUri, XmlConvert.ToString(ScaleY));
 
 
-            DepictionCanvasVisualModelHack canvas = VisualAccess.WorldCanvas as DepictionCanvasVisualModelHack;
+            DepictionCanvasVisualModelHack canvas = VisualAccess.WorldCanvas;
 
             if (canvas != null)
             {

@@ -57,8 +57,7 @@ namespace Depiction.VisualModel.Factory
                         {
                             foreach (var item in itemsMoving)
                             {
-                                object obj = item;
-                                menu.Items.Add(obj);
+                                menu.Items.Add(item);
                             }
                         }
                         if (itemsMoving.Count > 0 && cm.Tag.Equals("NotRegion"))
@@ -77,8 +76,7 @@ namespace Depiction.VisualModel.Factory
                         {
                             foreach (var item in itemsMoving)
                             {
-                                object obj = item;
-                                drainsIntoThis.Items.Add(obj);
+                                drainsIntoThis.Items.Add(item);
                             }
                             menu.Items.Add(drainsIntoThis);
                         }

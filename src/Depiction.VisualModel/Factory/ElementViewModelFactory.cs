@@ -34,8 +34,7 @@ namespace Depiction.VisualModel.Factory
         /// </summary>
         public ElementViewModel GetViewModel(IElement element)
         {
-            var newviewModel = CreateViewModel(element);
-            return newviewModel;
+            return CreateViewModel(element);
         }
 
         public IList<Selector<ElementViewModel>> GetViewModelList(IEnumerable<IElementInternal> inputList)
@@ -108,8 +107,7 @@ namespace Depiction.VisualModel.Factory
 
         public ElementViewModel GetViewModel(string name, string description, AbstractBaseCommand command)
         {
-            var newviewModel = CreateViewModel(name, description, command);
-            return newviewModel;
+            return CreateViewModel(name, description, command);
         }
 
         private static ElementViewModel CreateViewModel(string name, string description, AbstractBaseCommand command)

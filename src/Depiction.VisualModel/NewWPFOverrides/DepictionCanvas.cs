@@ -475,7 +475,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
                 Point prevRevealerTopLeft = r.ClipController.Rect.TopLeft;
                 prevRevealerTopLeft.X = Math.Round(prevRevealerTopLeft.X);
                 prevRevealerTopLeft.Y = Math.Round(prevRevealerTopLeft.Y);
-                if (prevRevealerTopLeft.X.Equals(x) && prevRevealerTopLeft.Y.Equals(y) && ((object)r != (object)newRevealer))
+                if (prevRevealerTopLeft.X.Equals(x) && prevRevealerTopLeft.Y.Equals(y) && (r != newRevealer))
                     return true;
             }
             return false;

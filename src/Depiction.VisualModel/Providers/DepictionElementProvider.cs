@@ -291,9 +291,8 @@ namespace Depiction.VisualModel.Providers
             if (ElementsInDepiction == null) ElementsInDepiction = new ThreadSafeObservableCollection<ElementViewModel>();
             else ElementsInDepiction.Clear();
 
-            foreach (var item in Story.ElementRepository.AllElements)
+            foreach (var element in Story.ElementRepository.AllElements)
             {
-                var element = item;
                 if (element.Parent != null) continue;
                 ElementsInDepiction.Add(ElementViewModelFactory.Instance.GetViewModel(element));
             }
@@ -303,9 +302,8 @@ namespace Depiction.VisualModel.Providers
 
 
 
-            foreach (var item in Story.UnregisteredElementRepository.AllElements)
+            foreach (var element in Story.UnregisteredElementRepository.AllElements)
             {
-                var element = item;
                 if (element.Parent != null) continue;
                 UnregisteredElementsInDepiction.Add(ElementViewModelFactory.Instance.GetViewModel(element));
             }

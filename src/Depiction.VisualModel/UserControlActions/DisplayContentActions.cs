@@ -191,12 +191,12 @@ namespace Depiction.VisualModel.UserControlActions
                 {
                     case DisplayContentModality.Backdrop:
                         actOn = item.ActOnBackdrop;
-                        if (actOn.GetValueOrDefault() && actOn.HasValue)
+                        if (actOn == true)
                             element.Add(item.Element);
                         break;
                     case DisplayContentModality.Revealer:
                         actOn = item.ActOnRevealer;
-                        if (actOn.GetValueOrDefault() && actOn.HasValue)
+                        if (actOn == true)
                             element.Add(item.Element);
                         break;
                 }

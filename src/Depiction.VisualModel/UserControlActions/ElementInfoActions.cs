@@ -301,8 +301,8 @@ namespace Depiction.VisualModel.UserControlActions
                     {
                         if (pvm.Delete)
                         {
-                            ((IElement) (IElementInternal) pCollection.Element).RemoveProperty(
-                                ((IElement) (IElementInternal) pCollection.Element).GetProperty(pvm.Name));
+                            pCollection.Element.RemoveProperty(
+                                pCollection.Element.GetProperty(pvm.Name));
                         }
                         else
                         {
@@ -492,9 +492,8 @@ namespace Depiction.VisualModel.UserControlActions
                 if (displayedelements.Count > 1)
                     elementInfoTitleName = "Multiple Elements";
 
-                foreach (IProperty propertyinterface in displayedelements.CommonProperties())
+                foreach (IProperty elementproperty in displayedelements.CommonProperties())
                 {
-                    IProperty elementproperty = propertyinterface;
                     IProperty property = elementproperty.Clone();
 
                     var vm = new PropertyViewModel(property.DisplayName, property.Name, property.Value, elementproperty.Value,
@@ -509,9 +508,8 @@ namespace Depiction.VisualModel.UserControlActions
             {
                 int propertyIndex = 0;
                 PropertyViewModelCollection pvmc = new PropertyViewModelCollection(elementInfoTitleName, firstelement);
-                foreach (IProperty propertyinterface in displayedelements.CommonProperties())
+                foreach (IProperty elementproperty in displayedelements.CommonProperties())
                 {
-                    IProperty elementproperty = propertyinterface;
                     IProperty property = elementproperty.Clone();
 
                     var vm = new PropertyViewModel(property.DisplayName, property.Name, property.Value, elementproperty.Value,
@@ -538,13 +536,12 @@ namespace Depiction.VisualModel.UserControlActions
                 {
                     pvmc = new PropertyViewModelCollection(childElement.DisplayName(), childElement);
 
-                    foreach (IProperty propertyinterface in childElement.Properties)
+                    foreach (IProperty elementproperty in childElement.Properties)
                     {
-                        if (!propertyinterface.Visible)
+                        if (!elementproperty.Visible)
                         {
                             continue;
                         }
-                        IProperty elementproperty = propertyinterface;
                         IProperty property = elementproperty.Clone();
 
                         var vm = new PropertyViewModel(property.DisplayName, property.Name, property.Value, elementproperty.Value,

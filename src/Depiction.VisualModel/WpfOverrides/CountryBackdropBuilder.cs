@@ -90,8 +90,7 @@ namespace Depiction.VisualModel.WpfOverrides
 
                 foreach (var poly in polys)
                 {
-                    Polygon cPoly = (Polygon)poly;
-                    DepictionGeometry geom = new DepictionGeometry(cPoly);
+                    DepictionGeometry geom = new DepictionGeometry(poly);
                     PathGeometry geomety = GeoIGeometryConverter.PolygonGeometryToPathGeometry(geom, VisualAccess.PixelConverter);
 
                     Path path = new Path
