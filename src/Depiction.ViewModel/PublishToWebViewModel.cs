@@ -21,8 +21,7 @@ namespace Depiction.ViewModel
 
         private bool CanPublishToWeb()
         {
-            bool canPublish = !string.IsNullOrEmpty(Title) && !string.IsNullOrEmpty(Description) && !string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(Filename);
-            return canPublish;
+            return !string.IsNullOrEmpty(Title) && !string.IsNullOrEmpty(Description) && !string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(Filename);
         }
 
         private void PublishToWeb()

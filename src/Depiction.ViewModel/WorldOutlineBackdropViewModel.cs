@@ -50,8 +50,8 @@ namespace Depiction.ViewModel
 
             foreach (Polygon poly in model.IPolygonsForWorld)
             {
-                var dpg = new DepictionGeometry(poly);
-                AllGeometries.Add(new DepictionGeometryViewModel(dpg, converter));
+                var geometry = new DepictionGeometry(poly);
+                AllGeometries.Add(new DepictionGeometryViewModel(geometry, converter));
             }
         }
 

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
+using Depiction.API;
 using Depiction.API.ExtensionMethods;
 using Depiction.API.ValueObject;
 using Depiction.Core.Interface;
@@ -24,7 +25,7 @@ namespace Depiction.ViewModel.Commands
         {
             writer.WriteStartElement("depictionElement");
             writer.WriteAttributeString("HoverText", element.HoverText);
-            writer.WriteAttributeString("IconSize", Invariant(element.Query(".IconSize", 24.0)));
+            writer.WriteAttributeString("IconSize", Invariant(element.Query(".IconSize", Constants.DefaultIconSize)));
             writer.WriteAttributeString("Revealers", string.Join(",", revealerKeys.Where(r => r.Key.ContainsElement(element)).Select(r => r.Value)));
             var primaryDisplayer = DomainAccess.VisualData.PrimaryDisplayer;
             writer.WriteAttributeString("InMainCanvas", (primaryDisplayer != null && primaryDisplayer.ContainsElement(element)).ToString());

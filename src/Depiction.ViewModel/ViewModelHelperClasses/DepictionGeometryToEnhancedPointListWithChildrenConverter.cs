@@ -7,7 +7,6 @@ using Depiction.API.ValueObject;
 using NetTopologySuite.Geometries;
 using Point = System.Windows.Point;
 using Geometry = NetTopologySuite.Geometries.Geometry;
-using GeometryCollection = NetTopologySuite.Geometries.GeometryCollection;
 
 namespace Depiction.ViewModel.ViewModelHelperClasses
 {
@@ -101,7 +100,7 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
         {
             List<EnhancedPointListWithChildren> pointCollCollections = new List<EnhancedPointListWithChildren>();
             // IMultiPoly -> IPolygons
-            Geometry[] polys = ((GeometryCollection)(MultiPolygon)geometry.Geometry).Geometries;
+            Geometry[] polys = ((MultiPolygon)geometry.Geometry).Geometries;
 
             foreach (Geometry poly in polys)
             {
@@ -297,14 +296,14 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
         /// <param name="zoiPixelPointCollectionList">The zoi pixel point collection list.</param>
         public static StreamGeometry CreateGeometryFromEnhancedPointListWithChildren(List<EnhancedPointListWithChildren> zoiPixelPointCollectionList)
         {
-            var streetGeometry = new StreamGeometry();
-            StreamGeometryContext sgc = streetGeometry.Open();
+            var streamGeometry = new StreamGeometry();
+            StreamGeometryContext sgc = streamGeometry.Open();
 
             if (zoiPixelPointCollectionList == null)
             {
                 sgc.Close();
-                streetGeometry.Freeze();
-                return streetGeometry;
+                streamGeometry.Freeze();
+                return streamGeometry;
             }
 
             // Foreach to deal with multiPolygon 
@@ -353,9 +352,9 @@ namespace Depiction.ViewModel.ViewModelHelperClasses
             }
 
             sgc.Close();
-            streetGeometry.Freeze();
+            streamGeometry.Freeze();
 
-            return streetGeometry;
+            return streamGeometry;
         }
 
         #endregion Point to Outline methods ends
