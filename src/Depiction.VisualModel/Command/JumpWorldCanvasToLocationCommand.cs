@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.DomainModel.Entity;
-using Depiction.UIElements;
 
 namespace Depiction.VisualModel.Command
 {
@@ -29,13 +28,13 @@ namespace Depiction.VisualModel.Command
         {
             Point worldPoint = VisualAccess.PixelConverter.WorldToGeoCanvas(latlongCoord);
 
-            Point pt = ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Scale.Transform(worldPoint);
+            Point pt = VisualAccess.WorldCanvas.Scale.Transform(worldPoint);
 
-            Rect rect = new Rect(0, 0, ((Panel)((FrameworkElement)VisualAccess.WorldCanvas).Parent).ActualWidth, ((Panel)((FrameworkElement)VisualAccess.WorldCanvas).Parent).ActualHeight);                  // get visible region rectangle
+            Rect rect = new Rect(0, 0, ((Panel)VisualAccess.WorldCanvas.Parent).ActualWidth, ((Panel)VisualAccess.WorldCanvas.Parent).ActualHeight);                  // get visible region rectangle
             double cenx = (rect.Right - rect.Left) / 2;
             double ceny = (rect.Bottom - rect.Top) / 2;                         // now, find center coordinates
             Point centerOfRect = new Point(cenx, ceny);                                 // create center point
-            Vector offset = new Vector(centerOfRect.X - ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Translate.X, centerOfRect.Y - ((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Translate.Y);      // find translation required
+            Vector offset = new Vector(centerOfRect.X - VisualAccess.WorldCanvas.Translate.X, centerOfRect.Y - VisualAccess.WorldCanvas.Translate.Y);      // find translation required
             offset.X -= pt.X;
             offset.Y -= pt.Y;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using Depiction.API.ValueObject;
 using Depiction.Core.Entity;
 using Depiction.DomainModel.Entity;
-using Depiction.UIElements;
 
 namespace Depiction.VisualModel.Command.AnnotationCommand
 {
@@ -20,7 +19,7 @@ namespace Depiction.VisualModel.Command.AnnotationCommand
 
         protected override CommandResult Execute()
         {
-            var newAnnotation = new AnnotationElement(((WorldCanvesBasicViewModel)VisualAccess.WorldCanvas).Scale.ScaleX)
+            var newAnnotation = new AnnotationElement(VisualAccess.WorldCanvas.Scale.ScaleX)
                                 {
                                     AnnotationText = "Enter annotation text here",
                                     PixelLocation = location

@@ -28,9 +28,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
         protected override CommandResult Execute()
         {
             SetBitmapIconDoUndoBlock doUndoBlock = new SetBitmapIconDoUndoBlock(elements, iconPath, size);
-            CommandResult result = null;
-            result = new CommandResult(doUndoBlock.DoBlock());
-            return result;
+            return new CommandResult(doUndoBlock.DoBlock());
         }
 
         private class SetBitmapIconDoUndoBlock : DoUndoBlock
@@ -59,7 +57,7 @@ namespace Depiction.VisualModel.Command.ElementCommand
                         var priorIconPath = element.Query<string>(".IconPath");
                         priorIconPaths.Add(element, priorIconPath);
 
-                        priorIconSizes.Add(element, element.Query<double>(".IconSize", 24));
+                        priorIconSizes.Add(element, element.Query<double>(".IconSize", Constants.DefaultIconSize));
                     }
                 }
 
