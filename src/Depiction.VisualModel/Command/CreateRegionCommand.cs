@@ -29,26 +29,26 @@ namespace Depiction.VisualModel.Command
     public class CreateRegionCommand : AbstractBaseCommand
     {
         public static BackgroundWorker quickStartThread = new BackgroundWorker();
-        string TilingSource;
+        string tilingSource;
         string address; //address to geocode
         LatitudeLongitude position; //position to jump to
         double longRange; //amount to jump the default worldCanvas
         RegionSelectorControlActions regionSelectorControl;
-        public string tilingSource
+        public string TilingSource
         {
             set
             {
-                TilingSource = value;
+                tilingSource = value;
             }
             get
             {
-                return TilingSource;
+                return tilingSource;
             }
         }
 
         public CreateRegionCommand(string address, LatitudeLongitude position, double longRange, string tilingSource)
         {
-            this.tilingSource = tilingSource;
+            TilingSource = tilingSource;
             this.address = address;
             this.position = position;
             this.longRange = longRange;

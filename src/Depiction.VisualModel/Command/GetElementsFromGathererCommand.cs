@@ -46,7 +46,7 @@ namespace Depiction.VisualModel.Command
             this.sourceType = sourceType;
         }
 
-        private void WorldCanvas_ViewportChangedAction(IViewportWatcher obj)
+        private void WorldCanvas_ViewportChangedAction(IViewportWatcher viewportWatcher)
         {
             if (elementGatherer != null && elementGatherer.IsCanceled)
             {
@@ -175,11 +175,11 @@ namespace Depiction.VisualModel.Command
                             }
                         }
 
-                        ICollection<IElementDisplayer> lr;
+                        ICollection<IElementDisplayer> revealers;
 
-                        bool removedData = RemoveExistingQuickstartData(quickStartChoice.Name, sourceType, elements, out lr);
+                        bool removedData = RemoveExistingQuickstartData(quickStartChoice.Name, sourceType, elements, out revealers);
 
-                        AddElementsToRevealers(lr, elements);
+                        AddElementsToRevealers(revealers, elements);
 
                         CommonData.Story.ElementRepository.AddElementList(elements.ToList(),
                                                                           quickStartChoice.Name,
@@ -219,19 +219,19 @@ namespace Depiction.VisualModel.Command
 
             try
             {
-                LatitudeLongitude ll, ur;
+                LatitudeLongitude bottomRight, topLeft;
                 lock (viewportStack)
                 {
                     if (viewportStack.Count < 2)
                         return;
-                    ll = (LatitudeLongitude)viewportStack.Pop();
-                    ur = (LatitudeLongitude)viewportStack.Pop();
+                    bottomRight = (LatitudeLongitude)viewportStack.Pop();
+                    topLeft = (LatitudeLongitude)viewportStack.Pop();
                 }
 
-                if (ur == null || ll == null)
+                if (topLeft == null || bottomRight == null)
                     return;
 
-                var bb = new BoundingBox(ur, ll);
+                var bb = new BoundingBox(topLeft, bottomRight);
 
                 bb.MapImageSize = CommonData.Story.RegionExtent.MapImageSize;
 
@@ -254,11 +254,11 @@ namespace Depiction.VisualModel.Command
                         }
                     }
 
-                    ICollection<IElementDisplayer> lr;
+                    ICollection<IElementDisplayer> revealers;
                     bool removedData = RemoveExistingQuickstartData(quickStartChoice.Name, sourceType, elements,
-                                                                    out lr);
+                                                                    out revealers);
 
-                    AddElementsToRevealers(lr, elements);
+                    AddElementsToRevealers(revealers, elements);
 
                     CommonData.Story.ElementRepository.AddElementList(elements.ToList(), quickStartChoice.Name,
                                                                       sourceType, !removedData);
@@ -303,8 +303,8 @@ namespace Depiction.VisualModel.Command
                         }
                     }
 
-                    ICollection<IElementDisplayer> lr;
-                    bool removedData = RemoveExistingQuickstartData(quickStartChoice.Name, sourceType, elements, out lr);
+                    ICollection<IElementDisplayer> revealers;
+                    bool removedData = RemoveExistingQuickstartData(quickStartChoice.Name, sourceType, elements, out revealers);
 
                     var autoAdd = true;
 
@@ -313,7 +313,7 @@ namespace Depiction.VisualModel.Command
                     if (quickStartChoice.Parameters.TryGetValue("AutoAdd", out quickAdd))
                         autoAdd = Convert.ToBoolean(quickAdd, CultureInfo.InvariantCulture);
 
-                    AddElementsToRevealers(lr, elements);
+                    AddElementsToRevealers(revealers, elements);
 
                     CommonData.Story.ElementRepository.AddElementList(elements.ToList(), quickStartChoice.Name,
                                                                       sourceType, autoAdd && !removedData);

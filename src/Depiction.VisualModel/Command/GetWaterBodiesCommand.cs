@@ -41,11 +41,11 @@ namespace Depiction.VisualModel.Command
 
             return new CommandResult(true);
         }
-        private void resourceRetriever_RequestComplete(IDataRequest obj)
+        private void resourceRetriever_RequestComplete(IDataRequest request)
         {
-            if (obj.ElementsCreated == null) return;
+            if (request.ElementsCreated == null) return;
 
-            GetElementsFromGathererCommand.AddElementsToRevealers(revealers, obj.ElementsCreated.GeocodedElements);
+            GetElementsFromGathererCommand.AddElementsToRevealers(revealers, request.ElementsCreated.GeocodedElements);
         }
         private void resourceRetriever_AddingElements(IDataRequest request)
         {

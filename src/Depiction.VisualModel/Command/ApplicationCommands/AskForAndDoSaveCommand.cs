@@ -64,9 +64,9 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             return null;
         }
 
-        void command_StorySaveDoneEvent(CommandResult obj)
+        void command_StorySaveDoneEvent(CommandResult saveResult)
         {
-            allGoodPleaseMoveOn = obj;
+            allGoodPleaseMoveOn = saveResult;
             if (StorySaveCommandDone != null)
                 StorySaveCommandDone(allGoodPleaseMoveOn);
         }

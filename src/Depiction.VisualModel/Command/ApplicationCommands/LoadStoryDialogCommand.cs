@@ -55,12 +55,12 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             return null;
         }
 
-        private void SaveStoryDone(CommandResult obj)
+        private void SaveStoryDone(CommandResult saveResult)
         {
-            var canGoAhead = obj.Succeeded;
-            if (obj.ReturnableResult is MessageBoxResult)
+            var canGoAhead = saveResult.Succeeded;
+            if (saveResult.ReturnableResult is MessageBoxResult)
             {
-                var result = (MessageBoxResult)obj.ReturnableResult;
+                var result = (MessageBoxResult)saveResult.ReturnableResult;
                 if (result.Equals(MessageBoxResult.Cancel))
                     canGoAhead = false;
             }
@@ -137,10 +137,10 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                 StoryLoadDone(result);
         }
 
-        void loadStoryCommand_StoryLoadDoneEvent(CommandResult obj)
+        void loadStoryCommand_StoryLoadDoneEvent(CommandResult loadResult)
         {
             if (StoryLoadDone != null)
-                StoryLoadDone(obj);
+                StoryLoadDone(loadResult);
         }
     }
 }

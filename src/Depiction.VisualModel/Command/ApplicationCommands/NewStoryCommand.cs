@@ -38,9 +38,9 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
         {
             if (askForSave)
             {
-                var asdc = new AskForAndDoSaveCommand(dialogMessage);
-                asdc.StorySaveCommandDone += StorySaveDone;
-                asdc.ExecuteCommand();
+                var saveCommand = new AskForAndDoSaveCommand(dialogMessage);
+                saveCommand.StorySaveCommandDone += StorySaveDone;
+                saveCommand.ExecuteCommand();
             }
             else
             {
@@ -51,13 +51,13 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             return null;
         }
 
-        private void StorySaveDone(CommandResult obj)
+        private void StorySaveDone(CommandResult saveResult)
         {
-            bool success = obj.Succeeded;
+            bool success = saveResult.Succeeded;
 
-            if (obj.ReturnableResult is MessageBoxResult)
+            if (saveResult.ReturnableResult is MessageBoxResult)
             {
-                var res = (MessageBoxResult) obj.ReturnableResult;
+                var res = (MessageBoxResult) saveResult.ReturnableResult;
                 if (res.Equals( MessageBoxResult.Cancel))
                     success = false;
             }
@@ -68,7 +68,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             }
 
             if (NewStoryReady != null)
-                NewStoryReady(obj);
+                NewStoryReady(saveResult);
         }
 
         private void SetUpANewStory()

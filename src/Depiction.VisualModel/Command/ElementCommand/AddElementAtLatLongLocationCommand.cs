@@ -19,10 +19,10 @@ namespace Depiction.VisualModel.Command.ElementCommand
             commandBlock.DoComplete += DoBlockDone;
         }
 
-        private void DoBlockDone(CommandResult obj)
+        private void DoBlockDone(CommandResult result)
         {
             if (AddComplete!=null)
-                AddComplete(obj);
+                AddComplete(result);
         }
 
         protected override CommandResult Execute()

@@ -45,10 +45,10 @@ namespace Depiction.VisualModel.Command.ElementCommand
                 if(elementWithPosition != null) 
                     this.positionValue = elementWithPosition.Value as LatitudeLongitude;
             }
-            bool elementExistingInStory = !CommonData.Story.ElementRepository.AllElements.Contains((IElementInternal)element);
+            bool isNewElement = !CommonData.Story.ElementRepository.AllElements.Contains((IElementInternal)element);
 
             if (element is IElementInternal && elementDesired.ShowElementPropertiesOnCreate())
-                showProperties = new ShowElementPropertiesCommand(new List<IElement> { element }, elementExistingInStory, false);
+                showProperties = new ShowElementPropertiesCommand(new List<IElement> { element }, isNewElement, false);
             this.sourceType = sourceType;
             desiredElementLatLon = latLon;
         }
@@ -131,17 +131,17 @@ namespace Depiction.VisualModel.Command.ElementCommand
             }
             return false;
         }
-        private void DoneSettingProperties(CommandResult obj)
+        private void DoneSettingProperties(CommandResult result)
         {
             DomainAccess.Router.InteractionsDisabled = false;
             IElement elementMade = null;
-            var returnElements = obj.ReturnableResult as List<IElement>;
+            var returnElements = result.ReturnableResult as List<IElement>;
 
             if (returnElements != null && returnElements.Count == 1 )
             {
                 elementMade = returnElements[0];
             }
-            if (obj.Succeeded)
+            if (result.Succeeded)
             {
                 if (returnElements != null && returnElements.Count == 1)
                 {

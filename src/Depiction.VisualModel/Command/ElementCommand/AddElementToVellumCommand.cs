@@ -105,13 +105,13 @@ namespace Depiction.VisualModel.Command.ElementCommand
         /// Otherwise we relocate the element since it already exists.
         /// </summary>
         /// <param name="mouseE">Mouse event to retreive the lat long</param>
-        /// <param name="arg2">Element whose type is used for the new element</param>
-        private void WorldCanvas_ElementAdded(MouseButtonEventArgs mouseE, IElement arg2)
+        /// <param name="typeElement">Element whose type is used for the new element</param>
+        private void WorldCanvas_ElementAdded(MouseButtonEventArgs mouseE, IElement typeElement)
         {
             if (!relocate)
             {
                 Point pt = mouseE.GetPosition(VisualAccess.WorldCanvas);
-                IElement newElement = CommonData.Story.PrototypeRepository.CreateElement(arg2.ElementType);
+                IElement newElement = CommonData.Story.PrototypeRepository.CreateElement(typeElement.ElementType);
 
                 var latlong = VisualAccess.PixelConverter.GeoCanvasToWorld(pt);
                 var addCommand = new AddElementAtLatLongLocationCommand(newElement, SourceType.User,
@@ -133,15 +133,15 @@ namespace Depiction.VisualModel.Command.ElementCommand
             }
         }
 
-        private static void AddDone(CommandResult obj)
+        private static void AddDone(CommandResult result)
         {
-            IElement elementMade = obj.ReturnableResult as IElement;
+            IElement elementMade = result.ReturnableResult as IElement;
             if (elementMade == null) return;
             var elementView = elementMade as IElementView;
             if (elementView != null) elementView.IsElementPreview = false;
 
             VisualAccess.WorldCanvas.Backdrop.RemoveElementVisuals(new List<IElement> { elementMade });
-            if (obj.Succeeded)
+            if (result.Succeeded)
                 VisualAccess.WorldCanvas.Backdrop.AddElements(new List<IElement> { elementMade });
         }
     }

@@ -85,24 +85,24 @@ namespace Depiction.VisualModel.Command.ElementCommand
 
             dataRequest.AddingElements += dataRequest_RequestComplete;
 
-            var frf = new FeatureRequestFulfiller(dataRequest, noElementsFoundError);
+            var fulfiller = new FeatureRequestFulfiller(dataRequest, noElementsFoundError);
 
-            frf.RequestAndAddElements();
+            fulfiller.RequestAndAddElements();
 
             return new CommandResult(true);
         }
 
-        private void dataRequest_RequestComplete(IDataRequest obj)
+        private void dataRequest_RequestComplete(IDataRequest request)
         {
             if (revealers != null)
-                GetElementsFromGathererCommand.AddElementsToRevealers(revealers, obj.ElementsCreated.GeocodedElements);
+                GetElementsFromGathererCommand.AddElementsToRevealers(revealers, request.ElementsCreated.GeocodedElements);
         }
 
-        private void dataRequest_AddingElements(IDataRequest obj)
+        private void dataRequest_AddingElements(IDataRequest request)
         {
-            obj.DataRequestResponse.RequestData.AutoAddToBackdrop =
+            request.DataRequestResponse.RequestData.AutoAddToBackdrop =
                 !GetElementsFromGathererCommand.RemoveExistingQuickstartData(sourceName, sourceType,
-                                                                             obj.ElementsCreated.GeocodedElements, out revealers);
+                                                                             request.ElementsCreated.GeocodedElements, out revealers);
         }
 
         private CommandResult DoWMS()

@@ -48,10 +48,10 @@ namespace Depiction.VisualModel.Command.ImageCommand
                 case ".dem":    //30m DEM USGS depiction model
                 case ".bt":     //30m BT file Terragen terrain editing software
                     AddElementsFromFileCommand.GiveMayTakeSomeTimeWarning(filePath);
-                    var fileUse = UIAccess.DefaultConfirmer.Confirm("Elevation data units", "Depiction only supports units of METER or FEET for elevation data. Does this file contain elevation in METERS?")
+                    var elevationUnit = UIAccess.DefaultConfirmer.Confirm("Elevation data units", "Depiction only supports units of METER or FEET for elevation data. Does this file contain elevation in METERS?")
                                       ? "m"
                                       : "ft";
-                    return new GetTerrainDataFromFileCommand(fileInfo.FullName, fileUse).ExecuteCommand();
+                    return new GetTerrainDataFromFileCommand(fileInfo.FullName, elevationUnit).ExecuteCommand();
             }
             return new CommandResult(false, string.Format("Unknown file extension when loading coverage, {0}.", Path.GetExtension(filePath)));
         }

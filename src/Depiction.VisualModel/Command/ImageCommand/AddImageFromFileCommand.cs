@@ -59,7 +59,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
                     }
                 }
 
-                var result = addImageToMenu(fileInfo, addImageMetadata, newPath);
+                var result = AddImageToStory(fileInfo, addImageMetadata, newPath);
                 if (result.Succeeded && !addImageMetadata.IsGeoReferenced)
                     DepictionAccess.NotificationService.SendNotification("To geo-align this image, please go to the Manage Content control's \"elements to geo-align\" tab.");
 
@@ -130,7 +130,7 @@ namespace Depiction.VisualModel.Command.ImageCommand
             return worldFileExtension;
         }
 
-        private static CommandResult addImageToMenu(FileSystemInfo fileInfo, ImageObjectMetadata imageMetadataToAdd, string newPath)
+        private static CommandResult AddImageToStory(FileSystemInfo fileInfo, ImageObjectMetadata imageMetadataToAdd, string newPath)
         {
             imageMetadataToAdd.RetrievedFrom = fileInfo.FullName;
             File.Copy(fileInfo.FullName, newPath, true); // for overwrite mode
