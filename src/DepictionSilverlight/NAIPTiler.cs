@@ -75,10 +75,10 @@ namespace DepictionSilverlight
         protected int LongitudeToColAtZoom(LatitudeLongitude latLong, int zoom)
         {
             double tileCircum = EARTHCIRCUM / (1 << zoom);
-            var longitude = EARTHRADIUS * DegToRad(latLong.Longitude);
+            var projectedX = EARTHRADIUS * DegToRad(latLong.Longitude);
             // Shifting by half the circumference makes -180° column 0. At zoom 1, longitude 0
             // falls at 20037508/20037508, which is column 1.
-            int col = (int)((EARTHHALFCIRC + longitude) / tileCircum);
+            int col = (int)((EARTHHALFCIRC + projectedX) / tileCircum);
             return col;
         }
 
@@ -92,27 +92,27 @@ namespace DepictionSilverlight
             double lat = DegToRad(latLong.Latitude);
             double tileCircum = EARTHCIRCUM / (1 << zoom);
             double secantPart = Math.Log(Math.Tan(lat) + (1 / Math.Cos(lat)));
-            double latitude = EARTHRADIUS * secantPart;
+            double projectedY = EARTHRADIUS * secantPart;
             // Rows count down from the top edge, so a more northern latitude gives a smaller row.
             // The equator is row 1 at zoom 1.
-            int row = (int)((EARTHHALFCIRC - latitude) / tileCircum);
+            int row = (int)((EARTHHALFCIRC - projectedY) / tileCircum);
             return row;
         }
 
         protected double TileColToTopLeftLong(int col, int zoomLevel)
         {
             double tileCircum = EARTHCIRCUM / (1 << zoomLevel);
-            double longRads = ((tileCircum * col) - EARTHHALFCIRC);
-            double longInRad = longRads / EARTHRADIUS;
+            double projectedX = ((tileCircum * col) - EARTHHALFCIRC);
+            double longInRad = projectedX / EARTHRADIUS;
             return RadToDeg(longInRad);
         }
 
         protected double TileRowToTopLeftLat(int row, int zoom)
         {
             double tileCircum = EARTHCIRCUM / (1 << zoom);
-            double latDiff = EARTHHALFCIRC - (row * tileCircum);
+            double projectedY = EARTHHALFCIRC - (row * tileCircum);
             // atan(sinh(y/R)) inverts the Mercator formula used in LatitudeToRowAtZoom.
-            double latInRad = Math.Atan(Math.Sinh(latDiff / EARTHRADIUS));
+            double latInRad = Math.Atan(Math.Sinh(projectedY / EARTHRADIUS));
             double latInDegrees = RadToDeg(latInRad);
             return latInDegrees;
         }
@@ -126,7 +126,7 @@ namespace DepictionSilverlight
             // neighbouring tiles share edges exactly.
             LatitudeLongitude bottomRight = new LatitudeLongitude(TileRowToTopLeftLat(row + 1, zoom),
                                                                   TileColToTopLeftLong(column + 1, zoom));
-            BoundingBox boundingBox = new BoundingBox(topLeft, bottomRight) {MapImageSize = new Size(256, 256)};
+            BoundingBox boundingBox = new BoundingBox(topLeft, bottomRight) {MapImageSize = new Size(PixelsPerTile, PixelsPerTile)};
 
             GetNAIPImage(boundingBox);
         }

@@ -145,8 +145,6 @@ namespace DepictionSilverlight
             int rightCol = LongitudeToColAtZoom(boundingBox.TopRight, zoomLevel);
             int bottomRow = LatitudeToRowAtZoom(boundingBox.BottomLeft, zoomLevel);
 
-            List<TileInfo> tileInfos = new List<TileInfo>();
-
             // Arguments follow TilesToGet's order: last column, first column, last row, first row.
             IEnumerable<TileXY> tileIndices = TilesToGet(rightCol, leftCol, bottomRow, topRow);
 

@@ -43,8 +43,8 @@ namespace DepictionSilverlight.Data
             // The address comes from the application resource "depictionXMLURI"; new Uri throws
             // here, before any download starts, if that resource is not a valid absolute address
             // string.
-            var temp = new Uri(Application.Current.Resources["depictionXMLURI"] as string);
-            wc.OpenReadAsync(temp);
+            var depictionUri = new Uri(Application.Current.Resources["depictionXMLURI"] as string);
+            wc.OpenReadAsync(depictionUri);
         }
 
         /// <summary>
@@ -53,9 +53,9 @@ namespace DepictionSilverlight.Data
         /// </summary>
         private static void WcOpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            using (var strmreader = e.Result)
+            using (var stream = e.Result)
             {
-                ReadDepictionDataFromStream(e.Result);
+                ReadDepictionDataFromStream(stream);
             }
         }
 
@@ -360,7 +360,7 @@ namespace DepictionSilverlight.Data
                     newZOI.GeometryType = GeometryType.MultiPolygon;
                     break;
             }
-            var ZOIGeometries = new List<ZOIGeometry>();
+            var zoiGeometries = new List<ZOIGeometry>();
             var newZOIGeometry = new ZOIGeometry();
             var newHoles = new List<LatitudeLongitude[]>();
             while (reader.Read())
@@ -379,40 +379,40 @@ namespace DepictionSilverlight.Data
                                 // Coordinates are comma-separated "longitude latitude" pairs,
                                 // so "-122.3 47.6,-122.4 47.7" yields "-122.3,47.6" and
                                 // "-122.4,47.7", each handed to LatitudeLongitude.
-                                var oldLats = reader.Value.Split(',');
-                                var newLatLons = new List<LatitudeLongitude>();
-                                foreach (var lat in oldLats)
+                                var outlinePairs = reader.Value.Split(',');
+                                var outline = new List<LatitudeLongitude>();
+                                foreach (var pair in outlinePairs)
                                 {
-                                    newLatLons.Add(new LatitudeLongitude(lat.Replace(' ', ',')));
+                                    outline.Add(new LatitudeLongitude(pair.Replace(' ', ',')));
                                 }
-                                newZOIGeometry.Outline = newLatLons.ToArray();
+                                newZOIGeometry.Outline = outline.ToArray();
                                 break;
 
                             case "Hole":
                                 reader.Read();
 
-                                var oldLatLons = reader.Value.Split(',');
-                                var holeLatLon = new List<LatitudeLongitude>();
-                                foreach (var lat in oldLatLons)
+                                var holePairs = reader.Value.Split(',');
+                                var hole = new List<LatitudeLongitude>();
+                                foreach (var pair in holePairs)
                                 {
-                                    holeLatLon.Add(new LatitudeLongitude(lat.Replace(' ', ',')));
+                                    hole.Add(new LatitudeLongitude(pair.Replace(' ', ',')));
                                 }
                                 // Holes accumulate until the enclosing ZOIGroup closes, where they
                                 // are attached to the current geometry.
-                                newHoles.Add(holeLatLon.ToArray());
+                                newHoles.Add(hole.ToArray());
                                 break;
                             case "ZOILine":
                                 reader.Read();
 
-                                var oldLatss = reader.Value.Split(',');
-                                var newLatss = new List<LatitudeLongitude>();
-                                foreach (var lat in oldLatss)
+                                var linePairs = reader.Value.Split(',');
+                                var line = new List<LatitudeLongitude>();
+                                foreach (var pair in linePairs)
                                 {
-                                    newLatss.Add(new LatitudeLongitude(lat.Replace(' ', ',')));
+                                    line.Add(new LatitudeLongitude(pair.Replace(' ', ',')));
                                 }
                                 // A line stores its points in Outline, the same field polygons
                                 // use, and receives no holes.
-                                newZOIGeometry.Outline = newLatss.ToArray();
+                                newZOIGeometry.Outline = line.ToArray();
                                 break;
                         }
                         break;
@@ -421,25 +421,25 @@ namespace DepictionSilverlight.Data
                         {
                             case "ZOIGroup":
                                 newZOIGeometry.Holes = newHoles.ToArray();
-                                ZOIGeometries.Add(newZOIGeometry);
+                                zoiGeometries.Add(newZOIGeometry);
                                 // A new geometry is started after each commit, so a MultiPolygon
                                 // with three groups yields three ZOIGeometry entries.
                                 newZOIGeometry = new ZOIGeometry();
                                 break;
                             case "ZOILine":
-                                ZOIGeometries.Add(newZOIGeometry);
+                                zoiGeometries.Add(newZOIGeometry);
                                 newZOIGeometry = new ZOIGeometry();
                                 break;
                             //if it is the end of the ZOI, return the zoi
                             case "ZoneOfInfluence":
-                                newZOI.ZOIGeometries = ZOIGeometries.ToArray();
+                                newZOI.ZOIGeometries = zoiGeometries.ToArray();
                                 return newZOI;
                         }
                         break;
                 }
             // Reached only if the stream ends before the zone closes; geometries committed so far
             // are still returned.
-            newZOI.ZOIGeometries = ZOIGeometries.ToArray();
+            newZOI.ZOIGeometries = zoiGeometries.ToArray();
             return newZOI;
         }
 

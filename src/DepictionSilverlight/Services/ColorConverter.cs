@@ -38,16 +38,15 @@ namespace DepictionSilverlight.Services
             byte substringPos = 0;
 
             string[] split = colorString.Split(',');
-            string[] rgba = split;
             // A comma means scRGB floats in A,R,G,B order, each scaled from 0..1 to 0..255. For
             // example, "1,0.5,0,0" gives A=255 and R=Convert.ToByte(127.5)=128. Values above 1
             // overflow the byte, and the numbers are read in the invariant culture.
             if (split.Length > 1)
             {
-                alpha = Convert.ToByte(Convert.ToSingle(rgba[0], CultureInfo.InvariantCulture) * 255);
-                red = Convert.ToByte(Convert.ToSingle(rgba[1], CultureInfo.InvariantCulture) * 255);
-                green = Convert.ToByte(Convert.ToSingle(rgba[2], CultureInfo.InvariantCulture) * 255);
-                blue = Convert.ToByte(Convert.ToSingle(rgba[3], CultureInfo.InvariantCulture) * 255);
+                alpha = Convert.ToByte(Convert.ToSingle(split[0], CultureInfo.InvariantCulture) * 255);
+                red = Convert.ToByte(Convert.ToSingle(split[1], CultureInfo.InvariantCulture) * 255);
+                green = Convert.ToByte(Convert.ToSingle(split[2], CultureInfo.InvariantCulture) * 255);
+                blue = Convert.ToByte(Convert.ToSingle(split[3], CultureInfo.InvariantCulture) * 255);
                 return Color.FromArgb(alpha, red, green, blue);
             }
             else
@@ -56,14 +55,14 @@ namespace DepictionSilverlight.Services
                 // For example, "80FF0000" gives A=128 and R=255.
                 if (colorString.Length == 8)
                 {
-                    alpha = Convert.ToByte(colorString.Substring((int)substringPos, 2), 16);
+                    alpha = Convert.ToByte(colorString.Substring(substringPos, 2), 16);
                     substringPos = 2;
                 }
-                red = Convert.ToByte(colorString.Substring((int)substringPos, 2), 16);
+                red = Convert.ToByte(colorString.Substring(substringPos, 2), 16);
                 substringPos += 2;
-                green = Convert.ToByte(colorString.Substring((int)substringPos, 2), 16);
+                green = Convert.ToByte(colorString.Substring(substringPos, 2), 16);
                 substringPos += 2;
-                blue = Convert.ToByte(colorString.Substring((int)substringPos, 2), 16);
+                blue = Convert.ToByte(colorString.Substring(substringPos, 2), 16);
                 return Color.FromArgb(alpha, red, green, blue);
             }
         }

@@ -57,7 +57,7 @@ namespace DepictionSilverlight.UI {
         private Rect regionBlackoutRect;
 
         // Has the blackout been initialized?
-        private bool update;
+        private bool blackoutInitialized;
 
         /// <summary>
         /// The converter starts with a 0,0 offset and is replaced once the viewport's top-left is
@@ -211,8 +211,8 @@ namespace DepictionSilverlight.UI {
             double zoomDelta;
             // A factor above 1 zooms in; any other sign, including a Delta of 0, goes to the else
             // branch and zooms out.
-            if (wheelScroll == 1) zoomDelta = 1.2222222222222223; else {
-                zoomDelta = 0.8181818181818182;
+            if (wheelScroll == 1) zoomDelta = 11.0 / 9.0; else {
+                zoomDelta = 9.0 / 11.0;
             }
 
             //zoom towards the mouse pointer based on the delta
@@ -286,9 +286,9 @@ namespace DepictionSilverlight.UI {
                 var topLeft = TransGroup.Inverse.Transform(new Point(0, 0));
                 var bottomRight = TransGroup.Inverse.Transform(new Point(Application.Current.Host.Content.ActualWidth,
                                                                          Application.Current.Host.Content.ActualHeight));
-                var leftTop = SilverlightAccess.PixelConverter.GeoCanvasToWorld(topLeft);
-                var right = SilverlightAccess.PixelConverter.GeoCanvasToWorld(bottomRight);
-                return new BoundingBox(leftTop, right);
+                var topLeftLatLong = SilverlightAccess.PixelConverter.GeoCanvasToWorld(topLeft);
+                var bottomRightLatLong = SilverlightAccess.PixelConverter.GeoCanvasToWorld(bottomRight);
+                return new BoundingBox(topLeftLatLong, bottomRightLatLong);
             }
         }
 
@@ -438,22 +438,22 @@ namespace DepictionSilverlight.UI {
             var bottomRight = new Point(regionMetaData.Right, regionMetaData.Bottom);
 
             // The dimensions of the canvas holding the visible tiles.
-            var topLeftTranformed = worldCanvas.RenderTransform.Transform(topLeft);
+            var topLeftTransformed = worldCanvas.RenderTransform.Transform(topLeft);
             var bottomRightTransformed = worldCanvas.RenderTransform.Transform(bottomRight);
             // Both corners pass through the same scale and translation, so width and height are in
             // screen pixels.
-            double width = bottomRightTransformed.X - topLeftTranformed.X;
-            double height = bottomRightTransformed.Y - topLeftTranformed.Y;
+            double width = bottomRightTransformed.X - topLeftTransformed.X;
+            double height = bottomRightTransformed.Y - topLeftTransformed.Y;
 
             // Is this the first blackout update, i.e. has the blackout been initialized?
-            if (!update) {
+            if (!blackoutInitialized) {
                 var blackOutRectGeometry = new GeometryGroup();
 
                 // The big rectangle.
                 blackOutRectGeometry.Children.Add(new RectangleGeometry {Rect = new Rect {Width = 2000, Height = 2000}});
                 // Stored only on the first pass; later passes replace the Rect on the second child
                 // of the clip.
-                regionBlackoutRect = new Rect(topLeftTranformed.X, topLeftTranformed.Y, width, height);
+                regionBlackoutRect = new Rect(topLeftTransformed.X, topLeftTransformed.Y, width, height);
 
                 // The clear rectangle.
                 var blackOutRect = new RectangleGeometry {Rect = regionBlackoutRect};
@@ -466,12 +466,12 @@ namespace DepictionSilverlight.UI {
                 regionMetaData.RegionBlackoutClip = blackOutRectGeometry;
 
                 // Set this so we don't recreate the blackout in the future.
-                update = true;
+                blackoutInitialized = true;
             }
             // Just update the clear rectangle's dimension.
             else {
-                ((RectangleGeometry) regionMetaData.RegionBlackoutClip.Children[1]).Rect = new Rect(topLeftTranformed.X,
-                                                                                                    topLeftTranformed.Y,
+                ((RectangleGeometry) regionMetaData.RegionBlackoutClip.Children[1]).Rect = new Rect(topLeftTransformed.X,
+                                                                                                    topLeftTransformed.Y,
                                                                                                     width, height);
             }
         }

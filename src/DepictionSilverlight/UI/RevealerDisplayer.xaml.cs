@@ -190,7 +190,7 @@ namespace DepictionSilverlight.UI
       rmd.Top = top;
       rmd.RecalculateClipGeometry();
     }
-    private UIElement oldHoverTextValue;
+    private UIElement lastHoverElement;
     private void main_MouseMove(object sender, MouseEventArgs e)
     {
       Thumb t = sender as Thumb;
@@ -224,9 +224,9 @@ namespace DepictionSilverlight.UI
         {
           // The tooltip is refreshed only when the element under the pointer changes; closing it
           // and reopening it makes it show the new content.
-          if (element != oldHoverTextValue)
+          if (element != lastHoverElement)
           {
-            oldHoverTextValue = element;
+            lastHoverElement = element;
             tt.Content = hoverText;
             tt.IsOpen = false;
             tt.IsOpen = true;
@@ -236,7 +236,7 @@ namespace DepictionSilverlight.UI
         {
           // Clearing the remembered element means returning to the same element reopens its
           // tooltip.
-          oldHoverTextValue = null;
+          lastHoverElement = null;
           tt.Content = string.Empty;
           tt.IsOpen = false;
         }
