@@ -197,7 +197,7 @@ namespace Depiction.UIElements
             Translate.Y = transY;
             Scale.ScaleX = scaleX;
             Scale.ScaleY = scaleY;
-            if (scaleChanged) SetScaleValuesFromeScale();
+            if (scaleChanged) SetScaleValuesFromScale();
             RequestTiles();
             if (ViewportChangedAction != null) ViewportChangedAction(this);
         }
@@ -205,7 +205,7 @@ namespace Depiction.UIElements
         /// <summary>
         /// Tells the scale's listeners the scale the transform now has, as after a story is loaded.
         /// </summary>
-        public void SetScaleValuesFromeScale()
+        public void SetScaleValuesFromScale()
         {
             SetValue(UserScaleProperty, Scale.ScaleX);
             if (ScaleChanged != null) ScaleChanged(this);

@@ -19,7 +19,7 @@ namespace Depiction.UI.Core.Interface
         void ReAdjustClipperRegion(Rect rect);
         void AddClipToPanel(Panel panel);
         void RemoveClipFromPanel(Panel panel);
-        void MaximixeClipControl();
+        void MaximizeClipControl();
         void MinimizeClipControl();
     }
 }

@@ -33,7 +33,7 @@ namespace Depiction.UIElements.CommandAccess
         public static readonly RoutedUICommand DisplayManageContentCommand = Make("Manage content", "DisplayManageContent");
         public static readonly RoutedUICommand DisplayInteractionsCommand = Make("Interactions", "DisplayInteractions");
         public static readonly RoutedUICommand DisplayFileManagerCommand = Make("File", "DisplayFileManager");
-        public static readonly RoutedUICommand DisplayHelpManangerCommand = Make("Help", "DisplayHelpManager");
+        public static readonly RoutedUICommand DisplayHelpManagerCommand = Make("Help", "DisplayHelpManager");
         public static readonly RoutedUICommand QuickstartInfoCommand = Make("About this source", "QuickstartInfo");
         public static readonly RoutedUICommand LicensingCommand = Make("License", "Licensing");
         public static readonly RoutedUICommand DeactivateLicenseCommand = Make("Deactivate license", "DeactivateLicense");

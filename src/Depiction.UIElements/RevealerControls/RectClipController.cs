@@ -89,7 +89,7 @@ namespace Depiction.UIElements.RevealerControls
             panel.Children.Remove(frame);
         }
 
-        public void MaximixeClipControl()
+        public void MaximizeClipControl()
         {
             minimized = false;
             UpdateFrame();

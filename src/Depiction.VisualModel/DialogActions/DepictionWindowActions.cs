@@ -463,7 +463,7 @@ namespace Depiction.VisualModel.DialogActions
             bindings.Add(new CommandBinding(DepictionRoutedCommands.DisplayManageContentCommand, DisplayManageContent_Executed));
             bindings.Add(new CommandBinding(DepictionRoutedCommands.DisplayInteractionsCommand, DisplayInteractions_Executed));
             bindings.Add(new CommandBinding(DepictionRoutedCommands.DisplayFileManagerCommand, DisplayFileManager_Executed));
-            bindings.Add(new CommandBinding(DepictionRoutedCommands.DisplayHelpManangerCommand, DisplayHelpManager_Executed));
+            bindings.Add(new CommandBinding(DepictionRoutedCommands.DisplayHelpManagerCommand, DisplayHelpManager_Executed));
             bindings.Add(new CommandBinding(DepictionRoutedCommands.QuickstartInfoCommand, QuickstartInfo_Executed));
 
             bindings.Add(new CommandBinding(DepictionRoutedCommands.LicensingCommand, ShowLicenseInfo));

@@ -579,7 +579,7 @@ namespace Depiction.VisualModel.NewWPFOverrides
             
             if(ClipController != null)
             {
-                ClipController.MaximixeClipControl();
+                ClipController.MaximizeClipControl();
             }
             SetCanvasToFront();
         }

@@ -314,7 +314,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
             }
             VisualAccess.ConnectActivityWidgetToRouter();
             if (VisualAccess.WorldCanvas != null)
-                VisualAccess.WorldCanvas.SetScaleValuesFromeScale();
+                VisualAccess.WorldCanvas.SetScaleValuesFromScale();
             waitingWindow.Close();
             GC.Collect();
             if (StoryLoadDoneEvent != null)

@@ -34,7 +34,7 @@ namespace Depiction.VisualModel.Command.RevealerCommand
                 revealer.AddElements(elements);
             }
 
-            VisualAccess.WorldCanvas.SetScaleValuesFromeScale();
+            VisualAccess.WorldCanvas.SetScaleValuesFromScale();
 
             return new CommandResult(true, revealer);
         }
