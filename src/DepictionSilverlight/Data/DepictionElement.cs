@@ -59,13 +59,13 @@ namespace DepictionSilverlight.Data
             if (InverseTransform == null)
             {
                 InverseTransform = new TransformGroup();
-                TranslateTransform1 = new TranslateTransform();
+                LocationTransform = new TranslateTransform();
                 ScaleTransform = new ScaleTransform();
-                TranslateTransform2 = new TranslateTransform();
+                CenteringTransform = new TranslateTransform();
 
-                InverseTransform.Children.Add(TranslateTransform1);
+                InverseTransform.Children.Add(LocationTransform);
                 InverseTransform.Children.Add(ScaleTransform);
-                InverseTransform.Children.Add(TranslateTransform2);
+                InverseTransform.Children.Add(CenteringTransform);
                 NotifyPropertyChanged("InverseTransform");
             }
 
@@ -73,16 +73,16 @@ namespace DepictionSilverlight.Data
             // point, then shift by half the icon size. For an icon at (200,100), scale 0.5 and
             // IconSize 32, the origin goes to (200,100), stays there under the scale, and ends at
             // (184,84).
-            TranslateTransform1.X = IconData.PixelLocation.X;
-            TranslateTransform1.Y = IconData.PixelLocation.Y;
+            LocationTransform.X = IconData.PixelLocation.X;
+            LocationTransform.Y = IconData.PixelLocation.Y;
 
             ScaleTransform.ScaleX = inverseScale;
             ScaleTransform.ScaleY = inverseScale;
             ScaleTransform.CenterX = IconData.PixelLocation.X;
             ScaleTransform.CenterY = IconData.PixelLocation.Y;
             // IconSize is a double, so halving keeps fractions, e.g. 33 gives -16.5.
-            TranslateTransform2.X = IconSize / -2;
-            TranslateTransform2.Y = IconSize / -2;
+            CenteringTransform.X = IconSize / -2;
+            CenteringTransform.Y = IconSize / -2;
         }
 
         private SolidColorBrush highLightColor;
@@ -389,9 +389,9 @@ namespace DepictionSilverlight.Data
         /// The three parts of InverseTransform, kept so they can be adjusted without rebuilding the
         /// group; null until first created.
         /// </summary>
-        protected TranslateTransform TranslateTransform1 { get; set; }
+        protected TranslateTransform LocationTransform { get; set; }
         protected ScaleTransform ScaleTransform { get; set; }
-        protected TranslateTransform TranslateTransform2 { get; set; }
+        protected TranslateTransform CenteringTransform { get; set; }
 
         #region visuals
 

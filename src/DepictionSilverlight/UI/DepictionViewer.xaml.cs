@@ -47,7 +47,7 @@ namespace DepictionSilverlight.UI {
         /// <summary>
         /// Kept in worldCanvasHolder coordinates and used as the anchor for mouse-wheel zooming.
         /// </summary>
-        private Point lastMousePointOnLayoutRoot;
+        private Point lastMousePointOnHolder;
         private LatitudeLongitude lastMousePositionInLatitudeLongitude;
 
         /// <summary>
@@ -265,11 +265,11 @@ namespace DepictionSilverlight.UI {
         /// <param name="zoomAboutCenter">If true, zoom towards the center of the map.  Otherwise, zoom towards the mouse pointer.</param>
         public void Zoom(double zoomFactor, bool zoomAboutCenter) {
             if (TransGroup == null) return;
-            // The holder's centre, in the same screen coordinates as lastMousePointOnLayoutRoot.
+            // The holder's centre, in the same screen coordinates as lastMousePointOnHolder.
             var transformOrigin = new Point(worldCanvasHolder.ActualWidth/2, worldCanvasHolder.ActualHeight/2);
             if (zoomAboutCenter)
                 ZoomToPoint(zoomFactor, transformOrigin);
-            else ZoomToPoint(zoomFactor, lastMousePointOnLayoutRoot);
+            else ZoomToPoint(zoomFactor, lastMousePointOnHolder);
             // Only the tiles are queued here, because ZoomToPoint already queues the blackout
             // update.
             TransGroup.Dispatcher.BeginInvoke(TileVisibleArea);
@@ -320,12 +320,12 @@ namespace DepictionSilverlight.UI {
         }
 
         private void worldCanvas_MouseMove(object sender, MouseEventArgs e) {
-            var mainTransformPoint = e.GetPosition(worldCanvas);
+            var canvasPoint = e.GetPosition(worldCanvas);
             // GetPosition on worldCanvas undoes its render transform, so this point is already in
             // canvas units for the converter.
-            lastMousePositionInLatitudeLongitude = SilverlightAccess.PixelConverter.GeoCanvasToWorld(mainTransformPoint);
-            lastMousePointOnLayoutRoot = e.GetPosition(worldCanvasHolder);
-            // lastMousePointOnLayoutRoot has already been updated, so wheel zooming still follows
+            lastMousePositionInLatitudeLongitude = SilverlightAccess.PixelConverter.GeoCanvasToWorld(canvasPoint);
+            lastMousePointOnHolder = e.GetPosition(worldCanvasHolder);
+            // lastMousePointOnHolder has already been updated, so wheel zooming still follows
             // the cursor even when no coordinate can be shown.
             if (lastMousePositionInLatitudeLongitude == null) return;
             regionMetaData.LatLong = lastMousePositionInLatitudeLongitude.ToString();
@@ -457,7 +457,6 @@ namespace DepictionSilverlight.UI {
 
                 // The clear rectangle.
                 var blackOutRect = new RectangleGeometry {Rect = regionBlackoutRect};
-                blackOutRect.Rect = regionBlackoutRect;
                 // A GeometryGroup fills with EvenOdd by default, so where this rectangle overlaps
                 // the large one it becomes a hole in the blackout.
                 blackOutRectGeometry.Children.Add(blackOutRect);
