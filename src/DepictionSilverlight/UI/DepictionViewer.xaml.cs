@@ -47,7 +47,7 @@ namespace DepictionSilverlight.UI {
         /// <summary>
         /// Kept in worldCanvasHolder coordinates and used as the anchor for mouse-wheel zooming.
         /// </summary>
-        private Point lastMousePointOnLayoutRoot;
+        private Point lastMousePointOnHolder;
         private LatitudeLongitude lastMousePositionInLatitudeLongitude;
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace DepictionSilverlight.UI {
         private Rect regionBlackoutRect;
 
         // Has the blackout been initialized?
-        private bool update;
+        private bool blackoutInitialized;
 
         /// <summary>
         /// The converter starts with a 0,0 offset and is replaced once the viewport's top-left is
@@ -211,8 +211,8 @@ namespace DepictionSilverlight.UI {
             double zoomDelta;
             // A factor above 1 zooms in; any other sign, including a Delta of 0, goes to the else
             // branch and zooms out.
-            if (wheelScroll == 1) zoomDelta = 1.2222222222222223; else {
-                zoomDelta = 0.8181818181818182;
+            if (wheelScroll == 1) zoomDelta = 11.0 / 9.0; else {
+                zoomDelta = 9.0 / 11.0;
             }
 
             //zoom towards the mouse pointer based on the delta
@@ -265,11 +265,11 @@ namespace DepictionSilverlight.UI {
         /// <param name="zoomAboutCenter">If true, zoom towards the center of the map.  Otherwise, zoom towards the mouse pointer.</param>
         public void Zoom(double zoomFactor, bool zoomAboutCenter) {
             if (TransGroup == null) return;
-            // The holder's centre, in the same screen coordinates as lastMousePointOnLayoutRoot.
+            // The holder's centre, in the same screen coordinates as lastMousePointOnHolder.
             var transformOrigin = new Point(worldCanvasHolder.ActualWidth/2, worldCanvasHolder.ActualHeight/2);
             if (zoomAboutCenter)
                 ZoomToPoint(zoomFactor, transformOrigin);
-            else ZoomToPoint(zoomFactor, lastMousePointOnLayoutRoot);
+            else ZoomToPoint(zoomFactor, lastMousePointOnHolder);
             // Only the tiles are queued here, because ZoomToPoint already queues the blackout
             // update.
             TransGroup.Dispatcher.BeginInvoke(TileVisibleArea);
@@ -286,9 +286,9 @@ namespace DepictionSilverlight.UI {
                 var topLeft = TransGroup.Inverse.Transform(new Point(0, 0));
                 var bottomRight = TransGroup.Inverse.Transform(new Point(Application.Current.Host.Content.ActualWidth,
                                                                          Application.Current.Host.Content.ActualHeight));
-                var leftTop = SilverlightAccess.PixelConverter.GeoCanvasToWorld(topLeft);
-                var right = SilverlightAccess.PixelConverter.GeoCanvasToWorld(bottomRight);
-                return new BoundingBox(leftTop, right);
+                var topLeftLatLong = SilverlightAccess.PixelConverter.GeoCanvasToWorld(topLeft);
+                var bottomRightLatLong = SilverlightAccess.PixelConverter.GeoCanvasToWorld(bottomRight);
+                return new BoundingBox(topLeftLatLong, bottomRightLatLong);
             }
         }
 
@@ -320,12 +320,12 @@ namespace DepictionSilverlight.UI {
         }
 
         private void worldCanvas_MouseMove(object sender, MouseEventArgs e) {
-            var mainTransformPoint = e.GetPosition(worldCanvas);
+            var canvasPoint = e.GetPosition(worldCanvas);
             // GetPosition on worldCanvas undoes its render transform, so this point is already in
             // canvas units for the converter.
-            lastMousePositionInLatitudeLongitude = SilverlightAccess.PixelConverter.GeoCanvasToWorld(mainTransformPoint);
-            lastMousePointOnLayoutRoot = e.GetPosition(worldCanvasHolder);
-            // lastMousePointOnLayoutRoot has already been updated, so wheel zooming still follows
+            lastMousePositionInLatitudeLongitude = SilverlightAccess.PixelConverter.GeoCanvasToWorld(canvasPoint);
+            lastMousePointOnHolder = e.GetPosition(worldCanvasHolder);
+            // lastMousePointOnHolder has already been updated, so wheel zooming still follows
             // the cursor even when no coordinate can be shown.
             if (lastMousePositionInLatitudeLongitude == null) return;
             regionMetaData.LatLong = lastMousePositionInLatitudeLongitude.ToString();
@@ -438,26 +438,25 @@ namespace DepictionSilverlight.UI {
             var bottomRight = new Point(regionMetaData.Right, regionMetaData.Bottom);
 
             // The dimensions of the canvas holding the visible tiles.
-            var topLeftTranformed = worldCanvas.RenderTransform.Transform(topLeft);
+            var topLeftTransformed = worldCanvas.RenderTransform.Transform(topLeft);
             var bottomRightTransformed = worldCanvas.RenderTransform.Transform(bottomRight);
             // Both corners pass through the same scale and translation, so width and height are in
             // screen pixels.
-            double width = bottomRightTransformed.X - topLeftTranformed.X;
-            double height = bottomRightTransformed.Y - topLeftTranformed.Y;
+            double width = bottomRightTransformed.X - topLeftTransformed.X;
+            double height = bottomRightTransformed.Y - topLeftTransformed.Y;
 
             // Is this the first blackout update, i.e. has the blackout been initialized?
-            if (!update) {
+            if (!blackoutInitialized) {
                 var blackOutRectGeometry = new GeometryGroup();
 
                 // The big rectangle.
                 blackOutRectGeometry.Children.Add(new RectangleGeometry {Rect = new Rect {Width = 2000, Height = 2000}});
                 // Stored only on the first pass; later passes replace the Rect on the second child
                 // of the clip.
-                regionBlackoutRect = new Rect(topLeftTranformed.X, topLeftTranformed.Y, width, height);
+                regionBlackoutRect = new Rect(topLeftTransformed.X, topLeftTransformed.Y, width, height);
 
                 // The clear rectangle.
                 var blackOutRect = new RectangleGeometry {Rect = regionBlackoutRect};
-                blackOutRect.Rect = regionBlackoutRect;
                 // A GeometryGroup fills with EvenOdd by default, so where this rectangle overlaps
                 // the large one it becomes a hole in the blackout.
                 blackOutRectGeometry.Children.Add(blackOutRect);
@@ -466,12 +465,12 @@ namespace DepictionSilverlight.UI {
                 regionMetaData.RegionBlackoutClip = blackOutRectGeometry;
 
                 // Set this so we don't recreate the blackout in the future.
-                update = true;
+                blackoutInitialized = true;
             }
             // Just update the clear rectangle's dimension.
             else {
-                ((RectangleGeometry) regionMetaData.RegionBlackoutClip.Children[1]).Rect = new Rect(topLeftTranformed.X,
-                                                                                                    topLeftTranformed.Y,
+                ((RectangleGeometry) regionMetaData.RegionBlackoutClip.Children[1]).Rect = new Rect(topLeftTransformed.X,
+                                                                                                    topLeftTransformed.Y,
                                                                                                     width, height);
             }
         }
