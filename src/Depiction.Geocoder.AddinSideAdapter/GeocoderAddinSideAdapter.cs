@@ -20,20 +20,17 @@ namespace Depiction.Geocoder.AddinSideAdapter
 		{
 			get
 			{
-				IGeocoder addinView = this.addinView;
 				return addinView.GeocoderName;
 			}
 		}
 
 		public void  ReceiveParameters(Dictionary<string, string> parameters)
 		{
- 			IGeocoder addinView = this.addinView;
 			addinView.ReceiveParameters(parameters);
         }
 
 		public GeocodeResults GeocodeAddress(string addressString)
 		{
-			IGeocoder addinView = this.addinView;
 			return addinView.GeocodeAddress(addressString);
 		}
 
@@ -41,7 +38,6 @@ namespace Depiction.Geocoder.AddinSideAdapter
 		{
 			get
 			{
-				IGeocoder addinView = this.addinView;
 				return addinView.IsAddressGeocoder;
 			}
 		}
@@ -50,7 +46,6 @@ namespace Depiction.Geocoder.AddinSideAdapter
 		{
 			get
 			{
-				IGeocoder addinView = this.addinView;
 				return addinView.IsLatLongGeocoder;
 			}
 		}
