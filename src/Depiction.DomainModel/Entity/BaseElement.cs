@@ -337,9 +337,9 @@ namespace Depiction.DomainModel.Entity
                 CommonData.ActionRunner.RunActions(this, actions, runInteractionsIfHasChanged);
         }
 
-        public void RunCreateActions(bool b)
+        public void RunCreateActions(bool runInteractionsIfHasChanged)
         {
-            RunActions(CreateActions, b);
+            RunActions(CreateActions, runInteractionsIfHasChanged);
         }
 
         public void GenerateZoiIfApplicable()
