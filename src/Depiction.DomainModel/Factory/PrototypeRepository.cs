@@ -161,7 +161,7 @@ namespace Depiction.DomainModel.Factory
         /// </summary>
         public void MergePrototypes(IPrototypeRepository repository)
         {
-            AddPrototypes(repository.AvailableElementPrototypes.Where(p => FindPrototype(p.ElementType) == null).Cast<IElement>());
+            AddPrototypes(repository.AvailableElementPrototypes.Where(p => FindPrototype(p.ElementType) == null));
         }
 
         /// <summary>
