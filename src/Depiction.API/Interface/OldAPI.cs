@@ -53,7 +53,7 @@ namespace Depiction.API.Interface
         /// <param name="iconPath">This is the pathing to the file. The path's last element becomes the Resource's Path.</param>
         bool AddBitmapResourceToStory(Uri iconPath);
 
-        bool AddBitmapToElement(IElement element, BitmapSource bitmapSource, string p);
+        bool AddBitmapToElement(IElement element, BitmapSource bitmapSource, string imageKey);
     }
     
     public interface IMeasurement

@@ -292,7 +292,7 @@ namespace Depiction.API.Service
             coords.Add(coords[0]); //closing the polygon
 
             LinearRing ring = new LinearRing(coords.ToArray());
-            return (Polygon)factory.CreatePolygon(ring, null);
+            return factory.CreatePolygon(ring, null);
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Depiction.API.TypeConverter
         {
             if (destinationType.Equals(typeof(string)))
             {
-                Interface.IMeasurement distanceValue = (Interface.IMeasurement)value;              
-                return string.Format(culture, "{0} {1}", distanceValue.GetValue(), distanceValue.GetUnits());
+                Interface.IMeasurement temperature = (Interface.IMeasurement)value;              
+                return string.Format(culture, "{0} {1}", temperature.GetValue(), temperature.GetUnits());
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

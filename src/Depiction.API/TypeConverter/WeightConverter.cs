@@ -24,9 +24,9 @@ namespace Depiction.API.TypeConverter
         {
             if (destinationType.Equals(typeof(string)))
             {
-                Interface.IMeasurement volume = (Interface.IMeasurement)value;
+                Interface.IMeasurement weight = (Interface.IMeasurement)value;
                 
-                return string.Format(culture, "{0} {1}", volume.GetValue(), volume.GetUnits());
+                return string.Format(culture, "{0} {1}", weight.GetValue(), weight.GetUnits());
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

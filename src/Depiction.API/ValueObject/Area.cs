@@ -23,10 +23,10 @@ namespace Depiction.API.ValueObject
 
         private static readonly double[,] conversionFactors =
         {
-            // From:      imperial,    * metric,    imperialSmall, metricSmall, imperialLarge, metricLarge
+            // To:        imperial,    imperialSmall, metric,    metricSmall
             /* imperial  */ {1,            144,        0.09290304,    929.0304 },
-            /* metric    */ {0.00694444444,  1,           0.00064516, 6.4516 },
-            /* imperialSmall */ {10.7639104, 1550.0031,   1,               10000 },
+            /* imperialSmall */ {0.00694444444,  1,           0.00064516, 6.4516 },
+            /* metric    */ {10.7639104, 1550.0031,   1,               10000 },
             /* metricSmall */ {0.00107639104, 0.15500031,  0.0001,         1 }
         };
         private static readonly double[,] offsetFactors = new double[4, 4];

@@ -6,7 +6,7 @@ using System;
 
 namespace Depiction.API.Interface
 {
-    public interface IElementGathererExtension_p
+    public interface IElementGathererExtension
     {
         bool HasConfigDialog { get; } // returns false if the extension does not create a config dialog
         void ConfigDialogShowModal(); // method called by the ribbon group to display configuration dialog
