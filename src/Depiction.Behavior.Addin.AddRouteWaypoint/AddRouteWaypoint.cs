@@ -11,7 +11,6 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Input;
-    using Geometry = NetTopologySuite.Geometries.Geometry;
 
     /// <summary>
     /// A behavior that adds a waypoint to a route at the clicked location.
@@ -88,7 +87,7 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
                             new Coordinate(children[i].Query<LatitudeLongitude>(".Position").Longitude, children[i].Query<LatitudeLongitude>(".Position").Latitude),
                             new Coordinate(children[i + 1].Query<LatitudeLongitude>(".Position").Longitude, children[i + 1].Query<LatitudeLongitude>(".Position").Latitude)
                         };
-                        geometry = new DepictionGeometry((Geometry)new GeometryFactory().CreateLineString(line));
+                        geometry = new DepictionGeometry(new GeometryFactory().CreateLineString(line));
                     }
                     else {
                         var nodes = new List<LatitudeLongitude>();
@@ -105,10 +104,10 @@ namespace Depiction.Behavior.Addin.AddRouteWaypoint
                             routeCoordinates.Add(new Coordinate(point.Longitude, point.Latitude));
                         }
 
-                        geometry = new DepictionGeometry((Geometry)new GeometryFactory().CreateLineString((Coordinate[])routeCoordinates.ToArray()));
+                        geometry = new DepictionGeometry(new GeometryFactory().CreateLineString(routeCoordinates.ToArray()));
                     }
 
-                    var clickPoint = new DepictionGeometry((Geometry)new GeometryFactory()
+                    var clickPoint = new DepictionGeometry(new GeometryFactory()
 
                         .CreatePoint(new Coordinate(DepictionAccess.LastMouseUpLatLon.Longitude, DepictionAccess.LastMouseUpLatLon.Latitude)));
 
