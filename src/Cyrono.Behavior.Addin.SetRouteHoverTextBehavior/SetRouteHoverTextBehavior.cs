@@ -14,7 +14,7 @@ namespace Cyrono.Behavior.Addin.SetRouteHoverTextBehavior
     [AddIn("SetRouteHoverText", Version = "1.0.0")]
     public class SetRouteHoverTextBehavior : BehaviorAddinView
     {
-        private const MeasurementSystemAndScale DefaultMeasurementSystem = (MeasurementSystemAndScale)4;
+        private const MeasurementSystemAndScale DefaultMeasurementSystem = MeasurementSystemAndScale.ImperialLarge;
 
         private readonly ThreadSafeDictionary<IElement, object> routes = new ThreadSafeDictionary<IElement, object>();
         private static readonly ParameterInfo[] parameters = new ParameterInfo[]
