@@ -12,7 +12,7 @@ namespace Depiction.Behavior.Addin.SetZOIBehavior
     [AddIn("SetZOI", Version = "1.0.0")]
     public class SetZOIBehavior : BehaviorAddinView
     {
-        public override global::Depiction.API.ValueObject.ParameterInfo[] Parameters
+        public override ParameterInfo[] Parameters
         {
             get
             {
