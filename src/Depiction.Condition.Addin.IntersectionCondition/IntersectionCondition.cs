@@ -15,7 +15,7 @@ namespace Depiction.Condition.Addin.IntersectionCondition
             get { return new ParameterInfo[0]; }
         }
 
-        public bool Evaluate(IElement triggerElement, IElement affectedElement, object[] InputParameters)
+        public bool Evaluate(IElement triggerElement, IElement affectedElement, object[] inputParameters)
         {
             if (affectedElement.ZoneOfInfluence == null) return true;
             lock (affectedElement.ZoneOfInfluence)
