@@ -41,7 +41,7 @@ namespace Depiction.Core.Interface
         SerializableDictionary<string, string[]> CreateActions { get; set; }
         SerializableDictionary<string, string[]> DeleteActions { get; set; }
         SerializableDictionary<string, string[]> GenerateZoiActions { get; set; }
-        void RunCreateActions(bool b);
+        void RunCreateActions(bool runInteractionsIfHasChanged);
         void GenerateZoiIfApplicable();
         void DeletePropertiesForCustomZoi();
 

@@ -36,7 +36,7 @@ namespace Depiction.Core.NonWPFConverters
 
         public static DepictionGeometry TurnWPFRectToIGeometry(Geometry geom, IGeoConverter pixelConverter)
         {
-            GeometryFactory gometryFactory = new GeometryFactory();
+            GeometryFactory geometryFactory = new GeometryFactory();
             RectangleGeometry rectGeom = geom as RectangleGeometry;
 
             if (rectGeom == null)
@@ -63,8 +63,8 @@ namespace Depiction.Core.NonWPFConverters
                 }
             }
 
-            NetTopologySuite.Geometries.LinearRing linRing = gometryFactory.CreateLinearRing(coordinateList.ToArray());
-            return new DepictionGeometry(gometryFactory.CreatePolygon(linRing, null));
+            NetTopologySuite.Geometries.LinearRing linRing = geometryFactory.CreateLinearRing(coordinateList.ToArray());
+            return new DepictionGeometry(geometryFactory.CreatePolygon(linRing, null));
         }
 
         public static PathGeometry PolygonGeometryToPathGeometry(DepictionGeometry geometry, IGeoConverter pixelConverter)

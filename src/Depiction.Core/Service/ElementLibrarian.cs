@@ -15,8 +15,6 @@ using Depiction.Core.Entity;
 using Depiction.Core.Interface;
 using Depiction.Core.Utility;
 using NetTopologySuite.Geometries;
-using GIS = NetTopologySuite.Geometries;
-using NetTopSuite = NetTopologySuite.Geometries;
 
 namespace Depiction.Core.Service
 {
@@ -159,9 +157,9 @@ namespace Depiction.Core.Service
                 {
                     if (roadSegment != null && roadSegment.Length == 2)
                     {
-                        var start = new NetTopSuite.Coordinate(roadSegment[0].Longitude, roadSegment[0].Latitude);
-                        var end = new NetTopSuite.Coordinate(roadSegment[1].Longitude, roadSegment[1].Latitude);
-                        lineStrings.Add(new NetTopSuite.LineString(new NetTopSuite.Coordinate[] { start, end }));
+                        var start = new Coordinate(roadSegment[0].Longitude, roadSegment[0].Latitude);
+                        var end = new Coordinate(roadSegment[1].Longitude, roadSegment[1].Latitude);
+                        lineStrings.Add(new LineString(new Coordinate[] { start, end }));
                     }
                 }
             }
@@ -203,9 +201,8 @@ namespace Depiction.Core.Service
         {
             if (!System.Windows.Application.Current.CheckAccess())
             {
-                var retval = System.Windows.Application.Current.Dispatcher.Invoke(
+                return (bool) System.Windows.Application.Current.Dispatcher.Invoke(
                     System.Windows.Threading.DispatcherPriority.Normal, new Func<IElement, BitmapSource, string, bool>(AddBitmapToElement), element, bitmap, imageKey);
-                return (bool) retval;
             }
 
             try
@@ -235,7 +232,7 @@ namespace Depiction.Core.Service
         
         private static void generateZoneOfInfluence(IElement roadNetwork, LineString[] lineStrings)
         {
-            GIS.GeometryFactory gf = new GIS.GeometryFactory();
+            GeometryFactory gf = new GeometryFactory();
 
             if (roadNetwork is IElementInternal)
                 ((IElementInternal) roadNetwork).SetZoneOfInfluence(new ZoneOfInfluence(gf.CreateMultiLineString(lineStrings)), false);

@@ -22,9 +22,9 @@ namespace Depiction.Core.Service
 
         public T Retrieve(string fileName)
         {
-            using (Stream Filestream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (Stream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                T result = (T)formatter.Deserialize(Filestream);
+                T result = (T)formatter.Deserialize(fileStream);
                 return result;
             }
         }
@@ -33,9 +33,9 @@ namespace Depiction.Core.Service
         {
             try
             {
-                using (Stream Filestream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (Stream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
-                    formatter.Serialize(Filestream, objectToSave);
+                    formatter.Serialize(fileStream, objectToSave);
                 }
             }
             catch (Exception exception)

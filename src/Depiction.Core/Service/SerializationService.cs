@@ -319,8 +319,8 @@ namespace Depiction.Core.Service
             {
                 while (reader.NodeType != XmlNodeType.EndElement)
                 {
-                    var xrmlPresistableObject = DeserializeObject(type, reader);
-                    items.Add((T) xrmlPresistableObject);
+                    var item = DeserializeObject(type, reader);
+                    items.Add((T) item);
                     reader.MoveToContent();
                 }
                 reader.ReadEndElement();
