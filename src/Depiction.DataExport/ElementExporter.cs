@@ -26,20 +26,20 @@ namespace Depiction.DataExport
 
 			DataSource ds = gmlDriver.CreateDataSource(filename, new string[0]);  // CreateDataSource creates an empty DataSource object
 
-            Layer l1 = CreateLayer(wkbGeometryType.wkbLineString, ds, "lineStringLayer");
+            Layer lineStringLayer = CreateLayer(wkbGeometryType.wkbLineString, ds, "lineStringLayer");
 
-            AddElementsToLayer(l1, GeometryType.LineString, elementList);
-			AddElementsToLayer(l1, GeometryType.MultiLineString, elementList);
+            AddElementsToLayer(lineStringLayer, GeometryType.LineString, elementList);
+			AddElementsToLayer(lineStringLayer, GeometryType.MultiLineString, elementList);
 
-            Layer l2 = CreateLayer(wkbGeometryType.wkbPolygon, ds, "polygonLayer");
+            Layer polygonLayer = CreateLayer(wkbGeometryType.wkbPolygon, ds, "polygonLayer");
 
-			AddElementsToLayer(l2, GeometryType.Polygon, elementList);
-			AddElementsToLayer(l2, GeometryType.MultiPolygon, elementList);
+			AddElementsToLayer(polygonLayer, GeometryType.Polygon, elementList);
+			AddElementsToLayer(polygonLayer, GeometryType.MultiPolygon, elementList);
 
-            Layer l3 = CreateLayer(wkbGeometryType.wkbPoint, ds, "pointLayer");
+            Layer pointLayer = CreateLayer(wkbGeometryType.wkbPoint, ds, "pointLayer");
 
-			AddElementsToLayer(l3, GeometryType.Point, elementList);
-			AddElementsToLayer(l3, GeometryType.MultiPoint, elementList);
+			AddElementsToLayer(pointLayer, GeometryType.Point, elementList);
+			AddElementsToLayer(pointLayer, GeometryType.MultiPoint, elementList);
 
 			ds.Dispose();
 		}
@@ -177,11 +177,11 @@ namespace Depiction.DataExport
 
 		private static void AddFieldDefToLayer(Layer layer, string fieldName, int fieldWidth)
 		{
-			FieldDefn props = new FieldDefn(fieldName, FieldType.OFTString);
+			FieldDefn fieldDefinition = new FieldDefn(fieldName, FieldType.OFTString);
 			// Add field to layerDefinition by creating a field definition
-			props.SetWidth(fieldWidth);
+			fieldDefinition.SetWidth(fieldWidth);
 
-			layer.CreateField(props, 1);
+			layer.CreateField(fieldDefinition, 1);
 		}
 	}
 }
