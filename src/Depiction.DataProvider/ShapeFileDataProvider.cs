@@ -30,8 +30,8 @@ namespace Depiction.DataProvider
 
         private void ConvertShapeToGml()
         {
-            var ss = new SourceShapeFile { FileName = shapeFileString };
-            handler = new HandlerShapeFile(ss) { Synchronous = false };
+            var source = new SourceShapeFile { FileName = shapeFileString };
+            handler = new HandlerShapeFile(source) { Synchronous = false };
             handler.OperationDone += new EventHandler(handler_OperationDone);
             handler.ReadFile();
             waitHandle.WaitOne();

@@ -81,13 +81,13 @@ namespace Depiction.DataProvider
 
         public NetworkCredential Credentials { get; set; }
 
-        public WxsRequest(string layerName, string serverType, string outputFilename, string ConnectionString, IRegionExtent regionExtent)
+        public WxsRequest(string layerName, string serverType, string outputFilename, string connectionString, IRegionExtent regionExtent)
         {
             //  This plugin only supports WFS
             if (serverType != "WFS")
                 throw new Exception("Only Support WFS");
             this.layerName = layerName;
-            connectionString = ConnectionString;
+            this.connectionString = connectionString;
 
             this.regionExtent = regionExtent;
 
@@ -151,10 +151,10 @@ namespace Depiction.DataProvider
                     return;
                 }
 
-                var lllatlongBoundingBoxes = layerItem.GetBoundingBoxes();
+                var boundingBoxes = layerItem.GetBoundingBoxes();
 
-                if (lllatlongBoundingBoxes != null)
-                    sourceWfs.BBox = lllatlongBoundingBoxes[0].Clone() as CarbonTools.BoundingBox;
+                if (boundingBoxes != null)
+                    sourceWfs.BBox = boundingBoxes[0].Clone() as CarbonTools.BoundingBox;
                 else
                     sourceWfs.BBox = layerItem.LLBoundingBox.Clone() as CarbonTools.BoundingBox;
 
