@@ -48,10 +48,10 @@ namespace Depiction.Resources.SecondGenResources.ElementTemplates
 
             vh.Focus();  // adds zoi editing ability
 
-            var pv = vh.DataContext as IElementView;
-            if (pv == null) return;
+            var elementView = vh.DataContext as IElementView;
+            if (elementView == null) return;
 
-            pv.RunClickActionsOnElement(e.GetPosition(vh));
+            elementView.RunClickActionsOnElement(e.GetPosition(vh));
         }
 
         /// <summary>
@@ -117,10 +117,9 @@ namespace Depiction.Resources.SecondGenResources.ElementTemplates
 
             if (zoiAdorner.visualHolderToAdorn == null) return;
 
-            var fwToAdorn = zoiAdorner.visualHolderToAdorn.DataContext as IElement;
-            if (fwToAdorn == null) return;
-            var hasZoi = (IElement) fwToAdorn;
-            var zoi = hasZoi.ZoneOfInfluence;
+            var elementToAdorn = zoiAdorner.visualHolderToAdorn.DataContext as IElement;
+            if (elementToAdorn == null) return;
+            var zoi = elementToAdorn.ZoneOfInfluence;
             if (zoi != null)
                 zoi.FinalizeZOIGeometryChanges();
 
@@ -142,8 +141,8 @@ namespace Depiction.Resources.SecondGenResources.ElementTemplates
             if (zoiAdorner != null)
                 zoiAdorner.RemoveElementAdorner();
             zoiAdorner = new UIElementZOIAdorner(vh, vh);
-            var lyr = AdornerLayer.GetAdornerLayer(vh);
-            lyr.Add(zoiAdorner);
+            var adornerLayer = AdornerLayer.GetAdornerLayer(vh);
+            adornerLayer.Add(zoiAdorner);
             zoiAdorner.AdornElement(vh);
             UIElementZOIAdorner.ToggleEditHelpCommand.Execute(zoiAdorner , Application.Current.MainWindow);
         }

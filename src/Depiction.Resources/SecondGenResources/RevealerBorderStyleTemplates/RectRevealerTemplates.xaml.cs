@@ -14,9 +14,9 @@ namespace Depiction.Resources.SecondGenResources.RevealerBorderStyleTemplates
             var item = sender as ContentControl;
             if (item != null)
             {
-                var revvm = item.DataContext as IRevealer;
-                if (revvm == null) return;
-                revvm.RevealerVisible = true;
+                var revealer = item.DataContext as IRevealer;
+                if (revealer == null) return;
+                revealer.RevealerVisible = true;
             }
             // Reached when the sender isn't a ContentControl, but skipped when its DataContext
             // isn't an IRevealer.
