@@ -20,7 +20,7 @@ namespace ElementGeocoder {
         const String noResponseFromGeocoder = "No response received from GeoCoder.";
         const String parseResponseFailedForGeoCoder = "Unable to process response from the geocoder.";
 
-        string URI;
+        string serviceUri;
 
         public string GeocoderName { get { return "Element geocoder"; } }
         public bool IsAddressGeocoder { get { return true; } }
@@ -29,15 +29,15 @@ namespace ElementGeocoder {
         public void ReceiveParameters(Dictionary<string, string> parameters)
         {
             if (parameters != null && parameters.ContainsKey("URI"))
-                URI = parameters["URI"];
+                serviceUri = parameters["URI"];
         }
 
         public GeocodeResults GeocodeAddress(string addressString)
         {
-            if (!ConnectivityService.IsInternetAvailable || String.IsNullOrEmpty(URI))
+            if (!ConnectivityService.IsInternetAvailable || String.IsNullOrEmpty(serviceUri))
                 return null;
 
-            string uri = string.Format("{0}&location={1}", URI, Uri.EscapeDataString(addressString));
+            string uri = string.Format("{0}&location={1}", serviceUri, Uri.EscapeDataString(addressString));
             System.Net.WebRequest webRequest = System.Net.WebRequest.Create(uri);
             try
             {
@@ -55,7 +55,7 @@ namespace ElementGeocoder {
 
         static LatitudeLongitude ParseResponse(Stream responseStream)
         {
-            LatitudeLongitude LatLong;
+            LatitudeLongitude latLong;
             if (responseStream != null)
             {
                 var latitudeString = string.Empty;
@@ -99,14 +99,14 @@ namespace ElementGeocoder {
                         reader.Close();
                     }
 
-                LatLong = new LatitudeLongitude(latitudeString, longitudeString);
+                latLong = new LatitudeLongitude(latitudeString, longitudeString);
             }
             else
             {
                 throw new Exception(noResponseFromGeocoder);
             }
 
-            return LatLong;
+            return latLong;
         }
     }
 }
