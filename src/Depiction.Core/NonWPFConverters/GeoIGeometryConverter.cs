@@ -58,7 +58,6 @@ namespace Depiction.Core.NonWPFConverters
                 {
                     // This will happen when we go to figure out the georss line coordiantes 
                     LatitudeLongitude latLong = pixelConverter.GeoCanvasToWorld(p);
-                    pixelConverter.GeoCanvasToWorld(p);
                     coordinateList.Add(new CoordinateZ(latLong.Longitude, latLong.Latitude, 0));
                 }
             }
