@@ -28,18 +28,18 @@ namespace Cyrono.ImportFilters
 
         private void RemoveTowerInteractionFromCyrono(InteractionRuleRepository repository)
         {
-            var tower = repository.InteractionRules.FirstOrDefault(o => o.Name == "Calculate line of sight when elevation data changes" && o.Author == "Cyrono, Inc." && o.Description == "Any line-of-sight element, e.g. Tower, will automatically recalculate its coverage whenever a change is made to the underlying elevation data.");
+            var towerRule = repository.InteractionRules.FirstOrDefault(o => o.Name == "Calculate line of sight when elevation data changes" && o.Author == "Cyrono, Inc." && o.Description == "Any line-of-sight element, e.g. Tower, will automatically recalculate its coverage whenever a change is made to the underlying elevation data.");
 
-            if (tower != null)
-                repository.RemoveInteractionRule(tower);
+            if (towerRule != null)
+                repository.RemoveInteractionRule(towerRule);
         } // RemoveTowerInteractionFromCyrono
 
         private void AddLOSInteractionToCyrono(InteractionsLibrary library, InteractionRuleRepository ruleRepository)
         {
-            var losDisk = library.PermanentInteractions.FirstOrDefault(o => o.Name == "Calculate line of sight arc when elevation data changes" && o.Author == "Cyrono, Inc." && o.Description == "Any line-of-sight-arc element will automatically recalculate its coverage whenever a change is made to the underlying elevation data.");
+            var losArcRule = library.PermanentInteractions.FirstOrDefault(o => o.Name == "Calculate line of sight arc when elevation data changes" && o.Author == "Cyrono, Inc." && o.Description == "Any line-of-sight-arc element will automatically recalculate its coverage whenever a change is made to the underlying elevation data.");
 
-            if (losDisk != null)
-                ruleRepository.AddInteractionRule(losDisk);
+            if (losArcRule != null)
+                ruleRepository.AddInteractionRule(losArcRule);
         } // AddLOSInteractionToCyrono
     } // class AddLOSInteractionRuleImportAction
 } // namespace Cyrono.ImportFilters
