@@ -36,7 +36,7 @@ namespace Depiction.Core.NonWPFConverters
 
         public static DepictionGeometry TurnWPFRectToIGeometry(Geometry geom, IGeoConverter pixelConverter)
         {
-            GeometryFactory gometryFactory = new GeometryFactory();
+            GeometryFactory geometryFactory = new GeometryFactory();
             RectangleGeometry rectGeom = geom as RectangleGeometry;
 
             if (rectGeom == null)
@@ -58,13 +58,12 @@ namespace Depiction.Core.NonWPFConverters
                 {
                     // This will happen when we go to figure out the georss line coordiantes 
                     LatitudeLongitude latLong = pixelConverter.GeoCanvasToWorld(p);
-                    pixelConverter.GeoCanvasToWorld(p);
                     coordinateList.Add(new CoordinateZ(latLong.Longitude, latLong.Latitude, 0));
                 }
             }
 
-            NetTopologySuite.Geometries.LinearRing linRing = gometryFactory.CreateLinearRing(coordinateList.ToArray());
-            return new DepictionGeometry(gometryFactory.CreatePolygon(linRing, null));
+            NetTopologySuite.Geometries.LinearRing linRing = geometryFactory.CreateLinearRing(coordinateList.ToArray());
+            return new DepictionGeometry(geometryFactory.CreatePolygon(linRing, null));
         }
 
         public static PathGeometry PolygonGeometryToPathGeometry(DepictionGeometry geometry, IGeoConverter pixelConverter)
