@@ -85,8 +85,8 @@ namespace Depiction.Addin.Common.TileServices
 
 			var bb = new BoundingBox(northWest, southEast);
 			bb.MapImageSize = new System.Windows.Size(256, 256);
-			var ii = GetNAIPImage(bb);
-			return new TileData(zoom.ToString(), filename, DepictionAccess.CacheTile((Bitmap)ii.Map, filename), ii.TopLeft, ii.BottomRight);
+			var imageInfo = GetNAIPImage(bb);
+			return new TileData(zoom.ToString(), filename, DepictionAccess.CacheTile((Bitmap)imageInfo.Map, filename), imageInfo.TopLeft, imageInfo.BottomRight);
 		}
 
 		protected override double PixelsPerTile

@@ -23,13 +23,13 @@ namespace Depiction.Addin.Common.TileServices
 		/// </summary>
 		void buildZoomLevels()
 		{
-			double curZoom = 16;
+			double degreesPerTile = 16;
 			for (int x = 0; x < 6; x++) {
-				zoomLevels.Add(x + 1, curZoom);
+				zoomLevels.Add(x + 1, degreesPerTile);
 			}
 
-			for (curZoom /= 2; curZoom > (1 / 32.0); curZoom /= 2) {
-				zoomLevels.Add(zoomLevels.Count + 1, curZoom);
+			for (degreesPerTile /= 2; degreesPerTile > (1 / 32.0); degreesPerTile /= 2) {
+				zoomLevels.Add(zoomLevels.Count + 1, degreesPerTile);
 			}
 		}
 
@@ -91,14 +91,14 @@ namespace Depiction.Addin.Common.TileServices
 				                    new LatitudeLongitude(topUsed, left),
 				                    new LatitudeLongitude(bottomUsed, right));
 
-			NumberFormatInfo decimalPlaces = CultureInfo.InvariantCulture.NumberFormat;
+			NumberFormatInfo invariantFormat = CultureInfo.InvariantCulture.NumberFormat;
 
 			String urlString = @"http://wms.jpl.nasa.gov/wms.cgi?request=GetMap&" +
 			                   "layers=global_mosaic&srs=EPSG:4326&width=512&height=512" +
 			                   "&bbox={0},{1},{2},{3}" +
 			                   "&format=image/jpeg&version=1.1.1&styles=visual";
 
-			using (var image = ImageDownloadService.DownloadImage(string.Format(decimalPlaces, urlString, left, bottomUsed, right, topUsed), 512, 512))
+			using (var image = ImageDownloadService.DownloadImage(string.Format(invariantFormat, urlString, left, bottomUsed, right, topUsed), 512, 512))
 			{
 				return new TileData(zoom.ToString(), filename, DepictionAccess.CacheTile(image, filename),
 				                    new LatitudeLongitude(topUsed, left),

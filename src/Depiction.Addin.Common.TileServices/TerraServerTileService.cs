@@ -369,12 +369,12 @@ namespace Depiction.Addin.Common.TileServices
             var bottomRightLatLong = bottomRightUTM.UTMToLatLong();
             // The image name includes the layer but the warp-bounds name does not, so all layers
             // of one tile position share saved bounds.
-            string unwarpedCacheImageName = "TerraServer_Row" + row + "_Col" + column + "_Zoom" + zoom + "_UTM" + utmZone + "_Layer" + layer + ".jpg";
+            string cacheImageName = "TerraServer_Row" + row + "_Col" + column + "_Zoom" + zoom + "_UTM" + utmZone + "_Layer" + layer + ".jpg";
             string cacheWarpImageName = "TerraServer_Row" + row + "_Col" + column + "_Zoom" + zoom + "_UTM" + utmZone + ".jpg";
             
             // A cached image means no download is needed; only its lat/long bounds still have to
             // be found.
-            string filename = DepictionAccess.RetrieveCachedTile(unwarpedCacheImageName);
+            string filename = DepictionAccess.RetrieveCachedTile(cacheImageName);
 
             const int radius = 1;
 
@@ -392,10 +392,10 @@ namespace Depiction.Addin.Common.TileServices
                     using (Bitmap warped = DepictionAccess.ImageWarper.WarpImage(cropMe, topLeftLatLong.ConvertToUTM(), GetMetersPerPixelAtZoomLevel(zoom), GetMetersPerPixelAtZoomLevel(zoom), out topLeftLatLong, out bottomRightLatLong, radius))
                     {
                         return new TileData(
-                            zoom.ToString(), unwarpedCacheImageName, filename, topLeftLatLong, bottomRightLatLong);
+                            zoom.ToString(), cacheImageName, filename, topLeftLatLong, bottomRightLatLong);
                     }
                 }
-                return new TileData(zoom.ToString(), unwarpedCacheImageName, filename, cachedBounds.TopLeft, cachedBounds.BottomRight);
+                return new TileData(zoom.ToString(), cacheImageName, filename, cachedBounds.TopLeft, cachedBounds.BottomRight);
             }
             // On a cache miss the tile is downloaded, with numbers formatted in the invariant
             // culture: layer goes in T, zoom in S, column in X, row in Y and zone in Z. The image
@@ -410,9 +410,9 @@ namespace Depiction.Addin.Common.TileServices
                     DepictionAccess.CacheWarp(cacheWarpImageName, topLeftLatLong, bottomRightLatLong);
                 }
                 // The warped bitmap, not the raw download, is what gets cached under
-                // unwarpedCacheImageName, and the path CacheTile returns becomes the tile's file.
+                // cacheImageName, and the path CacheTile returns becomes the tile's file.
                 return new TileData(
-                    zoom.ToString(), unwarpedCacheImageName, DepictionAccess.CacheTile(warped, unwarpedCacheImageName), topLeftLatLong, bottomRightLatLong);
+                    zoom.ToString(), cacheImageName, DepictionAccess.CacheTile(warped, cacheImageName), topLeftLatLong, bottomRightLatLong);
             }
         }
 
@@ -428,16 +428,16 @@ namespace Depiction.Addin.Common.TileServices
             // The result is always 200 by 200 whatever size was downloaded; the caller owns it and
             // disposes it.
             Bitmap output = new Bitmap(200, 200); // The output bitmap
-            Rectangle output_rec = new Rectangle(0, 0, 200, 200); // The bounds of the images
+            Rectangle bounds = new Rectangle(0, 0, 200, 200); // The bounds of the images
 
             WebClient webClient = new WebClient();
             // Network and HTTP errors propagate out of this method and reach the catch in
             // GetTiles.
             byte[] imageBytes = webClient.DownloadData(url);
 
-            using (MemoryStream msInput1 = new MemoryStream(imageBytes))
+            using (MemoryStream imageStream = new MemoryStream(imageBytes))
             {
-                Image image1 = Image.FromStream(msInput1, true, true);
+                Image downloadedImage = Image.FromStream(imageStream, true, true);
 
                 // Using the same rectangle as source and destination copies the top-left 200 by
                 // 200 pixels one to one. A larger image is cropped, and a smaller one leaves the
@@ -445,7 +445,7 @@ namespace Depiction.Addin.Common.TileServices
                 using (Graphics g = Graphics.FromImage(output))
                 {
                     // Draw the downloaded image into the output image
-                    g.DrawImage(image1, output_rec, output_rec, GraphicsUnit.Pixel);
+                    g.DrawImage(downloadedImage, bounds, bounds, GraphicsUnit.Pixel);
                 }
             }
 
@@ -482,11 +482,11 @@ namespace Depiction.Addin.Common.TileServices
             {
                 // Holds a whole tile's side in meters (meters per pixel times 200), not a
                 // per-pixel value.
-                double metersPerPixel = GetMetersPerPixelAtZoomLevel(zoom) * pixelsPerTile;
+                double metersPerTile = GetMetersPerPixelAtZoomLevel(zoom) * pixelsPerTile;
 
                 // Below zoom 8 the side is 0, so any nonzero width gives an infinite count and the
                 // loop stops at zoom 7.
-                if (width / metersPerPixel > minTilesAcross)
+                if (width / metersPerTile > minTilesAcross)
                 {
                     break;
                 }

@@ -77,8 +77,8 @@ namespace Depiction.Addin.Common.TileServices
             // The added constant is half the full width, which moves longitude −180 to 0, so at
             // zoom 1 longitude 0 lands exactly on column 1. The int cast truncates, which acts as
             // floor while the sum is not negative.
-            var xPixel = (int)((20037508.342789244 + x) / patchSize);
-            return xPixel;
+            var col = (int)((20037508.342789244 + x) / patchSize);
+            return col;
         }
 
         /// <summary>
@@ -103,8 +103,8 @@ namespace Depiction.Addin.Common.TileServices
 
             // Subtracting y from the half-width constant makes rows count downward from the top:
             // latitude 0 gives row 2 to the z−1, which is row 1 at zoom 1.
-            var yPixel = (int)((20037508.342789244 - y) / patchSize);
-            return yPixel;
+            var row = (int)((20037508.342789244 - y) / patchSize);
+            return row;
         }
 
         /// <summary>
@@ -274,8 +274,8 @@ namespace Depiction.Addin.Common.TileServices
             for (; zoom < maxZoomLevel; zoom++)
             {
                 // How many tiles wide at this zoom level?
-                double deltaLongitude = Math.Abs(boundingBox.Left - boundingBox.Right) * (1 << zoom) / 360.0;
-                if (deltaLongitude > minTilesAcross)
+                double tilesAcross = Math.Abs(boundingBox.Left - boundingBox.Right) * (1 << zoom) / 360.0;
+                if (tilesAcross > minTilesAcross)
                 {
                     break;
                 }
