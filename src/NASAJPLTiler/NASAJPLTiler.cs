@@ -86,7 +86,7 @@ namespace NASAJPLTiler
         private void tileService_TileReceived(TileData tileData)
         {
             if (TileReceived != null)
-                TileReceived(tileData, (ITileService)tileService);  //Submit the tile for processing
+                TileReceived(tileData, tileService);  //Submit the tile for processing
         }
     }
 }
