@@ -78,7 +78,7 @@ namespace OpenStreetMapTiler
         private void tileService_TileReceived(TileData tileData)
         {
             if (TileReceived != null)
-                TileReceived(tileData, (ITileService)tileService);
+                TileReceived(tileData, tileService);
         }
 
         #endregion
