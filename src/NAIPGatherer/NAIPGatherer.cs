@@ -60,8 +60,8 @@ namespace NAIPGatherer
         public IElement[] GatherElements(BoundingBox area, Dictionary<string, string> parameters)
         {
             var tileService = new NAIPTileServiceV2();
-            var ii = tileService.GetNAIPImage(area);
-            var element = DepictionAccess.Librarian.CreateImageElement(ii);
+            var imageInfo = tileService.GetNAIPImage(area);
+            var element = DepictionAccess.Librarian.CreateImageElement(imageInfo);
             return new[] { element };
         }
 
