@@ -29,12 +29,12 @@ namespace NASAJplGatherer
         public Depiction.API.Interface.IElement[] GatherElements(Depiction.API.ValueObject.BoundingBox Region, Dictionary<string, string> Parameters)
         {
             var cultureInfo = CultureInfo.InvariantCulture;
-            string url = "http://wms.jpl.nasa.gov/wms.cgi?request=GetMap&layers=global_mosaic&srs=EPSG:4326&width={4}&height={5}&bbox={0},{1},{2},{3}&format=image/jpeg&version=1.1.1&styles=visual";
+            string urlTemplate = "http://wms.jpl.nasa.gov/wms.cgi?request=GetMap&layers=global_mosaic&srs=EPSG:4326&width={4}&height={5}&bbox={0},{1},{2},{3}&format=image/jpeg&version=1.1.1&styles=visual";
                                                
-            string Location = string.Format(cultureInfo, url, Region.Left, Region.Bottom, Region.Right, Region.Top, Region.MapImageSize.Width, Region.MapImageSize.Height);
+            string url = string.Format(cultureInfo, urlTemplate, Region.Left, Region.Bottom, Region.Right, Region.Top, Region.MapImageSize.Width, Region.MapImageSize.Height);
 
             var imgToMake = new ImageElementInfo("JPL OnEarth", name);
-            imgToMake.SetMap(Region.TopLeft, Region.BottomRight, ImageDownloadService.DownloadImage(Location, (int)Region.MapImageSize.Height, (int)Region.MapImageSize.Width));
+            imgToMake.SetMap(Region.TopLeft, Region.BottomRight, ImageDownloadService.DownloadImage(url, (int)Region.MapImageSize.Height, (int)Region.MapImageSize.Width));
 
             if (IsCanceled) return null;
 
