@@ -40,39 +40,39 @@ namespace TerraServerSatelliteGatherer
         public IElement[] GatherElements(BoundingBox Region, Dictionary<string, string> Parameters)
         {
             IsCanceled = false;
-            String uuUrl;
-            ImageElementInfo UUivi;
-            IElement[] UUVersion;
+            String url;
+            ImageElementInfo imageInfo;
+            IElement[] elements;
             try
             {
-                uuUrl = string.Format(CultureInfo.InvariantCulture, "http://terraserver-usa.com/ogcmap6.ashx?version=1.1.1&request=GetMap&Layers=DOQ&Styles=&SRS=EPSG:4326&BBOX={0},{1},{2},{3}&width={4}&height={5}&format=image/jpeg&Exceptions=se_xml", Region.Left, Region.Bottom, Region.Right, Region.Top, Region.MapImageSize.Width, Region.MapImageSize.Height);
-                UUivi = new ImageElementInfo("TerraServer", name);
-                UUivi.SetMap(Region.TopLeft, Region.BottomRight, ImageDownloadService.DownloadImage(uuUrl, (int)Region.MapImageSize.Height, (int)Region.MapImageSize.Width));
+                url = string.Format(CultureInfo.InvariantCulture, "http://terraserver-usa.com/ogcmap6.ashx?version=1.1.1&request=GetMap&Layers=DOQ&Styles=&SRS=EPSG:4326&BBOX={0},{1},{2},{3}&width={4}&height={5}&format=image/jpeg&Exceptions=se_xml", Region.Left, Region.Bottom, Region.Right, Region.Top, Region.MapImageSize.Width, Region.MapImageSize.Height);
+                imageInfo = new ImageElementInfo("TerraServer", name);
+                imageInfo.SetMap(Region.TopLeft, Region.BottomRight, ImageDownloadService.DownloadImage(url, (int)Region.MapImageSize.Height, (int)Region.MapImageSize.Width));
 
                 if (IsCanceled)
                 {
-                    UUVersion = null;
+                    elements = null;
                 }
                 else
                 {
-                    var e = DepictionAccess.Librarian.CreateImageElement(UUivi);
+                    var element = DepictionAccess.Librarian.CreateImageElement(imageInfo);
 
-                    if (e == null) return null;
+                    if (element == null) return null;
 
                     if (IsCanceled)
                     {
                         return null;
                     }
 
-                    return new[] { e };
+                    return new[] { element };
                 }
             }
             catch
             {
-                UUVersion = null;
+                elements = null;
             }
 
-            return UUVersion;
+            return elements;
         }
 
         public bool CanBeUsedForDetails
