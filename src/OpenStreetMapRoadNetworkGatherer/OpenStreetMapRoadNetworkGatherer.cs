@@ -111,12 +111,12 @@ namespace OpenStreetMapRoadNetworkGatherer
             int y2 = getRow (Region.Bottom);
 			
 			double total_tiles = (x2 - x1 + 1) * (y2 - y1 + 1);
-			double n = 0;
+			double tilesDone = 0;
 
             for (int x = x1; x <= x2; x++)
                 for (int y = y1; y <= y2; y++)
 				{
-					if (ReportProgress != null) ReportProgress(Convert.ToInt32(n / total_tiles * 95));
+					if (ReportProgress != null) ReportProgress(Convert.ToInt32(tilesDone / total_tiles * 95));
 					if (IsCanceled) return null;
 					
 					string cacheFileName = String.Concat("OSMRoadNetwork_row_", y, "_col_", x, ".xml");
@@ -130,28 +130,27 @@ namespace OpenStreetMapRoadNetworkGatherer
 					try
 					{
                         // Grab nodes and ways from file.
-						OSMNode[] n_nodesInFile;
-						OSMWay [] w_waysInFile;
-						getNodesAndWays(path, out n_nodesInFile, out w_waysInFile);
+						OSMNode[] nodesInFile;
+						OSMWay [] waysInFile;
+						getNodesAndWays(path, out nodesInFile, out waysInFile);
 						
 						// For each node in file, create a local dictionary entry of NodeID and lat/long value.
-						foreach (OSMNode node in n_nodesInFile)
+						foreach (OSMNode node in nodesInFile)
 						{
 							if (!nodes.ContainsKey(node.NodeID))
 								nodes.Add(node.NodeID, node); 
 						}
-						foreach (OSMWay way in w_waysInFile)
+						foreach (OSMWay way in waysInFile)
 						{
-							OSMWay w = way;
-							if (!ways.ContainsKey(w.WayID))
-								ways.Add(w.WayID, w);
+							if (!ways.ContainsKey(way.WayID))
+								ways.Add(way.WayID, way);
 						}
 					}
 					catch (Exception) { DepictionAccess.DeleteCachedFile(cacheFileName); }
 					
 					if (IsCanceled) return null;
 					
-					n++;
+					tilesDone++;
 				}
 
 			// Create collection of latitude/longitudes along roads.
@@ -169,18 +168,16 @@ namespace OpenStreetMapRoadNetworkGatherer
 			double wayindex = 0;
 			foreach (OSMWay way in ways.Select(w => w.Value).Where(w => w.Tags.ContainsKey("highway") && validHighwayValues.Contains(w.Tags["highway"])))
 			{
-				var w = way;
-				
 				if (ReportProgress != null) ReportProgress(Convert.ToInt32(wayindex / w_count * 5) + 95);
 				if (IsCanceled) return null;
 				
-				for (int w_index = 0; w_index < w.NodeIDs.Length-1; w_index++)
+				for (int w_index = 0; w_index < way.NodeIDs.Length-1; w_index++)
 				{
 					roadNetworkPoints.Add(
 						new[]
 						{
-							new LatitudeLongitude(nodes[w.NodeIDs[w_index]].LatLong.Latitude, nodes[w.NodeIDs[w_index]].LatLong.Longitude),
-							new LatitudeLongitude(nodes[w.NodeIDs[w_index+1]].LatLong.Latitude, nodes[w.NodeIDs[w_index+1]].LatLong.Longitude)
+							new LatitudeLongitude(nodes[way.NodeIDs[w_index]].LatLong.Latitude, nodes[way.NodeIDs[w_index]].LatLong.Longitude),
+							new LatitudeLongitude(nodes[way.NodeIDs[w_index+1]].LatLong.Latitude, nodes[way.NodeIDs[w_index+1]].LatLong.Longitude)
 						});
 				}
 				
@@ -198,27 +195,27 @@ namespace OpenStreetMapRoadNetworkGatherer
 
         private static int getColumn(double Longitude)
         {
-            return Convert.ToInt32(Math.Floor((Longitude + 180) / (double)cachedTileSize));
+            return Convert.ToInt32(Math.Floor((Longitude + 180) / cachedTileSize));
         }
 
         private static int getRow(double Latitude)
         {
-            return Convert.ToInt32(Math.Floor(Math.Abs(Latitude - 80) / (double)cachedTileSize));
+            return Convert.ToInt32(Math.Floor(Math.Abs(Latitude - 80) / cachedTileSize));
         }
 
         private static BoundingBox getBoundingBox(int column, int row)
         {
-            LatitudeLongitude BoundingBoxTopLeft = new LatitudeLongitude(80 - (row * (double)cachedTileSize), (column * (double)cachedTileSize) - 180);
-            return new BoundingBox(BoundingBoxTopLeft, new LatitudeLongitude(BoundingBoxTopLeft.Latitude - (double)cachedTileSize, BoundingBoxTopLeft.Longitude + (double)cachedTileSize));
+            LatitudeLongitude BoundingBoxTopLeft = new LatitudeLongitude(80 - (row * cachedTileSize), (column * cachedTileSize) - 180);
+            return new BoundingBox(BoundingBoxTopLeft, new LatitudeLongitude(BoundingBoxTopLeft.Latitude - cachedTileSize, BoundingBoxTopLeft.Longitude + cachedTileSize));
         }
 
         string getXML(string url, string fileName, int exceptionCount)
         {
 			WebClient client = new WebClient();
-			byte[] Business_District_xml = new byte[0];
+			byte[] osmXml = new byte[0];
             try
             {
-				Business_District_xml = client.DownloadData(url);
+				osmXml = client.DownloadData(url);
             }
             catch (WebException)
             {
@@ -228,7 +225,7 @@ namespace OpenStreetMapRoadNetworkGatherer
             }
 			
 			if (IsCanceled) return null;
-			return DepictionAccess.RetrieveCachedFilePath(fileName) ?? DepictionAccess.CacheFile(Business_District_xml, fileName);
+			return DepictionAccess.RetrieveCachedFilePath(fileName) ?? DepictionAccess.CacheFile(osmXml, fileName);
         }
 		
 		void getNodesAndWays(string xmlPath, out OSMNode [] nodesInFile, out OSMWay [] waysInFile)
