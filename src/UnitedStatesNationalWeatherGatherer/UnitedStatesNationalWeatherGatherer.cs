@@ -58,13 +58,13 @@ namespace UnitedStatesNationalWeatherGatherer
 
         public IElement[] GatherElements(BoundingBox area, Dictionary<string, string> parameters)
         {
-            var regions = splitRegionIntoGrid(area);
+            var batches = splitRegionIntoGrid(area);
 
             var elements = new List<IElement>();
-            foreach (var regionInGrid in regions)
+            foreach (var batch in batches)
             {
                 var points = string.Empty;
-                foreach (var latLong in regionInGrid)
+                foreach (var latLong in batch)
                     points += string.Format(CultureInfo.InvariantCulture, "{0},{1} ", latLong.Latitude, latLong.Longitude);
 
                 forecastDate = DateTime.Now;
@@ -188,8 +188,8 @@ namespace UnitedStatesNationalWeatherGatherer
 
         private LatitudeLongitude[][] splitRegionIntoGrid(BoundingBox region)
         {
-            var regions = new List<LatitudeLongitude>();
-            var newRegions = new List<LatitudeLongitude[]>();
+            var batch = new List<LatitudeLongitude>();
+            var batches = new List<LatitudeLongitude[]>();
             
             // Find numbers of degrees longitude/latitude is a front edge by raising 1.2 to a power less than or equal to one region's width
             // then increase the number of splits by one to reflect the true width/height of the region
@@ -203,21 +203,21 @@ namespace UnitedStatesNationalWeatherGatherer
             {
                 for (var latSplit = 1; latSplit < numberLatitudeSplits; latSplit++)
                 {
-                    regions.Add(new LatitudeLongitude(region.Bottom + latSplit * latitudeHeight, region.Left + longSplit * longitudeWidth));
+                    batch.Add(new LatitudeLongitude(region.Bottom + latSplit * latitudeHeight, region.Left + longSplit * longitudeWidth));
                     i++;
                     if (i < maxPointsPerQuery) continue;
 
                     // Reset the counter and begin a new query string for another batch of points
                     i = 0;
-                    newRegions.Add(regions.ToArray());
-                    regions.Clear();
+                    batches.Add(batch.ToArray());
+                    batch.Clear();
                 }
             }
 
             // Add leftover grid points to the last query
-            if (regions.Count > 0) newRegions.Add(regions.ToArray());
+            if (batch.Count > 0) batches.Add(batch.ToArray());
 
-            return newRegions.ToArray();
+            return batches.ToArray();
         }
     }
 }
