@@ -59,7 +59,7 @@ namespace PortalElementGatherer
             get { return this.gathererName; }
         }
 
-        public new bool CanBeUsedForDetails
+        public bool CanBeUsedForDetails
         {
             get { return false; }
         }
