@@ -388,8 +388,8 @@ namespace Depiction.Addin.Common.TileServices
                     // Without saved bounds, a blank 200 by 200 bitmap is warped only to get the
                     // corner coordinates through the out parameters; the warped bitmap itself is
                     // discarded.
-                    using (Bitmap cropMe = new Bitmap(200, 200))
-                    using (Bitmap warped = DepictionAccess.ImageWarper.WarpImage(cropMe, topLeftLatLong.ConvertToUTM(), GetMetersPerPixelAtZoomLevel(zoom), GetMetersPerPixelAtZoomLevel(zoom), out topLeftLatLong, out bottomRightLatLong, radius))
+                    using (Bitmap blankTile = new Bitmap(200, 200))
+                    using (Bitmap warped = DepictionAccess.ImageWarper.WarpImage(blankTile, topLeftLatLong.ConvertToUTM(), GetMetersPerPixelAtZoomLevel(zoom), GetMetersPerPixelAtZoomLevel(zoom), out topLeftLatLong, out bottomRightLatLong, radius))
                     {
                         return new TileData(
                             zoom.ToString(), cacheImageName, filename, topLeftLatLong, bottomRightLatLong);
