@@ -1,8 +1,8 @@
 /*
- * The other half of Module1's contour search: the state and routines the visible half names but the
- * image kept elsewhere. The contour trace (sr) is ContourClass.TraceContour, run on the QuikGrid
- * surface with this class's switch table; so and wr read and write the surface. The C++ runtime's
- * and VTP's halves are stand-ins under stubs/.
+ * The other half of Module1's contour search: the state and routines the contour scan uses. The
+ * contour trace (TraceContour) is ContourClass.TraceContour, run on the QuikGrid surface with this
+ * class's switch table; GetSurfaceValue and SetSurfaceValue read and write the surface. The C++
+ * runtime's and VTP's halves are stand-ins under stubs/.
  */
 using System;
 using System.Collections;
@@ -14,43 +14,43 @@ using Depiction.LGPLCode;
 internal partial class Module1
 {
     // Contour state: grid size, level, the current pair of cells and the switch table.
-    internal static int lg;
-    internal static int kq;
-    internal static float lr;
-    internal static int kh;
-    internal static int lf;
-    internal static int ky;
-    internal static int kp;
+    internal static int numberOfX;
+    internal static int numberOfY;
+    internal static float contourValue;
+    internal static int xReferencePoint;
+    internal static int xSubPoint;
+    internal static int yReferencePoint;
+    internal static int ySubPoint;
     internal static int contourNumber;
-    internal static int le;
-    internal static unsafe byte* lc;
-    internal static uint kw;
-    internal static int ku;
-    internal static int ln;
-    internal static int la;
-    internal static int kl;
-    internal static byte lo = 1;
+    internal static int requestedSwitchBytes;
+    internal static unsafe byte* switchTable;
+    internal static uint switchTableBytes;
+    internal static int switchRowWidth;
+    internal static int switchIndex;
+    internal static int switchByte;
+    internal static int switchBit;
+    internal static byte switchMask = 1;
     /// <summary>Contour keeps its trace state in statics: one trace at a time.</summary>
     internal static readonly object contourLock = new object();
 
-    internal static unsafe float so(SurfaceGrid* grid, int i, int j)
+    internal static unsafe float GetSurfaceValue(SurfaceGrid* grid, int i, int j)
     {
         return grid->z(i, j);
     }
 
-    internal static unsafe void wr(SurfaceGrid* grid, int i, int j, float value)
+    internal static unsafe void SetSurfaceValue(SurfaceGrid* grid, int i, int j, float value)
     {
         grid->zset(i, j, value);
     }
 
     /// <summary>
-    /// Traces the contour that starts at the pair (kh, ky), (lf, kp) and appends each traced
-    /// section to contourList as an ArrayList of PointF.
+    /// Traces the contour that starts at the pair (xReferencePoint, yReferencePoint), (xSubPoint,
+    /// ySubPoint) and appends each traced section to contourList as an ArrayList of PointF.
     /// </summary>
-    internal static unsafe void sr(SurfaceGrid* Zgrid, ArrayList contourList)
+    internal static unsafe void TraceContour(SurfaceGrid* Zgrid, ArrayList contourList)
     {
         List<List<System.Windows.Point>> sections = new List<List<System.Windows.Point>>();
-        ContourClass.TraceContour(new SurfaceTrace(Zgrid), lg, kq, lr, kh, ky, lf, kp, sections);
+        ContourClass.TraceContour(new SurfaceTrace(Zgrid), numberOfX, numberOfY, contourValue, xReferencePoint, yReferencePoint, xSubPoint, ySubPoint, sections);
         foreach (List<System.Windows.Point> section in sections)
         {
             ArrayList points = new ArrayList();

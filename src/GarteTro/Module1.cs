@@ -2,7 +2,7 @@
  * Finds where an elevation surface crosses a chosen height, and provides the native-memory helpers
  * and module lifetime code around that search. Contour reads the grid size and the target height
  * into static fields and clears a one-bit-per-cell table. It then walks the four borders and the
- * interior rows for neighbouring cells that straddle the height, handing each pair to sr through
+ * interior rows for neighbouring cells that straddle the height, handing each pair to TraceContour through
  * those shared fields, and frees the table at the end. Small helpers copy and zero fixed-layout
  * points, rectangles and envelopes by byte offset, grow point-list buffers and size a grid lookup
  * index. The startup side keeps a failure message in a GC handle inside the native support block,
@@ -842,195 +842,202 @@ internal partial class Module1
 
     /// <summary>
     /// Finds each place where the surface crosses TourValue and passes each starting pair of cells
-    /// to sr along with contourList. A crossing is a pair of neighbours whose second cell is above
-    /// the level and whose first is at or below it. The border is walked first: row 0 in increasing
-    /// x, the last column in increasing y, the last row in decreasing x, column 0 in decreasing y.
-    /// Each interior row follows. All state, including the current pair in kh, lf, ky and kp, lives
-    /// in static fields, so calls must not overlap.
+    /// to TraceContour along with contourList. A crossing is a pair of neighbours whose second cell
+    /// is above the level and whose first is at or below it. The border is walked first: row 0 in
+    /// increasing x, the last column in increasing y, the last row in decreasing x, column 0 in
+    /// decreasing y. Each interior row follows. All state, including the current pair in
+    /// xReferencePoint, xSubPoint, yReferencePoint and ySubPoint, lives in static fields, so calls
+    /// must not overlap.
     /// </summary>
     internal static unsafe void Contour(SurfaceGrid* Zgrid, float TourValue, ArrayList contourList)
     {
-        lg = GetSurfaceWidth(Zgrid);
-        kq = GetSurfaceHeight(Zgrid);
+        numberOfX = GetSurfaceWidth(Zgrid);
+        numberOfY = GetSurfaceHeight(Zgrid);
         // Sizes and zeroes the one-bit-per-cell table before any tracing. The matching
         // SwitchClear(0, 0) at the end releases it.
-        SwitchClear(lg, kq);
-        lr = TourValue;
-        // contourNumber restarts at 0 on every call. ky, kp and kh are set for the first border
-        // pass along row 0.
+        SwitchClear(numberOfX, numberOfY);
+        contourValue = TourValue;
+        // contourNumber restarts at 0 on every call. yReferencePoint, ySubPoint and xReferencePoint
+        // are set for the first border pass along row 0.
         contourNumber = 0;
-        ky = 0;
-        kp = 0;
-        kh = 1;
-        // In row 0, kh is the cell above the level and lf = kh - 1 is its neighbour at or below
-        // it. Example with lr 10 and row values 5, 8, 12, 9: kh 1 (value 8) is skipped, kh 2
-        // (value 12) pairs with lf 1 (value 8) and calls sr, and kh 3 (value 9) is skipped.
-        while (kh < lg)
+        yReferencePoint = 0;
+        ySubPoint = 0;
+        xReferencePoint = 1;
+        // In row 0, xReferencePoint is the cell above the level and xSubPoint = xReferencePoint - 1
+        // is its neighbour at or below it. Example with contourValue 10 and row values 5, 8, 12, 9:
+        // xReferencePoint 1 (value 8) is skipped, xReferencePoint 2 (value 12) pairs with xSubPoint
+        // 1 (value 8) and calls TraceContour, and xReferencePoint 3 (value 9) is skipped.
+        while (xReferencePoint < numberOfX)
         {
-            if ((double) so(Zgrid, kh, 0) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, xReferencePoint, 0) <= contourValue)
             {
-                kh++;
+                xReferencePoint++;
                 continue;
             }
-            lf = kh - 1;
-            if ((double) so(Zgrid, lf, 0) > (double) lr)
+            xSubPoint = xReferencePoint - 1;
+            if (GetSurfaceValue(Zgrid, xSubPoint, 0) > contourValue)
             {
-                kh++;
+                xReferencePoint++;
                 continue;
             }
-            sr(Zgrid, contourList);
-            kh++;
+            TraceContour(Zgrid, contourList);
+            xReferencePoint++;
         }
-        // In the last column, kh and lf both stay at lg - 1. ky is the cell above the level and kp
-        // = ky - 1 is the one before it in y.
-        kh = lg - 1;
-        lf = kh;
-        ky = 1;
-        while (ky < kq)
+        // In the last column, xReferencePoint and xSubPoint both stay at numberOfX - 1.
+        // yReferencePoint is the cell above the level and ySubPoint = yReferencePoint - 1 is the
+        // one before it in y.
+        xReferencePoint = numberOfX - 1;
+        xSubPoint = xReferencePoint;
+        yReferencePoint = 1;
+        while (yReferencePoint < numberOfY)
         {
-            if ((double) so(Zgrid, lg - 1, ky) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, numberOfX - 1, yReferencePoint) <= contourValue)
             {
-                ky++;
+                yReferencePoint++;
                 continue;
             }
-            kp = ky - 1;
-            if ((double) so(Zgrid, lg - 1, kp) > (double) lr)
+            ySubPoint = yReferencePoint - 1;
+            if (GetSurfaceValue(Zgrid, numberOfX - 1, ySubPoint) > contourValue)
             {
-                ky++;
+                yReferencePoint++;
                 continue;
             }
-            sr(Zgrid, contourList);
-            ky++;
+            TraceContour(Zgrid, contourList);
+            yReferencePoint++;
         }
-        // The last row is walked in decreasing x. It starts at lg - 2 so the pair kh, kh + 1 stays
-        // inside the grid, with lf = kh + 1 as the neighbour at or below the level.
-        ky = kq - 1;
-        kp = ky;
-        kh = lg - 2;
-        while (kh >= 0)
+        // The last row is walked in decreasing x. It starts at numberOfX - 2 so the pair
+        // xReferencePoint, xReferencePoint + 1 stays inside the grid, with xSubPoint =
+        // xReferencePoint + 1 as the neighbour at or below the level.
+        yReferencePoint = numberOfY - 1;
+        ySubPoint = yReferencePoint;
+        xReferencePoint = numberOfX - 2;
+        while (xReferencePoint >= 0)
         {
-            if ((double) so(Zgrid, kh, kq - 1) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, xReferencePoint, numberOfY - 1) <= contourValue)
             {
-                kh--;
+                xReferencePoint--;
                 continue;
             }
-            lf = kh + 1;
-            if ((double) so(Zgrid, lf, kq - 1) > (double) lr)
+            xSubPoint = xReferencePoint + 1;
+            if (GetSurfaceValue(Zgrid, xSubPoint, numberOfY - 1) > contourValue)
             {
-                kh--;
+                xReferencePoint--;
                 continue;
             }
-            sr(Zgrid, contourList);
-            kh--;
+            TraceContour(Zgrid, contourList);
+            xReferencePoint--;
         }
-        // Column 0 runs from kq - 2 down to 0, pairing ky with kp = ky + 1. Together the four
-        // passes test every adjacent pair of border cells once, going round the grid in one
-        // direction.
-        kh = 0;
-        lf = 0;
-        ky = kq - 2;
-        while (ky >= 0)
+        // Column 0 runs from numberOfY - 2 down to 0, pairing yReferencePoint with ySubPoint =
+        // yReferencePoint + 1. Together the four passes test every adjacent pair of border cells
+        // once, going round the grid in one direction.
+        xReferencePoint = 0;
+        xSubPoint = 0;
+        yReferencePoint = numberOfY - 2;
+        while (yReferencePoint >= 0)
         {
-            if ((double) so(Zgrid, 0, ky) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, 0, yReferencePoint) <= contourValue)
             {
-                ky--;
+                yReferencePoint--;
                 continue;
             }
-            kp = ky + 1;
-            if ((double) so(Zgrid, 0, kp) > (double) lr)
+            ySubPoint = yReferencePoint + 1;
+            if (GetSurfaceValue(Zgrid, 0, ySubPoint) > contourValue)
             {
-                ky--;
+                yReferencePoint--;
                 continue;
             }
-            sr(Zgrid, contourList);
-            ky--;
+            TraceContour(Zgrid, contourList);
+            yReferencePoint--;
         }
-        // Only interior rows 1 to kq - 2 are scanned, since rows 0 and kq - 1 were covered above.
-        // Each pair is (kh - 1, ky) and (kh, ky) in the same row, so kp is set equal to ky.
-        ky = 1;
-        while (ky < kq - 1)
+        // Only interior rows 1 to numberOfY - 2 are scanned, since rows 0 and numberOfY - 1 were
+        // covered above. Each pair is (xReferencePoint - 1, yReferencePoint) and (xReferencePoint,
+        // yReferencePoint) in the same row, so ySubPoint is set equal to yReferencePoint.
+        yReferencePoint = 1;
+        while (yReferencePoint < numberOfY - 1)
         {
-            kh = 1;
-            while (kh < lg)
+            xReferencePoint = 1;
+            while (xReferencePoint < numberOfX)
             {
-                lf = kh - 1;
-                if ((double) so(Zgrid, kh, ky) <= (double) lr)
+                xSubPoint = xReferencePoint - 1;
+                if (GetSurfaceValue(Zgrid, xReferencePoint, yReferencePoint) <= contourValue)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
-                if ((double) so(Zgrid, lf, ky) > (double) lr)
+                if (GetSurfaceValue(Zgrid, xSubPoint, yReferencePoint) > contourValue)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
                 // A cell whose bit has been set through SwitchSet since the SwitchClear at the top
                 // is skipped here rather than traced again. The border passes above do not make
                 // this check.
-                if (SwitchGet(kh, ky) != 0)
+                if (SwitchGet(xReferencePoint, yReferencePoint) != 0)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
-                kp = ky;
-                sr(Zgrid, contourList);
-                kh++;
+                ySubPoint = yReferencePoint;
+                TraceContour(Zgrid, contourList);
+                xReferencePoint++;
             }
-            ky++;
+            yReferencePoint++;
         }
-        // A size of 0 by 0 releases the table and resets kw.
+        // A size of 0 by 0 releases the table and resets switchTableBytes.
         SwitchClear(0, 0);
     }
 
     /// <summary>
     /// The table needs i * j bits, allocated as i * j / 8 + 1 bytes; for example 10 by 5 gives 50 /
-    /// 8 + 1 = 7 bytes, or 56 bits. The buffer is kept when this byte count matches kw from the
-    /// previous call and replaced otherwise, and it is zeroed in both cases. ku keeps the row width
-    /// for ComputeSwitchIndex.
+    /// 8 + 1 = 7 bytes, or 56 bits. The buffer is kept when this byte count matches
+    /// switchTableBytes from the previous call and replaced otherwise, and it is zeroed in both
+    /// cases. switchRowWidth keeps the row width for ComputeSwitchIndex.
     /// </summary>
     internal static unsafe void SwitchClear(int i, int j)
     {
-        le = i * j / 8 + 1;
+        requestedSwitchBytes = i * j / 8 + 1;
         // A size of no cells, as in the 0, 0 call at the end of Contour, frees the buffer and
-        // leaves lc null and kw 0. A grid of fewer than 8 cells still gets its one byte.
+        // leaves switchTable null and switchTableBytes 0. A grid of fewer than 8 cells still gets
+        // its one byte.
         if (i * j == 0)
         {
-            if (lc != null)
+            if (switchTable != null)
             {
-                xd(lc);
+                xd(switchTable);
             }
-            lc = (byte*) 0;
-            kw = 0u;
+            switchTable = (byte*) 0;
+            switchTableBytes = 0u;
         }
         else
         {
-            ku = i;
-            if (le != (int) kw)
+            switchRowWidth = i;
+            if (requestedSwitchBytes != (int) switchTableBytes)
             {
-                if (lc != null)
+                if (switchTable != null)
                 {
-                    xd(lc);
+                    xd(switchTable);
                 }
-                // xj receives the new byte count, and kw records it so the next call with the same
-                // size can reuse the buffer.
-                lc = (byte*) xj((uint) le);
-                kw = (uint) le;
+                // xj receives the new byte count, and switchTableBytes records it so the next call
+                // with the same size can reuse the buffer.
+                switchTable = (byte*) xj((uint) requestedSwitchBytes);
+                switchTableBytes = (uint) requestedSwitchBytes;
             }
-            // Zeroing covers all kw bytes, so every cell starts unmarked.
-            memset(lc, 0, kw);
+            // Zeroing covers all switchTableBytes bytes, so every cell starts unmarked.
+            memset(switchTable, 0, switchTableBytes);
         }
     }
 
     /// <summary>
-    /// Maps cell (i, j) to bit ln = j * ku + i, byte la = ln / 8 and bit kl = ln mod 8. With ku 10,
-    /// cell (3, 2) gives ln 23, byte 2, bit 7. The results go into static fields that SwitchSet and
+    /// Maps cell (i, j) to bit switchIndex = j * switchRowWidth + i, byte switchByte = switchIndex
+    /// / 8 and bit switchBit = switchIndex mod 8. With switchRowWidth 10, cell (3, 2) gives
+    /// switchIndex 23, byte 2, bit 7. The results go into static fields that SwitchSet and
     /// SwitchGet read right after.
     /// </summary>
     internal static void ComputeSwitchIndex(int i, int j)
     {
-        ln = j * ku + i;
-        la = ln / 8;
-        kl = ln - la * 8;
+        switchIndex = j * switchRowWidth + i;
+        switchByte = switchIndex / 8;
+        switchBit = switchIndex - switchByte * 8;
     }
 
     /// <summary>
@@ -1041,13 +1048,13 @@ internal partial class Module1
     {
         ComputeSwitchIndex(i, j);
         int result;
-        if ((lc[la] & lo << kl) != 0)
+        if ((switchTable[switchByte] & switchMask << switchBit) != 0)
         {
             result = 1;
         }
         else
         {
-            lc[la] = (byte) (lc[la] | lo << kl);
+            switchTable[switchByte] = (byte) (switchTable[switchByte] | switchMask << switchBit);
             result = 0;
         }
         return result;
@@ -1060,7 +1067,7 @@ internal partial class Module1
     {
         ComputeSwitchIndex(i, j);
         int result;
-        if ((lc[la] & lo << kl) != 0)
+        if ((switchTable[switchByte] & switchMask << switchBit) != 0)
         {
             result = 1;
         }

@@ -138,7 +138,7 @@ public partial class Coverage {
 				bool visible = distance <= radius
 					&& IsInsideArc(centerCol, centerRow, col, row, 360.0 - stopAngle, 360.0 - startAngle)
 					&& IsInSight(centerCol, centerRow, eye, col, row, heightTolerance);
-				Module1.wr(m_thresholdedGrid, col + 1, row + 1, visible ? 2f : 0f);
+				Module1.SetSurfaceValue(m_thresholdedGrid, col + 1, row + 1, visible ? 2f : 0f);
 				if (visible && distance < nearest) {
 					nearest = distance;
 					blobStartX = col + 1;
@@ -164,10 +164,10 @@ public partial class Coverage {
 		while (cells.Count > 0) {
 			int x = cells.Peek() % mask->nx;
 			int y = cells.Pop() / mask->nx;
-			if (Module1.so(mask, x, y) != 2f) {
+			if (Module1.GetSurfaceValue(mask, x, y) != 2f) {
 				continue;
 			}
-			Module1.wr(mask, x, y, 1f);
+			Module1.SetSurfaceValue(mask, x, y, 1f);
 			cells.Push(y * mask->nx + x + 1);
 			cells.Push(y * mask->nx + x - 1);
 			cells.Push((y + 1) * mask->nx + x);
@@ -181,14 +181,14 @@ public partial class Coverage {
 	}
 
 	unsafe bool IsInSight(int centerCol, int centerRow, double eye, int col, int row, double heightTolerance) {
-		float target = Module1.so(m_surfaceGrid, col, row);
+		float target = Module1.GetSurfaceValue(m_surfaceGrid, col, row);
 		if (IsNoData(target)) {
 			return false;
 		}
 		int steps = Math.Max(Math.Abs(col - centerCol), Math.Abs(row - centerRow));
 		for (int step = 1; step < steps; step++) {
 			double t = (double)step / steps;
-			float elev = Module1.so(m_surfaceGrid, (int)Math.Round(centerCol + t * (col - centerCol)), (int)Math.Round(centerRow + t * (row - centerRow)));
+			float elev = Module1.GetSurfaceValue(m_surfaceGrid, (int)Math.Round(centerCol + t * (col - centerCol)), (int)Math.Round(centerRow + t * (row - centerRow)));
 			if (!IsNoData(elev) && elev > eye + t * (target - eye) + heightTolerance) {
 				return false;
 			}
@@ -205,7 +205,7 @@ public partial class Coverage {
 		m_surfaceGrid = SurfaceGrid.New(grid->m_iColumns, grid->m_iRows);
 		for (int col = 0; col < grid->m_iColumns; col++) {
 			for (int row = 0; row < grid->m_iRows; row++) {
-				Module1.wr(m_surfaceGrid, col, row, grid->GetFValue(col, row));
+				Module1.SetSurfaceValue(m_surfaceGrid, col, row, grid->GetFValue(col, row));
 			}
 		}
 		if (withMask) {
@@ -221,8 +221,8 @@ public partial class Coverage {
 	unsafe void ThresholdQuikGrid(double level, double horizontalResolution) {
 		for (int col = 0; col < m_surfaceGrid->nx; col++) {
 			for (int row = 0; row < m_surfaceGrid->ny; row++) {
-				float elev = Module1.so(m_surfaceGrid, col, row);
-				Module1.wr(m_thresholdedGrid, col + 1, row + 1, !IsNoData(elev) && elev <= level ? 1f : 0f);
+				float elev = Module1.GetSurfaceValue(m_surfaceGrid, col, row);
+				Module1.SetSurfaceValue(m_thresholdedGrid, col + 1, row + 1, !IsNoData(elev) && elev <= level ? 1f : 0f);
 			}
 		}
 	}

@@ -292,11 +292,11 @@ public partial class Coverage : IDisposable {
 			for (row = 1; row < *m_imageHeight + 1; row++) {
 				// The surface grid is read at zero-based positions and the mask is written one
 				// place further along, at col and row.
-				value = Module1.so(m_surfaceGrid, col - 1, row - 1);
+				value = Module1.GetSurfaceValue(m_surfaceGrid, col - 1, row - 1);
 				if (value > threshold) {
-					Module1.wr(m_thresholdedGrid, col, row, 1f);
+					Module1.SetSurfaceValue(m_thresholdedGrid, col, row, 1f);
 				} else {
-					Module1.wr(m_thresholdedGrid, col, row, 0f);
+					Module1.SetSurfaceValue(m_thresholdedGrid, col, row, 0f);
 				}
 			}
 		}
