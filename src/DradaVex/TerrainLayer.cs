@@ -78,7 +78,7 @@ namespace DradaVex
         } // end ColourMap
         unsafe private void GetCurrentCornersAndHeightExtents()
         {
-            Module1.agz(m_pGrid);
+            Module1.ComputeElevationGridHeightExtents(m_pGrid);
             // The last call's buffers are freed and new four-byte buffers, each holding a single
             // float, are taken.
             Module1.free(m_minHeight);
@@ -128,7 +128,7 @@ namespace DradaVex
 
             // Does nothing when no grid is loaded; otherwise passes the factor on with both flags
             // set to true.
-            if (m_pGrid != null) Module1.agy(m_pGrid, myscale, true, true);
+            if (m_pGrid != null) Module1.ScaleElevationGrid(m_pGrid, myscale, true, true);
 
         } // end Scale
 
@@ -157,7 +157,7 @@ namespace DradaVex
         unsafe public bool SetElevationValue(int col, int row, float value)
         {
             // Always reports success, whatever the native call did.
-            Module1.ahc(m_pGrid, col, row, value);
+            Module1.SetElevationGridValue(m_pGrid, col, row, value);
             return (true);
         } // end SetElevationValue
 
@@ -180,7 +180,7 @@ namespace DradaVex
 
                 // The sum is formed in double and narrowed back to float. For example, a cell at
                 // 100.5 with value 2 becomes 102.5.
-                Module1.ahc(m_pGrid, col, row, (float)((double)(value) + (double)(ele)));
+                Module1.SetElevationGridValue(m_pGrid, col, row, (float)((double)(value) + (double)(ele)));
             }
 
             return true;
@@ -225,7 +225,7 @@ namespace DradaVex
         */
         unsafe public bool IsFloatMode()
         {
-            return Module1.xx(m_pGrid);
+            return Module1.IsElevationGridFloatMode(m_pGrid);
         } // end IsFloatMode
         protected virtual void Dispose(bool disposing)
         {

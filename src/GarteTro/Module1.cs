@@ -1531,7 +1531,7 @@ internal partial class Module1
     /// Reads the grid's float-mode flag.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsElevationGridProjected(vtElevationGrid* grid)
+    internal static unsafe bool IsElevationGridFloatMode(vtElevationGrid* grid)
     {
         bool result = grid->m_bFloatMode;
         return result;

@@ -8,13 +8,13 @@ using System.Runtime.InteropServices;
 
 internal class Module1
 {
-    internal static unsafe void agz(vtElevationGrid* grid) => grid->ComputeHeightExtents();
+    internal static unsafe void ComputeElevationGridHeightExtents(vtElevationGrid* grid) => grid->ComputeHeightExtents();
 
-    internal static unsafe void agy(vtElevationGrid* grid, float fScale, bool bDirect, bool bRecomputeExtents) => grid->Scale(fScale, bDirect, bRecomputeExtents);
+    internal static unsafe void ScaleElevationGrid(vtElevationGrid* grid, float fScale, bool bDirect, bool bRecomputeExtents) => grid->Scale(fScale, bDirect, bRecomputeExtents);
 
-    internal static unsafe void ahc(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
+    internal static unsafe void SetElevationGridValue(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
 
-    internal static unsafe bool xx(vtElevationGrid* grid) => grid->m_bFloatMode;
+    internal static unsafe bool IsElevationGridFloatMode(vtElevationGrid* grid) => grid->m_bFloatMode;
 
     internal static unsafe void* malloc(uint size) => (void*) Marshal.AllocHGlobal((IntPtr) size);
 

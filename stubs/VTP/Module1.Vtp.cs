@@ -36,22 +36,22 @@ internal partial class Module1
     internal static unsafe void wa(Point3FList* list, uint i, FPoint3 value) { if (i >= list->m_Size) vy(list, i + 1); SetAt(list, i, value); }
 
     // VTP elevation grid: construct over an area with its size, free, extents, set, read and fill heights.
-    internal static unsafe vtElevationGrid* xs(vtElevationGrid* grid, DRECT* area, int cols, int rows, [MarshalAs(UnmanagedType.U1)] bool bFloat, vtProjection* proj) { *grid = default(vtElevationGrid); grid->Create(area, cols, rows, bFloat); return grid; }
-    internal static unsafe void xt(vtElevationGrid* grid) => grid->FreeData();
-    internal static unsafe void xw(vtElevationGrid* grid) => grid->ComputeHeightExtents();
-    internal static unsafe void yd(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
-    internal static unsafe float yf(vtElevationGrid* grid, DPoint2* p) => grid->GetClosestValue(*p);
-    internal static unsafe void yi(vtElevationGrid* grid, float value) => grid->FillWithSingleValue(value);
+    internal static unsafe vtElevationGrid* CreateElevationGrid(vtElevationGrid* grid, DRECT* area, int cols, int rows, [MarshalAs(UnmanagedType.U1)] bool bFloat, vtProjection* proj) { *grid = default(vtElevationGrid); grid->Create(area, cols, rows, bFloat); return grid; }
+    internal static unsafe void FreeElevationGridData(vtElevationGrid* grid) => grid->FreeData();
+    internal static unsafe void ComputeElevationGridHeightExtents(vtElevationGrid* grid) => grid->ComputeHeightExtents();
+    internal static unsafe void SetElevationGridValue(vtElevationGrid* grid, int col, int row, float value) => grid->SetFValue(col, row, value);
+    internal static unsafe float GetElevationGridClosestValue(vtElevationGrid* grid, DPoint2* p) => grid->GetClosestValue(*p);
+    internal static unsafe void FillElevationGrid(vtElevationGrid* grid, float value) => grid->FillWithSingleValue(value);
 
     /// <summary>
     /// Builds target over left, top, right, bottom with cols by rows samples, each taking the
     /// nearest sample of source, and returns target.
     /// </summary>
-    internal static unsafe vtElevationGrid* xx(vtElevationGrid* source, vtElevationGrid* target, double left, double top, double right, double bottom, int* cols, int* rows, [MarshalAs(UnmanagedType.U1)] bool bFloat)
+    internal static unsafe vtElevationGrid* CreateResampledElevationGrid(vtElevationGrid* source, vtElevationGrid* target, double left, double top, double right, double bottom, int* cols, int* rows, [MarshalAs(UnmanagedType.U1)] bool bFloat)
     {
         DRECT area;
         InitRect(&area, left, top, right, bottom);
-        xs(target, &area, *cols, *rows, bFloat, null);
+        CreateElevationGrid(target, &area, *cols, *rows, bFloat, null);
         for (int row = 0; row < *rows; row++)
             for (int col = 0; col < *cols; col++)
                 target->SetFValue(col, row, source->GetClosestValue(target->GetEarthLocation(col, row)));
@@ -63,7 +63,7 @@ internal partial class Module1
     /// here are geographic, so bGeo gives the same corners.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool yh(vtElevationGrid* grid, DLine2* line, [MarshalAs(UnmanagedType.U1)] bool bGeo)
+    internal static unsafe bool GetElevationGridCorners(vtElevationGrid* grid, DLine2* line, [MarshalAs(UnmanagedType.U1)] bool bGeo)
     {
         DRECT* e = &grid->m_EarthExtents;
         va((Point2DList*) line, 4);

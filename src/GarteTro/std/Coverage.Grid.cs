@@ -30,7 +30,7 @@ public partial class Coverage {
 		if (!string.IsNullOrEmpty(proj) || cols < 1 || rows < 1) {
 			return false;
 		}
-		yq();
+		FreeGrid();
 		m_left = left;
 		m_right = right;
 		m_top = top;
@@ -39,9 +39,9 @@ public partial class Coverage {
 		DRECT area;
 		Module1.InitRect(&area, left, top, right, bottom);
 		m_pGrid = (vtElevationGrid*)Module1.malloc((uint)sizeof(vtElevationGrid));
-		Module1.xs(m_pGrid, &area, cols, rows, floatMode, m_proj);
+		Module1.CreateElevationGrid(m_pGrid, &area, cols, rows, floatMode, m_proj);
 		if (flag == 1) {
-			Module1.yi(m_pGrid, nodata);
+			Module1.FillElevationGrid(m_pGrid, nodata);
 		}
 		m_imageWidth = (int*)Module1.malloc(4U);
 		m_imageHeight = (int*)Module1.malloc(4U);
@@ -69,14 +69,14 @@ public partial class Coverage {
 		}
 		m_point->x = lon;
 		m_point->y = lat;
-		float elev = Module1.yf(m_pGrid, m_point);
+		float elev = Module1.GetElevationGridClosestValue(m_pGrid, m_point);
 		return IsNoData(elev) ? float.NaN : elev;
 	}
 
 	/// <summary>Adds the upper-right longitude and latitude, then the lower-left ones.</summary>
 	unsafe public void GetCorners(ArrayList corners, bool geo) {
 		DLine2 line = default(DLine2);
-		Module1.yh(m_pGrid, &line, geo);
+		Module1.GetElevationGridCorners(m_pGrid, &line, geo);
 		DPoint2* upperRight = Module1.GetPointRef2D((Point2DList*)&line, 2);
 		DPoint2* lowerLeft = Module1.GetPointRef2D((Point2DList*)&line, 0);
 		corners.Add(upperRight->x);
@@ -100,8 +100,8 @@ public partial class Coverage {
 		*m_imageWidthR = Math.Max(2, (int)(*m_imageWidth * vscale));
 		*m_imageHeightR = Math.Max(2, (int)(*m_imageHeight * vscale));
 		m_resampledGrid = (vtElevationGrid*)Module1.malloc((uint)sizeof(vtElevationGrid));
-		Module1.xx(m_pGrid, m_resampledGrid, m_left, m_top, m_right, m_bottom, m_imageWidthR, m_imageHeightR, m_pGrid->m_bFloatMode);
-		Module1.xt(m_pGrid);
+		Module1.CreateResampledElevationGrid(m_pGrid, m_resampledGrid, m_left, m_top, m_right, m_bottom, m_imageWidthR, m_imageHeightR, m_pGrid->m_bFloatMode);
+		Module1.FreeElevationGridData(m_pGrid);
 		Module1.free(m_pGrid);
 		m_pGrid = m_resampledGrid;
 		m_resampledGrid = null;
@@ -259,10 +259,10 @@ public partial class Coverage {
 	}
 
 	/// <summary>Frees the grid and every block made for it.</summary>
-	unsafe void yq() {
+	unsafe void FreeGrid() {
 		FreeSurfaceGrids();
 		if (m_pGrid != null) {
-			Module1.xt(m_pGrid);
+			Module1.FreeElevationGridData(m_pGrid);
 			Module1.free(m_pGrid);
 		}
 		Module1.free(m_imageWidth);

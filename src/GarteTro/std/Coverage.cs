@@ -78,7 +78,7 @@ public partial class Coverage : IDisposable {
 	/// are.
 	/// </summary>
 	unsafe void GetCurrentCornersAndHeightExtents() {
-		Module1.xw(m_pGrid);
+		Module1.ComputeElevationGridHeightExtents(m_pGrid);
 		Module1.free(this.m_minHeight);
 		Module1.free(this.m_maxHeight);
 		this.m_minHeight = (float*)Module1.malloc(4U);
@@ -234,7 +234,7 @@ public partial class Coverage : IDisposable {
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe public bool SetElevationValue(int col, int row, float value) {
 		bool flag;
-		Module1.yd(m_pGrid, col, row, value);
+		Module1.SetElevationGridValue(m_pGrid, col, row, value);
 		needRefreshing = true;
 		flag = true;
 		return flag;
@@ -245,7 +245,7 @@ public partial class Coverage : IDisposable {
 		bool flag;
 		elev = GetElevationFromGridCoordinates(col, row);
 		if (elev != 10000.0 && elev != -32768.0 && elev != -32767.0) {
-			Module1.yd(m_pGrid, col, row, (float)(value + elev));
+			Module1.SetElevationGridValue(m_pGrid, col, row, (float)(value + elev));
 			needRefreshing = true;
 		}
 		flag = true;
@@ -334,11 +334,11 @@ public partial class Coverage : IDisposable {
 		return height;
 	}
 	/// <summary>
-	/// Managed clean-up through yq runs only when disposing is true.
+	/// Managed clean-up through FreeGrid runs only when disposing is true.
 	/// </summary>
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing) {
-			this.yq();
+			this.FreeGrid();
 		}
 	}
 	public void Dispose() {
