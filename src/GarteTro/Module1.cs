@@ -1135,31 +1135,31 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Each line destructor hands the line, viewed as its point list, to a single routine: uy here,
-    /// and vg, vo and vw for the other three kinds.
+    /// Each line destructor hands the line, viewed as its point list, to DestroyPointList, which has
+    /// an overload for each of the four kinds.
     /// </summary>
     internal static unsafe void DestroyLine2D(DLine2* line)
     {
-        uy((Point2DList*) line);
+        DestroyPointList((Point2DList*) line);
     }
 
     internal static unsafe void DestroyLine2F(FLine2* line)
     {
-        vg((Point2FList*) line);
+        DestroyPointList((Point2FList*) line);
     }
 
     /// <summary>
-    /// Reads v's point count, passes that count to va for line, then copies each point by index
-    /// through vc. v is only read. The other three line copies follow the same steps with their own
-    /// element types and routines.
+    /// Reads v's point count, passes that count to SetPointListSize for line, then copies each point
+    /// by index through SetPointListAt. v is only read. The other three line copies follow the same
+    /// steps with their own element types.
     /// </summary>
     internal static unsafe DLine2* CopyLine2D(DLine2* line, DLine2* v)
     {
         int count = (int) GetLineCount2D((Point2DList*) v);
-        va((Point2DList*) line, (uint) count);
+        SetPointListSize((Point2DList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vc((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
+            SetPointListAt((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
         }
         DLine2* result = line;
         return result;
@@ -1168,10 +1168,10 @@ internal partial class Module1
     internal static unsafe FLine2* CopyLine2F(FLine2* line, FLine2* v)
     {
         int count = (int) GetLineCount2F((Point2FList*) v);
-        vi((Point2FList*) line, (uint) count);
+        SetPointListSize((Point2FList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vk((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
+            SetPointListAt((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
         }
         FLine2* result = line;
         return result;
@@ -1179,21 +1179,21 @@ internal partial class Module1
 
     internal static unsafe void DestroyLine3D(DLine3* line)
     {
-        vo((Point3DList*) line);
+        DestroyPointList((Point3DList*) line);
     }
 
     internal static unsafe void DestroyLine3F(FLine3* line)
     {
-        vw((Point3FList*) line);
+        DestroyPointList((Point3FList*) line);
     }
 
     internal static unsafe DLine3* CopyLine3D(DLine3* line, DLine3* v)
     {
         int count = (int) GetLineCount3D((Point3DList*) v);
-        vq((Point3DList*) line, (uint) count);
+        SetPointListSize((Point3DList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vs((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
+            SetPointListAt((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
         }
         DLine3* result = line;
         return result;
@@ -1202,10 +1202,10 @@ internal partial class Module1
     internal static unsafe FLine3* CopyLine3F(FLine3* line, FLine3* v)
     {
         int count = (int) GetLineCount3F((Point3FList*) v);
-        vy((Point3FList*) line, (uint) count);
+        SetPointListSize((Point3FList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            wa((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
+            SetPointListAt((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
         }
         FLine3* result = line;
         return result;

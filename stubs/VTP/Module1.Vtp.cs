@@ -22,18 +22,18 @@ internal partial class Module1
     // VTP point lists: destroy, set size and set one point, for each element type.
     static unsafe void DestroyList<T>(PointList<T>* list) where T : unmanaged { free(list->m_Data); *list = default(PointList<T>); }
     static unsafe void SetAt<T>(PointList<T>* list, uint i, T value) where T : unmanaged { list->m_Data[i] = value; }
-    internal static unsafe void uy(Point2DList* list) => DestroyList(list);
-    internal static unsafe void vg(Point2FList* list) => DestroyList(list);
-    internal static unsafe void vo(Point3DList* list) => DestroyList(list);
-    internal static unsafe void vw(Point3FList* list) => DestroyList(list);
-    internal static unsafe void va(Point2DList* list, uint size) { ReserveLine2D(list, size); list->m_Size = (int) size; }
-    internal static unsafe void vi(Point2FList* list, uint size) { ReserveLine2F(list, size); list->m_Size = (int) size; }
-    internal static unsafe void vq(Point3DList* list, uint size) { ReserveLine3D(list, size); list->m_Size = (int) size; }
-    internal static unsafe void vy(Point3FList* list, uint size) { ReserveLine3F(list, size); list->m_Size = (int) size; }
-    internal static unsafe void vc(Point2DList* list, uint i, DPoint2 value) { if (i >= list->m_Size) va(list, i + 1); SetAt(list, i, value); }
-    internal static unsafe void vk(Point2FList* list, uint i, FPoint2 value) { if (i >= list->m_Size) vi(list, i + 1); SetAt(list, i, value); }
-    internal static unsafe void vs(Point3DList* list, uint i, DPoint3 value) { if (i >= list->m_Size) vq(list, i + 1); SetAt(list, i, value); }
-    internal static unsafe void wa(Point3FList* list, uint i, FPoint3 value) { if (i >= list->m_Size) vy(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void DestroyPointList(Point2DList* list) => DestroyList(list);
+    internal static unsafe void DestroyPointList(Point2FList* list) => DestroyList(list);
+    internal static unsafe void DestroyPointList(Point3DList* list) => DestroyList(list);
+    internal static unsafe void DestroyPointList(Point3FList* list) => DestroyList(list);
+    internal static unsafe void SetPointListSize(Point2DList* list, uint size) { ReserveLine2D(list, size); list->m_Size = (int) size; }
+    internal static unsafe void SetPointListSize(Point2FList* list, uint size) { ReserveLine2F(list, size); list->m_Size = (int) size; }
+    internal static unsafe void SetPointListSize(Point3DList* list, uint size) { ReserveLine3D(list, size); list->m_Size = (int) size; }
+    internal static unsafe void SetPointListSize(Point3FList* list, uint size) { ReserveLine3F(list, size); list->m_Size = (int) size; }
+    internal static unsafe void SetPointListAt(Point2DList* list, uint i, DPoint2 value) { if (i >= list->m_Size) SetPointListSize(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void SetPointListAt(Point2FList* list, uint i, FPoint2 value) { if (i >= list->m_Size) SetPointListSize(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void SetPointListAt(Point3DList* list, uint i, DPoint3 value) { if (i >= list->m_Size) SetPointListSize(list, i + 1); SetAt(list, i, value); }
+    internal static unsafe void SetPointListAt(Point3FList* list, uint i, FPoint3 value) { if (i >= list->m_Size) SetPointListSize(list, i + 1); SetAt(list, i, value); }
 
     // VTP elevation grid: construct over an area with its size, free, extents, set, read and fill heights.
     internal static unsafe vtElevationGrid* CreateElevationGrid(vtElevationGrid* grid, DRECT* area, int cols, int rows, [MarshalAs(UnmanagedType.U1)] bool bFloat, vtProjection* proj) { *grid = default(vtElevationGrid); grid->Create(area, cols, rows, bFloat); return grid; }
@@ -66,11 +66,11 @@ internal partial class Module1
     internal static unsafe bool GetElevationGridCorners(vtElevationGrid* grid, DLine2* line, [MarshalAs(UnmanagedType.U1)] bool bGeo)
     {
         DRECT* e = &grid->m_EarthExtents;
-        va((Point2DList*) line, 4);
-        vc((Point2DList*) line, 0, new DPoint2(e->left, e->bottom));
-        vc((Point2DList*) line, 1, new DPoint2(e->left, e->top));
-        vc((Point2DList*) line, 2, new DPoint2(e->right, e->top));
-        vc((Point2DList*) line, 3, new DPoint2(e->right, e->bottom));
+        SetPointListSize((Point2DList*) line, 4);
+        SetPointListAt((Point2DList*) line, 0, new DPoint2(e->left, e->bottom));
+        SetPointListAt((Point2DList*) line, 1, new DPoint2(e->left, e->top));
+        SetPointListAt((Point2DList*) line, 2, new DPoint2(e->right, e->top));
+        SetPointListAt((Point2DList*) line, 3, new DPoint2(e->right, e->bottom));
         return true;
     }
 
