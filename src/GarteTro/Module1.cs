@@ -6,7 +6,7 @@
  * those shared fields, and frees the table at the end. Small helpers copy and zero fixed-layout
  * points, rectangles and envelopes by byte offset, grow point-list buffers and size a grid lookup
  * index. The startup side keeps a failure message in a GC handle inside the native support block,
- * counts successful initializations in gg, and guards the unload handler so its work runs once.
+ * counts successful initializations in initCount, and guards the unload handler so its work runs once.
  */
 using System;
 using System.Collections;
@@ -93,8 +93,8 @@ internal partial class Module1
     internal static unsafe void* managedHandle;
 
     /// <summary>
-    /// Nesting count kept by EnsureManagedHandle. Each release call lowers it, and rz runs when it
-    /// gets back to 0.
+    /// Nesting count kept by EnsureManagedHandle. Each release call lowers it, and
+    /// FreeManagedHandle runs when it gets back to 0.
     /// </summary>
     [FixedAddressValueType]
     internal static int initDepth;
@@ -287,7 +287,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// CleanupAfterFailure calls this wrapper between its gg decrement and its qn check.
+    /// CleanupAfterFailure calls this wrapper between its initCount decrement and its qn check.
     /// </summary>
     internal static void RunAppExitCallback()
     {
@@ -323,9 +323,9 @@ internal partial class Module1
         if (exitEnabled != 0 && Interlocked.Exchange(ref exitOnce, 1) == 0)
         {
             // The decrement result is captured before the callback runs, so qn is reached only by
-            // the call that drops gg from 1 to 0. With gg at 2, for example, the count falls to 1
-            // and qn is skipped.
-            bool flag = Interlocked.Decrement(ref gg) == 0;
+            // the call that drops initCount from 1 to 0. With initCount at 2, for example, the
+            // count falls to 1 and qn is skipped.
+            bool flag = Interlocked.Decrement(ref initCount) == 0;
             _app_exit_callback();
             if (flag)
             {
@@ -335,8 +335,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Undoes the gg increment made by InitializeNativeModule and runs the app exit callback. qn
-    /// follows only if gg reached 0.
+    /// Undoes the initCount increment made by InitializeNativeModule and runs the app exit callback. qn
+    /// follows only if initCount reached 0.
     /// </summary>
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -344,7 +344,7 @@ internal partial class Module1
     {
         try
         {
-            bool flag = Interlocked.Decrement(ref gg) == 0;
+            bool flag = Interlocked.Decrement(ref initCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
@@ -365,9 +365,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores a load-failure message, counts this module in gg, then calls qk. The increment sits
-    /// in the finally of an empty try inside a constrained region, so an asynchronous abort cannot
-    /// separate it from setting flag. The catch blocks use flag to undo the count through
+    /// Stores a load-failure message, counts this module in initCount, then calls qk. The increment
+    /// sits in the finally of an empty try inside a constrained region, so an asynchronous abort
+    /// cannot separate it from setting flag. The catch blocks use flag to undo the count through
     /// CleanupAfterFailure only when the increment really happened, then hand the stored message
     /// and the exception to wu.
     /// </summary>
@@ -388,17 +388,17 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref gg);
+                Interlocked.Increment(ref initCount);
                 flag = true;
             }
-            // qk runs only after gg has been incremented, so any throw from it always goes through
-            // CleanupAfterFailure.
+            // qk runs only after initCount has been incremented, so any throw from it always goes
+            // through CleanupAfterFailure.
             qk(support);
         }
         catch (Exception exception)
         {
             // flag is still false only if the throw came before the increment, for example from
-            // SetGCHandleTarget. In that case gg must not be decremented.
+            // SetGCHandleTarget. In that case initCount must not be decremented.
             bool flag2 = !flag;
             if (!flag2)
             {
@@ -489,17 +489,17 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both what-accessors pass the string embedded in the error to xc and return
+    /// Both what-accessors pass the string embedded in the error to c_str and return
     /// its sbyte* result unchanged.
     /// </summary>
     internal static unsafe sbyte* GetLogicErrorWhat(std.logic_error* error)
     {
-        return xc(&error->_Str);
+        return c_str(&error->_Str);
     }
 
     internal static unsafe sbyte* GetRuntimeErrorWhat(std.runtime_error* error)
     {
-        return xc(&error->_Str);
+        return c_str(&error->_Str);
     }
 
     /// <summary>
@@ -526,9 +526,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Walks the facet list from im, unlinking each node before destroying it, so im always points
-    /// at what remains. xe(0) runs inside a constrained finally and sets flag. The outer finally
-    /// calls xf only when that happened, so the pair stays balanced even if the walk throws.
+    /// Walks the facet list from _Fac_head, unlinking each node before destroying it, so _Fac_head
+    /// always points at what remains. EnterRuntimeLock(0) runs inside a constrained finally and
+    /// sets flag. The outer finally calls ExitRuntimeLock only when that happened, so the pair
+    /// stays balanced even if the walk throws.
     /// </summary>
     internal static unsafe void _Fac_tidy_m()
     {
@@ -543,15 +544,15 @@ internal partial class Module1
             }
             finally
             {
-                xe(0);
+                EnterRuntimeLock(0);
                 flag = true;
             }
-            while (im != null)
+            while (_Fac_head != null)
             {
-                std._Fac_node* ptr = im;
+                std._Fac_node* ptr = _Fac_head;
                 // The next pointer is read out of the node before DestroyFacetNode deletes it,
                 // which is why the advance comes first.
-                im = im->_Next;
+                _Fac_head = _Fac_head->_Next;
                 DestroyFacetNode(ptr, 1u);
             }
         }
@@ -559,19 +560,19 @@ internal partial class Module1
         {
             if (flag)
             {
-                xf(num);
+                ExitRuntimeLock(num);
             }
         }
     }
 
     /// <summary>
-    /// Always calls rq on the node. Bit 1 of flags also releases the node's memory with delete, and
-    /// _Fac_tidy_m passes 1 to get that. The pointer is returned either way and is dangling once
-    /// freed.
+    /// Always calls ReleaseNodeFacet on the node. Bit 1 of flags also releases the node's memory
+    /// with delete, and _Fac_tidy_m passes 1 to get that. The pointer is returned either way and is
+    /// dangling once freed.
     /// </summary>
     internal static unsafe void* DestroyFacetNode(std._Fac_node* node, uint flags)
     {
-        rq(node);
+        ReleaseNodeFacet(node);
         if ((flags & 1) != 0)
         {
             delete(node);
@@ -580,13 +581,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Pushes facet onto the front of the list at im in a new 8-byte node. An empty list first
+    /// Pushes facet onto the front of the list at _Fac_head in a new 8-byte node. An empty list first
     /// schedules _Fac_tidy_m for module exit. That means tidy is registered once per filling of the
     /// list: after tidy empties it, the next registration schedules it again.
     /// </summary>
     internal static unsafe void RegisterFacet(std.locale.facet* facet)
     {
-        if (im == null)
+        if (_Fac_head == null)
         {
             _AtModuleExit_m(&_Fac_tidy_m);
         }
@@ -598,7 +599,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                ptr->_Next = im;
+                ptr->_Next = _Fac_head;
                 ptr->_Facptr = facet;
                 ptr2 = ptr;
             }
@@ -617,7 +618,7 @@ internal partial class Module1
                 delete(ptr);
             }
         }
-        im = ptr2;
+        _Fac_head = ptr2;
     }
 
     [SpecialName]
@@ -642,24 +643,25 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Clears the raw pointer before passing value to rx.
+    /// Clears the raw pointer before passing value to AllocManagedHandle.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe void SetManagedHandle(object value)
     {
         managedHandle = (void*) 0;
-        rx(value);
+        AllocManagedHandle(value);
     }
 
     /// <summary>
-    /// The answer depends only on whether ry returns null, not on managedHandle directly.
+    /// The answer depends only on whether GetManagedHandleTarget returns null, not on managedHandle
+    /// directly.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     [DebuggerStepThrough]
     internal static bool HasManagedHandle()
     {
         int flag;
-        if (ry() == null)
+        if (GetManagedHandleTarget() == null)
         {
             flag = 0;
         }
@@ -673,7 +675,8 @@ internal partial class Module1
     /// <summary>
     /// The first call, made while HasManagedHandle is false, creates a fresh lock object, stores it
     /// and restarts initDepth at 0. Every call then adds one. For example, Ensure, Ensure, Release,
-    /// Release takes initDepth to 2, then 1, then 0, and rz runs only at the last Release.
+    /// Release takes initDepth to 2, then 1, then 0, and FreeManagedHandle runs only at the last
+    /// Release.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe void EnsureManagedHandle()
@@ -688,8 +691,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Must be paired with an earlier EnsureManagedHandle, and rz runs when the count returns to 0.
-    /// ReleaseInitCount below does exactly the same.
+    /// Must be paired with an earlier EnsureManagedHandle, and FreeManagedHandle runs when the
+    /// count returns to 0. ReleaseInitCount below does exactly the same.
     /// </summary>
     [DebuggerStepThrough]
     internal static void ReleaseInitLock()
@@ -697,24 +700,24 @@ internal partial class Module1
         initDepth--;
         if (initDepth == 0)
         {
-            rz();
+            FreeManagedHandle();
         }
     }
 
     /// <summary>
-    /// Locks on the object returned by ry. Callers must pair this with ExitHandleLock on the same
-    /// thread, as Monitor requires.
+    /// Locks on the object returned by GetManagedHandleTarget. Callers must pair this with
+    /// ExitHandleLock on the same thread, as Monitor requires.
     /// </summary>
     [DebuggerStepThrough]
     internal static void EnterHandleLock()
     {
-        Monitor.Enter(ry());
+        Monitor.Enter(GetManagedHandleTarget());
     }
 
     [DebuggerStepThrough]
     internal static void ExitHandleLock()
     {
-        Monitor.Exit(ry());
+        Monitor.Exit(GetManagedHandleTarget());
     }
 
     /// <summary>
@@ -728,7 +731,7 @@ internal partial class Module1
         bool result = false;
         if (HasManagedHandle())
         {
-            Monitor.Enter(ry());
+            Monitor.Enter(GetManagedHandleTarget());
             result = true;
         }
         return result;
@@ -741,7 +744,7 @@ internal partial class Module1
         bool result = false;
         if (HasManagedHandle())
         {
-            Monitor.Exit(ry());
+            Monitor.Exit(GetManagedHandleTarget());
             result = true;
         }
         return result;
@@ -764,15 +767,15 @@ internal partial class Module1
         initDepth--;
         if (initDepth == 0)
         {
-            rz();
+            FreeManagedHandle();
         }
     }
 
     /// <summary>
     /// Needs the handle object first. It then reserves room for 32 function pointers, stores the
-    /// encoded start in both kb and kc (begin equal to end means an empty list), and records 32
-    /// entries. Returns 1 on success. Returns 0 when no handle object exists, leaving
-    /// kb, kc and ka untouched.
+    /// encoded start in both __onexitbegin_m and __onexitend_m (begin equal to end means an empty
+    /// list), and records 32 entries. Returns 1 on success. Returns 0 when no handle object exists,
+    /// leaving __onexitbegin_m, __onexitend_m and __exit_list_size untouched.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_m()
@@ -782,9 +785,9 @@ internal partial class Module1
         if (EnsureAndCheckHandle() == flag)
         {
             IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(delegate*<void>));
-            kb = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
-            kc = kb;
-            ka = 32u;
+            __onexitbegin_m = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
         return result;
@@ -1003,7 +1006,7 @@ internal partial class Module1
         {
             if (switchTable != null)
             {
-                xd(switchTable);
+                DeleteArray(switchTable);
             }
             switchTable = (byte*) 0;
             switchTableBytes = 0u;
@@ -1015,11 +1018,11 @@ internal partial class Module1
             {
                 if (switchTable != null)
                 {
-                    xd(switchTable);
+                    DeleteArray(switchTable);
                 }
-                // xj receives the new byte count, and switchTableBytes records it so the next call
-                // with the same size can reuse the buffer.
-                switchTable = (byte*) xj((uint) requestedSwitchBytes);
+                // NewArray receives the new byte count, and switchTableBytes records it so the next
+                // call with the same size can reuse the buffer.
+                switchTable = (byte*) NewArray((uint) requestedSwitchBytes);
                 switchTableBytes = (uint) requestedSwitchBytes;
             }
             // Zeroing covers all switchTableBytes bytes, so every cell starts unmarked.
@@ -1568,13 +1571,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Each of the three arrays, heights and x and y positions, is passed to xd.
+    /// Each of the three arrays, heights and x and y positions, is passed to DeleteArray.
     /// </summary>
     internal static unsafe void ReleaseSurfaceGridArrays(SurfaceGrid* grid)
     {
-        xd(grid->zgrid);
-        xd(grid->xvect);
-        xd(grid->yvect);
+        DeleteArray(grid->zgrid);
+        DeleteArray(grid->xvect);
+        DeleteArray(grid->yvect);
     }
 
     /// <summary>

@@ -16,14 +16,14 @@ internal partial class Module1
     internal static bool gf;
     internal static bool ge;
     internal static bool go;
-    internal static int gg;
+    internal static int initCount;
     internal static uint __native_dllmain_reason = uint.MaxValue;
     internal static uint __native_vcclrit_reason = uint.MaxValue;
     internal static __enative_startup_state __native_startup_state;
-    internal static unsafe std._Fac_node* im;
-    internal static unsafe delegate*<void>* kb;
-    internal static unsafe delegate*<void>* kc;
-    internal static uint ka;
+    internal static unsafe std._Fac_node* _Fac_head;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
+    internal static unsafe delegate*<void>* __onexitend_m;
+    internal static uint __exit_list_size;
     static readonly object lockit = new object();
 
     /// <summary>The image has no native per-process or native data to set up.</summary>
@@ -67,7 +67,7 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        RunExitList(ref kb, ref kc);
+        RunExitList(ref __onexitbegin_m, ref __onexitend_m);
     }
 
     /// <summary>Runs the list's entries last first, then frees it.</summary>
@@ -102,7 +102,7 @@ internal partial class Module1
     }
 
     /// <summary>Drops the node's hold on its facet, deleting the facet with the last hold.</summary>
-    internal static unsafe void rq(std._Fac_node* node)
+    internal static unsafe void ReleaseNodeFacet(std._Fac_node* node)
     {
         std.locale.facet* facet = node->_Facptr;
         if (facet != null && --facet->_Refs == 0)
@@ -111,17 +111,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void rx(object value)
+    internal static unsafe void AllocManagedHandle(object value)
     {
         managedHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static unsafe object ry()
+    internal static unsafe object GetManagedHandleTarget()
     {
         return managedHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(managedHandle)).Target;
     }
 
-    internal static unsafe void rz()
+    internal static unsafe void FreeManagedHandle()
     {
         if (managedHandle != null)
         {
@@ -163,7 +163,7 @@ internal partial class Module1
     }
 
     /// <summary>A std::string's text; the string is the target instance.</summary>
-    internal static unsafe sbyte* xc(std.Allocator* str)
+    internal static unsafe sbyte* c_str(std.Allocator* str)
     {
         return str->_Ptr;
     }
@@ -174,7 +174,8 @@ internal partial class Module1
         return target;
     }
 
-    // The heap: malloc and free on the process heap; new and delete, and the other allocation pair (xj, xd), over them.
+    // The heap: malloc and free on the process heap; new and delete, and the array pair NewArray and
+    // DeleteArray, over them.
     internal static unsafe void* malloc(uint size)
     {
         return (void*) Marshal.AllocHGlobal((IntPtr) size);
@@ -190,7 +191,7 @@ internal partial class Module1
         return malloc(size);
     }
 
-    internal static unsafe void* xj(uint size)
+    internal static unsafe void* NewArray(uint size)
     {
         return malloc(size);
     }
@@ -200,7 +201,7 @@ internal partial class Module1
         free(block);
     }
 
-    internal static unsafe void xd(void* block)
+    internal static unsafe void DeleteArray(void* block)
     {
         free(block);
     }
@@ -221,12 +222,12 @@ internal partial class Module1
     }
 
     // The runtime's lock, held while the locale's facet list is tidied.
-    internal static void xe(int kind)
+    internal static void EnterRuntimeLock(int kind)
     {
         Monitor.Enter(lockit);
     }
 
-    internal static void xf(int kind)
+    internal static void ExitRuntimeLock(int kind)
     {
         Monitor.Exit(lockit);
     }
