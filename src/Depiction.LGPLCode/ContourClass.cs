@@ -527,7 +527,7 @@ namespace Depiction.LGPLCode
         */
         private static void SwitchClear(int I, int J)
         {
-            int used = (I * J) / 8 + 1;
+            int used = (I * J) / BitsPerChar + 1;
 
             if (I * J == 0)
             {
@@ -552,8 +552,8 @@ namespace Depiction.LGPLCode
         private static void SwitchPosn(int I, int J)
         {
             int here = J * FirstDimension + I;
-            CharPosition = here / 8;
-            BitOffset = here - CharPosition * 8;
+            CharPosition = here / BitsPerChar;
+            BitOffset = here - CharPosition * BitsPerChar;
         }
 
 
