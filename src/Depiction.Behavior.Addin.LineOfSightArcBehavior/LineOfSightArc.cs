@@ -187,13 +187,13 @@ namespace Depiction.Behavior.Addin.LineOfSightArcBehavior
             // calculate geographic distance between points (left/top and right/bottom)
             ArrayList bbox = new ArrayList();
             data.GetCorners(bbox, true);
-            LatitudeLongitude A = new LatitudeLongitude((double)bbox[1], (double)bbox[0]);
-            LatitudeLongitude B = new LatitudeLongitude((double)bbox[3], (double)bbox[2]);
+            LatitudeLongitude upperRight = new LatitudeLongitude((double)bbox[1], (double)bbox[0]);
+            LatitudeLongitude lowerLeft = new LatitudeLongitude((double)bbox[3], (double)bbox[2]);
 
-            double dLat = A.DistanceTo(B, MeasurementSystemAndScale.Metric);
+            double diagonalDistance = upperRight.DistanceTo(lowerLeft, MeasurementSystemAndScale.Metric);
 
             // this gives the radius in pixels
-            double inPixels = (radius * maxDistInPixels) / dLat;
+            double inPixels = (radius * maxDistInPixels) / diagonalDistance;
             return inPixels;
         }
 
