@@ -367,7 +367,7 @@ internal partial class Module1
     /// <summary>
     /// Stores a load-failure message, counts this module in initCount, then calls qk. The increment
     /// sits in the finally of an empty try inside a constrained region, so an asynchronous abort
-    /// cannot separate it from setting flag. The catch blocks use flag to undo the count through
+    /// cannot separate it from setting counted. The catch blocks use counted to undo the count through
     /// CleanupAfterFailure only when the increment really happened, then hand the stored message
     /// and the exception to wu.
     /// </summary>
@@ -375,7 +375,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal static unsafe void InitializeNativeModule(d.LanguageSupport* support)
     {
-        bool flag = false;
+        bool counted = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -389,7 +389,7 @@ internal partial class Module1
             finally
             {
                 Interlocked.Increment(ref initCount);
-                flag = true;
+                counted = true;
             }
             // qk runs only after initCount has been incremented, so any throw from it always goes
             // through CleanupAfterFailure.
@@ -397,10 +397,9 @@ internal partial class Module1
         }
         catch (Exception exception)
         {
-            // flag is still false only if the throw came before the increment, for example from
+            // counted is still false only if the throw came before the increment, for example from
             // SetGCHandleTarget. In that case initCount must not be decremented.
-            bool flag2 = !flag;
-            if (!flag2)
+            if (counted)
             {
                 CleanupAfterFailure(support, exception);
             }
@@ -408,8 +407,7 @@ internal partial class Module1
         }
         catch
         {
-            bool flag3 = !flag;
-            if (!flag3)
+            if (counted)
             {
                 CleanupAfterFailure(support, null);
             }
@@ -1630,8 +1628,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2D(Point2DList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             // A zero data pointer means nothing is stored yet, so there is nothing to copy.
             if (list->m_Data == null)
@@ -1692,8 +1690,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2F(Point2FList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {
@@ -1749,8 +1747,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3D(Point3DList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {
@@ -1805,8 +1803,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3F(Point3FList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {
