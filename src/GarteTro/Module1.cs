@@ -1267,7 +1267,7 @@ internal partial class Module1
     /// envelope holds an extent. An envelope that is exactly the origin point therefore counts as
     /// unset.
     /// </summary>
-    internal static unsafe int IsEnvelopeEmpty(OGREnvelope* envelope)
+    internal static unsafe int IsEnvelopeSet(OGREnvelope* envelope)
     {
         int num;
         if (*(double*) envelope == 0.0 && *(double*) ((byte*) envelope + 16) == 0.0 && *(double*) ((byte*) envelope + 8) == 0.0 && *(double*) ((byte*) envelope + 24) == 0.0)
@@ -1289,7 +1289,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void MergeEnvelope(OGREnvelope* envelope, OGREnvelope* sOther)
     {
-        if (IsEnvelopeEmpty(envelope) != 0)
+        if (IsEnvelopeSet(envelope) != 0)
         {
             double minX;
             if (*(double*) envelope < *(double*) sOther)
@@ -1348,7 +1348,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void MergeEnvelope(OGREnvelope* envelope, double dfX, double dfY)
     {
-        if (IsEnvelopeEmpty(envelope) != 0)
+        if (IsEnvelopeSet(envelope) != 0)
         {
             double minX;
             if (*(double*) envelope < dfX)
