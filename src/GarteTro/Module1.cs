@@ -2,11 +2,11 @@
  * Finds where an elevation surface crosses a chosen height, and provides the native-memory helpers
  * and module lifetime code around that search. Contour reads the grid size and the target height
  * into static fields and clears a one-bit-per-cell table. It then walks the four borders and the
- * interior rows for neighbouring cells that straddle the height, handing each pair to sr through
+ * interior rows for neighbouring cells that straddle the height, handing each pair to TraceContour through
  * those shared fields, and frees the table at the end. Small helpers copy and zero fixed-layout
  * points, rectangles and envelopes by byte offset, grow point-list buffers and size a grid lookup
  * index. The startup side keeps a failure message in a GC handle inside the native support block,
- * counts successful initializations in gg, and guards the unload handler so its work runs once.
+ * counts successful initializations in initCount, and guards the unload handler so its work runs once.
  */
 using System;
 using System.Collections;
@@ -93,8 +93,8 @@ internal partial class Module1
     internal static unsafe void* managedHandle;
 
     /// <summary>
-    /// Nesting count kept by EnsureManagedHandle. Each release call lowers it, and rz runs when it
-    /// gets back to 0.
+    /// Nesting count kept by EnsureManagedHandle. Each release call lowers it, and
+    /// FreeManagedHandle runs when it gets back to 0.
     /// </summary>
     [FixedAddressValueType]
     internal static int initDepth;
@@ -287,7 +287,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// CleanupAfterFailure calls this wrapper between its gg decrement and its qn check.
+    /// CleanupAfterFailure calls this wrapper between its initCount decrement and its qn check.
     /// </summary>
     internal static void RunAppExitCallback()
     {
@@ -323,9 +323,9 @@ internal partial class Module1
         if (exitEnabled != 0 && Interlocked.Exchange(ref exitOnce, 1) == 0)
         {
             // The decrement result is captured before the callback runs, so qn is reached only by
-            // the call that drops gg from 1 to 0. With gg at 2, for example, the count falls to 1
-            // and qn is skipped.
-            bool flag = Interlocked.Decrement(ref gg) == 0;
+            // the call that drops initCount from 1 to 0. With initCount at 2, for example, the
+            // count falls to 1 and qn is skipped.
+            bool flag = Interlocked.Decrement(ref initCount) == 0;
             _app_exit_callback();
             if (flag)
             {
@@ -335,8 +335,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Undoes the gg increment made by InitializeNativeModule and runs the app exit callback. qn
-    /// follows only if gg reached 0.
+    /// Undoes the initCount increment made by InitializeNativeModule and runs the app exit callback. qn
+    /// follows only if initCount reached 0.
     /// </summary>
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -344,7 +344,7 @@ internal partial class Module1
     {
         try
         {
-            bool flag = Interlocked.Decrement(ref gg) == 0;
+            bool flag = Interlocked.Decrement(ref initCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
@@ -365,9 +365,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Stores a load-failure message, counts this module in gg, then calls qk. The increment sits
-    /// in the finally of an empty try inside a constrained region, so an asynchronous abort cannot
-    /// separate it from setting flag. The catch blocks use flag to undo the count through
+    /// Stores a load-failure message, counts this module in initCount, then calls qk. The increment
+    /// sits in the finally of an empty try inside a constrained region, so an asynchronous abort
+    /// cannot separate it from setting counted. The catch blocks use counted to undo the count through
     /// CleanupAfterFailure only when the increment really happened, then hand the stored message
     /// and the exception to wu.
     /// </summary>
@@ -375,7 +375,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal static unsafe void InitializeNativeModule(d.LanguageSupport* support)
     {
-        bool flag = false;
+        bool counted = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -388,19 +388,18 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref gg);
-                flag = true;
+                Interlocked.Increment(ref initCount);
+                counted = true;
             }
-            // qk runs only after gg has been incremented, so any throw from it always goes through
-            // CleanupAfterFailure.
+            // qk runs only after initCount has been incremented, so any throw from it always goes
+            // through CleanupAfterFailure.
             qk(support);
         }
         catch (Exception exception)
         {
-            // flag is still false only if the throw came before the increment, for example from
-            // SetGCHandleTarget. In that case gg must not be decremented.
-            bool flag2 = !flag;
-            if (!flag2)
+            // counted is still false only if the throw came before the increment, for example from
+            // SetGCHandleTarget. In that case initCount must not be decremented.
+            if (counted)
             {
                 CleanupAfterFailure(support, exception);
             }
@@ -408,8 +407,7 @@ internal partial class Module1
         }
         catch
         {
-            bool flag3 = !flag;
-            if (!flag3)
+            if (counted)
             {
                 CleanupAfterFailure(support, null);
             }
@@ -489,17 +487,17 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both what-accessors pass the string embedded in the error to xc and return
+    /// Both what-accessors pass the string embedded in the error to c_str and return
     /// its sbyte* result unchanged.
     /// </summary>
     internal static unsafe sbyte* GetLogicErrorWhat(std.logic_error* error)
     {
-        return xc(&error->_Str);
+        return c_str(&error->_Str);
     }
 
     internal static unsafe sbyte* GetRuntimeErrorWhat(std.runtime_error* error)
     {
-        return xc(&error->_Str);
+        return c_str(&error->_Str);
     }
 
     /// <summary>
@@ -526,9 +524,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Walks the facet list from im, unlinking each node before destroying it, so im always points
-    /// at what remains. xe(0) runs inside a constrained finally and sets flag. The outer finally
-    /// calls xf only when that happened, so the pair stays balanced even if the walk throws.
+    /// Walks the facet list from _Fac_head, unlinking each node before destroying it, so _Fac_head
+    /// always points at what remains. EnterRuntimeLock(0) runs inside a constrained finally and
+    /// sets flag. The outer finally calls ExitRuntimeLock only when that happened, so the pair
+    /// stays balanced even if the walk throws.
     /// </summary>
     internal static unsafe void _Fac_tidy_m()
     {
@@ -543,15 +542,15 @@ internal partial class Module1
             }
             finally
             {
-                xe(0);
+                EnterRuntimeLock(0);
                 flag = true;
             }
-            while (im != null)
+            while (_Fac_head != null)
             {
-                std._Fac_node* ptr = im;
+                std._Fac_node* ptr = _Fac_head;
                 // The next pointer is read out of the node before DestroyFacetNode deletes it,
                 // which is why the advance comes first.
-                im = im->_Next;
+                _Fac_head = _Fac_head->_Next;
                 DestroyFacetNode(ptr, 1u);
             }
         }
@@ -559,19 +558,19 @@ internal partial class Module1
         {
             if (flag)
             {
-                xf(num);
+                ExitRuntimeLock(num);
             }
         }
     }
 
     /// <summary>
-    /// Always calls rq on the node. Bit 1 of flags also releases the node's memory with delete, and
-    /// _Fac_tidy_m passes 1 to get that. The pointer is returned either way and is dangling once
-    /// freed.
+    /// Always calls ReleaseNodeFacet on the node. Bit 1 of flags also releases the node's memory
+    /// with delete, and _Fac_tidy_m passes 1 to get that. The pointer is returned either way and is
+    /// dangling once freed.
     /// </summary>
     internal static unsafe void* DestroyFacetNode(std._Fac_node* node, uint flags)
     {
-        rq(node);
+        ReleaseNodeFacet(node);
         if ((flags & 1) != 0)
         {
             delete(node);
@@ -580,13 +579,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Pushes facet onto the front of the list at im in a new 8-byte node. An empty list first
+    /// Pushes facet onto the front of the list at _Fac_head in a new 8-byte node. An empty list first
     /// schedules _Fac_tidy_m for module exit. That means tidy is registered once per filling of the
     /// list: after tidy empties it, the next registration schedules it again.
     /// </summary>
     internal static unsafe void RegisterFacet(std.locale.facet* facet)
     {
-        if (im == null)
+        if (_Fac_head == null)
         {
             _AtModuleExit_m(&_Fac_tidy_m);
         }
@@ -598,7 +597,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                ptr->_Next = im;
+                ptr->_Next = _Fac_head;
                 ptr->_Facptr = facet;
                 ptr2 = ptr;
             }
@@ -617,7 +616,7 @@ internal partial class Module1
                 delete(ptr);
             }
         }
-        im = ptr2;
+        _Fac_head = ptr2;
     }
 
     [SpecialName]
@@ -642,24 +641,25 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Clears the raw pointer before passing value to rx.
+    /// Clears the raw pointer before passing value to AllocManagedHandle.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe void SetManagedHandle(object value)
     {
         managedHandle = (void*) 0;
-        rx(value);
+        AllocManagedHandle(value);
     }
 
     /// <summary>
-    /// The answer depends only on whether ry returns null, not on managedHandle directly.
+    /// The answer depends only on whether GetManagedHandleTarget returns null, not on managedHandle
+    /// directly.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     [DebuggerStepThrough]
     internal static bool HasManagedHandle()
     {
         int flag;
-        if (ry() == null)
+        if (GetManagedHandleTarget() == null)
         {
             flag = 0;
         }
@@ -673,7 +673,8 @@ internal partial class Module1
     /// <summary>
     /// The first call, made while HasManagedHandle is false, creates a fresh lock object, stores it
     /// and restarts initDepth at 0. Every call then adds one. For example, Ensure, Ensure, Release,
-    /// Release takes initDepth to 2, then 1, then 0, and rz runs only at the last Release.
+    /// Release takes initDepth to 2, then 1, then 0, and FreeManagedHandle runs only at the last
+    /// Release.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe void EnsureManagedHandle()
@@ -688,8 +689,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Must be paired with an earlier EnsureManagedHandle, and rz runs when the count returns to 0.
-    /// ReleaseInitCount below does exactly the same.
+    /// Must be paired with an earlier EnsureManagedHandle, and FreeManagedHandle runs when the
+    /// count returns to 0. ReleaseInitCount below does exactly the same.
     /// </summary>
     [DebuggerStepThrough]
     internal static void ReleaseInitLock()
@@ -697,24 +698,24 @@ internal partial class Module1
         initDepth--;
         if (initDepth == 0)
         {
-            rz();
+            FreeManagedHandle();
         }
     }
 
     /// <summary>
-    /// Locks on the object returned by ry. Callers must pair this with ExitHandleLock on the same
-    /// thread, as Monitor requires.
+    /// Locks on the object returned by GetManagedHandleTarget. Callers must pair this with
+    /// ExitHandleLock on the same thread, as Monitor requires.
     /// </summary>
     [DebuggerStepThrough]
     internal static void EnterHandleLock()
     {
-        Monitor.Enter(ry());
+        Monitor.Enter(GetManagedHandleTarget());
     }
 
     [DebuggerStepThrough]
     internal static void ExitHandleLock()
     {
-        Monitor.Exit(ry());
+        Monitor.Exit(GetManagedHandleTarget());
     }
 
     /// <summary>
@@ -728,7 +729,7 @@ internal partial class Module1
         bool result = false;
         if (HasManagedHandle())
         {
-            Monitor.Enter(ry());
+            Monitor.Enter(GetManagedHandleTarget());
             result = true;
         }
         return result;
@@ -741,7 +742,7 @@ internal partial class Module1
         bool result = false;
         if (HasManagedHandle())
         {
-            Monitor.Exit(ry());
+            Monitor.Exit(GetManagedHandleTarget());
             result = true;
         }
         return result;
@@ -764,15 +765,15 @@ internal partial class Module1
         initDepth--;
         if (initDepth == 0)
         {
-            rz();
+            FreeManagedHandle();
         }
     }
 
     /// <summary>
     /// Needs the handle object first. It then reserves room for 32 function pointers, stores the
-    /// encoded start in both kb and kc (begin equal to end means an empty list), and records 32
-    /// entries. Returns 1 on success. Returns 0 when no handle object exists, leaving
-    /// kb, kc and ka untouched.
+    /// encoded start in both __onexitbegin_m and __onexitend_m (begin equal to end means an empty
+    /// list), and records 32 entries. Returns 1 on success. Returns 0 when no handle object exists,
+    /// leaving __onexitbegin_m, __onexitend_m and __exit_list_size untouched.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_m()
@@ -782,9 +783,9 @@ internal partial class Module1
         if (EnsureAndCheckHandle() == flag)
         {
             IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(delegate*<void>));
-            kb = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
-            kc = kb;
-            ka = 32u;
+            __onexitbegin_m = (delegate*<void>*) _encode_pointer(intPtr.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
         return result;
@@ -842,195 +843,202 @@ internal partial class Module1
 
     /// <summary>
     /// Finds each place where the surface crosses TourValue and passes each starting pair of cells
-    /// to sr along with contourList. A crossing is a pair of neighbours whose second cell is above
-    /// the level and whose first is at or below it. The border is walked first: row 0 in increasing
-    /// x, the last column in increasing y, the last row in decreasing x, column 0 in decreasing y.
-    /// Each interior row follows. All state, including the current pair in kh, lf, ky and kp, lives
-    /// in static fields, so calls must not overlap.
+    /// to TraceContour along with contourList. A crossing is a pair of neighbours whose second cell
+    /// is above the level and whose first is at or below it. The border is walked first: row 0 in
+    /// increasing x, the last column in increasing y, the last row in decreasing x, column 0 in
+    /// decreasing y. Each interior row follows. All state, including the current pair in
+    /// xReferencePoint, xSubPoint, yReferencePoint and ySubPoint, lives in static fields, so calls
+    /// must not overlap.
     /// </summary>
     internal static unsafe void Contour(SurfaceGrid* Zgrid, float TourValue, ArrayList contourList)
     {
-        lg = GetSurfaceWidth(Zgrid);
-        kq = GetSurfaceHeight(Zgrid);
+        numberOfX = GetSurfaceWidth(Zgrid);
+        numberOfY = GetSurfaceHeight(Zgrid);
         // Sizes and zeroes the one-bit-per-cell table before any tracing. The matching
         // SwitchClear(0, 0) at the end releases it.
-        SwitchClear(lg, kq);
-        lr = TourValue;
-        // contourNumber restarts at 0 on every call. ky, kp and kh are set for the first border
-        // pass along row 0.
+        SwitchClear(numberOfX, numberOfY);
+        contourValue = TourValue;
+        // contourNumber restarts at 0 on every call. yReferencePoint, ySubPoint and xReferencePoint
+        // are set for the first border pass along row 0.
         contourNumber = 0;
-        ky = 0;
-        kp = 0;
-        kh = 1;
-        // In row 0, kh is the cell above the level and lf = kh - 1 is its neighbour at or below
-        // it. Example with lr 10 and row values 5, 8, 12, 9: kh 1 (value 8) is skipped, kh 2
-        // (value 12) pairs with lf 1 (value 8) and calls sr, and kh 3 (value 9) is skipped.
-        while (kh < lg)
+        yReferencePoint = 0;
+        ySubPoint = 0;
+        xReferencePoint = 1;
+        // In row 0, xReferencePoint is the cell above the level and xSubPoint = xReferencePoint - 1
+        // is its neighbour at or below it. Example with contourValue 10 and row values 5, 8, 12, 9:
+        // xReferencePoint 1 (value 8) is skipped, xReferencePoint 2 (value 12) pairs with xSubPoint
+        // 1 (value 8) and calls TraceContour, and xReferencePoint 3 (value 9) is skipped.
+        while (xReferencePoint < numberOfX)
         {
-            if ((double) so(Zgrid, kh, 0) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, xReferencePoint, 0) <= contourValue)
             {
-                kh++;
+                xReferencePoint++;
                 continue;
             }
-            lf = kh - 1;
-            if ((double) so(Zgrid, lf, 0) > (double) lr)
+            xSubPoint = xReferencePoint - 1;
+            if (GetSurfaceValue(Zgrid, xSubPoint, 0) > contourValue)
             {
-                kh++;
+                xReferencePoint++;
                 continue;
             }
-            sr(Zgrid, contourList);
-            kh++;
+            TraceContour(Zgrid, contourList);
+            xReferencePoint++;
         }
-        // In the last column, kh and lf both stay at lg - 1. ky is the cell above the level and kp
-        // = ky - 1 is the one before it in y.
-        kh = lg - 1;
-        lf = kh;
-        ky = 1;
-        while (ky < kq)
+        // In the last column, xReferencePoint and xSubPoint both stay at numberOfX - 1.
+        // yReferencePoint is the cell above the level and ySubPoint = yReferencePoint - 1 is the
+        // one before it in y.
+        xReferencePoint = numberOfX - 1;
+        xSubPoint = xReferencePoint;
+        yReferencePoint = 1;
+        while (yReferencePoint < numberOfY)
         {
-            if ((double) so(Zgrid, lg - 1, ky) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, numberOfX - 1, yReferencePoint) <= contourValue)
             {
-                ky++;
+                yReferencePoint++;
                 continue;
             }
-            kp = ky - 1;
-            if ((double) so(Zgrid, lg - 1, kp) > (double) lr)
+            ySubPoint = yReferencePoint - 1;
+            if (GetSurfaceValue(Zgrid, numberOfX - 1, ySubPoint) > contourValue)
             {
-                ky++;
+                yReferencePoint++;
                 continue;
             }
-            sr(Zgrid, contourList);
-            ky++;
+            TraceContour(Zgrid, contourList);
+            yReferencePoint++;
         }
-        // The last row is walked in decreasing x. It starts at lg - 2 so the pair kh, kh + 1 stays
-        // inside the grid, with lf = kh + 1 as the neighbour at or below the level.
-        ky = kq - 1;
-        kp = ky;
-        kh = lg - 2;
-        while (kh >= 0)
+        // The last row is walked in decreasing x. It starts at numberOfX - 2 so the pair
+        // xReferencePoint, xReferencePoint + 1 stays inside the grid, with xSubPoint =
+        // xReferencePoint + 1 as the neighbour at or below the level.
+        yReferencePoint = numberOfY - 1;
+        ySubPoint = yReferencePoint;
+        xReferencePoint = numberOfX - 2;
+        while (xReferencePoint >= 0)
         {
-            if ((double) so(Zgrid, kh, kq - 1) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, xReferencePoint, numberOfY - 1) <= contourValue)
             {
-                kh--;
+                xReferencePoint--;
                 continue;
             }
-            lf = kh + 1;
-            if ((double) so(Zgrid, lf, kq - 1) > (double) lr)
+            xSubPoint = xReferencePoint + 1;
+            if (GetSurfaceValue(Zgrid, xSubPoint, numberOfY - 1) > contourValue)
             {
-                kh--;
+                xReferencePoint--;
                 continue;
             }
-            sr(Zgrid, contourList);
-            kh--;
+            TraceContour(Zgrid, contourList);
+            xReferencePoint--;
         }
-        // Column 0 runs from kq - 2 down to 0, pairing ky with kp = ky + 1. Together the four
-        // passes test every adjacent pair of border cells once, going round the grid in one
-        // direction.
-        kh = 0;
-        lf = 0;
-        ky = kq - 2;
-        while (ky >= 0)
+        // Column 0 runs from numberOfY - 2 down to 0, pairing yReferencePoint with ySubPoint =
+        // yReferencePoint + 1. Together the four passes test every adjacent pair of border cells
+        // once, going round the grid in one direction.
+        xReferencePoint = 0;
+        xSubPoint = 0;
+        yReferencePoint = numberOfY - 2;
+        while (yReferencePoint >= 0)
         {
-            if ((double) so(Zgrid, 0, ky) <= (double) lr)
+            if (GetSurfaceValue(Zgrid, 0, yReferencePoint) <= contourValue)
             {
-                ky--;
+                yReferencePoint--;
                 continue;
             }
-            kp = ky + 1;
-            if ((double) so(Zgrid, 0, kp) > (double) lr)
+            ySubPoint = yReferencePoint + 1;
+            if (GetSurfaceValue(Zgrid, 0, ySubPoint) > contourValue)
             {
-                ky--;
+                yReferencePoint--;
                 continue;
             }
-            sr(Zgrid, contourList);
-            ky--;
+            TraceContour(Zgrid, contourList);
+            yReferencePoint--;
         }
-        // Only interior rows 1 to kq - 2 are scanned, since rows 0 and kq - 1 were covered above.
-        // Each pair is (kh - 1, ky) and (kh, ky) in the same row, so kp is set equal to ky.
-        ky = 1;
-        while (ky < kq - 1)
+        // Only interior rows 1 to numberOfY - 2 are scanned, since rows 0 and numberOfY - 1 were
+        // covered above. Each pair is (xReferencePoint - 1, yReferencePoint) and (xReferencePoint,
+        // yReferencePoint) in the same row, so ySubPoint is set equal to yReferencePoint.
+        yReferencePoint = 1;
+        while (yReferencePoint < numberOfY - 1)
         {
-            kh = 1;
-            while (kh < lg)
+            xReferencePoint = 1;
+            while (xReferencePoint < numberOfX)
             {
-                lf = kh - 1;
-                if ((double) so(Zgrid, kh, ky) <= (double) lr)
+                xSubPoint = xReferencePoint - 1;
+                if (GetSurfaceValue(Zgrid, xReferencePoint, yReferencePoint) <= contourValue)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
-                if ((double) so(Zgrid, lf, ky) > (double) lr)
+                if (GetSurfaceValue(Zgrid, xSubPoint, yReferencePoint) > contourValue)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
                 // A cell whose bit has been set through SwitchSet since the SwitchClear at the top
                 // is skipped here rather than traced again. The border passes above do not make
                 // this check.
-                if (SwitchGet(kh, ky) != 0)
+                if (SwitchGet(xReferencePoint, yReferencePoint) != 0)
                 {
-                    kh++;
+                    xReferencePoint++;
                     continue;
                 }
-                kp = ky;
-                sr(Zgrid, contourList);
-                kh++;
+                ySubPoint = yReferencePoint;
+                TraceContour(Zgrid, contourList);
+                xReferencePoint++;
             }
-            ky++;
+            yReferencePoint++;
         }
-        // A size of 0 by 0 releases the table and resets kw.
+        // A size of 0 by 0 releases the table and resets switchTableBytes.
         SwitchClear(0, 0);
     }
 
     /// <summary>
     /// The table needs i * j bits, allocated as i * j / 8 + 1 bytes; for example 10 by 5 gives 50 /
-    /// 8 + 1 = 7 bytes, or 56 bits. The buffer is kept when this byte count matches kw from the
-    /// previous call and replaced otherwise, and it is zeroed in both cases. ku keeps the row width
-    /// for ComputeSwitchIndex.
+    /// 8 + 1 = 7 bytes, or 56 bits. The buffer is kept when this byte count matches
+    /// switchTableBytes from the previous call and replaced otherwise, and it is zeroed in both
+    /// cases. switchRowWidth keeps the row width for ComputeSwitchIndex.
     /// </summary>
     internal static unsafe void SwitchClear(int i, int j)
     {
-        le = i * j / 8 + 1;
+        requestedSwitchBytes = i * j / 8 + 1;
         // A size of no cells, as in the 0, 0 call at the end of Contour, frees the buffer and
-        // leaves lc null and kw 0. A grid of fewer than 8 cells still gets its one byte.
+        // leaves switchTable null and switchTableBytes 0. A grid of fewer than 8 cells still gets
+        // its one byte.
         if (i * j == 0)
         {
-            if (lc != null)
+            if (switchTable != null)
             {
-                xd(lc);
+                DeleteArray(switchTable);
             }
-            lc = (byte*) 0;
-            kw = 0u;
+            switchTable = (byte*) 0;
+            switchTableBytes = 0u;
         }
         else
         {
-            ku = i;
-            if (le != (int) kw)
+            switchRowWidth = i;
+            if (requestedSwitchBytes != (int) switchTableBytes)
             {
-                if (lc != null)
+                if (switchTable != null)
                 {
-                    xd(lc);
+                    DeleteArray(switchTable);
                 }
-                // xj receives the new byte count, and kw records it so the next call with the same
-                // size can reuse the buffer.
-                lc = (byte*) xj((uint) le);
-                kw = (uint) le;
+                // NewArray receives the new byte count, and switchTableBytes records it so the next
+                // call with the same size can reuse the buffer.
+                switchTable = (byte*) NewArray((uint) requestedSwitchBytes);
+                switchTableBytes = (uint) requestedSwitchBytes;
             }
-            // Zeroing covers all kw bytes, so every cell starts unmarked.
-            memset(lc, 0, kw);
+            // Zeroing covers all switchTableBytes bytes, so every cell starts unmarked.
+            memset(switchTable, 0, switchTableBytes);
         }
     }
 
     /// <summary>
-    /// Maps cell (i, j) to bit ln = j * ku + i, byte la = ln / 8 and bit kl = ln mod 8. With ku 10,
-    /// cell (3, 2) gives ln 23, byte 2, bit 7. The results go into static fields that SwitchSet and
+    /// Maps cell (i, j) to bit switchIndex = j * switchRowWidth + i, byte switchByte = switchIndex
+    /// / 8 and bit switchBit = switchIndex mod 8. With switchRowWidth 10, cell (3, 2) gives
+    /// switchIndex 23, byte 2, bit 7. The results go into static fields that SwitchSet and
     /// SwitchGet read right after.
     /// </summary>
     internal static void ComputeSwitchIndex(int i, int j)
     {
-        ln = j * ku + i;
-        la = ln / 8;
-        kl = ln - la * 8;
+        switchIndex = j * switchRowWidth + i;
+        switchByte = switchIndex / 8;
+        switchBit = switchIndex - switchByte * 8;
     }
 
     /// <summary>
@@ -1041,13 +1049,13 @@ internal partial class Module1
     {
         ComputeSwitchIndex(i, j);
         int result;
-        if ((lc[la] & lo << kl) != 0)
+        if ((switchTable[switchByte] & switchMask << switchBit) != 0)
         {
             result = 1;
         }
         else
         {
-            lc[la] = (byte) (lc[la] | lo << kl);
+            switchTable[switchByte] = (byte) (switchTable[switchByte] | switchMask << switchBit);
             result = 0;
         }
         return result;
@@ -1060,7 +1068,7 @@ internal partial class Module1
     {
         ComputeSwitchIndex(i, j);
         int result;
-        if ((lc[la] & lo << kl) != 0)
+        if ((switchTable[switchByte] & switchMask << switchBit) != 0)
         {
             result = 1;
         }
@@ -1128,31 +1136,31 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Each line destructor hands the line, viewed as its point list, to a single routine: uy here,
-    /// and vg, vo and vw for the other three kinds.
+    /// Each line destructor hands the line, viewed as its point list, to DestroyPointList, which has
+    /// an overload for each of the four kinds.
     /// </summary>
     internal static unsafe void DestroyLine2D(DLine2* line)
     {
-        uy((Point2DList*) line);
+        DestroyPointList((Point2DList*) line);
     }
 
     internal static unsafe void DestroyLine2F(FLine2* line)
     {
-        vg((Point2FList*) line);
+        DestroyPointList((Point2FList*) line);
     }
 
     /// <summary>
-    /// Reads v's point count, passes that count to va for line, then copies each point by index
-    /// through vc. v is only read. The other three line copies follow the same steps with their own
-    /// element types and routines.
+    /// Reads v's point count, passes that count to SetPointListSize for line, then copies each point
+    /// by index through SetPointListAt. v is only read. The other three line copies follow the same
+    /// steps with their own element types.
     /// </summary>
     internal static unsafe DLine2* CopyLine2D(DLine2* line, DLine2* v)
     {
         int count = (int) GetLineCount2D((Point2DList*) v);
-        va((Point2DList*) line, (uint) count);
+        SetPointListSize((Point2DList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vc((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
+            SetPointListAt((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
         }
         DLine2* result = line;
         return result;
@@ -1161,10 +1169,10 @@ internal partial class Module1
     internal static unsafe FLine2* CopyLine2F(FLine2* line, FLine2* v)
     {
         int count = (int) GetLineCount2F((Point2FList*) v);
-        vi((Point2FList*) line, (uint) count);
+        SetPointListSize((Point2FList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vk((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
+            SetPointListAt((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
         }
         FLine2* result = line;
         return result;
@@ -1172,21 +1180,21 @@ internal partial class Module1
 
     internal static unsafe void DestroyLine3D(DLine3* line)
     {
-        vo((Point3DList*) line);
+        DestroyPointList((Point3DList*) line);
     }
 
     internal static unsafe void DestroyLine3F(FLine3* line)
     {
-        vw((Point3FList*) line);
+        DestroyPointList((Point3FList*) line);
     }
 
     internal static unsafe DLine3* CopyLine3D(DLine3* line, DLine3* v)
     {
         int count = (int) GetLineCount3D((Point3DList*) v);
-        vq((Point3DList*) line, (uint) count);
+        SetPointListSize((Point3DList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            vs((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
+            SetPointListAt((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
         }
         DLine3* result = line;
         return result;
@@ -1195,10 +1203,10 @@ internal partial class Module1
     internal static unsafe FLine3* CopyLine3F(FLine3* line, FLine3* v)
     {
         int count = (int) GetLineCount3F((Point3FList*) v);
-        vy((Point3FList*) line, (uint) count);
+        SetPointListSize((Point3FList*) line, (uint) count);
         for (int index = 0; index < count; ++index)
         {
-            wa((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
+            SetPointListAt((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
         }
         FLine3* result = line;
         return result;
@@ -1259,7 +1267,7 @@ internal partial class Module1
     /// envelope holds an extent. An envelope that is exactly the origin point therefore counts as
     /// unset.
     /// </summary>
-    internal static unsafe int IsEnvelopeEmpty(OGREnvelope* envelope)
+    internal static unsafe int IsEnvelopeSet(OGREnvelope* envelope)
     {
         int num;
         if (*(double*) envelope == 0.0 && *(double*) ((byte*) envelope + 16) == 0.0 && *(double*) ((byte*) envelope + 8) == 0.0 && *(double*) ((byte*) envelope + 24) == 0.0)
@@ -1281,7 +1289,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void MergeEnvelope(OGREnvelope* envelope, OGREnvelope* sOther)
     {
-        if (IsEnvelopeEmpty(envelope) != 0)
+        if (IsEnvelopeSet(envelope) != 0)
         {
             double minX;
             if (*(double*) envelope < *(double*) sOther)
@@ -1340,7 +1348,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void MergeEnvelope(OGREnvelope* envelope, double dfX, double dfY)
     {
-        if (IsEnvelopeEmpty(envelope) != 0)
+        if (IsEnvelopeSet(envelope) != 0)
         {
             double minX;
             if (*(double*) envelope < dfX)
@@ -1524,7 +1532,7 @@ internal partial class Module1
     /// Reads the grid's float-mode flag.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsElevationGridProjected(vtElevationGrid* grid)
+    internal static unsafe bool IsElevationGridFloatMode(vtElevationGrid* grid)
     {
         bool result = grid->m_bFloatMode;
         return result;
@@ -1561,13 +1569,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Each of the three arrays, heights and x and y positions, is passed to xd.
+    /// Each of the three arrays, heights and x and y positions, is passed to DeleteArray.
     /// </summary>
     internal static unsafe void ReleaseSurfaceGridArrays(SurfaceGrid* grid)
     {
-        xd(grid->zgrid);
-        xd(grid->xvect);
-        xd(grid->yvect);
+        DeleteArray(grid->zgrid);
+        DeleteArray(grid->xvect);
+        DeleteArray(grid->yvect);
     }
 
     /// <summary>
@@ -1620,8 +1628,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2D(Point2DList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             // A zero data pointer means nothing is stored yet, so there is nothing to copy.
             if (list->m_Data == null)
@@ -1682,8 +1690,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine2F(Point2FList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {
@@ -1739,8 +1747,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3D(Point3DList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {
@@ -1795,8 +1803,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ReserveLine3F(Point3FList* list, uint size)
     {
-        int num2 = (int) size - list->m_MaxSize;
-        if (num2 >= 0)
+        int shortfall = (int) size - list->m_MaxSize;
+        if (shortfall >= 0)
         {
             if (list->m_Data == null)
             {

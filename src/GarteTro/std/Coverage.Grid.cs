@@ -30,7 +30,7 @@ public partial class Coverage {
 		if (!string.IsNullOrEmpty(proj) || cols < 1 || rows < 1) {
 			return false;
 		}
-		yq();
+		FreeGrid();
 		m_left = left;
 		m_right = right;
 		m_top = top;
@@ -39,9 +39,9 @@ public partial class Coverage {
 		DRECT area;
 		Module1.InitRect(&area, left, top, right, bottom);
 		m_pGrid = (vtElevationGrid*)Module1.malloc((uint)sizeof(vtElevationGrid));
-		Module1.xs(m_pGrid, &area, cols, rows, floatMode, m_proj);
+		Module1.CreateElevationGrid(m_pGrid, &area, cols, rows, floatMode, m_proj);
 		if (flag == 1) {
-			Module1.yi(m_pGrid, nodata);
+			Module1.FillElevationGrid(m_pGrid, nodata);
 		}
 		m_imageWidth = (int*)Module1.malloc(4U);
 		m_imageHeight = (int*)Module1.malloc(4U);
@@ -69,14 +69,14 @@ public partial class Coverage {
 		}
 		m_point->x = lon;
 		m_point->y = lat;
-		float elev = Module1.yf(m_pGrid, m_point);
+		float elev = Module1.GetElevationGridClosestValue(m_pGrid, m_point);
 		return IsNoData(elev) ? float.NaN : elev;
 	}
 
 	/// <summary>Adds the upper-right longitude and latitude, then the lower-left ones.</summary>
 	unsafe public void GetCorners(ArrayList corners, bool geo) {
 		DLine2 line = default(DLine2);
-		Module1.yh(m_pGrid, &line, geo);
+		Module1.GetElevationGridCorners(m_pGrid, &line, geo);
 		DPoint2* upperRight = Module1.GetPointRef2D((Point2DList*)&line, 2);
 		DPoint2* lowerLeft = Module1.GetPointRef2D((Point2DList*)&line, 0);
 		corners.Add(upperRight->x);
@@ -100,8 +100,8 @@ public partial class Coverage {
 		*m_imageWidthR = Math.Max(2, (int)(*m_imageWidth * vscale));
 		*m_imageHeightR = Math.Max(2, (int)(*m_imageHeight * vscale));
 		m_resampledGrid = (vtElevationGrid*)Module1.malloc((uint)sizeof(vtElevationGrid));
-		Module1.xx(m_pGrid, m_resampledGrid, m_left, m_top, m_right, m_bottom, m_imageWidthR, m_imageHeightR, m_pGrid->m_bFloatMode);
-		Module1.xt(m_pGrid);
+		Module1.CreateResampledElevationGrid(m_pGrid, m_resampledGrid, m_left, m_top, m_right, m_bottom, m_imageWidthR, m_imageHeightR, m_pGrid->m_bFloatMode);
+		Module1.FreeElevationGridData(m_pGrid);
 		Module1.free(m_pGrid);
 		m_pGrid = m_resampledGrid;
 		m_resampledGrid = null;
@@ -138,7 +138,7 @@ public partial class Coverage {
 				bool visible = distance <= radius
 					&& IsInsideArc(centerCol, centerRow, col, row, 360.0 - stopAngle, 360.0 - startAngle)
 					&& IsInSight(centerCol, centerRow, eye, col, row, heightTolerance);
-				Module1.wr(m_thresholdedGrid, col + 1, row + 1, visible ? 2f : 0f);
+				Module1.SetSurfaceValue(m_thresholdedGrid, col + 1, row + 1, visible ? 2f : 0f);
 				if (visible && distance < nearest) {
 					nearest = distance;
 					blobStartX = col + 1;
@@ -164,10 +164,10 @@ public partial class Coverage {
 		while (cells.Count > 0) {
 			int x = cells.Peek() % mask->nx;
 			int y = cells.Pop() / mask->nx;
-			if (Module1.so(mask, x, y) != 2f) {
+			if (Module1.GetSurfaceValue(mask, x, y) != 2f) {
 				continue;
 			}
-			Module1.wr(mask, x, y, 1f);
+			Module1.SetSurfaceValue(mask, x, y, 1f);
 			cells.Push(y * mask->nx + x + 1);
 			cells.Push(y * mask->nx + x - 1);
 			cells.Push((y + 1) * mask->nx + x);
@@ -181,14 +181,14 @@ public partial class Coverage {
 	}
 
 	unsafe bool IsInSight(int centerCol, int centerRow, double eye, int col, int row, double heightTolerance) {
-		float target = Module1.so(m_surfaceGrid, col, row);
+		float target = Module1.GetSurfaceValue(m_surfaceGrid, col, row);
 		if (IsNoData(target)) {
 			return false;
 		}
 		int steps = Math.Max(Math.Abs(col - centerCol), Math.Abs(row - centerRow));
 		for (int step = 1; step < steps; step++) {
 			double t = (double)step / steps;
-			float elev = Module1.so(m_surfaceGrid, (int)Math.Round(centerCol + t * (col - centerCol)), (int)Math.Round(centerRow + t * (row - centerRow)));
+			float elev = Module1.GetSurfaceValue(m_surfaceGrid, (int)Math.Round(centerCol + t * (col - centerCol)), (int)Math.Round(centerRow + t * (row - centerRow)));
 			if (!IsNoData(elev) && elev > eye + t * (target - eye) + heightTolerance) {
 				return false;
 			}
@@ -205,7 +205,7 @@ public partial class Coverage {
 		m_surfaceGrid = SurfaceGrid.New(grid->m_iColumns, grid->m_iRows);
 		for (int col = 0; col < grid->m_iColumns; col++) {
 			for (int row = 0; row < grid->m_iRows; row++) {
-				Module1.wr(m_surfaceGrid, col, row, grid->GetFValue(col, row));
+				Module1.SetSurfaceValue(m_surfaceGrid, col, row, grid->GetFValue(col, row));
 			}
 		}
 		if (withMask) {
@@ -221,8 +221,8 @@ public partial class Coverage {
 	unsafe void ThresholdQuikGrid(double level, double horizontalResolution) {
 		for (int col = 0; col < m_surfaceGrid->nx; col++) {
 			for (int row = 0; row < m_surfaceGrid->ny; row++) {
-				float elev = Module1.so(m_surfaceGrid, col, row);
-				Module1.wr(m_thresholdedGrid, col + 1, row + 1, !IsNoData(elev) && elev <= level ? 1f : 0f);
+				float elev = Module1.GetSurfaceValue(m_surfaceGrid, col, row);
+				Module1.SetSurfaceValue(m_thresholdedGrid, col + 1, row + 1, !IsNoData(elev) && elev <= level ? 1f : 0f);
 			}
 		}
 	}
@@ -259,10 +259,10 @@ public partial class Coverage {
 	}
 
 	/// <summary>Frees the grid and every block made for it.</summary>
-	unsafe void yq() {
+	unsafe void FreeGrid() {
 		FreeSurfaceGrids();
 		if (m_pGrid != null) {
-			Module1.xt(m_pGrid);
+			Module1.FreeElevationGridData(m_pGrid);
 			Module1.free(m_pGrid);
 		}
 		Module1.free(m_imageWidth);

@@ -78,7 +78,7 @@ public partial class Coverage : IDisposable {
 	/// are.
 	/// </summary>
 	unsafe void GetCurrentCornersAndHeightExtents() {
-		Module1.xw(m_pGrid);
+		Module1.ComputeElevationGridHeightExtents(m_pGrid);
 		Module1.free(this.m_minHeight);
 		Module1.free(this.m_maxHeight);
 		this.m_minHeight = (float*)Module1.malloc(4U);
@@ -234,7 +234,7 @@ public partial class Coverage : IDisposable {
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe public bool SetElevationValue(int col, int row, float value) {
 		bool flag;
-		Module1.yd(m_pGrid, col, row, value);
+		Module1.SetElevationGridValue(m_pGrid, col, row, value);
 		needRefreshing = true;
 		flag = true;
 		return flag;
@@ -245,7 +245,7 @@ public partial class Coverage : IDisposable {
 		bool flag;
 		elev = GetElevationFromGridCoordinates(col, row);
 		if (elev != 10000.0 && elev != -32768.0 && elev != -32767.0) {
-			Module1.yd(m_pGrid, col, row, (float)(value + elev));
+			Module1.SetElevationGridValue(m_pGrid, col, row, (float)(value + elev));
 			needRefreshing = true;
 		}
 		flag = true;
@@ -292,11 +292,11 @@ public partial class Coverage : IDisposable {
 			for (row = 1; row < *m_imageHeight + 1; row++) {
 				// The surface grid is read at zero-based positions and the mask is written one
 				// place further along, at col and row.
-				value = Module1.so(m_surfaceGrid, col - 1, row - 1);
+				value = Module1.GetSurfaceValue(m_surfaceGrid, col - 1, row - 1);
 				if (value > threshold) {
-					Module1.wr(m_thresholdedGrid, col, row, 1f);
+					Module1.SetSurfaceValue(m_thresholdedGrid, col, row, 1f);
 				} else {
-					Module1.wr(m_thresholdedGrid, col, row, 0f);
+					Module1.SetSurfaceValue(m_thresholdedGrid, col, row, 0f);
 				}
 			}
 		}
@@ -334,11 +334,11 @@ public partial class Coverage : IDisposable {
 		return height;
 	}
 	/// <summary>
-	/// Managed clean-up through yq runs only when disposing is true.
+	/// Managed clean-up through FreeGrid runs only when disposing is true.
 	/// </summary>
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing) {
-			this.yq();
+			this.FreeGrid();
 		}
 	}
 	public void Dispose() {
