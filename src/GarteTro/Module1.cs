@@ -208,9 +208,9 @@ internal partial class Module1
     internal static bool IsStartupPending()
     {
         int flag;
-        // && binds tighter than ||. The test is therefore true when ps() holds and gd is false, or
-        // when pt() holds, gf is false and the native startup state is still uninitialized.
-        if (ps() && !gd || pt() && !gf && __native_startup_state == __enative_startup_state.__uninitialized)
+        // && binds tighter than ||. The test is therefore true when HasPerProcess() holds and initializedPerProcess is false, or
+        // when HasNative() holds, initializedNative is false and the native startup state is still uninitialized.
+        if (HasPerProcess() && !initializedPerProcess || HasNative() && !initializedNative && __native_startup_state == __enative_startup_state.__uninitialized)
         {
             flag = 1;
         }
@@ -224,7 +224,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsInitialized()
     {
-        return ge;
+        return initialized;
     }
 
     internal static void ClearExitEnabled()
@@ -266,28 +266,28 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The message goes into the support block's handle before pw runs, so a later
+    /// The message goes into the support block's handle before InitializeDefaultAppDomain runs, so a later
     /// GetGCHandleTarget on the same block returns this text.
     /// </summary>
     internal static unsafe void ReportAppDomainLoadFailure(d.LanguageSupport* support)
     {
         SetGCHandleTarget((NativeHandleRef*) support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        pw();
+        InitializeDefaultAppDomain();
     }
 
     /// <summary>
     /// Follows the same pattern as ReportAppDomainLoadFailure: it records the message for this
-    /// stage, then passes OnAppDomainUnload to wx.
+    /// stage, then passes OnAppDomainUnload to RegisterModuleUninitializer.
     /// </summary>
     [DebuggerStepThrough]
     internal static unsafe void ReportUnloadRegistrationFailure(d.LanguageSupport* support)
     {
         SetGCHandleTarget((NativeHandleRef*) support, "The C++ module failed to load during registration for the unload events.\n");
-        wx(OnAppDomainUnload);
+        RegisterModuleUninitializer(OnAppDomainUnload);
     }
 
     /// <summary>
-    /// CleanupAfterFailure calls this wrapper between its initCount decrement and its qn check.
+    /// CleanupAfterFailure calls this wrapper between its initCount decrement and its UninitializeDefaultDomain check.
     /// </summary>
     internal static void RunAppExitCallback()
     {
@@ -295,21 +295,21 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Runs the exit callback, then clears gd. _cexit and the reset of the native startup state to
-    /// uninitialized happen only while go is set, and go is cleared with them, so a second call
-    /// skips that step. gf is cleared on every call, and the cookie is not read.
+    /// Runs the exit callback, then clears initializedPerProcess. _cexit and the reset of the native startup state to
+    /// uninitialized happen only while nativeInitializedHere is set, and nativeInitializedHere is cleared with them, so a second call
+    /// skips that step. initializedNative is cleared on every call, and the cookie is not read.
     /// </summary>
     internal static unsafe int RunDomainShutdown(void* cookie)
     {
         _exit_callback();
-        gd = false;
-        if (go)
+        initializedPerProcess = false;
+        if (nativeInitializedHere)
         {
             _cexit();
             __native_startup_state = __enative_startup_state.__uninitialized;
-            go = false;
+            nativeInitializedHere = false;
         }
-        gf = false;
+        initializedNative = false;
         return 0;
     }
 
@@ -322,20 +322,20 @@ internal partial class Module1
         // or concurrent unload events run the body once.
         if (exitEnabled != 0 && Interlocked.Exchange(ref exitOnce, 1) == 0)
         {
-            // The decrement result is captured before the callback runs, so qn is reached only by
+            // The decrement result is captured before the callback runs, so UninitializeDefaultDomain is reached only by
             // the call that drops initCount from 1 to 0. With initCount at 2, for example, the
-            // count falls to 1 and qn is skipped.
+            // count falls to 1 and UninitializeDefaultDomain is skipped.
             bool flag = Interlocked.Decrement(ref initCount) == 0;
             _app_exit_callback();
             if (flag)
             {
-                qn();
+                UninitializeDefaultDomain();
             }
         }
     }
 
     /// <summary>
-    /// Undoes the initCount increment made by InitializeNativeModule and runs the app exit callback. qn
+    /// Undoes the initCount increment made by InitializeNativeModule and runs the app exit callback. UninitializeDefaultDomain
     /// follows only if initCount reached 0.
     /// </summary>
     [DebuggerStepThrough]
@@ -348,28 +348,28 @@ internal partial class Module1
             RunAppExitCallback();
             if (flag)
             {
-                qn();
+                UninitializeDefaultDomain();
             }
         }
         catch (Exception exception)
         {
             // Passes both the exception that led to this cleanup and the one raised during it to
-            // ww. The bare catch below covers exceptions that are not System.Exception and passes
+            // ThrowNestedModuleLoadException. The bare catch below covers exceptions that are not System.Exception and passes
             // null as the second one.
-            ww(innerException, exception);
+            ThrowNestedModuleLoadException(innerException, exception);
         }
         catch
         {
-            ww(innerException, null);
+            ThrowNestedModuleLoadException(innerException, null);
         }
     }
 
     /// <summary>
-    /// Stores a load-failure message, counts this module in initCount, then calls qk. The increment
+    /// Stores a load-failure message, counts this module in initCount, then calls InitializeLanguageSupport. The increment
     /// sits in the finally of an empty try inside a constrained region, so an asynchronous abort
     /// cannot separate it from setting counted. The catch blocks use counted to undo the count through
     /// CleanupAfterFailure only when the increment really happened, then hand the stored message
-    /// and the exception to wu.
+    /// and the exception to ThrowModuleLoadException.
     /// </summary>
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -391,9 +391,9 @@ internal partial class Module1
                 Interlocked.Increment(ref initCount);
                 counted = true;
             }
-            // qk runs only after initCount has been incremented, so any throw from it always goes
+            // InitializeLanguageSupport runs only after initCount has been incremented, so any throw from it always goes
             // through CleanupAfterFailure.
-            qk(support);
+            InitializeLanguageSupport(support);
         }
         catch (Exception exception)
         {
@@ -403,7 +403,7 @@ internal partial class Module1
             {
                 CleanupAfterFailure(support, exception);
             }
-            wu(GetGCHandleTarget((NativeHandleRef*) support), exception);
+            ThrowModuleLoadException(GetGCHandleTarget((NativeHandleRef*) support), exception);
         }
         catch
         {
@@ -411,7 +411,7 @@ internal partial class Module1
             {
                 CleanupAfterFailure(support, null);
             }
-            wu(GetGCHandleTarget((NativeHandleRef*) support), null);
+            ThrowModuleLoadException(GetGCHandleTarget((NativeHandleRef*) support), null);
         }
     }
 
@@ -1469,11 +1469,11 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Passes null as the new value text to xl.
+    /// Passes null as the new value text to ConstructSrsNode.
     /// </summary>
     internal static unsafe void ClearNodeValue(OGR_SRSNode* node)
     {
-        xl(node, null);
+        ConstructSrsNode(node, null);
     }
 
     /// <summary>
@@ -1499,12 +1499,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The sbyte* cast selects the yj overload that takes text rather than the one that takes
+    /// The sbyte* cast selects the ConstructSpatialReference overload that takes text rather than the one that takes
     /// another reference.
     /// </summary>
     internal static unsafe void ClearSpatialRef(OGRSpatialReference* reference)
     {
-        yj(reference, (sbyte*) null);
+        ConstructSpatialReference(reference, (sbyte*) null);
     }
 
     internal static unsafe OGRCoordinateTransformation* AssignCoordTransform(OGRCoordinateTransformation* transform, OGRCoordinateTransformation* other)
@@ -1514,12 +1514,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Always calls uj. Bit 1 of flags also deletes the object, which leaves the returned pointer
+    /// Always calls ReleaseCoordTransform. Bit 1 of flags also deletes the object, which leaves the returned pointer
     /// dangling.
     /// </summary>
     internal static unsafe void* DestroyCoordTransform(OGRCoordinateTransformation* transform, uint flags)
     {
-        uj(transform);
+        ReleaseCoordTransform(transform);
         if ((flags & 1) != 0)
         {
             delete(transform);

@@ -12,10 +12,10 @@ using System.Threading;
 internal partial class Module1
 {
     // Start-up state of the module.
-    internal static bool gd;
-    internal static bool gf;
-    internal static bool ge;
-    internal static bool go;
+    internal static bool initializedPerProcess;
+    internal static bool initializedNative;
+    internal static bool initialized;
+    internal static bool nativeInitializedHere;
     internal static int initCount;
     internal static uint __native_dllmain_reason = uint.MaxValue;
     internal static uint __native_vcclrit_reason = uint.MaxValue;
@@ -27,23 +27,23 @@ internal partial class Module1
     static readonly object lockit = new object();
 
     /// <summary>The image has no native per-process or native data to set up.</summary>
-    internal static bool ps()
+    internal static bool HasPerProcess()
     {
         return false;
     }
 
-    internal static bool pt()
+    internal static bool HasNative()
     {
         return false;
     }
 
-    internal static void pw()
+    internal static void InitializeDefaultAppDomain()
     {
-        gd = true;
+        initializedPerProcess = true;
     }
 
     /// <summary>Sets up the exit list and the unload handler, then marks the module initialized.</summary>
-    internal static unsafe void qk(d.LanguageSupport* support)
+    internal static unsafe void InitializeLanguageSupport(d.LanguageSupport* support)
     {
         if (IsStartupPending())
         {
@@ -52,10 +52,10 @@ internal partial class Module1
         _initatexit_app_domain();
         ReportUnloadRegistrationFailure(support);
         exitEnabled = 1;
-        ge = true;
+        initialized = true;
     }
 
-    internal static unsafe void qn()
+    internal static unsafe void UninitializeDefaultDomain()
     {
         RunDomainShutdown(null);
     }
@@ -131,17 +131,17 @@ internal partial class Module1
     }
 
     /// <summary>A failed load or unload of the module ends in a TypeLoadException.</summary>
-    internal static void wu(string message, Exception inner)
+    internal static void ThrowModuleLoadException(string message, Exception inner)
     {
         throw new TypeLoadException(message, inner);
     }
 
-    internal static void ww(Exception failure, Exception cleanupFailure)
+    internal static void ThrowNestedModuleLoadException(Exception failure, Exception cleanupFailure)
     {
         throw new TypeLoadException("The C++ module failed to load and cleanup failed.", cleanupFailure ?? failure);
     }
 
-    internal static void wx(EventHandler handler)
+    internal static void RegisterModuleUninitializer(EventHandler handler)
     {
         AppDomain.CurrentDomain.DomainUnload += handler;
     }
@@ -169,7 +169,7 @@ internal partial class Module1
     }
 
     /// <summary>The slot holds nothing, so assigning one leaves the target instance as it is.</summary>
-    internal static unsafe std.NativeSlotB* xi(std.NativeSlotB* target, std.NativeSlotB* source)
+    internal static unsafe std.NativeSlotB* AssignNativeSlot(std.NativeSlotB* target, std.NativeSlotB* source)
     {
         return target;
     }

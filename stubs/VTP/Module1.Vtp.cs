@@ -15,7 +15,7 @@ using DLine2 = PointList<DPoint2>;
 internal partial class Module1
 {
     /// <summary>The transformation owns nothing that needs releasing.</summary>
-    internal static unsafe void uj(OGRCoordinateTransformation* transform)
+    internal static unsafe void ReleaseCoordTransform(OGRCoordinateTransformation* transform)
     {
     }
 
@@ -75,8 +75,8 @@ internal partial class Module1
     }
 
     // OGR spatial-reference constructors: a node holding its value, and an empty reference (the one caller passes no text to import).
-    internal static unsafe OGR_SRSNode* xl(OGR_SRSNode* node, sbyte* value) { *node = default(OGR_SRSNode); node->pszValue = value; return node; }
-    internal static unsafe OGRSpatialReference* yj(OGRSpatialReference* srs, sbyte* wkt) { *srs = default(OGRSpatialReference); srs->nRefCount = 1; srs->dfToMeter = 1.0; srs->dfToDegrees = 1.0; return srs; }
+    internal static unsafe OGR_SRSNode* ConstructSrsNode(OGR_SRSNode* node, sbyte* value) { *node = default(OGR_SRSNode); node->pszValue = value; return node; }
+    internal static unsafe OGRSpatialReference* ConstructSpatialReference(OGRSpatialReference* srs, sbyte* wkt) { *srs = default(OGRSpatialReference); srs->nRefCount = 1; srs->dfToMeter = 1.0; srs->dfToDegrees = 1.0; return srs; }
 }
 
 internal unsafe struct OGR_SRSNode

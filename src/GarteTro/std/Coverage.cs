@@ -22,7 +22,7 @@ struct NativeSlotA {
 
 struct NativeSlotB {
 	public static unsafe void ExchangeSlot(NativeSlotB* first, NativeSlotB* second) {
-		Module1.xi(first, second);
+		Module1.AssignNativeSlot(first, second);
 	}
 }
 
