@@ -1096,8 +1096,7 @@ internal partial class Module1
         *(float*) point = *(float*) v;
         *(float*) ((byte*) point + 4) = *(float*) ((byte*) v + 4);
         *(float*) ((byte*) point + 8) = *(float*) ((byte*) v + 8);
-        FPoint3* result = point;
-        return result;
+        return point;
     }
 
     /// <summary>
@@ -1108,16 +1107,14 @@ internal partial class Module1
         *(double*) point = *(double*) v;
         *(double*) ((byte*) point + 8) = *(double*) ((byte*) v + 8);
         *(double*) ((byte*) point + 16) = *(double*) ((byte*) v + 16);
-        DPoint3* result = point;
-        return result;
+        return point;
     }
 
     internal static unsafe FPoint2* CopyPoint2F(FPoint2* point, FPoint2* v)
     {
         *(float*) point = *(float*) v;
         *(float*) ((byte*) point + 4) = *(float*) ((byte*) v + 4);
-        FPoint2* result = point;
-        return result;
+        return point;
     }
 
     internal static unsafe DPoint2* ZeroPoint2D(DPoint2* point)
@@ -1131,8 +1128,7 @@ internal partial class Module1
     {
         *(double*) point = *(double*) v;
         *(double*) ((byte*) point + 8) = *(double*) ((byte*) v + 8);
-        DPoint2* result = point;
-        return result;
+        return point;
     }
 
     /// <summary>
@@ -1162,8 +1158,7 @@ internal partial class Module1
         {
             SetPointListAt((Point2DList*) line, (uint) index, *GetPointRef2D((Point2DList*) v, (uint) index));
         }
-        DLine2* result = line;
-        return result;
+        return line;
     }
 
     internal static unsafe FLine2* CopyLine2F(FLine2* line, FLine2* v)
@@ -1174,8 +1169,7 @@ internal partial class Module1
         {
             SetPointListAt((Point2FList*) line, (uint) index, *GetPointRef2F((Point2FList*) v, (uint) index));
         }
-        FLine2* result = line;
-        return result;
+        return line;
     }
 
     internal static unsafe void DestroyLine3D(DLine3* line)
@@ -1196,8 +1190,7 @@ internal partial class Module1
         {
             SetPointListAt((Point3DList*) line, (uint) index, *GetPointRef3D((Point3DList*) v, (uint) index));
         }
-        DLine3* result = line;
-        return result;
+        return line;
     }
 
     internal static unsafe FLine3* CopyLine3F(FLine3* line, FLine3* v)
@@ -1208,8 +1201,7 @@ internal partial class Module1
         {
             SetPointListAt((Point3FList*) line, (uint) index, *GetPointRef3F((Point3FList*) v, (uint) index));
         }
-        FLine3* result = line;
-        return result;
+        return line;
     }
 
     /// <summary>
@@ -1278,8 +1270,7 @@ internal partial class Module1
         {
             num = 1;
         }
-        int result = num;
-        return result;
+        return num;
     }
 
     /// <summary>
@@ -1415,8 +1406,7 @@ internal partial class Module1
         {
             num = 0;
         }
-        int result = num;
-        return result;
+        return num;
     }
 
     /// <summary>
@@ -1433,8 +1423,7 @@ internal partial class Module1
         {
             num = 0;
         }
-        int result = num;
-        return result;
+        return num;
     }
 
     /// <summary>
@@ -1451,8 +1440,7 @@ internal partial class Module1
         {
             num = 0;
         }
-        int result = num;
-        return result;
+        return num;
     }
 
     internal static unsafe int GetNodeChildCount(OGR_SRSNode* node)
@@ -1509,8 +1497,7 @@ internal partial class Module1
 
     internal static unsafe OGRCoordinateTransformation* AssignCoordTransform(OGRCoordinateTransformation* transform, OGRCoordinateTransformation* other)
     {
-        OGRCoordinateTransformation* result = transform;
-        return result;
+        return transform;
     }
 
     /// <summary>
@@ -1524,8 +1511,7 @@ internal partial class Module1
         {
             delete(transform);
         }
-        void* result = transform;
-        return result;
+        return transform;
     }
 
     /// <summary>
@@ -1534,8 +1520,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsElevationGridFloatMode(vtElevationGrid* grid)
     {
-        bool result = grid->m_bFloatMode;
-        return result;
+        return grid->m_bFloatMode;
     }
 
     /// <summary>
@@ -1544,8 +1529,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe vtProjection* GetElevationGridProjection(vtElevationGrid* grid)
     {
-        vtProjection* result = &grid->m_proj;
-        return result;
+        return &grid->m_proj;
     }
 
     /// <summary>
@@ -1564,8 +1548,7 @@ internal partial class Module1
         {
             num = 1;
         }
-        bool result = num != 0;
-        return result;
+        return num != 0;
     }
 
     /// <summary>
@@ -1588,8 +1571,7 @@ internal partial class Module1
         {
             delete(grid);
         }
-        void* result = grid;
-        return result;
+        return grid;
     }
 
     [SpecialName]
@@ -1604,8 +1586,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount2D(Point2DList* list)
     {
-        uint result = (uint) list->m_Size;
-        return result;
+        return (uint) list->m_Size;
     }
 
     /// <summary>
@@ -1614,8 +1595,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe DPoint2* GetPointRef2D(Point2DList* list, uint i)
     {
-        DPoint2* result = list->m_Data + i;
-        return result;
+        return list->m_Data + i;
     }
 
     /// <summary>
@@ -1673,14 +1653,12 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount2F(Point2FList* list)
     {
-        uint result = (uint) list->m_Size;
-        return result;
+        return (uint) list->m_Size;
     }
 
     internal static unsafe FPoint2* GetPointRef2F(Point2FList* list, uint i)
     {
-        FPoint2* result = list->m_Data + i;
-        return result;
+        return list->m_Data + i;
     }
 
     /// <summary>
@@ -1730,14 +1708,12 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount3D(Point3DList* list)
     {
-        uint result = (uint) list->m_Size;
-        return result;
+        return (uint) list->m_Size;
     }
 
     internal static unsafe DPoint3* GetPointRef3D(Point3DList* list, uint i)
     {
-        DPoint3* result = list->m_Data + i;
-        return result;
+        return list->m_Data + i;
     }
 
     /// <summary>
@@ -1787,14 +1763,12 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint GetLineCount3F(Point3FList* list)
     {
-        uint result = (uint) list->m_Size;
-        return result;
+        return (uint) list->m_Size;
     }
 
     internal static unsafe FPoint3* GetPointRef3F(Point3FList* list, uint i)
     {
-        FPoint3* result = list->m_Data + i;
-        return result;
+        return list->m_Data + i;
     }
 
     /// <summary>
@@ -1945,7 +1919,6 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int CompareInts(void* left, void* right)
     {
-        int result = *(int*) left - *(int*) right;
-        return result;
+        return *(int*) left - *(int*) right;
     }
 }
