@@ -101,7 +101,7 @@ namespace Depiction.VisualModel.DialogActions
         {
             splash.Show(false);
             InitializeAppServices();
-            InitalizeStoryStuff();           
+            InitializeStoryStuff();           
             window.Loaded += view_Loaded;
             window.Closing += DepictionWindow_Closing;
             if (openedFile != string.Empty) window.FileToOpen = openedFile;
@@ -146,7 +146,7 @@ namespace Depiction.VisualModel.DialogActions
             Directory.CreateDirectory(DepictionAccess.ApplicationPathService.ImagesDirectoryPath);
         }
 
-        private void InitalizeStoryStuff()
+        private void InitializeStoryStuff()
         {
             //everything that cannot be done until the spinner screen is up goes here
             helpCommand = new OpenHelpCommand();
@@ -203,8 +203,8 @@ namespace Depiction.VisualModel.DialogActions
             UICoreHelpers.MouseTracker = new MouseTracker(worldCanvas);
             JumpWorldCanvasToLocationAndScaleCommand.CalcProjectionAndViewport(worldCanvas.TransGroup, 0, 0);
             var outlineModel = new WorldOutlineBackdropModel(CommonData.PixelConverter);
-            var outlineViewMmodel = new WorldOutlineBackdropViewModel(outlineModel);
-            worldCanvas.SetOutlineViewDataContext(outlineViewMmodel);
+            var outlineViewModel = new WorldOutlineBackdropViewModel(outlineModel);
+            worldCanvas.SetOutlineViewDataContext(outlineViewModel);
 
             window.worldCanvasHolderGrid.Children.Add(worldCanvas);
             VisualAccess.WorldCanvasHolderGrid = window.worldCanvasHolderGrid;
@@ -221,9 +221,9 @@ namespace Depiction.VisualModel.DialogActions
             
             VisualAccess.VisualElementHolder.ElementsToolbar = window.ElementsToolbar;
 
-            UserLocationLogElements userLocationLogeElements = UserSettingLists.GetUserLocationLog();
-            if (userLocationLogeElements != null && userLocationLogeElements.Count > 0)
-                window.depictionLocationEditBox.Text = userLocationLogeElements[userLocationLogeElements.Count - 1].Location;
+            UserLocationLogElements userLocationLogElements = UserSettingLists.GetUserLocationLog();
+            if (userLocationLogElements != null && userLocationLogElements.Count > 0)
+                window.depictionLocationEditBox.Text = userLocationLogElements[userLocationLogElements.Count - 1].Location;
 
             //have to set this one before the main menu
             VisualAccess.DepictionMenuControl = window.DepictionMenu;

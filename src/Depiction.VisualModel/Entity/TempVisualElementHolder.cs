@@ -23,7 +23,7 @@ namespace Depiction.VisualModel.Entity
         /// After a story is loaded or a new one started: the toolbar offers the element types of the
         /// story's library and the manage-content panel lists the story's elements.
         /// </summary>
-        public void AttachElementsToConrols()
+        public void AttachElementsToControls()
         {
             if (ElementsToolbar != null && CommonData.ElementLibrarian != null)
                 ElementsToolbar.ItemsSource = CommonData.ElementLibrarian.ElementsPlaceableByMouse();

@@ -91,11 +91,11 @@ namespace Depiction.VisualModel.WpfOverrides
                 foreach (var poly in polys)
                 {
                     DepictionGeometry geom = new DepictionGeometry(poly);
-                    PathGeometry geomety = GeoIGeometryConverter.PolygonGeometryToPathGeometry(geom, VisualAccess.PixelConverter);
+                    PathGeometry geometry = GeoIGeometryConverter.PolygonGeometryToPathGeometry(geom, VisualAccess.PixelConverter);
 
                     Path path = new Path
                                     {
-                                        Data = geomety,
+                                        Data = geometry,
                                         StrokeThickness = 1/zoomFactor,
                                         Stroke = Brushes.BurlyWood
                                     };

@@ -275,7 +275,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
 
             if (VisualAccess.VisualElementHolder != null)
             {
-                VisualAccess.VisualElementHolder.AttachElementsToConrols();
+                VisualAccess.VisualElementHolder.AttachElementsToControls();
                 VisualAccess.VisualElementHolder.DisplayContentActions.UpdateDisplayContentAfterLoad();
                 VisualAccess.VisualElementHolder.DisplayContentActions.SetupDisplayContent();
                 VisualAccess.VisualElementHolder.ManageContentActions.SetManageContentElements();

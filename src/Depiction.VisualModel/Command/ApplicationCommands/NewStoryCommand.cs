@@ -100,7 +100,7 @@ namespace Depiction.VisualModel.Command.ApplicationCommands
                 revealer.AttachCollectionsToItemsControlsForVisuals();
             }
             
-            VisualAccess.VisualElementHolder.AttachElementsToConrols();
+            VisualAccess.VisualElementHolder.AttachElementsToControls();
             VisualAccess.DepictionWindow.Title = DomainAccess.DepictionWithVersion;
 
             CommonData.Story.NeedSaving = true;
